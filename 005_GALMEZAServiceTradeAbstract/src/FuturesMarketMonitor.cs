@@ -1,0 +1,56 @@
+using GALMEZA.Service.Market;
+using GALMEZA.Service.Market.FuturesMarket;
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+
+namespace GALMEZA.Service.Trade.Abstract
+{
+    /// <summary>
+    /// Subscribes to futures ticks once per symbol and raises Triggered for each non-Side0 tick.
+    /// </summary>
+    public class FuturesMarketMonitor : IMarketMonitor, IDisposable
+    {
+        private IFuturesMarketService futuresMarketService;
+        public event EventHandler<MarketTriggerEventArgs> Triggered;
+        private ConcurrentDictionary<string, ISubscribeCert> CertDic = new ConcurrentDictionary<string, ISubscribeCert>();
+        public FuturesMarketMonitor(IFuturesMarketService futuresMarketService)
+        {
+            this.futuresMarketService = futuresMarketService;
+        }
+        /// <summary>
+        /// async void, so subscription errors are not visible to the caller. Two concurrent calls
+        /// for a new symbol can both subscribe; the second add then fails and is logged.
+        /// </summary>
+        public async void SetTriggerAsync(string symbol, ITosTrigger trigger)
+        {
+            if (!CertDic.TryGetValue(symbol,out var cert))
+            {
+                cert = await futuresMarketService.SubscribeTosAsync(new TosSubscribe((_symbol, _data) =>
+                {
+                    // Side0 ticks are dropped and never evaluated.
+                    if(_data.Side == FutureMarket.Protubuf.SideType.Side0)
+                    {
+                        return;
+                    }
+                    // Throws if nothing has subscribed to Triggered.
+                    Triggered.Invoke(this, new MarketTriggerEventArgs(_symbol, Convert.ToDecimal(_data.Price)));
+                }, cert, new[] { symbol }));
+
+                var addResult = CertDic.TryAdd(symbol, cert);
+                if (!addResult)
+                {
+                    Common.Logs.Logger.Singleton.Info("条件单订阅添加失败.合约:" + symbol);
+                }
+            }
+        }
+        public void Dispose()
+        {
+            foreach(var item in CertDic.Values)
+            {
+                // Unsubscribe is not awaited.
+                futuresMarketService.UnsubscribeAsync(item);
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace GALMEZA.Service.Market.StockMarket
+{
+    public interface IStockMarketLogin
+    {
+      string Token { get; }
+
+    }
+}

@@ -1,0 +1,333 @@
+using GALMEZA.Common.Logs;
+using GALMEZA.Service.Model;
+using GALMEZA.Service.Model.Enum;
+using GALMEZA.Service.Trade.Abstract;
+using GALMEZA.Service.Trade.Abstract.Enum;
+using GALMEZA.Service.Trade.Abstract.Interface;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+
+namespace GALMEZA.Service.VTrade
+{
+    /// <summary>
+    /// 证券止盈止损（香港股票）
+    /// </summary>
+    public class StockConditionsService : ConditionService
+    {
+        private static readonly object lockInvalidateOrder = new object();
+        private static readonly object lockMonitorTriggered = new object();
+
+        private Market.IMarketMsg market;
+        private IMarketMonitor marketMonitor;
+        private IEnumerable<Position> positionLst;
+        private IEnumerable<Entrust> entrustsLst;
+        private IEnumerable<Deliver> deliversLst;
+        private readonly string NowTime;
+
+        public StockConditionsService(IMarketMonitor monitor, IConditionOperate conditionOperate) : base(monitor, conditionOperate)
+        {
+
+            var dtNow = DateTime.UtcNow;
+            dtNow = dtNow.AddHours(8);
+            NowTime = dtNow.ToString("yyyy-MM-dd");
+            marketMonitor = monitor;
+            MarketType = ConditionMarketType.HsStockMarketType;
+            market = Market.StockMarket.HsMarket.Instance;
+            HsTradeClient.Instance.ConnectedEvent += Instance_ConnectedEvent;
+
+        }
+
+        private void Instance_StateChange(object sender, ConnectionState e)
+        {
+            switch (e)
+            {
+                case ConnectionState.Open:
+                    AllowTrade = true;
+                    break;
+                case ConnectionState.Closed:
+                case ConnectionState.Connecting:
+                case ConnectionState.Executing:
+                case ConnectionState.Fetching:
+                case ConnectionState.Broken:
+                    AllowTrade = false;
+                    break;
+            }
+        }
+
+        private bool Inited;
+        private bool InvalidateCancel;
+        private bool AllowTrade;
+
+        private void Instance_ConnectedEvent(object sender, EventArgs e)
+        {
+            if (!Inited)
+            {
+                HsTradeClient.Instance.ConditionErrorMsg += HsTradePBFutures_ConditionErrorMsg;
+                HsTradeClient.Instance.PositionPush += (_, positions) =>
+                {
+                    positionLst = positions.Select(b => b);
+                    if (!InvalidateCancel) InvalidTriggering();
+                };
+                HsTradeClient.Instance.StateChange += Instance_StateChange;
+            }
+
+            HsTradeClient.Instance.GetMsg(DealEntrust, Model.MarketType.None, MsgType.OrderPush, true);
+            HsTradeClient.Instance.GetMsg(DealDeliver, Model.MarketType.None, MsgType.DealPush, true);
+            HsTradeClient.Instance.GetMsg(GetStockCancelList, Model.MarketType.None, MsgType.OrderList, false);
+            Inited = true;
+        }
+
+        protected override void Monitor_TriggeredAsync(object sender, MarketTriggerEventArgs e)
+        {
+            lock (lockMonitorTriggered)
+            {
+                if (!InvalidateCancel) return;
+                if (this.DicConditions.TryGetValue(e.Symbol, out ConditionModel cenditionModel))
+                {
+                    var conditions = cenditionModel.GetTosTrrigerCondition(e);
+                    foreach (var condition in conditions)
+                    {
+                        if (InvaliOrder(e.Symbol, condition))
+                            SendOrderAsync(condition);
+                        else
+                            base.SetConditionStatus(condition, ConditionStatus.Fail);
+
+                    }
+                }
+            }
+        }
+        private void SendOrderAsync(Condition condition)
+        {
+            string symbol;
+            switch (condition.ConditionType)
+            {
+                //市价
+                case ConditionEntrustType.Market:
+                    {
+                        if (!AllowTrade)
+                        {
+                            base.SetConditionStatus(condition, ConditionStatus.Fail);
+                            break;
+                        }
+                        base.SetConditionStatus(condition, ConditionStatus.Placed);
+                        symbol = condition.Symbol;
+                        var tradeSide = condition.Volume > 0 ? 2 : 3;
+                        HsTradeClient.Instance.GetMsg(OrderResponseAct,
+                            Model.MarketType.None, MsgType.OrderInsert, false, symbol, condition.TriggerPrice, OrderType.MarketOrder, condition.Count, tradeSide, condition.ID);
+                    }
+                    break;
+                //对手价
+                case ConditionEntrustType.Counter:
+                    {
+                        if (!AllowTrade)
+                        {
+                            base.SetConditionStatus(condition, ConditionStatus.Fail);
+                            break;
+                        }
+                        base.SetConditionStatus(condition, ConditionStatus.Placed);
+
+
+                        symbol = condition.Symbol;
+                        market.GetMsg((obj, obj2) =>
+                        {
+                            var l2 = obj as List<L2>;
+                            if (l2.Count > 0)
+                            {
+                                decimal counterPrice = 0;
+                                if (condition.Direction == TradeDirection.Buy && l2[0].AskPrice != null && float.TryParse(l2[0].AskPrice, out float askPrice) && askPrice >= 0)
+                                    counterPrice = decimal.Parse(l2[0].AskPrice);
+                                else if (l2[0].BidPrice != null && float.TryParse(l2[0].BidPrice, out float bidPrice) && bidPrice >= 0)
+                                    counterPrice = decimal.Parse(l2[0].BidPrice);
+                                if (counterPrice != 0)
+                                {
+                                    SetConditionOrderPrice(condition, counterPrice);
+                                    var tradeSide = condition.Volume > 0 ? 2 : 3;
+                                    HsTradeClient.Instance.GetMsg(OrderResponseAct, Model.MarketType.None, MsgType.OrderInsert, false, symbol, counterPrice, condition.Count, tradeSide, OrderType.MarketOrder, condition.ID);
+                                    Logger.Singleton.Info($"止盈止损挂单|合约：{condition.Symbol}|方向:{tradeSide}|价格:{counterPrice}|数量:{condition.Count}");
+                                }
+                                else
+                                {
+                                    Logger.Singleton.Info("止盈止损挂单|Lv2为null……" + condition.ID);
+                                    SetConditionStatus(condition, ConditionStatus.Fail);
+                                }
+                            }
+                        }, Model.MarketType.None, symbol, MsgType.L2Multi);
+
+                    }
+                    break;
+            }
+        }
+        /// <summary>
+        /// 下单后回调填充挂单编号
+        /// </summary>
+        private void OrderResponseAct(object obj1, object a)
+        {
+            lock (PushLock)
+            {
+                var orderResponse = (OrderResponse)obj1;
+                if (orderResponse != null)
+                {
+                    var conditionRefs = orderResponse.RequestId.Split('-');
+                    if (conditionRefs.Length >= 4)
+                    {
+                        var conditionID = conditionRefs[3];
+                        if (DicConditions.TryGetValue(conditionRefs[1] + ".HK", out ConditionModel model))
+                        {
+                            var condition = model.ListConditions.FirstOrDefault(m => m.ID == conditionID);
+                            if (condition != null)
+                            {
+                                SetConditionOrderNumber(condition, orderResponse.EntrustId);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        private void HsTradePBFutures_ConditionErrorMsg(object sender, string conditionID)
+        {
+            var condition = AllCondition.FirstOrDefault(m => m.ID == conditionID);
+            if (condition != null)
+                base.SetConditionStatus(condition, ConditionStatus.Fail);
+        }
+
+        private bool InvaliOrder(string symbol, Condition condition)
+        {
+            if (positionLst == null) return false;
+            lock (lockInvalidateOrder)
+            {
+                var position = positionLst.FirstOrDefault(m => m.Symbol == symbol);
+                if (position != null)
+                {
+                    var invalidVolume = Math.Abs(entrustsLst.Where(m => m.Symbol == symbol && (m.Side == 2 || m.Side == 3)).Sum(a => a.EntrustVolume));
+                    var conVolume = AllCondition.Count(m => m.Status == ConditionStatus.Placed && m != condition && m.MarketType == ConditionMarketType.HsStockMarketType);
+                    return (Math.Abs(position.Volume) - conVolume - condition.Count - invalidVolume) >= 0;
+                }
+                else
+                {
+                    return false;
+                }
+            }
+        }
+
+        /// <summary>
+        /// 委托推送处理
+        /// </summary>
+        private void DealEntrust(object entrustInfo, object a)
+        {
+            lock (PushLock)
+            {
+                if (a is bool isOrderPush)
+                {
+                    var entrust = entrustInfo as EntrustPush;
+                    if (DicConditions.TryGetValue(entrust.Symbol.Replace(" ", ""), out ConditionModel model))
+                    {
+                        var side = entrust.EntrustSide;
+                        var condition = model.ListConditions.FirstOrDefault(m => (m.OrderNumber == entrust.EntrustId || m.OrderNumber == entrust.RequestId) && m.Status == ConditionStatus.Placed);
+                        if (condition != null && (entrust.Status != "已报" && entrust.Status != "未报" && entrust.Status != "待报"))
+                        {
+                            SetConditionStatus(condition, ConditionStatus.Fail);
+                            Logger.Singleton.Info($"止盈止损委托回报|合约：{condition.Symbol}|挂单方向:{side}|状态:{entrust?.Status}");
+                        }
+                        HsTradeClient.Instance.GetMsg(GetStockCancelList, Model.MarketType.None, MsgType.OrderList, false);
+                    }
+                }
+            }
+        }
+        private void DealDeliver(object deliverInfo, object a)
+        {
+            if (a is bool)
+            {
+                var deliver = deliverInfo as DeliverPush;
+                if (DicConditions.TryGetValue(deliver.Symbol, out ConditionModel model))
+                {
+                    var condition = model.ListConditions.FirstOrDefault(m => m.OrderNumber == deliver.EntrustId && m.Status == ConditionStatus.Placed);
+                    if (condition != null)
+                    {
+                        if (deliver.EntrustAmount == deliver.DeliverAmount)
+                            base.SetConditionStatus(condition, ConditionStatus.Success);
+                        Logger.Singleton.Info($"止盈止损成交回报|合约：{deliver.Symbol}|挂单方向:{deliver.EntrustSide}|数量:{deliver.DeliverAmount}");
+                    }
+                    HsTradeClient.Instance.GetMsg(GetStockCancelList, Model.MarketType.None, MsgType.OrderList, false);
+
+                }
+            }
+        }
+        protected override void InvalidTriggering()
+        {
+            HsTradeClient.Instance.GetMsg(InvalidateFuturesCancelList, Model.MarketType.None, MsgType.OrderList, false);
+        }
+        private void InvalidateFuturesCancelList(object obj, object obj2)
+        {
+            try
+            {
+                var list = obj as List<Entrust>;
+                if (list == null) return;
+                list?.RemoveAll(m => m.EntrustState == "未报");
+                entrustsLst = list;
+                var cances = AllCondition.Where(m => m.Status == ConditionStatus.Placed);
+                if (entrustsLst != null)
+                {
+                    if (entrustsLst.Count() <= 0)
+                    {
+                        cances.ToList().ForEach(m =>
+                        {
+                            SetConditionStatus(m, ConditionStatus.Fail);
+                        });
+                    }
+                    else
+                    {
+                        foreach (var item in cances)
+                        {
+                            if (!entrustsLst.Any(m => m.EntrustId == item.OrderNumber))
+                            {
+                                SetConditionStatus(item, ConditionStatus.Fail);
+                            }
+                        }
+                    }
+                    HsTradeClient.Instance.GetMsg((deliverObj, _) =>
+                    {
+                        deliversLst = deliverObj as List<Deliver>;
+                        var cancesf = AllCondition.Where(m => m.Status == ConditionStatus.Fail);
+                        if (deliversLst != null)
+                        {
+                            foreach (var item in cancesf)
+                            {
+                                var deliver = deliversLst.FirstOrDefault(m => m.EntrustId == item.OrderNumber && item.OrderNumber != null && m.EntrustId != null);
+                                if (deliver != null)
+                                {
+                                    if (deliver.EntrustAmount == deliver.DeliverVolume)
+                                        SetConditionStatus(item, ConditionStatus.Success);
+                                    else
+                                        SetConditionStatus(item, ConditionStatus.Placed);
+
+                                    if (DateTime.TryParse(deliver.DeliverTime, out DateTime dtTime))
+                                        SetConditionTriggerTime(item, dtTime);
+                                }
+                            }
+                        }
+                    }, Model.MarketType.None, MsgType.DealOrderList, false, NowTime, NowTime);
+                    InvalidateCancel = true;
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Singleton.Info("止盈止损验证挂单|期货|失败:" + ex.Message); ;
+            }
+            finally
+            {
+                InvalidateCancel = true;
+            }
+        }
+        private void GetStockCancelList(object obj, object obj2)
+        {
+            var list = obj as List<Entrust>;
+            if (list == null) return;
+            list?.RemoveAll(m => m.EntrustState == "未报");
+            entrustsLst = list;
+        }
+
+        private static object PushLock = new object();
+    }
+}
