@@ -67,12 +67,12 @@ namespace GALMEZA.UI.ViewModel
         {
             get
             {
-                // Any category other than Short counts as long, giving +1.
+                // Any category other than Put (bear) counts as long, giving +1.
                 switch (categoryDirectionType)
                 {
-                    case CategoryDirectionType.Long:
+                    case CategoryDirectionType.Call:
                         return 1;
-                    case CategoryDirectionType.Short:
+                    case CategoryDirectionType.Put:
                         return -1;
                     default:
                         return 1;
