@@ -30,15 +30,15 @@ namespace GALMEZA.Control.Bar
                 displays.Remove("持仓市值");
             }
             // add the display item
-            displays.Add("持仓市值", new DecimalDisplay(initValue: decimal.Zero,
-                                                                                    tip: "持仓市值",
+            displays.Add("持仓市值", new DecimalDisplay(value: decimal.Zero,
+                                                                                    note: "持仓市值",
                                                                                     control: control,
-                                                                                    isFlodLine: true,
-                                                                                    angle: 3,
-                                                                                    decPopNum: 2,
-                                                                                    displayType: DisplayValueType.IN_DECIMAL,
-                                                                                    boardType: DisplayDirection.INVERT_RECTANGLE,
-                                                                                    tipFont: Font14,
+                                                                                    isChangeColor: true,
+                                                                                    distance: 3,
+                                                                                    digit: 2,
+                                                                                    valueType: DisplayValueType.NORMAL,
+                                                                                    direction: DisplayDirection.VERTICAL,
+                                                                                    noteFont: Font14,
                                                                                     valueFont: Font18Bold));
         }
         /// <summary>

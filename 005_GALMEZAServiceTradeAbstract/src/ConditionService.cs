@@ -276,7 +276,8 @@ namespace GALMEZA.Service.Trade.Abstract
                         throw new System.MethodAccessException("添加" + symbol + "失败");
                     }
 
-                    // For a new symbol the group's conditions are not added, only an empty model.
+                    // The empty model is inserted here, so AddOrUpdate's own add fails and it
+                    // runs the update branch below, which adds the group's conditions.
                     return DicConditions[symbol];
                 }, (key, val) =>
                 {

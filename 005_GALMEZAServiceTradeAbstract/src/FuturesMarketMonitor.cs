@@ -7,7 +7,7 @@ using System.Collections.Generic;
 namespace GALMEZA.Service.Trade.Abstract
 {
     /// <summary>
-    /// Subscribes to futures ticks once per symbol and raises Triggered for each non-Side0 tick.
+    /// Subscribes to futures ticks once per symbol and raises Triggered for each tick with a side (not SideType.Not).
     /// </summary>
     public class FuturesMarketMonitor : IMarketMonitor, IDisposable
     {
@@ -28,8 +28,8 @@ namespace GALMEZA.Service.Trade.Abstract
             {
                 cert = await futuresMarketService.SubscribeTosAsync(new TosSubscribe((_symbol, _data) =>
                 {
-                    // Side0 ticks are dropped and never evaluated.
-                    if(_data.Side == FutureMarket.Protubuf.SideType.Side0)
+                    // Ticks without a side (SideType.Not) are dropped and never evaluated.
+                    if(_data.Side == FutureMarket.Protubuf.SideType.Not)
                     {
                         return;
                     }

@@ -29,7 +29,7 @@ namespace GALMEZA.Service.Trade.Abstract
             if (!CertDic.TryGetValue(symbol, out var cert))
             {
                 // cert is null here, since TryGetValue failed.
-                cert = market.SubscribeMsg(ReceiveTos, MarketType.StockMarket, symbol, MsgType.Quote, cert);
+                cert = market.SubscribeMsg(ReceiveTos, MarketType.HK, symbol, MsgType.TOS, cert);
                 var addResult = CertDic.TryAdd(symbol, cert);
                 if (!addResult)
                 {

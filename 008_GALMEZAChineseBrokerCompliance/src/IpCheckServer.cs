@@ -142,7 +142,7 @@ namespace GALMEZA.ChineseBrokerCompliance
             {
                 // Plain HTTP with only the needed fields. The three-second client timeout limits
                 // how long a slow reply can hold the caller.
-                var url = $"http://ip-api.com/json/{ip}?fields=status,countryCode,lat,lon";
+                var url = $"{GALMEZA.Common.ConfigHelper.GetAppSetting("IpCheck_GeoIp_URL", "http://ip-api.com")}/json/{ip}?fields=status,countryCode,lat,lon";
                 var json = await httpClient.GetStringAsync(url);
                 var obj = JObject.Parse(json);
 

@@ -84,6 +84,8 @@ namespace GALMEZA.Common
             AddServerConfig("VTrade", "VTrade_Trade_LoginIPAddress_Sim_Daliy", "http://oms-daily.example/sim-api/login");
             AddServerConfig("VTrade","VTrade_Trade_LoginPort","63000");
             AddServerConfig("VTrade","VTrade_Trade_LoginPort_Sim","63000");
+            AddServerConfig("VTrade", "VTrade_FTrade_LoginIPAddress", "203.0.113.13");
+            AddServerConfig("VTrade", "VTrade_FTrade_LoginIPAddress_Sim", "203.0.113.14");
 
             AddServerConfig("VTrade","VTrade_Trade_Role","1");
             AddServerConfig("VTrade", "FVTrade_Trade_Role", "0");
@@ -163,8 +165,16 @@ namespace GALMEZA.Common
             ServerConfig serverConfig = new ServerConfig();
             serverConfig.serverType = serverType;
             serverConfig.configName = configName;
-            serverConfig.configValue = configValue;
+            serverConfig.configValue = GetAppSetting(configName, configValue);
             serverConfigs.Add(serverConfig);
+        }
+
+        /// <summary>
+        /// 配置文件appSettings中有同名key时取配置文件的值，否则取代码中的默认值
+        /// </summary>
+        public static string GetAppSetting(string key, string defaultValue)
+        {
+            return ConfigurationManager.AppSettings[key] ?? defaultValue;
         }
 
      

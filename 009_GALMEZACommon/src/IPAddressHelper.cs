@@ -16,9 +16,9 @@ namespace GALMEZA.Common
         public static async Task<string> GetPublicIpAsync()
         {
             string[] sites = {
-                "https://api.ipify.org",
-                "https://icanhazip.com",
-                "https://ifconfig.me/ip"
+                ConfigHelper.GetAppSetting("PublicIp_URL_1", "https://api.ipify.org"),
+                ConfigHelper.GetAppSetting("PublicIp_URL_2", "https://icanhazip.com"),
+                ConfigHelper.GetAppSetting("PublicIp_URL_3", "https://ifconfig.me/ip")
             };
             foreach (var u in sites)
             {

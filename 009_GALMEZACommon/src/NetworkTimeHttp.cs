@@ -18,7 +18,7 @@ namespace GALMEZA.Common
             {
                 try
                 {
-                    var request = new HttpRequestMessage(HttpMethod.Head, "https://www.baidu.com/.com");
+                    var request = new HttpRequestMessage(HttpMethod.Head, ConfigHelper.GetAppSetting("NetworkTime_URL", "https://www.baidu.com/.com"));
                     var resp = await client.SendAsync(request);
                     if (resp.Headers.Date.HasValue)
                         return resp.Headers.Date.Value.DateTime.ToLocalTime();
@@ -31,7 +31,7 @@ namespace GALMEZA.Common
                     // Only an exception on the first host leads to the second.
                     try
                     {
-                        var resp2 = await client.SendAsync(new HttpRequestMessage(HttpMethod.Head, "https://www.gov.cn/"));
+                        var resp2 = await client.SendAsync(new HttpRequestMessage(HttpMethod.Head, ConfigHelper.GetAppSetting("NetworkTime_URL_2", "https://www.gov.cn/")));
                         if (resp2.Headers.Date.HasValue)
                             return resp2.Headers.Date.Value.DateTime.ToLocalTime();
                         return DateTime.Now;

@@ -127,16 +127,16 @@ namespace GALMEZA.Service.AutoSell
                             else if (totalSecond > 2.5)
                             {
                                 // From 2.5 to 4 seconds, the sell is placed again directly if the
-                                // buy is found in CancelList and still has status New.
+                                // buy is found in CancelList and is still reported (not yet filled).
                                 var entrust = CurrentInfo.Instance.CancelList?
                                     .Where(a => a.EntrustId.Equals(autoSellOrder.buyEntrustNo)).FirstOrDefault();
                                 if (entrust != null)
                                 {
-                                    if (entrust.ordStatus == OrdStatus.New)
+                                    if (entrust.ordStatus == OrdStatus.REPORTED)
                                     {
-                                        StockTradeMsg.PlaceAutoSellOrder(L2AutoSellFeedback, MarketType.Hs,
+                                        StockTradeMsg.PlaceAutoSellOrder(L2AutoSellFeedback, MarketType.HK,
                                             autoSellOrder.symbol, autoSellOrder.buyEntrustNo, autoSellOrder.entrustPrice,
-                                            AutoSellStatus.AutoSell, OrderFrmType.HsAutoSell, TriggerStatus.YetToTriggered);
+                                            AutoSellStatus.Open, OrderFrmType.L2, TriggerStatus.NoTriggered);
                                     }
                                 }
                             }
@@ -170,14 +170,14 @@ namespace GALMEZA.Service.AutoSell
         public void SendAutoSellOrder(int side, OrdStatus ordStatus, string entrustId)
         {
             // Only buy orders that are newly accepted can trigger an auto-sell.
-            if (side == (int)OrdSide.Buy && ordStatus == OrdStatus.New)
+            if (side == (int)EntrustSide.buy && ordStatus == OrdStatus.REPORTED)
             {
                 // Does nothing when no pending auto-sell is cached for this entrust id.
                 if (l2AutoSellCacheService.mapL2AutoSell.GetAutoSellOrderByEntrustId(entrustId, out var autoSellOrder))
                 {
-                    StockTradeMsg.PlaceAutoSellOrder(L2AutoSellFeedback, MarketType.Hs, autoSellOrder.symbol,
-                        autoSellOrder.buyEntrustNo, autoSellOrder.entrustPrice, AutoSellStatus.AutoSell,
-                        OrderFrmType.HsAutoSell, TriggerStatus.YetToTriggered);
+                    StockTradeMsg.PlaceAutoSellOrder(L2AutoSellFeedback, MarketType.HK, autoSellOrder.symbol,
+                        autoSellOrder.buyEntrustNo, autoSellOrder.entrustPrice, AutoSellStatus.Open,
+                        OrderFrmType.L2, TriggerStatus.NoTriggered);
                 }
             }
         }

@@ -3,12 +3,10 @@ namespace GALMEZA.Service.DataExport
     using Newtonsoft.Json.Linq;
     using GALMEZA.Common.Extends;
     using GALMEZA.Common.Logs;
-    using GALMEZA.Service.Client.Supper;
     using GALMEZA.Service.Market;
     using GALMEZA.Service.Market.Abstract;
     using GALMEZA.Service.Market.FuturesMarket;
     using GALMEZA.Service.Market.StockMarket;
-    using GALMEZA.Service.Market.StockMarket.Client;
     using GALMEZA.Service.Market.StockMarket.Model;
     using GALMEZA.Service.Model;
     using GALMEZA.Service.RiskMgt;
@@ -324,7 +322,7 @@ namespace GALMEZA.Service.DataExport
             RefreshLayOut();
             #endregion
 
-            _market.GetMsg(GetBrokerNameMap, MarketType.China, string.Empty, NotifyMsgType2.BrokerQueque);
+            _market.GetMsg(GetBrokerNameMap, MarketType.HK, string.Empty, MsgType.BrokerName);
         }
 
         public void RefreshLayOut()
@@ -391,7 +389,7 @@ namespace GALMEZA.Service.DataExport
 
                             // A request enqueued after the drain but before Release is left queued
                             // until the next RefreshPosition call.
-                            HsTradeClient.Instance.GetMsg(GetPosition, MarketType.China, TradeMsgType2.Position, false, 1000, 1);
+                            HsTradeClient.Instance.GetMsg(GetPosition, MarketType.HK, MsgType.Position, false, 1000, 1);
                             return;
                         }
                         else
@@ -424,18 +422,18 @@ namespace GALMEZA.Service.DataExport
                         // Pulls a one-off trade snapshot for symbols that have no cached price or
                         // no live price-change subscription yet, so the position is not priced at
                         // zero.
-                        if (!_market.subscribeClient.subscribeManager2.subscribeSymbols.TryGetValue(NotifyMsgType.PriceChanges, out subscribeCodes) || !_market.tosCachDic.ContainsKey(symbol) || !subscribeCodes.Contains(symbol))
+                        if (!_market.subscribeClient.subscribeManager2.subscribeSymbols.TryGetValue(NotifyMsgType.TradeTickerAfBatchMsgType, out subscribeCodes) || !_market.tosCachDic.ContainsKey(symbol) || !subscribeCodes.Contains(symbol))
                         {
-                            _market.GetMsg(GetMulSymbolTos, MarketType.China, Position[i].Symbol, NotifyMsgType2.Tos);
+                            _market.GetMsg(GetMulSymbolTos, MarketType.HK, Position[i].Symbol, MsgType.TOS);
                         }
                     }
                 }
                 // Passing the previous subscription result back lets the market client replace
                 // that subscription with the new symbol set.
                 string symbols = string.Join(",", Position.Select(p => p.Symbol));
-                tosSubscribeResult = _market.SubscribeMsg(ReceiveTos, MarketType.China, symbols, NotifyMsgType2.Tos, tosSubscribeResult);
-                tosAfSubscribeResult = _market.SubscribeMsg(ReceiveTos, MarketType.China, symbols, NotifyMsgType2.TosAf, tosAfSubscribeResult);
-                tosBfSubscribeResult = _market.SubscribeMsg(ReceiveTos, MarketType.China, symbols, NotifyMsgType2.TosBf, tosBfSubscribeResult);
+                tosSubscribeResult = _market.SubscribeMsg(ReceiveTos, MarketType.HK, symbols, MsgType.TOS, tosSubscribeResult);
+                tosAfSubscribeResult = _market.SubscribeMsg(ReceiveTos, MarketType.HK, symbols, MsgType.TOSBatchAf, tosAfSubscribeResult);
+                tosBfSubscribeResult = _market.SubscribeMsg(ReceiveTos, MarketType.HK, symbols, MsgType.TOSBatchBf, tosBfSubscribeResult);
             }
         }
 
@@ -588,7 +586,7 @@ namespace GALMEZA.Service.DataExport
                             {
                             }
 
-                            HsTradeClient.Instance.GetMsg(GetCancelList, MarketType.China, TradeMsgType2.HisEntrust, false, PageSize, PageNo);
+                            HsTradeClient.Instance.GetMsg(GetCancelList, MarketType.HK, MsgType.CancelList, false, PageSize, PageNo);
                             return;
                         }
                         else
@@ -638,7 +636,7 @@ namespace GALMEZA.Service.DataExport
         {
             if (vTradeLogin.HKStockPermission)
             {
-                HsTradeClient.Instance.GetMsg(GetRealEntrust, MarketType.China, TradeMsgType2.RealEntrust, false, PageSize, PageNo);
+                HsTradeClient.Instance.GetMsg(GetRealEntrust, MarketType.HK, MsgType.RealEntrust, false, PageSize, PageNo);
             }
         }
         private void GetRealEntrust(object obj, object obj2)
@@ -661,7 +659,7 @@ namespace GALMEZA.Service.DataExport
         {
             if (vTradeLogin.HKStockPermission)
             {
-                HsTradeClient.Instance.GetMsg(GetRealDeliver, MarketType.China, TradeMsgType2.RealDeliver, false, PageSize, PageNo);
+                HsTradeClient.Instance.GetMsg(GetRealDeliver, MarketType.HK, MsgType.RealDeliver, false, PageSize, PageNo);
             }
         }
         private void GetRealDeliver(object obj, object obj2)
@@ -684,7 +682,7 @@ namespace GALMEZA.Service.DataExport
             {
                 // Queries fills from one month back through today's UTC+8 date.
                 string startDate = DateTime.Now.AddMonths(-1).Date.ToString("yyyy-MM-dd");
-                HsTradeClient.Instance.GetMsg(GetHistoryDeliver, MarketType.China, TradeMsgType2.HisDeliver, false, startDate, NowTime);//YYYY-MM-DD
+                HsTradeClient.Instance.GetMsg(GetHistoryDeliver, MarketType.HK, MsgType.HistoryDeliver, false, startDate, NowTime);//YYYY-MM-DD
             }
         }
 
@@ -711,7 +709,7 @@ namespace GALMEZA.Service.DataExport
                 }
                 var entrustIds = CancelListBuy?.Select(a => a.EntrustId)?.ToList();
                 string ids = entrustIds == null ? "" : string.Join(",", entrustIds);
-                HsTradeClient.Instance.GetMsg(GetAutoSellRecord, MarketType.China, TradeMsgType2.GetAutoSellRecord, false, ids);
+                HsTradeClient.Instance.GetMsg(GetAutoSellRecord, MarketType.HK, MsgType.QueryAutoSellOrders, false, ids);
             }
         }
         private void GetAutoSellRecord(object obj, object arg2)
@@ -729,7 +727,7 @@ namespace GALMEZA.Service.DataExport
             if (vTradeLogin.HKStockPermission)
             {
                 // The trailing true marks a push subscription rather than a one-off query.
-                HsTradeClient.Instance.GetMsg(GetTradeInfo, MarketType.China, TradeMsgType2.SubTrade, true);
+                HsTradeClient.Instance.GetMsg(GetTradeInfo, MarketType.HK, MsgType.Trade, true);
             }
         }
         private void GetTradeInfo(object obj, object obj2)
@@ -745,7 +743,7 @@ namespace GALMEZA.Service.DataExport
         {
             if (vTradeLogin.HKStockPermission)
             {
-                HsTradeClient.Instance.GetMsg(GetOrderInfo, MarketType.China, TradeMsgType2.SubOrder, true);
+                HsTradeClient.Instance.GetMsg(GetOrderInfo, MarketType.HK, MsgType.NotifyEntrust, true);
             }
         }
         private void GetOrderInfo(object obj, object obj2)
@@ -761,7 +759,7 @@ namespace GALMEZA.Service.DataExport
         {
             if (vTradeLogin.HKStockPermission)
             {
-                HsTradeClient.Instance.GetMsg(GetAutoSellOrderInfo, MarketType.China, TradeMsgType2.SubAutoSellOrder, true);
+                HsTradeClient.Instance.GetMsg(GetAutoSellOrderInfo, MarketType.HK, MsgType.SubAutoSell, true);
             }
         }
         private void GetAutoSellOrderInfo(object obj, object obj2)

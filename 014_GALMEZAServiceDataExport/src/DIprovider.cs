@@ -1,4 +1,3 @@
-using GALMEZA.Service.Client.Supper;
 using GALMEZA.Service.DataExport;
 using System;
 

@@ -96,7 +96,7 @@ namespace GALMEZA.Service.DataExport
             // value.
             if (VTradeFuturesLogin.FuturesPermission)
             {
-                HsTradeFuturesClient.Instance.GetMsg(GetFPosition, MarketType.Futures, MsgType.Position);
+                HsTradeFuturesClient.Instance.GetMsg(GetFPosition, MarketType.Futures, MsgType.Position, false);
             }
         }
 
@@ -324,7 +324,7 @@ namespace GALMEZA.Service.DataExport
         {
             if (VTradeFuturesLogin.FuturesPermission)
             {
-                HsTradeFuturesClient.Instance.GetMsg(GetFuturesCancelList, MarketType.Futures, MsgType.CancelList);
+                HsTradeFuturesClient.Instance.GetMsg(GetFuturesCancelList, MarketType.Futures, MsgType.CancelList, false);
             }
         }
 
@@ -444,7 +444,7 @@ namespace GALMEZA.Service.DataExport
         {
             if (VTradeFuturesLogin.FuturesPermission)
             {
-                HsTradeFuturesClient.Instance.GetMsg(GetFuturesTradeInfo, MarketType.Futures, MsgType.SubTrade, true);
+                HsTradeFuturesClient.Instance.GetMsg(GetFuturesTradeInfo, MarketType.Futures, MsgType.Trade, true);
             }
         }
 
@@ -464,7 +464,7 @@ namespace GALMEZA.Service.DataExport
         {
             if (VTradeFuturesLogin.FuturesPermission)
             {
-                HsTradeFuturesClient.Instance.GetMsg(GetFuturesOrderInfo, MarketType.Futures, MsgType.SubOrder, true);
+                HsTradeFuturesClient.Instance.GetMsg(GetFuturesOrderInfo, MarketType.Futures, MsgType.NotifyEntrust, true);
             }
         }
 

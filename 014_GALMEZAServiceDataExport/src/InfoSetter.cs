@@ -159,11 +159,11 @@ namespace GALMEZA.Service.DataExport
                 return;
             }
 
-            var maket = MarketType.HkLevel2;//默认值
+            var maket = MarketType.HK;//默认值
             // Code 10001 is requested at Level 1; every other code uses Level 2.
             if (item.SymbolType.Code == 10001)
             {
-                maket = MarketType.HkLevel1;
+                maket = MarketType.HKIndex;
             }
             void hk(object obj, object obj2)//从obj里取出去 用get 返回
             {
@@ -187,16 +187,16 @@ namespace GALMEZA.Service.DataExport
                     }
 
                     Thread.Sleep(1000);
-                    HsMarket.Instance.GetMsg(hk, MarketType.HkLevel2, info.Symbol, MsgType.Simple);
+                    HsMarket.Instance.GetMsg(hk, MarketType.HK, info.Symbol, MsgType.BasicData);
                 }
             }
-            HsMarket.Instance.GetMsg(hk, maket, symbol, MsgType.Simple);
+            HsMarket.Instance.GetMsg(hk, maket, symbol, MsgType.BasicData);
         }
 
         public override void GetStatistics(string symbol)
         {
             // Subscribes all cached symbols on each call, not only the one passed in.
-            HsMarket.Instance.SubscribeMsg(ReceiveStatistics, MarketType.HkLevel2, string.Join(",", TotalStock.Keys), MsgType.Statistics);
+            HsMarket.Instance.SubscribeMsg(ReceiveStatistics, MarketType.HK, string.Join(",", TotalStock.Keys), MsgType.Statistics);
         }
 
         private void ReceiveStatistics(object obj, object obj2)
@@ -223,9 +223,9 @@ namespace GALMEZA.Service.DataExport
 
             // Each subscription receives its previous certificate and is reissued for the full key
             // set.
-            TosSubscribeResult = market.SubscribeMsg(ReceiveTos, MarketType.HkLevel2, symbols, MsgType.Tos, TosSubscribeResult);
-            TosAfSubscribeResult = market.SubscribeMsg(ReceiveTos, MarketType.HkLevel2, symbols, MsgType.TosAf, TosAfSubscribeResult);
-            TosBfSubscribeResult = market.SubscribeMsg(ReceiveTos, MarketType.HkLevel2, symbols, MsgType.TosBf, TosBfSubscribeResult);
+            TosSubscribeResult = market.SubscribeMsg(ReceiveTos, MarketType.HK, symbols, MsgType.TOS, TosSubscribeResult);
+            TosAfSubscribeResult = market.SubscribeMsg(ReceiveTos, MarketType.HK, symbols, MsgType.TOSBatchAf, TosAfSubscribeResult);
+            TosBfSubscribeResult = market.SubscribeMsg(ReceiveTos, MarketType.HK, symbols, MsgType.TOSBatchBf, TosBfSubscribeResult);
         }
 
         private void ReceiveTos(object obj, object obj2)
@@ -294,7 +294,7 @@ namespace GALMEZA.Service.DataExport
             }
             catch (Exception ex)
             {
-                Logger.Singleton.Fatal("期货行情接口,品种信息获取失败", ex);
+                Logger.Singleton.Error("期货行情接口,品种信息获取失败", ex);
             }
         }
 

@@ -86,7 +86,7 @@ namespace GALMEZA.Service.DataExport
                     // second alert on the same symbol reuses the live previous price.
                     if (!this.tosDic.ContainsKey(priceReachWarn.symbol))
                     {
-                        market.GetMsg(GetSymbolTos, MarketType.CN, priceReachWarn.symbol, MsgType.HqTrade);
+                        market.GetMsg(GetSymbolTos, MarketType.HK, priceReachWarn.symbol, MsgType.TOS);
                     }
                 }
             }
@@ -233,9 +233,9 @@ namespace GALMEZA.Service.DataExport
 
             // The earlier certificate is passed back on each call, so re-subscribing after an add
             // replaces the old subscription with the full symbol list.
-            this.tosSubscribeResult = this.market.SubscribeMsg(this.ReceiveTos, MarketType.CN, subStr, MsgType.Tos, tosSubscribeResult);
-            this.tosAfSubscribeResult = this.market.SubscribeMsg(this.ReceiveTos, MarketType.CN, subStr, MsgType.TosAf, tosAfSubscribeResult);
-            this.tosBfSubscribeResult = this.market.SubscribeMsg(this.ReceiveTos, MarketType.CN, subStr, MsgType.TosBf, tosBfSubscribeResult);
+            this.tosSubscribeResult = this.market.SubscribeMsg(this.ReceiveTos, MarketType.HK, subStr, MsgType.TOS, tosSubscribeResult);
+            this.tosAfSubscribeResult = this.market.SubscribeMsg(this.ReceiveTos, MarketType.HK, subStr, MsgType.TOSBatchAf, tosAfSubscribeResult);
+            this.tosBfSubscribeResult = this.market.SubscribeMsg(this.ReceiveTos, MarketType.HK, subStr, MsgType.TOSBatchBf, tosBfSubscribeResult);
         }
 
 

@@ -154,35 +154,35 @@ namespace GALMEZA.Service.Market.StockMarket
 
             StringBuilder strb = new StringBuilder();
             string areacode = string.Empty;
-            Service.AreaType type = Service.AreaType.CN_AreaCode;
+            Service.AreaType type = Service.AreaType.CH;
 
             // The area is chosen by account length alone: 11 characters means mainland, shorter
             // means Hong Kong, and longer falls back to mainland.
             if(username.Length ==11)
             {
-                type = Service.AreaType.CN_AreaCode;
+                type = Service.AreaType.CH;
             }
             else if(username.Length<11)
             {
-                type = Service.AreaType.HK_AreaCode;
+                type = Service.AreaType.HK;
             }
 
             switch (type)
             {
-                case Service.AreaType.UN_AreaCode:
+                case Service.AreaType.NZL:
                     areacode = "NZL";
                     break;
-                case Service.AreaType.HK_AreaCode:
+                case Service.AreaType.HK:
                     areacode = "0852";
                     break;
-                case Service.AreaType.CN_AreaCode:
+                case Service.AreaType.CH:
                     areacode = "0086";
                     break;
             }
 
             // areacode is a string and is compared here to an enum value.
-            if (areacode.Equals(Service.AreaType.UN_AreaCode))
-                areacode = Service.AreaType.UN_AreaCode.ToString();
+            if (areacode.Equals(Service.AreaType.NZL))
+                areacode = Service.AreaType.NZL.ToString();
 
             // The sign covers base, buzz and format in exactly this order and text; changing a
             // byte changes the signature.

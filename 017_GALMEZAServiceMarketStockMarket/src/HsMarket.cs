@@ -234,7 +234,7 @@ namespace GALMEZA.Service.Market.StockMarket
             if ((DateTime.Now - keepSidActiveTime).TotalMinutes > 30)
             {
                 //保活请求
-                Instance.GetMsg(GetStockBasic, MarketType.HK, "00700.HK", MsgType.Basic);
+                Instance.GetMsg(GetStockBasic, MarketType.HK, "00700.HK", MsgType.BasicData);
                 keepSidActiveTime = DateTime.Now;
             }
 
@@ -331,7 +331,7 @@ namespace GALMEZA.Service.Market.StockMarket
                 case MarketType.HK:
                     symbolType = "10000";//香港
                     break;
-                case MarketType.HK2000:
+                case MarketType.HKIndex:
                     symbolType = "10001";
                     break;
                 case MarketType.HKLever:
@@ -351,7 +351,7 @@ namespace GALMEZA.Service.Market.StockMarket
 
             switch (type)
             {
-                case MsgType.Tos:
+                case MsgType.TOS:
                     var argsSymbols = symbol.Split(',');
                     for (int i = 0; i < argsSymbols.Length; i++)
                     {
@@ -364,7 +364,7 @@ namespace GALMEZA.Service.Market.StockMarket
                 case MsgType.L2:
                     RequestL2(symbolType, symbol, method);
                     break;
-                case MsgType.Basic:
+                case MsgType.BasicData:
                     RequestBasicData(symbolType, symbol, method);
                     break;
                 case MsgType.Broker:
@@ -373,7 +373,7 @@ namespace GALMEZA.Service.Market.StockMarket
                 case MsgType.BrokerName:
                     RequestBrokerName(method);
                     break;
-                case MsgType.KlineDay:
+                case MsgType.Kline:
                     break;
                 default:
                     break;
@@ -384,7 +384,7 @@ namespace GALMEZA.Service.Market.StockMarket
         /// <summary>
         /// 获取图表
         /// </summary>
-        public void GetChartMsg(Action<object, object> action, MarketType area, string symbol, MsgType type, int SymbolType, FqType fqType = FqType.BeforeAdjust, int limit = 0, int offset = 0)
+        public void GetChartMsg(Action<object, object> action, MarketType area, string symbol, MsgType type, int SymbolType, FqType fqType = FqType.Prev, int limit = 0, int offset = 0)
         {
             string symbolType = string.Empty;
             switch (area)
@@ -415,13 +415,13 @@ namespace GALMEZA.Service.Market.StockMarket
             };
             switch (type)
             {
-                case MsgType.KlineDay:
+                case MsgType.Kline:
                     RequestKLine(symbolType, symbol, (int)fqType, limit, offset, method);
                     break;
-                case MsgType.KlineMinutes:
+                case MsgType.MinKline:
                     RequestMinKLine(symbolType, symbol, (int)fqType, limit, offset, method);
                     break;
-                case MsgType.Timeshare:
+                case MsgType.TimeShare:
                     RequestTimeShare(symbolType, symbol, method);
                     break;
             }
@@ -446,20 +446,20 @@ namespace GALMEZA.Service.Market.StockMarket
             Subscribe sub;
             switch (type)
             {
-                case MsgType.Tos:
-                    sub = new Subscribe(NotifyMsgType.TradeTickerAfList, symbolArray, method);
+                case MsgType.TOS:
+                    sub = new Subscribe(NotifyMsgType.TradeTickerAfBatchMsgType, symbolArray, method);
                     break;
-                case MsgType.Level2:
-                    sub = new Subscribe(NotifyMsgType.TradeTickerAfList, symbolArray, method);
+                case MsgType.TOSBatchAf:
+                    sub = new Subscribe(NotifyMsgType.TradeTickerAfBatchMsgType, symbolArray, method);
                     break;
                 case MsgType.L2:
-                    sub = new Subscribe(NotifyMsgType.OrderBookFull, symbolArray, method);
+                    sub = new Subscribe(NotifyMsgType.OrderBookerFullMsgType, symbolArray, method);
                     break;
-                case MsgType.PriceLimit:
-                    sub = new Subscribe(NotifyMsgType.StatisticsList, symbolArray, method);
+                case MsgType.Statistics:
+                    sub = new Subscribe(NotifyMsgType.StatisticsMsgType, symbolArray, method);
                     break;
                 case MsgType.Broker:
-                    sub = new Subscribe(NotifyMsgType.BrokerQueue, symbolArray, method);
+                    sub = new Subscribe(NotifyMsgType.BrokerQueueMsgType, symbolArray, method);
                     break;
                 default:
                     throw new InvalidOperationException("不支持当前通知类型的订阅");
@@ -501,26 +501,26 @@ namespace GALMEZA.Service.Market.StockMarket
             Subscribe sub;
             switch (type)
             {
-                case MsgType.Timeshare:
-                    sub = new Subscribe(NotifyMsgType.OrderBookByPriceNotify, symbolArray, method, cert);
+                case MsgType.TimeShare:
+                    sub = new Subscribe(NotifyMsgType.OrderBookerMsgType, symbolArray, method, cert);
                     break;
-                case MsgType.LeverTimeshare:
-                    sub = new Subscribe(NotifyMsgType.GearingOrderBookByPriceNotify, symbolArray, method, cert);
+                case MsgType.LeverTimeShare:
+                    sub = new Subscribe(NotifyMsgType.OrderBookerMsgType, symbolArray, method, cert);
                     break;
-                case MsgType.Tos:
-                    sub = new Subscribe(NotifyMsgType.TradeTickerAfList, symbolArray, method, cert);//TradeTickerAfList
+                case MsgType.TOS:
+                    sub = new Subscribe(NotifyMsgType.TradeTickerAfBatchMsgType, symbolArray, method, cert);//TradeTickerAfList
                     break;
-                case MsgType.Level2:
-                    sub = new Subscribe(NotifyMsgType.TradeTickerAfList, symbolArray, method, cert);
+                case MsgType.TOSBatchAf:
+                    sub = new Subscribe(NotifyMsgType.TradeTickerAfBatchMsgType, symbolArray, method, cert);
                     break;
                 case MsgType.L2:
-                    sub = new Subscribe(NotifyMsgType.OrderBookFull, symbolArray, method, cert);
+                    sub = new Subscribe(NotifyMsgType.OrderBookerFullMsgType, symbolArray, method, cert);
                     break;
-                case MsgType.PriceLimit:
-                    sub = new Subscribe(NotifyMsgType.StatisticsList, symbolArray, method, cert);
+                case MsgType.Statistics:
+                    sub = new Subscribe(NotifyMsgType.StatisticsMsgType, symbolArray, method, cert);
                     break;
                 case MsgType.Broker:
-                    sub = new Subscribe(NotifyMsgType.BrokerQueue, symbolArray, method, cert);
+                    sub = new Subscribe(NotifyMsgType.BrokerQueueMsgType, symbolArray, method, cert);
                     break;
                 default:
                     throw new InvalidOperationException("不支持当前通知类型的订阅");
@@ -564,7 +564,7 @@ namespace GALMEZA.Service.Market.StockMarket
                 switch (pb.ResponseMsgType)
                 {
 
-                    case ResponseMsgType.HqHistoryQueryKlineResponse:
+                    case ResponseMsgType.HqHistoryQueryKlineResponseMsgType:
                         var klineRes = pb.Payload.Unpack<HqHistoryQueryKlineResponse>();
                         if (klineRes.Data.Count > 0)
                         {
@@ -579,7 +579,7 @@ namespace GALMEZA.Service.Market.StockMarket
                             array.ToString();
                         }
                         break;
-                    case ResponseMsgType.HqMinuteLineDataResponse:
+                    case ResponseMsgType.HqMinuteLineDataResponseMsgType:
                         var minuteRes = pb.Payload.Unpack<HqMinuteLineDataResponse>();
                         if (minuteRes.Data.Count > 0)
                         {
@@ -591,7 +591,7 @@ namespace GALMEZA.Service.Market.StockMarket
                             requestPID = pb.RequestId.Substring(0, pb.RequestId.IndexOf(".") + 3);//流水单号
                         }
                         break;
-                    case ResponseMsgType.HqHistoryQueryMinuteResponse://历史分钟线 
+                    case ResponseMsgType.HqHistoryMinuteResponseMsgType://历史分钟线 
                         var historyMinuteRes = pb.Payload.Unpack<HqHistoryQueryMinuteResponse>();
                         if (historyMinuteRes.Data.Count > 0)
                         {
@@ -613,7 +613,7 @@ namespace GALMEZA.Service.Market.StockMarket
                             requestPID = pb.RequestId.Substring(0, pb.RequestId.IndexOf(".") + 3);//流水单号
                         }
                         break;
-                    case ResponseMsgType.HqQueryBasicResponse://股票当前基本信息查询
+                    case ResponseMsgType.HqQueryBasicResponseMsgType://股票当前基本信息查询
                         if (pb.Payload != null)
                         {
                             Regex regexCh = new Regex("[一-龥]+");
@@ -676,7 +676,7 @@ namespace GALMEZA.Service.Market.StockMarket
                             Obj = pb.RequestId;
                         }
                         break;
-                    case ResponseMsgType.HqLevelListDataResponse:
+                    case ResponseMsgType.HqLevelListDataResponseMsgType:
                         requestPID = pb.RequestId.Substring(0, pb.RequestId.IndexOf(".") + 3);//流水单号
                         if (pb.Payload != null)
                         {
@@ -739,7 +739,7 @@ namespace GALMEZA.Service.Market.StockMarket
                             Obj = pb.RequestId;
                         }
                         break;
-                    case ResponseMsgType.HqTradeDataResponse:
+                    case ResponseMsgType.HqTradeDataResponseMsgType:
                         requestPID = pb.RequestId.Substring(0, pb.RequestId.IndexOf(".") + 3);//流水单号
                         if (pb.Payload != null)
                         {
@@ -748,14 +748,14 @@ namespace GALMEZA.Service.Market.StockMarket
                             {
                                 List<Tos> tos_list = trades.Data.Select(t =>
                                 {
-                                    Side side = Side.unknown;
+                                    Side side = Side.Unknown;
                                     switch (t.Type)
                                     {
                                         case "A":
-                                            side = Side.ask;
+                                            side = Side.Buy;
                                             break;
                                         case "O":
-                                            side = Side.none;
+                                            side = Side.Mid;
                                             break;
                                         case "V":
                                             break;
@@ -792,7 +792,7 @@ namespace GALMEZA.Service.Market.StockMarket
                             Obj = pb.RequestId;
                         }
                         break;
-                    case ResponseMsgType.HqBrokerListDataResponse:
+                    case ResponseMsgType.HqBrokerListDataResponseMsgType:
                         requestPID = pb.RequestId.Substring(0, pb.RequestId.IndexOf(".") + 3);//流水单号
                         if (pb.Payload != null)
                         {
@@ -812,7 +812,7 @@ namespace GALMEZA.Service.Market.StockMarket
                         }
                         break;
 
-                    case ResponseMsgType.HqBasicDataQueryCurrentSehkEpResponse:
+                    case ResponseMsgType.HqBasicDataQueryCurrentSehkEpResponseMsgType:
                         if (pb.Payload != null)
                         {
                             var dataResp = pb.Payload.Unpack<HqBasicDataQueryCurrentSehkEpResponse>();
@@ -841,7 +841,7 @@ namespace GALMEZA.Service.Market.StockMarket
                             Obj = pb.RequestId;
                         }
                         break;
-                    case ResponseMsgType.HqSecurityDefinitionResponse:
+                    case ResponseMsgType.HqSecurityDefinitionResponseMsgType:
                         if (pb.Payload != null)
                         {
                             Obj = pb.Payload.Unpack<HqSecurityDefinitionResponse>();
@@ -936,7 +936,7 @@ namespace GALMEZA.Service.Market.StockMarket
                 DataType = dataType
             };
 
-            Request(RequestMsgType.HqBasicDataQueryBasic, symbol, hStockInfo, callback);
+            Request(RequestMsgType.HqBasicDataQueryBasicRequestMsgType, symbol, hStockInfo, callback);
         }
 
 
@@ -951,7 +951,7 @@ namespace GALMEZA.Service.Market.StockMarket
                 DataType = dataType
             };
 
-            Request(RequestMsgType.HqRealTimeQueryTenLevel, symbol, hStockInfo, callback);
+            Request(RequestMsgType.HqRealTimeQueryTenLevelRequestMsgType, symbol, hStockInfo, callback);
         }
 
         /// <summary>
@@ -970,7 +970,7 @@ namespace GALMEZA.Service.Market.StockMarket
                 Limit = offset.ToString()
             };
 
-            Request(RequestMsgType.HqRealTimeQueryHqTradeDataHK, symbol, hStockInfo, callback);
+            Request(RequestMsgType.HqRealTimeQueryHqTradeDataHkrequestMsgType, symbol, hStockInfo, callback);
         }
 
 
@@ -985,7 +985,7 @@ namespace GALMEZA.Service.Market.StockMarket
                 SecurityCode = symbol
             };
 
-            Request(RequestMsgType.HqRealTimeQueryTradingBroker, symbol, hStockInfo, callback);
+            Request(RequestMsgType.HqRealTimeQueryTradingBrokerRequestMsgType, symbol, hStockInfo, callback);
         }
 
         /// <summary>
@@ -993,7 +993,7 @@ namespace GALMEZA.Service.Market.StockMarket
         /// </summary>
         private void RequestBrokerName(Action<PBResponse> callback)
         {
-            Request(RequestMsgType.HqBasicDataQueryCurrentSehkEp, MsgType.BrokerName.ToString(), null, callback);
+            Request(RequestMsgType.HqBasicDataQueryCurrentSehkEpRequestMsgType, MsgType.BrokerName.ToString(), null, callback);
         }
 
         /// <summary>
@@ -1006,7 +1006,7 @@ namespace GALMEZA.Service.Market.StockMarket
                 SecurityCode = symbol
             };
 
-            Request(RequestMsgType.HqRealTimeQueryWarrantHKCode, symbol, hStockInfo, callback);
+            Request(RequestMsgType.HqRealTimeQueryWarrantHkcodeRequestMsgType, symbol, hStockInfo, callback);
         }
 
         /// <summary>
@@ -1024,7 +1024,7 @@ namespace GALMEZA.Service.Market.StockMarket
                 Offset = offset.ToString()
             };
 
-            Request(RequestMsgType.HqHistoryQueryKline, symbol, hStockInfo, callback);
+            Request(RequestMsgType.HqHistoryQueryKlineRequestMsgType, symbol, hStockInfo, callback);
         }
 
         /// <summary>
@@ -1042,7 +1042,7 @@ namespace GALMEZA.Service.Market.StockMarket
                 Offset = offset.ToString()
             };
 
-            Request(RequestMsgType.HqHistoryQueryMinute, symbol, hStockInfo, callback);
+            Request(RequestMsgType.HqHistoryMinuteMsgType, symbol, hStockInfo, callback);
         }
         /// <summary>
         /// 请求实时分时数据
@@ -1055,7 +1055,7 @@ namespace GALMEZA.Service.Market.StockMarket
                 DataType = dataType
             };
 
-            Request(RequestMsgType.HqRealTimeQueryMinuteTime, symbol, hStockInfo, callback);
+            Request(RequestMsgType.HqRealTimeQueryMinuteTimeRequestMsgType, symbol, hStockInfo, callback);
         }
 
         #endregion
@@ -1288,14 +1288,14 @@ namespace GALMEZA.Service.Market.StockMarket
             foreach (var item in tradeTickerItemNotifyList)
             {
                 var s = item.Side;
-                Side _s = Side.unknown;
+                Side _s = Side.Unknown;
                 switch (s)
                 {
                     case "A":
-                        _s = Side.ask;
+                        _s = Side.Buy;
                         break;
                     case "O":
-                        _s = Side.none;
+                        _s = Side.Mid;
                         break;
                     case "V":
                         break;
@@ -1320,14 +1320,14 @@ namespace GALMEZA.Service.Market.StockMarket
         private object MapObjByTicker(TradeTickerNotify ticker)
         {
             var s = ticker.Side;
-            Side _s = Side.unknown;
+            Side _s = Side.Unknown;
             switch (s)
             {
                 case "A":
-                    _s = Side.ask;
+                    _s = Side.Buy;
                     break;
                 case "O":
-                    _s = Side.none;
+                    _s = Side.Mid;
                     break;
                 case "V":
                     break;

@@ -45,28 +45,28 @@ namespace GALMEZA.Service.Market.StockMarket
         internal static NotifyMsgType ConventNotifyType(IMessage message)
         {
             if (message is TradeTickerNotify)
-                return NotifyMsgType.TradeTick;
+                return NotifyMsgType.TradeTickerMsgType;
 
             if (message is TradeTickerNotifyBatch)
-                return NotifyMsgType.QuoteTradeBatch;
+                return NotifyMsgType.TradeTickerBatchMsgType;
 
             if (message is TradeTickerNotifyAfBatch)
-                return NotifyMsgType.QuoteTradeAfBatch;
+                return NotifyMsgType.TradeTickerAfBatchMsgType;
 
             if (message is TradeTickerNotifyBfBatch)
-                return NotifyMsgType.QuoteTradeBfBatch;
+                return NotifyMsgType.TradeTickerBfBatchMsgType;
 
             if (message is TradeTickerNotifyPreIpoBatch)
-                return NotifyMsgType.QuoteTradePreIpoBatch;
+                return NotifyMsgType.TradeTickerPreIpoBatchMsgType;
 
             if (message is StatisticsNotify)
-                return NotifyMsgType.StockRtData;
+                return NotifyMsgType.StatisticsMsgType;
 
             if (message is OrderBookFullNotify)
-                return NotifyMsgType.Depth;
+                return NotifyMsgType.OrderBookerFullMsgType;
 
             if (message is BrokerQueueNotify)
-                return NotifyMsgType.Broker;
+                return NotifyMsgType.BrokerQueueMsgType;
 
             throw new InvalidCastException("该IMessage不是订阅类型");
         }
@@ -79,14 +79,14 @@ namespace GALMEZA.Service.Market.StockMarket
         {
             switch (type)
             {
-                case NotifyMsgType.TradeTick: return typeof(TradeTickerNotify);
-                case NotifyMsgType.QuoteTradeBatch: return typeof(TradeTickerNotifyBatch);
-                case NotifyMsgType.QuoteTradePreIpoBatch: return typeof(TradeTickerNotifyPreIpoBatch);
-                case NotifyMsgType.QuoteTradeAfBatch: return typeof(TradeTickerNotifyAfBatch);
-                case NotifyMsgType.QuoteTradeBfBatch: return typeof(TradeTickerNotifyBfBatch);
-                case NotifyMsgType.StockRtData: return typeof(StatisticsNotify);
-                case NotifyMsgType.Depth: return typeof(OrderBookFullNotify);
-                case NotifyMsgType.Broker: return typeof(BrokerQueueNotify);
+                case NotifyMsgType.TradeTickerMsgType: return typeof(TradeTickerNotify);
+                case NotifyMsgType.TradeTickerBatchMsgType: return typeof(TradeTickerNotifyBatch);
+                case NotifyMsgType.TradeTickerPreIpoBatchMsgType: return typeof(TradeTickerNotifyPreIpoBatch);
+                case NotifyMsgType.TradeTickerAfBatchMsgType: return typeof(TradeTickerNotifyAfBatch);
+                case NotifyMsgType.TradeTickerBfBatchMsgType: return typeof(TradeTickerNotifyBfBatch);
+                case NotifyMsgType.StatisticsMsgType: return typeof(StatisticsNotify);
+                case NotifyMsgType.OrderBookerFullMsgType: return typeof(OrderBookFullNotify);
+                case NotifyMsgType.BrokerQueueMsgType: return typeof(BrokerQueueNotify);
 
                 default:
                     throw new InvalidCastException($"{nameof(NotifyMsgType)}:{type},该订阅类型的转换未实现");

@@ -254,7 +254,7 @@ namespace GALMEZA.Service.RiskMgt
         {
             try
             {
-                JObject json = JObject.Parse(RiskMgtDataEncryption.Decrypt3Des(System.Text.Encoding.Unicode.GetString(bytes), "YOUR_3DES_KEY", System.Security.Cryptography.CipherMode.CBC, "YOUR_3DES_IV"));
+                JObject json = JObject.Parse(RiskMgtDataEncryption.Decrypt3Des(System.Text.Encoding.Unicode.GetString(bytes), ConfigHelper.GetConfigByAppset("AppSetData", "riskmgtdeskey"), System.Security.Cryptography.CipherMode.CBC, ConfigHelper.GetConfigByAppset("AppSetData", "riskmgtdesiv")));
                 if (json["Key"] != null)
                 {
                     string key = json["Key"].ToString().Trim();
@@ -343,7 +343,7 @@ namespace GALMEZA.Service.RiskMgt
                 Logger.Singleton.Debug($"发送消息到风控系统。 msg:{msg}");
 
                 byte[] bytes = null;
-                string aesJson = RiskMgtDataEncryption.Encrypt3Des(content, "YOUR_3DES_KEY", System.Security.Cryptography.CipherMode.CBC, "YOUR_3DES_IV");
+                string aesJson = RiskMgtDataEncryption.Encrypt3Des(content, ConfigHelper.GetConfigByAppset("AppSetData", "riskmgtdeskey"), System.Security.Cryptography.CipherMode.CBC, ConfigHelper.GetConfigByAppset("AppSetData", "riskmgtdesiv"));
                 bytes = System.Text.Encoding.Unicode.GetBytes(aesJson);
                 if (IsConnected)
                 {

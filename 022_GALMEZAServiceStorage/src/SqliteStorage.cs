@@ -5,7 +5,6 @@ using System.Data.SQLite;
 using System.Linq;
 using GALMEZA.Common;
 using GALMEZA.Common.Logs;
-using GALMEZA.Service.Market.FuturesMarket.Model;
 using GALMEZA.Service.Model;
 using GALMEZA.Service.Storage.Dict;
 using GALMEZA.Service.Storage.Model;

@@ -55,7 +55,7 @@ namespace GALMEZA.Service.VTrade
         {
             this.futuresMarketService = futuresMarketService;
             marketMonitor = monitor;
-            MarketType = Trade.Abstract.Enum.ConditionMarketType.Future;
+            MarketType = Trade.Abstract.Enum.ConditionMarketType.FUTURES;
 
             // Push handlers are attached on connect rather than here, so nothing is received
             // before the first connection.
@@ -118,9 +118,9 @@ namespace GALMEZA.Service.VTrade
             }
 
             // These subscriptions are renewed on every connection, unlike the handlers above.
-            HsTradeFuturesClient.Instance.GetMsg(DealEntrust, Model.MarketType.Futures, MsgType.EntrustPush, true);
-            HsTradeFuturesClient.Instance.GetMsg(DealDeliver, Model.MarketType.Futures, MsgType.DeliverPush, true);
-            HsTradeFuturesClient.Instance.GetMsg(GetFuturesCancelList, Model.MarketType.Futures, MsgType.QryCanCancelListByTime, false);
+            HsTradeFuturesClient.Instance.GetMsg(DealEntrust, Model.MarketType.Futures, MsgType.NotifyEntrust, true);
+            HsTradeFuturesClient.Instance.GetMsg(DealDeliver, Model.MarketType.Futures, MsgType.Trade, true);
+            HsTradeFuturesClient.Instance.GetMsg(GetFuturesCancelList, Model.MarketType.Futures, MsgType.CancelList, false);
 
             Inited = true;
         }
@@ -164,7 +164,7 @@ namespace GALMEZA.Service.VTrade
             switch (condition.ConditionType)
             {
                 // Sends a limit order at the trigger price rather than a true market order.
-                case Trade.Abstract.ConditionEntrustType.MarketPrice://市价止盈或者止损时 判断可交易时间和交易权限
+                case Trade.Abstract.ConditionEntrustType.LIMIT_PRICE://市价止盈或者止损时 判断可交易时间和交易权限
                     if (!AllowTrade)
                     {
                         SetConditionStatus(condition, Trade.Abstract.ConditionStatus.Invalid);
@@ -174,21 +174,21 @@ namespace GALMEZA.Service.VTrade
 
                     // Marked Entrusting before the order is sent so the reply handler can find it
                     // by ID.
-                    SetConditionStatus(condition, Trade.Abstract.ConditionStatus.Entrusting);
+                    SetConditionStatus(condition, Trade.Abstract.ConditionStatus.Triggering);
 
                     //用于回写委托单编号
-                    HsTradeFuturesClient.Instance.GetMsg(OrderResponseAct, Model.MarketType.Futures, MsgType.InsertOrder, false,
-                   symbol, condition.TriggerPrice, condition.Count, condition.Direction == Trade.Abstract.TradeDirection.Buy ? 1 : 2, OrderType.Limit, condition.ID);
+                    HsTradeFuturesClient.Instance.GetMsg(OrderResponseAct, Model.MarketType.Futures, MsgType.Order, false,
+                   symbol, condition.TriggerPrice, condition.Count, condition.Direction == Trade.Abstract.TradeDirection.BUY ? 1 : 2, OrderType.Limited, condition.ID);
 
                     break;
-                case Trade.Abstract.ConditionEntrustType.LimitPrice://限价止盈或者止损时 判断可交易时间和交易权限 计算开仓方向和滑点 设置相应的价格委托
+                case Trade.Abstract.ConditionEntrustType.RIVAL_PRICE://限价止盈或者止损时 判断可交易时间和交易权限 计算开仓方向和滑点 设置相应的价格委托
                     if (!AllowTrade)
                     {
                         SetConditionStatus(condition, Trade.Abstract.ConditionStatus.Invalid);
                         return;
                     }
 
-                    SetConditionStatus(condition, Trade.Abstract.ConditionStatus.Entrusting);
+                    SetConditionStatus(condition, Trade.Abstract.ConditionStatus.Triggering);
 
                     // Without cached quotes the condition stays Entrusting but no order is sent.
                     if (SymbolInfoDic.TryGetValue(condition.Symbol, out var symbolInfo))
@@ -198,15 +198,15 @@ namespace GALMEZA.Service.VTrade
                         decimal slipPrice = slipPoint * symbolInfo.CommidityTickSize;
                         // Buys cross the ask plus slippage and sells the bid minus slippage.
                         // Example: ask 100.0, slip 3 ticks of 0.2 gives a buy at 100.6.
-                        decimal price = condition.Direction == Trade.Abstract.TradeDirection.Buy ? ((decimal)symbolInfo.SellPrice + slipPrice) : ((decimal)symbolInfo.BuyPrice - slipPrice);
+                        decimal price = condition.Direction == Trade.Abstract.TradeDirection.BUY ? ((decimal)symbolInfo.SellPrice + slipPrice) : ((decimal)symbolInfo.BuyPrice - slipPrice);
 
                         SetConditionOrderPrice(condition, price);
 
                         //用于回写委托单编号
-                        HsTradeFuturesClient.Instance.GetMsg(OrderResponseAct, Model.MarketType.Futures, MsgType.InsertOrder, false,
-                            symbol2, price, condition.Count, condition.Direction == Trade.Abstract.TradeDirection.Buy ? 1 : 2, OrderType.Limit, condition.ID);
+                        HsTradeFuturesClient.Instance.GetMsg(OrderResponseAct, Model.MarketType.Futures, MsgType.Order, false,
+                            symbol2, price, condition.Count, condition.Direction == Trade.Abstract.TradeDirection.BUY ? 1 : 2, OrderType.Limited, condition.ID);
 
-                        var buysell = condition.Direction == Trade.Abstract.TradeDirection.Buy ? 1 : 2;
+                        var buysell = condition.Direction == Trade.Abstract.TradeDirection.BUY ? 1 : 2;
                         Logger.Singleton.Info($"止盈止损挂单|期货|合约：{condition.Symbol}|ID:{condition.ID}|方向:{buysell}|价格:{price}|" +
                             $"数量:{condition.Count}|当前买一价:{symbolInfo.BuyPrice}|当前卖一价:{symbolInfo.SellPrice}|滑点价格:{slipPoint * symbolInfo.CommidityTickSize}");
                     }
@@ -241,7 +241,7 @@ namespace GALMEZA.Service.VTrade
                         {
                             // Only a condition still Entrusting receives the order number, so a
                             // late reply cannot revive one already marked Invalid or Triggered.
-                            var condition = model.ListConditions.FirstOrDefault(m => m.ID == conditionID && m.Status == Trade.Abstract.ConditionStatus.Entrusting);
+                            var condition = model.ListConditions.FirstOrDefault(m => m.ID == conditionID && m.Status == Trade.Abstract.ConditionStatus.Triggering);
                             if (condition != null)
                                 SetConditionOrderNumber(condition, response.EntrustId);
                         }
@@ -270,8 +270,8 @@ namespace GALMEZA.Service.VTrade
                 var tempSymbol = SymbolConvert.ConvertToTradeSymbol(symbol);
                 // Side is the opposite of the order direction: a buy closes a short position (side
                 // 2), a sell closes a long one (side 1).
-                int Side = condition.Direction == Trade.Abstract.TradeDirection.Buy ? 2 : 1;
-                string SideDesc = condition.Direction == Trade.Abstract.TradeDirection.Buy ? "买" : "卖";
+                int Side = condition.Direction == Trade.Abstract.TradeDirection.BUY ? 2 : 1;
+                string SideDesc = condition.Direction == Trade.Abstract.TradeDirection.BUY ? "买" : "卖";
 
                 // No position data yet means the order is refused.
                 if (positionLst == null) return false;
@@ -283,8 +283,8 @@ namespace GALMEZA.Service.VTrade
 
                     // Counts in-flight conditions of the same direction on any futures symbol, not
                     // just this one.
-                    int triggerCount = AllCondition.Count(m => m.Status == Trade.Abstract.ConditionStatus.Entrusting && m != condition && m.Direction == condition.Direction
-                               && m.MarketType == Trade.Abstract.Enum.ConditionMarketType.Future);
+                    int triggerCount = AllCondition.Count(m => m.Status == Trade.Abstract.ConditionStatus.Triggering && m != condition && m.Direction == condition.Direction
+                               && m.MarketType == Trade.Abstract.Enum.ConditionMarketType.FUTURES);
 
                     Logger.Singleton.Info($"止盈止损挂验证是否能下单|期货|ID:{condition.ID}|持仓:{position.Volume}|挂单数:{entrushCount}|触发中的数量:{triggerCount}");
 
@@ -309,13 +309,13 @@ namespace GALMEZA.Service.VTrade
                     {
                         // Refreshes the pending-order list on every push so the volume check uses
                         // current counts.
-                        HsTradeFuturesClient.Instance.GetMsg(GetFuturesCancelList, Model.MarketType.Futures, MsgType.QryCanCancelListByTime, false);
+                        HsTradeFuturesClient.Instance.GetMsg(GetFuturesCancelList, Model.MarketType.Futures, MsgType.CancelList, false);
 
                         var EntrustSide = ((EntrustPush)entrust).EntrustSide;
 
                         // Matches either the exchange order ID or the request ID, since the push
                         // may arrive before the reply that writes the order number.
-                        var condition = conditionModel.ListConditions.FirstOrDefault(m => (m.OrderNumber == entrust.EntrustId || m.OrderNumber == entrust.RequestId) && m.Status == Trade.Abstract.ConditionStatus.Entrusting);
+                        var condition = conditionModel.ListConditions.FirstOrDefault(m => (m.OrderNumber == entrust.EntrustId || m.OrderNumber == entrust.RequestId) && m.Status == Trade.Abstract.ConditionStatus.Triggering);
                         if (condition != null)
                         {
                             var status = entrust.Status;
@@ -345,16 +345,16 @@ namespace GALMEZA.Service.VTrade
                 {
                     if (DicConditions.TryGetValue(deliver.Symbol.Replace(" ", ""), out ConditionModel conditionModel))
                     {
-                        HsTradeFuturesClient.Instance.GetMsg(GetFuturesCancelList, Model.MarketType.Futures, MsgType.QryCanCancelListByTime, false);
+                        HsTradeFuturesClient.Instance.GetMsg(GetFuturesCancelList, Model.MarketType.Futures, MsgType.CancelList, false);
 
-                        var condition = conditionModel.ListConditions.FirstOrDefault(m => m.OrderNumber == deliver.EntrustId && m.Status == Trade.Abstract.ConditionStatus.Entrusting);
+                        var condition = conditionModel.ListConditions.FirstOrDefault(m => m.OrderNumber == deliver.EntrustId && m.Status == Trade.Abstract.ConditionStatus.Triggering);
                         if (condition != null)
                         {
                             // Only a complete fill marks the condition Triggered; partial fills
                             // just log and leave it Entrusting.
                             if (deliver.EntrustAmount == deliver.DeliverAmount)
                             {
-                                SetConditionStatus(condition, Trade.Abstract.ConditionStatus.Triggered);
+                                SetConditionStatus(condition, Trade.Abstract.ConditionStatus.Tirggered);
                                 Logger.Singleton.Info($"止盈止损设置触发状态|期货|ID:{condition.ID}|合约：{deliver.Symbol}|挂单方向:{deliver.EntrustSide}|成交数量:{deliver.DeliverAmount}");
                             }
                             Logger.Singleton.Info($"止盈止损成交回报|期货|合约：{deliver.Symbol}|挂单方向:{deliver.EntrustSide}|成交数量:{deliver.DeliverAmount}");
@@ -366,7 +366,7 @@ namespace GALMEZA.Service.VTrade
 
         protected override void InvalidTriggering()
         {
-            HsTradeFuturesClient.Instance.GetMsg(InvalidateFuturesCancelList, Model.MarketType.Futures, MsgType.QryCanCancelListByTime, false);
+            HsTradeFuturesClient.Instance.GetMsg(InvalidateFuturesCancelList, Model.MarketType.Futures, MsgType.CancelList, false);
         }
 
         private void InvalidateFuturesCancelList(object obj, object obj2)
@@ -383,7 +383,7 @@ namespace GALMEZA.Service.VTrade
                 data?.RemoveAll(m => m.EntrustState == "未报");
                 entrustsLst = data;
 
-                var allCondition = AllCondition.Where(m => m.Status == Trade.Abstract.ConditionStatus.Entrusting);
+                var allCondition = AllCondition.Where(m => m.Status == Trade.Abstract.ConditionStatus.Triggering);
 
                 if (entrustsLst != null)
                 {
@@ -437,12 +437,12 @@ namespace GALMEZA.Service.VTrade
                                     // A partly filled order puts the condition back to Entrusting.
                                     if (deliv.EntrustAmount == deliv.DeliverVolume)
                                     {
-                                        SetConditionStatus(item, Trade.Abstract.ConditionStatus.Triggered);
+                                        SetConditionStatus(item, Trade.Abstract.ConditionStatus.Tirggered);
                                         Logger.Singleton.Info("止盈止损初始化验证成交单|设置挂单已出发|合约：" + item.Name + "|ID:" + item.ID);
                                     }
                                     else
                                     {
-                                        SetConditionStatus(item, Trade.Abstract.ConditionStatus.Entrusting);
+                                        SetConditionStatus(item, Trade.Abstract.ConditionStatus.Triggering);
                                         Logger.Singleton.Info("止盈止损初始化验证成交单|设置挂单触发中|合约：" + item.Name + "|ID:" + item.ID);
 
                                     }
@@ -461,7 +461,7 @@ namespace GALMEZA.Service.VTrade
                     {
                         // Waiting conditions get quotes subscribed now so they can price a limit
                         // order when triggered.
-                        var waitSubscribe = AllCondition.Where(m => m.Status == Trade.Abstract.ConditionStatus.Waiting);
+                        var waitSubscribe = AllCondition.Where(m => m.Status == Trade.Abstract.ConditionStatus.UnTrigger);
                         if (waitSubscribe != null)
                             waitSubscribe.ToList().ForEach(m =>
                             {
@@ -472,7 +472,7 @@ namespace GALMEZA.Service.VTrade
                         // reconciled.
                         InvalidateCancel = true;
                     }
-                }, Model.MarketType.Futures, MsgType.QryDeliverList, false);
+                }, Model.MarketType.Futures, MsgType.RealDeliver, false);
             }
         }
 
@@ -552,9 +552,9 @@ namespace GALMEZA.Service.VTrade
                 {
                     foreach (var part in initData)
                     {
-                        if (part.Side == SideType.SidebuyType)
+                        if (part.Side == SideType.Buy)
                             symbolInfo.BuyPrice = part.Price;
-                        else if (part.Side == SideType.SidesellType)
+                        else if (part.Side == SideType.Sell)
                             symbolInfo.SellPrice = part.Price;
                     }
                 }
@@ -573,9 +573,9 @@ namespace GALMEZA.Service.VTrade
                     {
                         foreach (var part in updateData)
                         {
-                            if (part.Side == SideType.SidebuyType)
+                            if (part.Side == SideType.Buy)
                                 SymbolInfoDic[_symbol].BuyPrice = part.Price;
-                            else if (part.Side == SideType.SidesellType)
+                            else if (part.Side == SideType.Sell)
                                 SymbolInfoDic[_symbol].SellPrice = part.Price;
                         }
                     }

@@ -53,17 +53,17 @@ namespace GALMEZA.Service.VTrade
         {
             _listPositionB = new List<TradePositionB>();
             _listPositionC = new List<TradePositionC>();
-            _accBusiness = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.Unknown, MsgTradeType.ACCOUNT_BUSINESS) as AccountBusiness;
+            _accBusiness = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.HK, MsgTradeType.AccountBusiness) as AccountBusiness;
             // This request uses the current UTC time plus 8 hours for its date, while the day and
             // month statistics below use the local date. Near midnight the two dates can differ,
             // for example 23:30 UTC gives the next day here.
-            _statisticsTB = (HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.Unknown,MsgTradeType.STATISTICS_TRADE_B, DateTime.Now.ToUniversalTime().AddHours(8).ToString("yyyy-MM-dd"),0)) as StatisticsTradeB;
+            _statisticsTB = (HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.HK,MsgTradeType.StatisticsTradeB, DateTime.Now.ToUniversalTime().AddHours(8).ToString("yyyy-MM-dd"),0)) as StatisticsTradeB;
             if (_statisticsTB == null)
                 _statisticsTB = new StatisticsTradeB();
             // The last argument chooses the period: "0" for the day and "1" for the month. The
             // month figure is fetched only here and is never refreshed by Refresh.
-            _statisticsTradeDay = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.Unknown, MsgTradeType.STATISTICS_TRADE_B, DateTime.Today.ToString("yyyy-MM-dd"), "0") as StatisticsTradeB;
-            _statisticsTradeMonth = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.Unknown, MsgTradeType.STATISTICS_TRADE_B, DateTime.Today.ToString("yyyy-MM-dd"), "1") as StatisticsTradeB;
+            _statisticsTradeDay = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.HK, MsgTradeType.StatisticsTradeB, DateTime.Today.ToString("yyyy-MM-dd"), "0") as StatisticsTradeB;
+            _statisticsTradeMonth = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.HK, MsgTradeType.StatisticsTradeB, DateTime.Today.ToString("yyyy-MM-dd"), "1") as StatisticsTradeB;
             // This runs before the null checks below, so if the request fails the list is replaced
             // by an empty list rather than left null.
             HandleRealentrust();
@@ -106,7 +106,7 @@ namespace GALMEZA.Service.VTrade
         /// <returns>交易员集合</returns>
         public List<AccountDealer> GetListAccDealer(out int count,out int lastPage,int page = 0,int pageSize=35)
         {
-            JObject data = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.Unknown, MsgTradeType.ACCOUNT_DEALER,page,pageSize) as JObject;
+            JObject data = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.HK, MsgTradeType.AccountDealer,page,pageSize) as JObject;
             // When the response is null, the counts fall back to 0 records and 1 page, and the
             // method returns null rather than an empty list.
             count = int.Parse(data == null ? "0" : data["totalElements"].ToString());
@@ -138,7 +138,7 @@ namespace GALMEZA.Service.VTrade
             List<StatisticsTradeBDealer> empty = new List<StatisticsTradeBDealer>();
             // The request result is ignored here; the payload is read from GetBossData instead, so
             // this depends on the preceding GetMsg call having stored its response there.
-            HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.Unknown, MsgTradeType.STATISTICS_TRADE_B_DEALER, DateTime.Now.ToString("yyyy-MM-dd"), 0);
+            HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.HK, MsgTradeType.StatisticsTradeBDealer, DateTime.Now.ToString("yyyy-MM-dd"), 0);
             JObject boss = HsTradeHttp.Instance.GetBossData();
             // An empty response gives an empty list. A response that has content but no "content"
             // key throws here.
@@ -152,7 +152,7 @@ namespace GALMEZA.Service.VTrade
         {
             lastPage = 1;
             List<StatisticsTradeBDealer> empty = new List<StatisticsTradeBDealer>();
-            HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.Unknown, MsgTradeType.STATISTICS_TRADE_B_DEALER, dtStart.ToString("yyyy-MM-dd"), type, page, size);
+            HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.HK, MsgTradeType.StatisticsTradeBDealer, dtStart.ToString("yyyy-MM-dd"), type, page, size);
             JObject boss = HsTradeHttp.Instance.GetBossData();
             if (boss.Count <= 0)
                 return empty;
@@ -164,7 +164,7 @@ namespace GALMEZA.Service.VTrade
         public List<StatisticsTradeBSymbol> GetHisStock(out int lastPage, DateTime dtStart, DateTime dtEnd, int page, int size = 20, string sort = "deliverTime", string type = "0")
         {
             lastPage = 1;
-            HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.Unknown, MsgTradeType.STATISTICS_TRADE_B_SYMBOL, dtStart.ToString("yyyy-MM-dd"), type, page, size);
+            HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.HK, MsgTradeType.StatisticsTradeBSymbol, dtStart.ToString("yyyy-MM-dd"), type, page, size);
             JObject boss = HsTradeHttp.Instance.GetBossData();
             if (boss.Count <= 0)
                 return new List<StatisticsTradeBSymbol>();
@@ -176,7 +176,7 @@ namespace GALMEZA.Service.VTrade
         public List<RealdeliverB> GetHisRealendeliverB(out int lastPage, DateTime dtStart, DateTime dtEnd, int page, int size = 20, string sort = "deliverTime")
         {
             lastPage = 1;
-            HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.Unknown, MsgTradeType.REALDELIVER_HIS, dtStart.ToString("yyyy-MM-dd"), dtEnd.ToString("yyyy-MM-dd"), page, size, sort);
+            HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.HK, MsgTradeType.HistoryDeliverC, dtStart.ToString("yyyy-MM-dd"), dtEnd.ToString("yyyy-MM-dd"), page, size, sort);
             JObject boss = HsTradeHttp.Instance.GetBossData();
             // Unlike the other history queries, this one does not check for an empty response
             // before reading it.
@@ -190,7 +190,7 @@ namespace GALMEZA.Service.VTrade
         public List<RealdeliverB> GetRealendeliverB(string dealerid, int page, int size = 20, string sort = "deliverTime")
         {
             // A null response throws here, because res is dereferenced without a null check.
-            JObject res = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.Unknown, MsgTradeType.REALENTRUST_DEALID, dealerid, page, size, sort) as JObject;
+            JObject res = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.HK, MsgTradeType.RealdeliverB, dealerid, page, size, sort) as JObject;
             List<RealdeliverB> list = res["content"] == null ? new List<RealdeliverB>() : res["content"].ToObject<List<RealdeliverB>>();
             if (list == null)
                 list = new List<RealdeliverB>();
@@ -199,14 +199,14 @@ namespace GALMEZA.Service.VTrade
 
         public StatisticsTradeB GetStatisticsTradeDay(DateTime dt)
         {
-            StatisticsTradeB res = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.Unknown, MsgTradeType.STATISTICS_TRADE_B, dt.ToString("yyyy-MM-dd"),"0") as StatisticsTradeB;
+            StatisticsTradeB res = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.HK, MsgTradeType.StatisticsTradeB, dt.ToString("yyyy-MM-dd"),"0") as StatisticsTradeB;
             return res != null ? res : new StatisticsTradeB();
         }
 
         public List<StatisticsTradeD> GetStatisticsTradeDay(DateTime beginDate, DateTime endDate,int type = 0)
         {
             // Requests 42 rows. A result of another type, or a failed call, comes back as null.
-            return HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.Unknown, MsgTradeType.STATISTICS_TRADE_C, beginDate, endDate,type,42) as List<StatisticsTradeD>;
+            return HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.HK, MsgTradeType.StatisticsTradeD, beginDate, endDate,type,42) as List<StatisticsTradeD>;
         }
 
         public List<RealentrustRealdeliverB> GetRealentrustRealdeliver()
@@ -228,7 +228,7 @@ namespace GALMEZA.Service.VTrade
 
         public bool ClosePosition(string id)
         {
-            JObject res = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.Unknown, MsgTradeType.POSITION_CLOSE, id) as JObject;
+            JObject res = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.HK, MsgTradeType.ClosePosition, id) as JObject;
             // A missing or non-boolean "isOrdered" is treated as not ordered.
             if (res?["isOrdered"] == null)
                 return false;
@@ -247,7 +247,7 @@ namespace GALMEZA.Service.VTrade
 			        int page = 0,
 			        int size = 1000)
         {
-            List<StatisticsRoleB> lstRole = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.Unknown, MsgTradeType.STATISTICS_ROLE_B, date.ToString("yyyy-MM-dd"), Days, sta_type, role, roleID,symbol, page, size) as List<StatisticsRoleB>;            
+            List<StatisticsRoleB> lstRole = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.HK, MsgTradeType.StatisticsRoleB, date.ToString("yyyy-MM-dd"), Days, sta_type, role, roleID,symbol, page, size) as List<StatisticsRoleB>;            
             return lstRole != null ? lstRole : new List<StatisticsRoleB>();
         }
 
@@ -259,7 +259,7 @@ namespace GALMEZA.Service.VTrade
 			        decimal roleID = 0,
 			        string symbol = "")
         {
-            StatisticsDateB res = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.Unknown, MsgTradeType.STATISTICS_DATE_B, date.ToString("yyyy-MM-dd"), Days, sta_type, role, roleID, symbol) as StatisticsDateB;
+            StatisticsDateB res = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.HK, MsgTradeType.StatisticsDateB, date.ToString("yyyy-MM-dd"), Days, sta_type, role, roleID, symbol) as StatisticsDateB;
             return res != null ? res : new StatisticsDateB();
         }
 
@@ -277,11 +277,11 @@ namespace GALMEZA.Service.VTrade
                 {
                     lock (this)
                     {
-                        AccountBusiness accBusiness = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.Unknown, MsgTradeType.ACCOUNT_BUSINESS) as AccountBusiness;
+                        AccountBusiness accBusiness = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.HK, MsgTradeType.AccountBusiness) as AccountBusiness;
                         if (accBusiness != null)
                             _accBusiness = accBusiness;
 
-                        StatisticsTradeB day = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.Unknown, MsgTradeType.STATISTICS_TRADE_B, DateTime.Today.ToString("yyyy-MM-dd"),"0") as StatisticsTradeB;
+                        StatisticsTradeB day = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.HK, MsgTradeType.StatisticsTradeB, DateTime.Today.ToString("yyyy-MM-dd"),"0") as StatisticsTradeB;
                         if (day != null)
                             _statisticsTradeDay = day;
                         AppEvent.OnStatisticsData(_accBusiness, _statisticsTradeDay, _statisticsTradeMonth);
@@ -379,13 +379,13 @@ namespace GALMEZA.Service.VTrade
         /// </summary>
         public void GetPosition()
         {
-            List<TradePositionB> listPositionB = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.Unknown, MsgTradeType.TPB, null) as List<TradePositionB>;
+            List<TradePositionB> listPositionB = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.HK, MsgTradeType.TradePositionB, null) as List<TradePositionB>;
             if (listPositionB != null)
                 _listPositionB = listPositionB;
 
             AppEvent.OnTPBData(_listPositionB);
 
-            List<TradePositionC> listPositionC = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.Unknown, MsgTradeType.TPC, null) as List<TradePositionC>;
+            List<TradePositionC> listPositionC = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.HK, MsgTradeType.TradePositionC, null) as List<TradePositionC>;
             if (listPositionC != null)
                 _listPositionC = listPositionC;
 
@@ -403,9 +403,9 @@ namespace GALMEZA.Service.VTrade
             // status argument; any other status, including empty, goes to the general query with
             // the status passed through. Both ask for 37 rows per page, newest entrust time first.
             if (_realdeliverStatus.Contains("成交"))
-                jd = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.Unknown, MsgTradeType.REALENTRUST_DEALID, _realdeliverTrader, _realdeliverCurrentPage,37, "entrustTime desc") as JObject;
+                jd = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.HK, MsgTradeType.RealdeliverB, _realdeliverTrader, _realdeliverCurrentPage,37, "entrustTime desc") as JObject;
             else
-                jd = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.Unknown, MsgTradeType.REALENTRUST, _realdeliverStatus, _realdeliverTrader, _realdeliverCurrentPage,37, "entrustTime desc") as JObject;
+                jd = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.HK, MsgTradeType.RealentrustB, _realdeliverStatus, _realdeliverTrader, _realdeliverCurrentPage,37, "entrustTime desc") as JObject;
             if (jd != null)
             {
                 // The event is raised only when the page count actually changes, so subscribers

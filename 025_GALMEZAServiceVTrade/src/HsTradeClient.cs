@@ -24,9 +24,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using static GALMEZA.Common.ConfigHelper;
-using static GALMEZA.Service.Model.L2Entity;
-using static GALMEZA.Service.Trade.Abstract.Event.DataDirectEvent;
-using GALMEZA.Service.Storage.GlobolConfig.PG.Service.Storage.GlobolConfig;
 using System.Data;
 using System.Linq;
 using GALMEZA.Service.Market.StockMarket;
@@ -34,20 +31,9 @@ using GALMEZA.Service.TradeModel;
 using GALMEZA.Service.Trade.Abstract;
 using GALMEZA.Service.Market.FuturesMarket;
 using GALMEZA.Service.TradeModel.Hs.Oms;
-using GALMEZA.Service.TradeModel.Hs.Oms.L2;
 using System.CodeDom;
-using GALMEZA.Service.TradeModel.Hs.VersionControl;
-using GALMEZA.Service.TradeModel.VTrade.VersionControl;
-using GALMEZA.Service.VTrade.Memory.VersionControl;
-using GALMEZA.Service.VTrade.Memory.Hs.Monitoring;
-using GALMEZA.Service.VTrade.Memory.Hs.TraceData;
-using static GALMEZA.Service.TradeModel.Hs.Monitoring.FundamentalMonitoring;
-using GALMEZA.Service.VTrade.Memory.Hs.Sys;
-using GALMEZA.Service.VTrade.Memory.Hs.Config;
-using GALMEZA.Service.VTrade.Memory.Hs.Config.GlobalConfig;
 using GALMEZA.Service.VTrade.Memory.Hs;
 using System.Collections.Generic;
-using static GALMEZA.Service.TradeModel.Data.StrategyAccountEntitys;
 
 namespace GALMEZA.Service.VTrade
 {
@@ -217,10 +203,10 @@ namespace GALMEZA.Service.VTrade
                 {
                     switch (globolConfigServer.tradeSource)
                     {
-                        case TradeSource.SINCE:
+                        case TradeSource.HK:
                             addressHouseTrade = new IPEndPoint(IPAddress.Parse(tradeIP_HK), Convert.ToInt32(tradePort));
                             break;
-                        case TradeSource.LINCOLN:
+                        case TradeSource.CN:
                             addressHouseTrade = new IPEndPoint(IPAddress.Parse(tradeIP_HK), Convert.ToInt32(tradePort));
                             break;
                         default:
@@ -731,7 +717,7 @@ namespace GALMEZA.Service.VTrade
                                     tradeMonitServer.AddHscOrderToQueue(push.hscEntrust);
                                     if (push.entrustPush != null)
                                     {
-                                        msgType = MsgType.hkEntrustPush;
+                                        msgType = MsgType.NotifyEntrust;
                                         data = push.entrustPush;
                                         if (!push.entrustPush.success)
                                         {
@@ -743,7 +729,7 @@ namespace GALMEZA.Service.VTrade
                                     }
                                     else
                                     {
-                                        msgType = MsgType.hkDeliverPush;
+                                        msgType = MsgType.Trade;
                                         data = push.deliverPush;
                                         if (!push.deliverPush.success)
                                         {
@@ -761,13 +747,13 @@ namespace GALMEZA.Service.VTrade
                             //HK-成交推送
                             case 102:
                                 data = js.ToString();
-                                msgType = MsgType.hkDeliverPush;
+                                msgType = MsgType.Trade;
                                 SendNotify(data, isSuccessed2, msgType);
                                 break;
                             case 105:
                                 {
                                     var autoSellOrder1 = js["Payload"].ToObject<AutoSellRecord>();
-                                    if (autoSellOrder1.triggerStatus == (int)TriggerStatus.已触发)
+                                    if (autoSellOrder1.triggerStatus == (int)TriggerStatus.Triggered)
                                     {
                                         // The entrust is matched by an EntrustId that ends with
                                         // fromSourceId. The first match wins.
@@ -780,7 +766,7 @@ namespace GALMEZA.Service.VTrade
                                     data = autoSellOrder1;
                                     autoSellCacheService.AddORUpdataAutoSellRecordByPush(autoSellOrder1);
                                     l2AutoSellCacheService.AddORUpdataAutoSellRecordByPush(autoSellOrder1);
-                                    msgType = MsgType.hsAutoSellPush;
+                                    msgType = MsgType.SubAutoSell;
                                     SendNotify(data, isSuccessed2, msgType);
                                 }
                                 break;
@@ -812,7 +798,7 @@ namespace GALMEZA.Service.VTrade
                     case 2:
                         //查询资金
                         data = tradeModelMapping.MapToFunds(js).funds;
-                        msgType = MsgType.hkFund;
+                        msgType = MsgType.Funds;
                         SendMsg(data, isSuccessed2, requestId, msgType.ToString()); 
                         break;
                     case 3:
@@ -823,7 +809,7 @@ namespace GALMEZA.Service.VTrade
                         data = positions;
                         getPositionDataIncomingEvent = position;
                         PositionPush?.Invoke(this, positions);
-                        msgType = MsgType.hkPosition;
+                        msgType = MsgType.Position;
                         SendMsg(data, isSuccessed2, requestId, msgType.ToString()); 
                         break;
                     case 4:
@@ -833,7 +819,7 @@ namespace GALMEZA.Service.VTrade
                         List<Model.Entrust> realtimeEntrusts = tradeModelMapping.MapToEntrusts(js).entrustList;
                         tradeCacheService.UpdataEntrusts(realtimeEntrusts);
                         data = realtimeEntrusts;
-                        msgType = MsgType.hkCancelEntrust;
+                        msgType = MsgType.CancelList;
                         break;
                     case 5:
                         //校验订单回报
@@ -849,17 +835,17 @@ namespace GALMEZA.Service.VTrade
                         getEntrustDataIncoming = getEntrust;
                         // One entrust query may satisfy several waiting requests. Each reply is
                         // routed by the MsgType name found inside the request id.
-                        if(requestId.Contains(MsgType.hkEntrust.ToString()))
+                        if(requestId.Contains(MsgType.RealEntrust.ToString()))
                         { 
-                            SendMsg(tradeCacheService.entrusts, isSuccessed2, requestId, MsgType.hkEntrust.ToString());
+                            SendMsg(tradeCacheService.entrusts, isSuccessed2, requestId, MsgType.RealEntrust.ToString());
                         }
-                        if (requestId.Contains(MsgType.hkCancelEntrust.ToString()))
+                        if (requestId.Contains(MsgType.CancelList.ToString()))
                         {
-                            SendMsg(tradeCacheService.canCancelEntrusts, isSuccessed2, requestId, MsgType.hkCancelEntrust.ToString());
+                            SendMsg(tradeCacheService.canCancelEntrusts, isSuccessed2, requestId, MsgType.CancelList.ToString());
                         }
-                        if (requestId.Contains(MsgType.hkSummarizeDeliver.ToString()))
+                        if (requestId.Contains(MsgType.RealDeliver.ToString()))
                         {
-                            SendMsg(tradeCacheService.delivers, isSuccessed2, requestId, MsgType.hkSummarizeDeliver.ToString());
+                            SendMsg(tradeCacheService.delivers, isSuccessed2, requestId, MsgType.RealDeliver.ToString());
                         }
                         if (isInitAllEntrust == false)
                         {
@@ -888,12 +874,12 @@ namespace GALMEZA.Service.VTrade
                             delivers.Add(old);
                         }
                         data = delivers;
-                        msgType = MsgType.hkSummarizeDeliver;
+                        msgType = MsgType.RealDeliver;
                         // The TTF variant is chosen only when the whole RequestId equals the type
                         // name. An id with a counter suffix stays hkSummarizeDeliver.
-                        if (js["RequestId"].ToString() == MsgType.hkSummarizeDeliverTTF.ToString())
+                        if (js["RequestId"].ToString() == MsgType.HistoryDeliver.ToString())
                         {
-                            msgType = MsgType.hkSummarizeDeliverTTF;
+                            msgType = MsgType.HistoryDeliver;
                         }
                         SendMsg(data, isSuccessed2, requestId, msgType.ToString());
                         break;
@@ -905,7 +891,7 @@ namespace GALMEZA.Service.VTrade
                             RequestId = requestId,
                         };
                         data = orderResponse;
-                        msgType = MsgType.hkEntrustResponse;
+                        msgType = MsgType.Order;
                         // Only the last 36 characters of the request id are used as the key into
                         // the L2 pending-commit map. Shorter ids skip that update.
                         if (orderResponse.RequestId.Length >= 36)
@@ -919,13 +905,13 @@ namespace GALMEZA.Service.VTrade
                     case 8:
                         //撤单
                         data = js.ToString();
-                        msgType = MsgType.hkCancelEntrustResponse;
+                        msgType = MsgType.UnOrder;
                         SendMsg(data, isSuccessed2, requestId, msgType.ToString());
                         break;
                     case 9:
                         //改单
                         data = js.ToString();
-                        msgType = MsgType.hkChangeEntrustResponse;
+                        msgType = MsgType.ChangeOrder;
                         SendMsg(data, isSuccessed2, requestId, msgType.ToString());
                         break;
                     case 13:
@@ -936,7 +922,7 @@ namespace GALMEZA.Service.VTrade
                         autoSellCacheService.AddORUpdataAutoSellRecordByOrderResponse(autoSellOrder);
                         l2AutoSellCacheService.AddORUpdataAutoSellRecordByOrderResponse(autoSellOrder);
                         data = autoSellOrder;
-                        msgType = MsgType.hsAutoSellResponse;
+                        msgType = MsgType.AutoSellOrder;
                         SendMsg(data, isSuccessed2, requestId, msgType.ToString());
                         break;
                     case 14:
@@ -945,13 +931,13 @@ namespace GALMEZA.Service.VTrade
                         data = autoSellOrders;
                         autoSellCacheService.AddORUpdataAutoSellRecordsByPull(autoSellOrders);
                         l2AutoSellCacheService.AddORUpdataAutoSellRecordsByPull(autoSellOrders);
-                        msgType = MsgType.hsAutoSellPull;
+                        msgType = MsgType.QueryAutoSellOrders;
                         SendMsg(data, isSuccessed2, requestId, msgType.ToString());
                         break;
 
                     case 10001:
                         data = js["Payload"].ToObject<StatisticDataC>();
-                        msgType = MsgType.statisticData;
+                        msgType = MsgType.StatisticDataC;
                         SendMsg(data, isSuccessed2, requestId, msgType.ToString());
                         break;
 
@@ -1028,7 +1014,7 @@ namespace GALMEZA.Service.VTrade
             // it succeeded or not.
             if(!string.IsNullOrEmpty(requestId))
             {
-                GALMEZA.Service.VTrade.TradeMonit.TradeMonitServer.Instance.UpdataResponseToMonitDic (requestId); 
+                GALMEZA.Service.VTrade.TradeMonit.TradeMonitServer.Instance.UpdataResponseToMonitDic(requestId, data);
             }
         }
         private void HandleAndSaveErrorMsg(string[] errorLog, ErrorMsg errorMsg, JObject js)
@@ -1213,51 +1199,51 @@ namespace GALMEZA.Service.VTrade
             string currency = string.Empty;
             switch (area)
             {
-                case MarketType.HongKong://301
+                case MarketType.HK://301
                     currency = "K";
                     break;
-                case MarketType.OutNasdaq://非金融
+                case MarketType.USA://非金融
                     currency = "P";
                     break;
             } 
             int requestType = 0;
             switch (type)
             {
-                case MsgType.hkFund:
+                case MsgType.Funds:
                     //查询资金
                     requestType = (int)RequestType.InitAccount;
                     requestParams = new HKAccount(requestId, requestType, vTradeLogin.token,new TradeInitPayload(channelCodeStr));
                     break;
-                case MsgType.hkPosition:
+                case MsgType.Position:
                     requestType = (int)RequestType.GetPosition;
                     requestParams = new GetPostion(requestId, requestType, vTradeLogin.token,new PositionPayLoad(1000,1,channelCodeStr));
                     break;
-                case MsgType.hkEntrust:
+                case MsgType.RealEntrust:
                     //查询订单
                     requestType = (int)RequestType.GetEntrust;
                     // Paging defaults to page size 10 and page 1 when param leaves them out.
                     requestParams = new QueryOrder(requestId, requestType, vTradeLogin.token,new  EntrustPayload(param.Length < 1 ? 10 : param[0], param.Length < 2 ? 1 : param[1],channelCodeStr));
                     break;
-                case MsgType.hkCancelEntrust:
+                case MsgType.CancelList:
                     //可取消订单
                     requestType = (int)RequestType.GetEntrust;
                     requestParams = new QueryOrder(requestId, requestType, vTradeLogin.token,new  EntrustPayload(param.Length < 1 ? 10 : param[0], param.Length < 2 ? 1 : param[1],channelCodeStr));
                     break;
-                case MsgType.hkSummarizeDeliver:
+                case MsgType.RealDeliver:
                     requestType = (int)RequestType.GetEntrust;
                     requestParams = new QueryOrder(requestId, requestType, vTradeLogin.token,new  EntrustPayload(10, 1, channelCodeStr));
                     break;
-                case MsgType.hkSummarizeDeliverTTF:
+                case MsgType.HistoryDeliver:
                     requestType = (int)RequestType.GetDeliver;
                     requestParams = new QueryDeliver(requestId, requestType, vTradeLogin.token, param[0].ToString(), param[1].ToString());
                     break;
-                case MsgType.hkEntrustResponse:  //买入下单
+                case MsgType.Order:  //买入下单
                     requestType = (int)RequestType.Entrust;
                     string symbol = param[0].ToString();
                     int side = int.Parse(param[3].ToString());
                     decimal price = decimal.Parse(param[1].ToString());
                     int qty = int.Parse(param[2].ToString());
-                    OrderType orderType = param.Length > 4 && param[4] is OrderType ? (OrderType)param[4] : OrderType.LimitOrder;
+                    OrderType orderType = param.Length > 4 && param[4] is OrderType ? (OrderType)param[4] : OrderType.Limited;
                     // For Hong Kong symbols longer than 5 characters, the last 3 characters are
                     // dropped; for example, "00700.HK" becomes "00700".
                     if (currency == "K" && symbol.Length > 5)
@@ -1293,17 +1279,17 @@ namespace GALMEZA.Service.VTrade
                     placeOrder.orderType = (int)orderType;
                     requestParams = new EntrustRequest(requestId, requestType, vTradeLogin.token, new  TradeEntrustPayload(placeOrder,channelCodeStr));
                     break;
-                case MsgType.hkCancelEntrustResponse:   //撤销订单
+                case MsgType.UnOrder:   //撤销订单
                     requestType = (int)RequestType.CancelEntrust;
                     symbol = param[3].ToString();
                     requestId = requestId + "-" + symbol;//10-000001
                     requestParams = new CancelEntrustRequest(requestId, requestType, vTradeLogin.token, new TradeCancelEntrustPayload(new CancelEntrust(param[0].ToString()),channelCodeStr));
                     break;
-                case MsgType.statisticData:
+                case MsgType.StatisticDataC:
                     requestType = (int)RequestType.GetUserAccountStrategyAnanyDatas;
                     requestParams = new UserAccountStrategyAnanyReqeust(requestId, requestType, vTradeLogin.token,new StatisticDataPayload(channelCodeStr));
                     break;
-                case MsgType.hsAutoSellResponse:
+                case MsgType.AutoSellOrder:
                     requestType = (int)RequestType.HsGetAutoSellResponse;
                     var autoSellOrder = new AutoSellOrder();
                     autoSellOrder.entrustNo = int.Parse(param[0].ToString());
@@ -1324,12 +1310,12 @@ namespace GALMEZA.Service.VTrade
                         return;
                     }
                     break;
-                case MsgType.hsAutoSellPull:
+                case MsgType.QueryAutoSellOrders:
                     requestType = (int)RequestType.HsGetAutoSellPull;
                     string symbols = param[0].ToString();
                     requestParams = new AutoSellPullRequest(requestId, requestType, vTradeLogin.token,new PullPayload(symbols, channelCodeStr));
                     break;
-                case MsgType.hkChangeEntrustResponse:
+                case MsgType.ChangeOrder:
                     // On platform "1", change-order requests are ignored and the callback is never
                     // registered.
                     if (vTradeLogin.Platform.Equals("1"))
@@ -1355,7 +1341,7 @@ namespace GALMEZA.Service.VTrade
             errorInfo = string.Empty;
             // Only Buy and ShortSelling are checked, because they open positions. Every other side
             // passes.
-            if ((GALMEZA.Service.Model.EntrustSide)isBuy == GALMEZA.Service.Model.EntrustSide.Buy || (GALMEZA.Service.Model.EntrustSide)isBuy == GALMEZA.Service.Model.EntrustSide.ShortSelling)
+            if ((GALMEZA.Service.Model.EntrustSide)isBuy == GALMEZA.Service.Model.EntrustSide.buy || (GALMEZA.Service.Model.EntrustSide)isBuy == GALMEZA.Service.Model.EntrustSide.putBuy)
             {
                 // 合规检查终端IP归属地
                 if (vTradeLogin.strategyNoAccount.checkip)
@@ -1434,7 +1420,7 @@ namespace GALMEZA.Service.VTrade
         /// <param name="entrustNo"></param>
         /// <param name="autoSellStatus"></param>
         /// <param name="triggerStatus">(默认未开启)</param>
-        public void PlaceAutoSellOrder(Action<object, object> action, MarketType area, string stockCode, string entrustNo, decimal entrustPrice, AutoSellStatus autoSellStatus, OrderFrmType orderFrmType, TriggerStatus triggerStatus = TriggerStatus.默认未开启)
+        public void PlaceAutoSellOrder(Action<object, object> action, MarketType area, string stockCode, string entrustNo, decimal entrustPrice, AutoSellStatus autoSellStatus, OrderFrmType orderFrmType, TriggerStatus triggerStatus = TriggerStatus.NoTriggered)
         {
             var autoSellOrder = new AutoSellOrder();
             autoSellOrder.entrustNo = int.Parse(entrustNo);
@@ -1445,7 +1431,7 @@ namespace GALMEZA.Service.VTrade
             requestNum = requestNum + 1;
             // This id carries the entrust number as its third segment, which the error path uses
             // to clear the L2 pending entry.
-            string requestId = string.Format("{0}_{1}", MsgType.hsAutoSellResponse.ToString(), requestNum);
+            string requestId = string.Format("{0}_{1}", MsgType.AutoSellOrder.ToString(), requestNum);
             requestId = requestId + "-" + stockCode + "-" + entrustNo;
             var requestType = (int)RequestType.HsGetAutoSellResponse;
             AutoSellOrderRequest requestParams = new AutoSellOrderRequest(requestId, requestType, vTradeLogin.token,new AutoSellOrderRequestPayload(autoSellOrder,channelCodeStr));
@@ -1456,7 +1442,7 @@ namespace GALMEZA.Service.VTrade
             }
             bool isNotify = false;
 
-            SendData(isNotify, MsgType.hsAutoSellResponse, requestType, action, requestId, requestParams);
+            SendData(isNotify, MsgType.AutoSellOrder, requestType, action, requestId, requestParams);
         }
         /// <summary>
         /// API发送数据请求
@@ -1586,7 +1572,7 @@ namespace GALMEZA.Service.VTrade
             // or still initialising.
             if (vTradeLogin.HKStockPermission == true)
             {
-                var entrustRequest = new GetEntrustDataRequest(MsgType.hkEntrust,
+                var entrustRequest = new GetEntrustDataRequest(MsgType.RealEntrust,
                      (int)RequestType.GetEntrust, vTradeLogin.token, new  EntrustPayload(pageSize, pageNo, channelCodeStr));
                 //发送数据请求
                 if (IsTradeOnline && !isIniting)

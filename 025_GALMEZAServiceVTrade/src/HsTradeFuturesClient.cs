@@ -4,18 +4,12 @@ using GALMEZA.Common;
 using GALMEZA.Common.Extends;
 using GALMEZA.Common.Logs;
 using GALMEZA.ChineseBrokerCompliance;
-using GALMEZA.ChineseBrokerCompliance.Contract;
 using GALMEZA.FutureMarket.Protubuf;
-using GALMEZA.Service.HRTrade;
 using GALMEZA.Service.Model;
 using GALMEZA.Service.Storage;
 using GALMEZA.Service.TradeModel.Hs.Oms;
 using GALMEZA.Service.VTrade;
-using GALMEZA.Service.VTrade.Contract;
-using GALMEZA.Service.VTrade.Map.HS.CommonHs;
 using GALMEZA.Service.VTrade.Map.HS.HK;
-using GALMEZA.Service.VTrade.Map.HS.SH;
-using GALMEZA.Service.VTrade.Map.HS.SZ;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -27,8 +21,6 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Logger = GALMEZA.Common.Logs.Logger;
-using GALMEZA.Service.VTrade.Event;
-using GALMEZA.Service.TradeApi.Protobuf;
 
 namespace GALMEZA.Service.VTrade
 {
@@ -132,7 +124,7 @@ namespace GALMEZA.Service.VTrade
         {
             // The heartbeat is a funds query with a no-op one-shot callback. Its reply still
             // reaches any other UpData waiters.
-            GetMsg((a, b) => { }, MarketType.Hs, MsgType.UpData, false);
+            GetMsg((a, b) => { }, MarketType.HK, MsgType.Funds, false);
         }
 
         #endregion
@@ -189,8 +181,8 @@ namespace GALMEZA.Service.VTrade
            
                 Task.Run(() =>
                 {
-                    // This only records the start time. It does not start the connection loop.
                     Instance.lastStartTime = DateTime.Now;
+                    Instance.StartHouseTradeClient();
                 });
             
 
@@ -350,13 +342,13 @@ namespace GALMEZA.Service.VTrade
                         switch (ResponseType)
                         {
                             case 101:
-                                type = MsgType.EntrustPush;
+                                type = MsgType.NotifyEntrust;
                                 result = obj["Payload"].ToObject<EntrustPush>();
                                 isPhush = true;
                                 break;
                             case 102:
                                 result = obj["Payload"].ToObject<DeliverPush>();
-                                type = MsgType.DeliverPush;
+                                type = MsgType.Trade;
                                 isPhush = true;
                                 break;
                             case 201:
@@ -400,7 +392,7 @@ namespace GALMEZA.Service.VTrade
                         funds.CashOnHold = funds.FrozenBalance;
                         funds.BuyingPower = decimal.Parse(datacode2["BuyingPower"].ToString());
 
-                        type = MsgType.UpData;
+                        type = MsgType.Funds;
                         break;
                     //持仓
                     case 3:
@@ -427,7 +419,7 @@ namespace GALMEZA.Service.VTrade
                         // Position replies are also raised through PositionPush, besides going to
                         // the waiting caller.
                         PositionPush?.Invoke(this, positions);
-                        type = MsgType.UpPosition;
+                        type = MsgType.Position;
                         break;
                     //挂单
                     case 4:
@@ -459,7 +451,7 @@ namespace GALMEZA.Service.VTrade
                             }
                         }
                         result = entrustPushList;
-                        type = MsgType.UpEntrust;
+                        type = MsgType.CancelList;
                         break;
                     //成交
                     case 5:
@@ -484,7 +476,7 @@ namespace GALMEZA.Service.VTrade
                             entrustList.Add(entrust);
                         }
                         result = entrustList;
-                        type = MsgType.QueryDeal;
+                        type = MsgType.RealEntrust;
                         break;
                     //成交日志查询
                     case 6:
@@ -509,33 +501,33 @@ namespace GALMEZA.Service.VTrade
                             list.Add(deliver);
                         }
                         result = list;
-                        type = MsgType.QueryDeliver;
+                        type = MsgType.RealDeliver;
                         // Same RequestType 6 as the deliver query. Only a RequestId equal to
                         // "SComprehensiveDeals" turns the reply into that type, so both reach the
                         // right caller.
-                        if (obj["RequestId"].ToString() == MsgType.SComprehensiveDeals.ToString())
+                        if (obj["RequestId"].ToString() == MsgType.HistoryDeliver.ToString())
                         {
-                            type = MsgType.SComprehensiveDeals;
+                            type = MsgType.HistoryDeliver;
                         }
                         break;
                     //下单成功
                     case 7:
                         result = new OrderResponse() { EntrustId = obj["Payload"].ToString(), RequestId = obj["RequestId"].ToString() };
-                        type = MsgType.OrderFuturesClient;
+                        type = MsgType.Order;
                         break;
                     //撤单成功
                     case 8:
                         result = obj.ToString();
-                        type = MsgType.UndoFuturesClientOrder;
+                        type = MsgType.UnOrder;
                         break;
                     //批量撤单成功
                     case 9:
                         result = obj.ToString();
-                        type = MsgType.UndoFuturesClientOrder;
+                        type = MsgType.UnOrder;
                         break;
                     case 10001:
                         result = obj["Payload"].ToObject<StatisticDataC>();
-                        type = MsgType.FuturesClientStatistics;
+                        type = MsgType.StatisticDataC;
                         break;
 
                     default:
@@ -593,13 +585,13 @@ namespace GALMEZA.Service.VTrade
                 {
                     if (RequestType == 8)
                     {
-                        type = MsgType.UndoFuturesClientOrder;
+                        type = MsgType.UnOrder;
                         result = obj;
                         //撤单
                     }
                     if (RequestType == 7)
                     {
-                        type = MsgType.OrderFuturesClient;
+                        type = MsgType.Order;
                         result = obj;
                         //下单
                     }
@@ -660,7 +652,7 @@ namespace GALMEZA.Service.VTrade
                     var key = dicMsgs.Keys.ElementAt(i);
                     if (dicMsgs[key].Equals(requestId))
                     {
-                        if (msgType.Equals(MsgType.UpEntrust.ToString()))
+                        if (msgType.Equals(MsgType.CancelList.ToString()))
                         {
                             Logger.Singleton.Info("挂单推给前端：" + obj.ToString());
                         }
@@ -776,32 +768,32 @@ namespace GALMEZA.Service.VTrade
 
             switch (type)
             {
-                case MsgType.UpData://主动发生连接心跳
+                case MsgType.Funds://主动发生连接心跳
                     obj = new { RequestId = requestId, RequestType = 2, Token = VTradeFuturesLogin.token };
                     break;
-                case MsgType.UpPosition:
+                case MsgType.Position:
                     // Positions get a fresh Guid id so each caller receives its own reply.
                     requestId = Guid.NewGuid().ToString();
                     obj = new { RequestId = requestId, RequestType = 3, Token = VTradeFuturesLogin.token };
                     break;
-                case MsgType.UpEntrust:
+                case MsgType.CancelList:
                     // Pending orders get a fresh Guid id for the same reason.
                     requestId = Guid.NewGuid().ToString();
                     obj = new { RequestId = requestId, RequestType = 4, Token = VTradeFuturesLogin.token };
                     break;
-                case MsgType.QueryDeal:
+                case MsgType.RealEntrust:
                     obj = new { RequestId = requestId, RequestType = 5, Token = VTradeFuturesLogin.token, Payload = new object[] { param[0].ToString(), param[1].ToString() } };
                     break;
-                case MsgType.QueryDeliver:
+                case MsgType.RealDeliver:
                     obj = new { RequestId = requestId, RequestType = 6, Token = VTradeFuturesLogin.token };
                     break;
-                case MsgType.SComprehensiveDeals:
+                case MsgType.HistoryDeliver:
                     // Comprehensive deals share RequestType 6 with the deliver query. The reply is
                     // told apart only by its RequestId being this type's name.
                     obj = new { RequestId = requestId, RequestType = 6, Token = VTradeFuturesLogin.token, Payload = new object[] { param[0].ToString(), param[1].ToString() } };
                     break;
                 //请求下单
-                case MsgType.OrderFuturesClient:
+                case MsgType.Order:
                  
                     string symbol = param[0].ToString();
                     // Params are [0] symbol, [1] price, [2] amount, [3] side, where 1 reads as buy
@@ -848,7 +840,7 @@ namespace GALMEZA.Service.VTrade
                     
                     break;
                 //请求撤单
-                case MsgType.UndoFuturesClientOrder:
+                case MsgType.UnOrder:
                     string entrustId = param[0].ToString();
                     // Undo params are ordered [0] entrust id, [1] price, [2] amount, [3] symbol.
                     // The payload sends them as id, symbol, price, amount.
@@ -878,10 +870,10 @@ namespace GALMEZA.Service.VTrade
                             } };
                     break;
 
-                case MsgType.FuturesClientStatistics:
+                case MsgType.StatisticDataC:
                     obj = new { RequestId = requestId, RequestType = 10001, Token = VTradeFuturesLogin.token };
                     break;
-                case MsgType.EntrustPush:
+                case MsgType.NotifyEntrust:
                     obj = new { RequestId = requestId, RequestType = 101, Token = VTradeFuturesLogin.token };
                     break;
                 default:

@@ -92,17 +92,17 @@ namespace GALMEZA.Service.VTrade
                 ReqType reqType = ReqType.Get;
                 switch (tradeType)
                 {
-                    case BossModel.MsgTradeType.AccountInfo:
+                    case BossModel.MsgTradeType.AccountBusiness:
                         RequestBuilder.Append("api/AccountBusiness?");
                         // Reading token is expected to supply a login token. The failure handlers
                         // below rely on that after clearing LoginToken.
                         RequestBuilder.AppendFormat("{0}={1}", "token", vTradeLogin.token);
                         break;
-                    case BossModel.MsgTradeType.CustomerInfo:
+                    case BossModel.MsgTradeType.AccountDealer:
                         RequestBuilder.Append("api/AccountDealer/search/getbybusinessid?");
                         RequestBuilder.AppendFormat("{0}={1}", "token", vTradeLogin.token);
                         break;
-                    case BossModel.MsgTradeType.PendingOrder:
+                    case BossModel.MsgTradeType.RealentrustB:
                         RequestBuilder.Append("api/realentrust?");
                         RequestBuilder.AppendFormat("{0}={1}", "token", vTradeLogin.token);
 
@@ -129,11 +129,11 @@ namespace GALMEZA.Service.VTrade
                             RequestBuilder.AppendFormat("&{0}={1}", "sort", param[4]);
                         }
                         break;
-                    case BossModel.MsgTradeType.PositionsByCustomers:
+                    case BossModel.MsgTradeType.TradePositionB:
                         RequestBuilder.Append("api/TradePosition/search/groupByBusinessId?");
                         RequestBuilder.AppendFormat("{0}={1}", "token", vTradeLogin.token);
                         break;
-                    case BossModel.MsgTradeType.PositionsByCustomer:
+                    case BossModel.MsgTradeType.TradePositionC:
                         RequestBuilder.Append("api/TradePosition?");
                         RequestBuilder.AppendFormat("{0}={1}", "token", vTradeLogin.token);
 
@@ -143,7 +143,7 @@ namespace GALMEZA.Service.VTrade
                         RequestBuilder.AppendFormat("&{0}={1}", "page", 0);
                         RequestBuilder.AppendFormat("&{0}={1}", "size", 1000);
                         break;
-                    case BossModel.MsgTradeType.PendingDelivery:
+                    case BossModel.MsgTradeType.RealdeliverB:
                         RequestBuilder.Append("api/realdeliver?");
                         RequestBuilder.AppendFormat("{0}={1}", "token", vTradeLogin.token);
 
@@ -164,7 +164,7 @@ namespace GALMEZA.Service.VTrade
                             RequestBuilder.AppendFormat("&{0}={1}", "sort", param[3]);
                         }
                         break;
-                    case BossModel.MsgTradeType.OrderDeliverySearch:
+                    case BossModel.MsgTradeType.HistoryDeliverC:
                         RequestBuilder.Append("api/historydeliver?");
                         RequestBuilder.AppendFormat("{0}={1}", "token", vTradeLogin.token);
 
@@ -189,7 +189,7 @@ namespace GALMEZA.Service.VTrade
                             RequestBuilder.AppendFormat("&{0}={1}", "sort", param[4]);
                         }
                         break;
-                    case BossModel.MsgTradeType.OrderDeliveryCountSearch:
+                    case BossModel.MsgTradeType.HistoryDeliverByDealeridC:
                         RequestBuilder.Append("api/historydeliver?");
                         RequestBuilder.AppendFormat("{0}={1}", "token", vTradeLogin.token);
                         // Same endpoint as OrderDeliverySearch, but param[0] is dealerId, so every
@@ -219,7 +219,7 @@ namespace GALMEZA.Service.VTrade
                             RequestBuilder.AppendFormat("&{0}={1}", "sort", param[5]);
                         }
                         break;
-                    case BossModel.MsgTradeType.StatisticsTrade:
+                    case BossModel.MsgTradeType.StatisticsTradeB:
                         RequestBuilder.Append("api/statisticstrade?");
                         RequestBuilder.AppendFormat("{0}={1}", "token", vTradeLogin.token);
 
@@ -228,7 +228,7 @@ namespace GALMEZA.Service.VTrade
                         RequestBuilder.AppendFormat("&{0}={1}", "date", param[0]);
                         RequestBuilder.AppendFormat("&{0}={1}", "Type", param[1]);
                         break;
-                    case BossModel.MsgTradeType.StatisticsByCustomerId:
+                    case BossModel.MsgTradeType.StatisticsTradeC:
                         RequestBuilder.Append("api/statisticstrade/search/getbydealerId?");
                         RequestBuilder.AppendFormat("{0}={1}", "token", vTradeLogin.token);
 
@@ -236,7 +236,7 @@ namespace GALMEZA.Service.VTrade
                         RequestBuilder.AppendFormat("&{0}={1}", "DealerId", param[1]);
                         RequestBuilder.AppendFormat("&{0}={1}", "Type", param[2]);
                         break;
-                    case BossModel.MsgTradeType.StatisticsByCategory:
+                    case BossModel.MsgTradeType.StatisticsTradeD:
                         RequestBuilder.Append("api/statisticstrade/search/getbybusinessid?");
                         RequestBuilder.AppendFormat("{0}={1}", "token", vTradeLogin.token);
 
@@ -247,7 +247,7 @@ namespace GALMEZA.Service.VTrade
                         RequestBuilder.AppendFormat("&{0}={1}", "Type", param[2]);
                         RequestBuilder.AppendFormat("&{0}={1}", "size", param[3]);
                         break;
-                    case BossModel.MsgTradeType.StatisticsByPlatform:
+                    case BossModel.MsgTradeType.StatisticsTradeBDealer:
                         RequestBuilder.Append("api/statisticstrade/search/getDealerbybusinessid?");
                         RequestBuilder.AppendFormat("{0}={1}", "token", vTradeLogin.token);
 
@@ -266,7 +266,7 @@ namespace GALMEZA.Service.VTrade
                             RequestBuilder.AppendFormat("&{0}={1}", "sort", param[4]);
                         }
                         break;
-                    case BossModel.MsgTradeType.StatisticsBySymbol:
+                    case BossModel.MsgTradeType.StatisticsTradeBSymbol:
                         RequestBuilder.Append("api/statisticstrade/search/getSymbolbybusinessid?");
                         RequestBuilder.AppendFormat("{0}={1}", "token", vTradeLogin.token);
 
@@ -285,14 +285,14 @@ namespace GALMEZA.Service.VTrade
                             RequestBuilder.AppendFormat("&{0}={1}", "sort", param[4]);
                         }
                         break;
-                    case BossModel.MsgTradeType.FrocePosition:
+                    case BossModel.MsgTradeType.ClosePosition:
                         // Position id goes in the path. The token goes in the POST body rather
                         // than the query string.
                         RequestBuilder.AppendFormat("api/tradeposition/{0}/close?", param[0]);
                         ReqPostBuilder.AppendFormat("{0}={1}", "token", vTradeLogin.token);
                         reqType = ReqType.Post;
                         break;
-                    case BossModel.MsgTradeType.StatisticsTradeWithRole:
+                    case BossModel.MsgTradeType.StatisticsRoleB:
                         RequestBuilder.AppendFormat("api/statisticstrade/search/getbyRoleId?");
                         RequestBuilder.AppendFormat("{0}={1}", "token", vTradeLogin.token);
 
@@ -323,7 +323,7 @@ namespace GALMEZA.Service.VTrade
                             RequestBuilder.AppendFormat("&{0}={1}", "size", param[7]);
                         }
                         break;
-                    case BossModel.MsgTradeType.StatisticsTradeGroupByDate:
+                    case BossModel.MsgTradeType.StatisticsDateB:
                         RequestBuilder.AppendFormat("api/statisticstrade/search/groupbydate?");
 
                         RequestBuilder.AppendFormat("{0}={1}", "token", vTradeLogin.token);
@@ -350,7 +350,7 @@ namespace GALMEZA.Service.VTrade
                 }
                 // Runs after the switch. For CustomerInfo and PositionsByCustomer, param[0..2] are
                 // read as page, size and sort.
-                if (tradeType == BossModel.MsgTradeType.CustomerInfo || tradeType == BossModel.MsgTradeType.PositionsByCustomer)
+                if (tradeType == BossModel.MsgTradeType.AccountDealer || tradeType == BossModel.MsgTradeType.TradePositionC)
                 {
                     if (param != null)
                     {
@@ -376,63 +376,63 @@ namespace GALMEZA.Service.VTrade
 
                 switch (tradeType)
                 {
-                    case BossModel.MsgTradeType.AccountInfo:
+                    case BossModel.MsgTradeType.AccountBusiness:
                         obj = jobj.ToObject<BossModel.AccountBusiness>();
                         break;
 
-                    case BossModel.MsgTradeType.CustomerInfo:
+                    case BossModel.MsgTradeType.AccountDealer:
                         obj = jobj;
                         break;
 
-                    case BossModel.MsgTradeType.PendingOrder:
+                    case BossModel.MsgTradeType.RealentrustB:
                         obj = jobj;
                         break;
 
-                    case BossModel.MsgTradeType.PositionsByCustomers:
+                    case BossModel.MsgTradeType.TradePositionB:
                         // A reply with no "content" field yields an empty list rather than null.
                         obj = jobj["content"] == null ? new List<BossModel.TradePositionB>() : jobj["content"].ToObject<List<BossModel.TradePositionB>>();
                         break;
 
-                    case BossModel.MsgTradeType.PositionsByCustomer:
+                    case BossModel.MsgTradeType.TradePositionC:
                         obj = jobj["content"] == null ? new List<BossModel.TradePositionC>() : jobj["content"].ToObject<List<BossModel.TradePositionC>>();
                         break;
 
-                    case BossModel.MsgTradeType.PendingDelivery:
+                    case BossModel.MsgTradeType.RealdeliverB:
                         obj = jobj;
                         break;
 
-                    case BossModel.MsgTradeType.OrderDeliverySearch:
-                    case BossModel.MsgTradeType.OrderDeliveryCountSearch:
+                    case BossModel.MsgTradeType.HistoryDeliverC:
+                    case BossModel.MsgTradeType.HistoryDeliverByDealeridC:
                         // These types return the raw JSON text, so the caller parses it.
                         obj = jobj.ToString();
                         break;
 
-                    case BossModel.MsgTradeType.StatisticsTrade:
+                    case BossModel.MsgTradeType.StatisticsTradeB:
                         obj = jobj.ToObject<BossModel.StatisticsTradeB>();
                         break;
 
-                    case BossModel.MsgTradeType.StatisticsByCustomerId:
+                    case BossModel.MsgTradeType.StatisticsTradeC:
                         obj = jobj.ToObject<BossModel.StatisticsTradeC>();
                         break;
 
-                    case BossModel.MsgTradeType.StatisticsByCategory:
+                    case BossModel.MsgTradeType.StatisticsTradeD:
                         obj = jobj["content"] == null ? new List<BossModel.StatisticsTradeD>() : jobj["content"].ToObject<List<BossModel.StatisticsTradeD>>();
                         break;
 
-                    case BossModel.MsgTradeType.StatisticsByPlatform:
-                    case BossModel.MsgTradeType.StatisticsBySymbol:
+                    case BossModel.MsgTradeType.StatisticsTradeBDealer:
+                    case BossModel.MsgTradeType.StatisticsTradeBSymbol:
                         obj = jobj.ToString();
                         break;
 
-                    case BossModel.MsgTradeType.FrocePosition:
+                    case BossModel.MsgTradeType.ClosePosition:
                         obj = jobj;
                         break;
 
-                    case BossModel.MsgTradeType.StatisticsTradeWithRole:
+                    case BossModel.MsgTradeType.StatisticsRoleB:
                         obj = jobj["content"] == null ? new List<BossModel.StatisticsRoleB>() : jobj["content"].ToObject<List<BossModel.StatisticsRoleB>>(); ;
                         break;
 
-                    case BossModel.MsgTradeType.StatisticsTradeGroupByDate:
+                    case BossModel.MsgTradeType.StatisticsDateB:
                         obj = jobj.ToObject<BossModel.StatisticsDateB>();
                         break;
                 }

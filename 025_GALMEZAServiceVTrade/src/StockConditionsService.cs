@@ -1,6 +1,5 @@
 using GALMEZA.Common.Logs;
 using GALMEZA.Service.Model;
-using GALMEZA.Service.Model.Enum;
 using GALMEZA.Service.Trade.Abstract;
 using GALMEZA.Service.Trade.Abstract.Enum;
 using GALMEZA.Service.Trade.Abstract.Interface;
@@ -33,7 +32,7 @@ namespace GALMEZA.Service.VTrade
             dtNow = dtNow.AddHours(8);
             NowTime = dtNow.ToString("yyyy-MM-dd");
             marketMonitor = monitor;
-            MarketType = ConditionMarketType.HsStockMarketType;
+            MarketType = ConditionMarketType.STOCK;
             market = Market.StockMarket.HsMarket.Instance;
             HsTradeClient.Instance.ConnectedEvent += Instance_ConnectedEvent;
 
@@ -73,9 +72,9 @@ namespace GALMEZA.Service.VTrade
                 HsTradeClient.Instance.StateChange += Instance_StateChange;
             }
 
-            HsTradeClient.Instance.GetMsg(DealEntrust, Model.MarketType.None, MsgType.OrderPush, true);
-            HsTradeClient.Instance.GetMsg(DealDeliver, Model.MarketType.None, MsgType.DealPush, true);
-            HsTradeClient.Instance.GetMsg(GetStockCancelList, Model.MarketType.None, MsgType.OrderList, false);
+            HsTradeClient.Instance.GetMsg(DealEntrust, Model.MarketType.HK, MsgType.NotifyEntrust, true);
+            HsTradeClient.Instance.GetMsg(DealDeliver, Model.MarketType.HK, MsgType.Trade, true);
+            HsTradeClient.Instance.GetMsg(GetStockCancelList, Model.MarketType.HK, MsgType.CancelList, false);
             Inited = true;
         }
 
@@ -92,7 +91,7 @@ namespace GALMEZA.Service.VTrade
                         if (InvaliOrder(e.Symbol, condition))
                             SendOrderAsync(condition);
                         else
-                            base.SetConditionStatus(condition, ConditionStatus.Fail);
+                            base.SetConditionStatus(condition, ConditionStatus.Invalid);
 
                     }
                 }
@@ -104,29 +103,29 @@ namespace GALMEZA.Service.VTrade
             switch (condition.ConditionType)
             {
                 //市价
-                case ConditionEntrustType.Market:
+                case ConditionEntrustType.LIMIT_PRICE:
                     {
                         if (!AllowTrade)
                         {
-                            base.SetConditionStatus(condition, ConditionStatus.Fail);
+                            base.SetConditionStatus(condition, ConditionStatus.Invalid);
                             break;
                         }
-                        base.SetConditionStatus(condition, ConditionStatus.Placed);
+                        base.SetConditionStatus(condition, ConditionStatus.Triggering);
                         symbol = condition.Symbol;
                         var tradeSide = condition.Volume > 0 ? 2 : 3;
                         HsTradeClient.Instance.GetMsg(OrderResponseAct,
-                            Model.MarketType.None, MsgType.OrderInsert, false, symbol, condition.TriggerPrice, OrderType.MarketOrder, condition.Count, tradeSide, condition.ID);
+                            Model.MarketType.HK, MsgType.Order, false, symbol, condition.TriggerPrice, condition.Count, tradeSide, OrderType.Market, condition.ID);
                     }
                     break;
                 //对手价
-                case ConditionEntrustType.Counter:
+                case ConditionEntrustType.RIVAL_PRICE:
                     {
                         if (!AllowTrade)
                         {
-                            base.SetConditionStatus(condition, ConditionStatus.Fail);
+                            base.SetConditionStatus(condition, ConditionStatus.Invalid);
                             break;
                         }
-                        base.SetConditionStatus(condition, ConditionStatus.Placed);
+                        base.SetConditionStatus(condition, ConditionStatus.Triggering);
 
 
                         symbol = condition.Symbol;
@@ -136,7 +135,7 @@ namespace GALMEZA.Service.VTrade
                             if (l2.Count > 0)
                             {
                                 decimal counterPrice = 0;
-                                if (condition.Direction == TradeDirection.Buy && l2[0].AskPrice != null && float.TryParse(l2[0].AskPrice, out float askPrice) && askPrice >= 0)
+                                if (condition.Direction == TradeDirection.BUY && l2[0].AskPrice != null && float.TryParse(l2[0].AskPrice, out float askPrice) && askPrice >= 0)
                                     counterPrice = decimal.Parse(l2[0].AskPrice);
                                 else if (l2[0].BidPrice != null && float.TryParse(l2[0].BidPrice, out float bidPrice) && bidPrice >= 0)
                                     counterPrice = decimal.Parse(l2[0].BidPrice);
@@ -144,16 +143,16 @@ namespace GALMEZA.Service.VTrade
                                 {
                                     SetConditionOrderPrice(condition, counterPrice);
                                     var tradeSide = condition.Volume > 0 ? 2 : 3;
-                                    HsTradeClient.Instance.GetMsg(OrderResponseAct, Model.MarketType.None, MsgType.OrderInsert, false, symbol, counterPrice, condition.Count, tradeSide, OrderType.MarketOrder, condition.ID);
+                                    HsTradeClient.Instance.GetMsg(OrderResponseAct, Model.MarketType.HK, MsgType.Order, false, symbol, counterPrice, condition.Count, tradeSide, OrderType.Market, condition.ID);
                                     Logger.Singleton.Info($"止盈止损挂单|合约：{condition.Symbol}|方向:{tradeSide}|价格:{counterPrice}|数量:{condition.Count}");
                                 }
                                 else
                                 {
                                     Logger.Singleton.Info("止盈止损挂单|Lv2为null……" + condition.ID);
-                                    SetConditionStatus(condition, ConditionStatus.Fail);
+                                    SetConditionStatus(condition, ConditionStatus.Invalid);
                                 }
                             }
-                        }, Model.MarketType.None, symbol, MsgType.L2Multi);
+                        }, Model.MarketType.HK, symbol, MsgType.L2);
 
                     }
                     break;
@@ -189,7 +188,7 @@ namespace GALMEZA.Service.VTrade
         {
             var condition = AllCondition.FirstOrDefault(m => m.ID == conditionID);
             if (condition != null)
-                base.SetConditionStatus(condition, ConditionStatus.Fail);
+                base.SetConditionStatus(condition, ConditionStatus.Invalid);
         }
 
         private bool InvaliOrder(string symbol, Condition condition)
@@ -201,7 +200,7 @@ namespace GALMEZA.Service.VTrade
                 if (position != null)
                 {
                     var invalidVolume = Math.Abs(entrustsLst.Where(m => m.Symbol == symbol && (m.Side == 2 || m.Side == 3)).Sum(a => a.EntrustVolume));
-                    var conVolume = AllCondition.Count(m => m.Status == ConditionStatus.Placed && m != condition && m.MarketType == ConditionMarketType.HsStockMarketType);
+                    var conVolume = AllCondition.Count(m => m.Status == ConditionStatus.Triggering && m != condition && m.MarketType == ConditionMarketType.STOCK);
                     return (Math.Abs(position.Volume) - conVolume - condition.Count - invalidVolume) >= 0;
                 }
                 else
@@ -224,13 +223,13 @@ namespace GALMEZA.Service.VTrade
                     if (DicConditions.TryGetValue(entrust.Symbol.Replace(" ", ""), out ConditionModel model))
                     {
                         var side = entrust.EntrustSide;
-                        var condition = model.ListConditions.FirstOrDefault(m => (m.OrderNumber == entrust.EntrustId || m.OrderNumber == entrust.RequestId) && m.Status == ConditionStatus.Placed);
+                        var condition = model.ListConditions.FirstOrDefault(m => (m.OrderNumber == entrust.EntrustId || m.OrderNumber == entrust.RequestId) && m.Status == ConditionStatus.Triggering);
                         if (condition != null && (entrust.Status != "已报" && entrust.Status != "未报" && entrust.Status != "待报"))
                         {
-                            SetConditionStatus(condition, ConditionStatus.Fail);
+                            SetConditionStatus(condition, ConditionStatus.Invalid);
                             Logger.Singleton.Info($"止盈止损委托回报|合约：{condition.Symbol}|挂单方向:{side}|状态:{entrust?.Status}");
                         }
-                        HsTradeClient.Instance.GetMsg(GetStockCancelList, Model.MarketType.None, MsgType.OrderList, false);
+                        HsTradeClient.Instance.GetMsg(GetStockCancelList, Model.MarketType.HK, MsgType.CancelList, false);
                     }
                 }
             }
@@ -242,21 +241,21 @@ namespace GALMEZA.Service.VTrade
                 var deliver = deliverInfo as DeliverPush;
                 if (DicConditions.TryGetValue(deliver.Symbol, out ConditionModel model))
                 {
-                    var condition = model.ListConditions.FirstOrDefault(m => m.OrderNumber == deliver.EntrustId && m.Status == ConditionStatus.Placed);
+                    var condition = model.ListConditions.FirstOrDefault(m => m.OrderNumber == deliver.EntrustId && m.Status == ConditionStatus.Triggering);
                     if (condition != null)
                     {
                         if (deliver.EntrustAmount == deliver.DeliverAmount)
-                            base.SetConditionStatus(condition, ConditionStatus.Success);
+                            base.SetConditionStatus(condition, ConditionStatus.Tirggered);
                         Logger.Singleton.Info($"止盈止损成交回报|合约：{deliver.Symbol}|挂单方向:{deliver.EntrustSide}|数量:{deliver.DeliverAmount}");
                     }
-                    HsTradeClient.Instance.GetMsg(GetStockCancelList, Model.MarketType.None, MsgType.OrderList, false);
+                    HsTradeClient.Instance.GetMsg(GetStockCancelList, Model.MarketType.HK, MsgType.CancelList, false);
 
                 }
             }
         }
         protected override void InvalidTriggering()
         {
-            HsTradeClient.Instance.GetMsg(InvalidateFuturesCancelList, Model.MarketType.None, MsgType.OrderList, false);
+            HsTradeClient.Instance.GetMsg(InvalidateFuturesCancelList, Model.MarketType.HK, MsgType.CancelList, false);
         }
         private void InvalidateFuturesCancelList(object obj, object obj2)
         {
@@ -266,14 +265,14 @@ namespace GALMEZA.Service.VTrade
                 if (list == null) return;
                 list?.RemoveAll(m => m.EntrustState == "未报");
                 entrustsLst = list;
-                var cances = AllCondition.Where(m => m.Status == ConditionStatus.Placed);
+                var cances = AllCondition.Where(m => m.Status == ConditionStatus.Triggering);
                 if (entrustsLst != null)
                 {
                     if (entrustsLst.Count() <= 0)
                     {
                         cances.ToList().ForEach(m =>
                         {
-                            SetConditionStatus(m, ConditionStatus.Fail);
+                            SetConditionStatus(m, ConditionStatus.Invalid);
                         });
                     }
                     else
@@ -282,14 +281,14 @@ namespace GALMEZA.Service.VTrade
                         {
                             if (!entrustsLst.Any(m => m.EntrustId == item.OrderNumber))
                             {
-                                SetConditionStatus(item, ConditionStatus.Fail);
+                                SetConditionStatus(item, ConditionStatus.Invalid);
                             }
                         }
                     }
                     HsTradeClient.Instance.GetMsg((deliverObj, _) =>
                     {
                         deliversLst = deliverObj as List<Deliver>;
-                        var cancesf = AllCondition.Where(m => m.Status == ConditionStatus.Fail);
+                        var cancesf = AllCondition.Where(m => m.Status == ConditionStatus.Invalid);
                         if (deliversLst != null)
                         {
                             foreach (var item in cancesf)
@@ -298,16 +297,16 @@ namespace GALMEZA.Service.VTrade
                                 if (deliver != null)
                                 {
                                     if (deliver.EntrustAmount == deliver.DeliverVolume)
-                                        SetConditionStatus(item, ConditionStatus.Success);
+                                        SetConditionStatus(item, ConditionStatus.Tirggered);
                                     else
-                                        SetConditionStatus(item, ConditionStatus.Placed);
+                                        SetConditionStatus(item, ConditionStatus.Triggering);
 
                                     if (DateTime.TryParse(deliver.DeliverTime, out DateTime dtTime))
                                         SetConditionTriggerTime(item, dtTime);
                                 }
                             }
                         }
-                    }, Model.MarketType.None, MsgType.DealOrderList, false, NowTime, NowTime);
+                    }, Model.MarketType.HK, MsgType.RealDeliver, false, NowTime, NowTime);
                     InvalidateCancel = true;
                 }
             }

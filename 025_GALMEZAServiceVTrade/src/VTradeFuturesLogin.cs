@@ -7,7 +7,6 @@ using GALMEZA.Common;
 using GALMEZA.Common.Http;
 using GALMEZA.Common.Logs;
 using GALMEZA.Common.Extends;
-using GALMEZA.Service.Model.Enum;
 using GALMEZA.Service.Storage.Model;
 
 namespace GALMEZA.Service.VTrade

@@ -11,7 +11,6 @@ using GALMEZA.Common.Extends;
 using System.Security.Policy;
 using GALMEZA.Service.Storage;
 using GALMEZA.Service.Storage.Model;
-using GALMEZA.Service.Model.Enum;
 using GALMEZA.ChineseBrokerCompliance;
 
 namespace GALMEZA.Service.VTrade

@@ -42,6 +42,7 @@ namespace GALMEZA.UI.Core
             TopRight = 2,
             BottomRight = 4,
             BottomLeft = 8,
+            Top = TopLeft | TopRight,
             All = 15,
         }
 

@@ -134,6 +134,11 @@ namespace GALMEZA.UI.Core
         /// </summary>
         [DllImport(@"C:\\Windows\\System32\\user32.dll", CharSet = CharSet.Auto, ExactSpelling = false)]
         public static extern int SendMessage(IntPtr hWnd, uint Msg, int wParam, int lParam);
+        /// <summary>
+        /// lParam passes a RECT, as EM_SETRECT needs.
+        /// </summary>
+        [DllImport(@"C:\\Windows\\System32\\user32.dll", CharSet = CharSet.Auto, ExactSpelling = false)]
+        public static extern int SendMessage(IntPtr hWnd, int Msg, int wParam, ref RECT lParam);
         [DllImport(@"C:\Windows\System32\user32.dll", SetLastError = true)]
         public static extern int ShowWindow(IntPtr hWnd, uint nCmdShow);
         [DllImport(@"C:\Windows\System32\kernel32.dll")]

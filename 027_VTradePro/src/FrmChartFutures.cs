@@ -164,7 +164,7 @@ namespace VTradePro
             this.ClientSize = new Size(680, 542);
             chtMain.Location = new Point(ClientPadding.Left, ClientPadding.Top);
             chtMain.Size = new Size(this.ClientSize.Width - ClientPadding.Horizontal, this.ClientSize.Height - ClientPadding.Vertical - 2);
-            chtMain.BarType = BarType.ColorGifs;
+            chtMain.BarType = BarType.FUTURES_HK;
             cmptSearch = new UI.Component.CmptSearchBar(chtMain);
             cmptSearch.DataSource = symbolDataService.SymbolInfos;
             this.cmptSearch.TextSearch.BorderColor = GALMEZA.UI.Core.Style.Color_4D597E;

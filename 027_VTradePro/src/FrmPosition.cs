@@ -126,12 +126,12 @@ namespace VTradePro
             // Any other BarType leaves the model type and button focus as they were.
             switch (barType)
             {
-                case BarType.Stock:
+                case BarType.STOCK_HK:
                     Model.Type = GALMEZA.UI.ViewModel.ModelEnum.FormType.Position;
                     btnStock.Focused = true;
                     btnFutures.Focused = false;
                     break;
-                case BarType.Futures:
+                case BarType.FUTURES_HK:
                     Model.Type = GALMEZA.UI.ViewModel.ModelEnum.FormType.FuturesPosition;
                     btnStock.Focused = false;
                     btnFutures.Focused = true;
@@ -151,7 +151,7 @@ namespace VTradePro
             cmptTradeInfoFutures.SetVisiable(false);
             // The field is written directly and then synced, which has the same effect as the
             // setter.
-            this.barType = BarType.Stock;
+            this.barType = BarType.STOCK_HK;
             this.InitBarType();
         }
         /// <summary>
@@ -163,7 +163,7 @@ namespace VTradePro
         {
             cmptTradeInfoStock.SetVisiable(false);
             cmptTradeInfoFutures.SetVisiable(true);
-            this.barType = BarType.Futures;
+            this.barType = BarType.FUTURES_HK;
             this.InitBarType();
         }
 
@@ -191,10 +191,10 @@ namespace VTradePro
             // other value.
             switch (barType)
             {
-                case BarType.Stock:
+                case BarType.STOCK_HK:
                     cmptTradeInfoStock.Draw(g, this.ClientRectangle);
                     break;
-                case BarType.Futures:
+                case BarType.FUTURES_HK:
                     cmptTradeInfoFutures.Draw(g, this.ClientRectangle);
                     break;
             }

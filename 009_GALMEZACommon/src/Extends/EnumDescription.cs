@@ -39,32 +39,27 @@ namespace GALMEZA.Common.Extends
         }
 
         /// <summary>
-        /// DataTable 按列名转为对象列表
+        /// 对象列表转为 DataTable，列名取属性的 DisplayName，没有时取属性名
         /// </summary>
-        public static List<T> ToList<T>(this DataTable table) where T : new()
+        public static DataTable ToDataTable<T>(this IEnumerable<T> list)
         {
-            List<T> list = new List<T>();
-            if (table == null)
-            {
-                return list;
-            }
+            DataTable table = new DataTable();
             PropertyInfo[] props = typeof(T).GetProperties();
-            foreach (DataRow row in table.Rows)
+            foreach (PropertyInfo prop in props)
             {
-                T item = new T();
-                foreach (PropertyInfo prop in props)
-                {
-                    if (!prop.CanWrite || !table.Columns.Contains(prop.Name) || row[prop.Name] == DBNull.Value)
-                    {
-                        continue;
-                    }
-                    Type type = Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType;
-                    object value = row[prop.Name];
-                    prop.SetValue(item, type.IsEnum ? Enum.Parse(type, value.ToString()) : Convert.ChangeType(value, type), null);
-                }
-                list.Add(item);
+                DisplayNameAttribute attr = (DisplayNameAttribute)Attribute.GetCustomAttribute(prop, typeof(DisplayNameAttribute));
+                table.Columns.Add(attr == null ? prop.Name : attr.DisplayName, Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType);
             }
-            return list;
+            foreach (T item in list)
+            {
+                DataRow row = table.NewRow();
+                for (int i = 0; i < props.Length; i++)
+                {
+                    row[i] = props[i].GetValue(item, null) ?? DBNull.Value;
+                }
+                table.Rows.Add(row);
+            }
+            return table;
         }
     }
 }

@@ -205,8 +205,8 @@ namespace GALMEZA.Control.Charts.CandleSticks
             #endregion
 
             #region 主图
-            modChartMajor = new ModChartMajor(this, new TechCollection(TechName: "MABOLL"));
-            cmptChartMajor = new CmptChartMajor(this, modChartMajor);
+            modChartMajor = new ModChartMajor(this, new TechCollection("MABOLL", "", null));
+            cmptChartMajor = new CmptChartMajor(this, modChartMajor, "");
             modChartMajor.Cmpt = cmptChartMajor;
             #endregion
 
@@ -219,7 +219,7 @@ namespace GALMEZA.Control.Charts.CandleSticks
             modTabIndex.TabChange += ModTab_TabChange;
 
             List<ModTechIndex> lstModTech = new List<ModTechIndex>() { new ModTechIndex(this, ModTechIndex.TechType.VOL) };
-            ModChartMinor modChartMinor = new ModChartMinor(this, cmptChartMajor.ModChartMajor, new TechCollection(TechName: "VOL", lstModTech: lstModTech), isSelfData: true);
+            ModChartMinor modChartMinor = new ModChartMinor(this, cmptChartMajor.ModChartMajor, new TechCollection("VOL", "", lstModTech), isMinChart: true);
             ChartTIndexManager.QueueMinCmptChartMinor.Add(new CmptChartMinor(this, modChartMinor, ModTechIndex.TechType.VOL));
             #endregion
 
@@ -363,7 +363,7 @@ namespace GALMEZA.Control.Charts.CandleSticks
                 rectCmptMain.Y = top;
                 switch (CurrentTab.Type)
                 {
-                    case Tab.ChartDataType.TimeShare:
+                    case Tab.ChartDataType.Minute:
                         if (ChartTIndexManager.QueueMinCmptChartMinor.Count > 0)
                         {
                             // The major chart gets 1.5 shares of the height and the minor panes
@@ -454,7 +454,7 @@ namespace GALMEZA.Control.Charts.CandleSticks
                         modTimeAxis.Draw(g, new Rectangle(ClientRectangle.Left, top, ClientRectangle.Width, titleHeight));
 
                         break;
-                    case Tab.ChartDataType.TimeShare:
+                    case Tab.ChartDataType.Minute:
                         foreach (var item in ChartTIndexManager.QueueMinCmptChartMinor)
                         {
                             var rectChartMinor = new Rectangle(left, top, ClientRectangle.Width, ChartMinorHeight);

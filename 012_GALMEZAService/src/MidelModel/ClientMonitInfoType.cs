@@ -26,6 +26,11 @@ namespace GALMEZA.Service.MidelModel
         /// <summary>
         /// 登陆信息
         /// </summary>
-        loginInfo = 5
+        loginInfo = 5,
+
+        /// <summary>
+        /// 交易网络事件 对应 ClientNetEventType
+        /// </summary>
+        NetEvent = 6
     }
 }

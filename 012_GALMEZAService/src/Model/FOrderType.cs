@@ -30,6 +30,11 @@ namespace GALMEZA.Service.Model
         /// 增强限价单
         /// </summary>
         [System.ComponentModel.Description("增强限价单")]
-        EnhanceLimited = 4
+        EnhanceLimited = 4,
+        /// <summary>
+        /// 追保单
+        /// </summary>
+        [System.ComponentModel.Description("追保单")]
+        Margin = 5
     }
 }

@@ -16,6 +16,14 @@ namespace GALMEZA.Service.Model
         /// <summary>
         /// 美股
         /// </summary>
-        USA
+        USA,
+        /// <summary>
+        /// 香港杠杆（行情 dataType 20000）
+        /// </summary>
+        HKLever,
+        /// <summary>
+        /// 期货
+        /// </summary>
+        Futures
     }
 }

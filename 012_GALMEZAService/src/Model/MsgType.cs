@@ -93,6 +93,14 @@ namespace GALMEZA.Service.Model
         /// <summary>
         /// 修改订单弹窗
         /// </summary>
-        ChangeOrder
+        ChangeOrder,
+        /// <summary>
+        /// 杠杆分时
+        /// </summary>
+        LeverTimeShare,
+        /// <summary>
+        /// 期货追保下单
+        /// </summary>
+        OrderMarginCall
     }
 }

@@ -9,5 +9,9 @@ namespace GALMEZA.Service.Model
         Buy = 0,
         Sell = 2,
         Mid = 1,
+        /// <summary>
+        /// 方向未知
+        /// </summary>
+        Unknown = 3,
     }
 }

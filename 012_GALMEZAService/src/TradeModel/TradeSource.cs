@@ -12,6 +12,10 @@ namespace GALMEZA.Service.TradeModel
         /// <summary>
         /// a股
         /// </summary>
-        CN
+        CN,
+        /// <summary>
+        /// 自动（未选择交易来源时）
+        /// </summary>
+        Auto
     }
 }

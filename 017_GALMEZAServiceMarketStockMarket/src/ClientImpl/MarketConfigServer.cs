@@ -76,11 +76,11 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
                     {
                         switch (globolConfigServer.tradeSource)
                         {
-                            case TradeModel.TradeSource.RENVAVAN:
+                            case TradeModel.TradeSource.HK:
                                 //只需要东财服务器
                                 server.data.hqConfig.clientEndpointList = server.data.hqConfig.clientEndpointList.Where(a => a.endpointId < 20).ToList();
                                 break;
-                            case TradeModel.TradeSource.ClientEndpoint:
+                            case TradeModel.TradeSource.CN:
                                 //只需要恒生服务器
                                 server.data.hqConfig.clientEndpointList = server.data.hqConfig.clientEndpointList.Where(a => a.endpointId >= 20 && !a.endpointCode.StartsWith("XJP")).ToList();
                                 break;

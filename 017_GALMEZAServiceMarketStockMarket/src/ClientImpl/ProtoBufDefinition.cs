@@ -60,8 +60,8 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
                 // before BitConverter, which assumes a little-endian host.
                 if (byteHeader.Length != 4) throw new InvalidCastException("the byte length need 4");
 
-                // Example: bytes 40 00 00 10 give 0x40000010, which is Json, Response, compressed,
-                // length 16.
+                // Example: bytes 4A 00 00 10 give 0x4A000010, which is Protobuf, Response, not
+                // compressed, length 16.
                 var header = BitConverter.ToInt32(byteHeader.Reverse().ToArray(), 0);
 
                 return new MessageHeader

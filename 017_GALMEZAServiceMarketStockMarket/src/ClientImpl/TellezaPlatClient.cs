@@ -12,7 +12,6 @@ using GALMEZA.Common;
 using GALMEZA.Common.Extends;
 using GALMEZA.Common.Logs;
 using GALMEZA.Service.Market.StockMarket.Model;
-using  MarketConfig=GALMEZA.Common.MarketConfig;
 
 namespace GALMEZA.Service.Market.StockMarket.ClientImpl
 {
@@ -211,7 +210,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
                                     break;
                                 case TELLEZAMessageType.Notify:
                                     var re = UnpackNotify(buffer, header.IsCompress);
-                                    if (NotifyMsgType.ServerPlatform.Equals(re.NotifyMsgType)) {
+                                    if (NotifyMsgType.SocketServerIpChangedMsgType.Equals(re.NotifyMsgType)) {
                                         //重连行情
                                         logger.Info("收到行情平台切换节点推送");
                                         RefrashIpAndReStartServer();
@@ -329,7 +328,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
                 };
                 var request = new PBRequest()
                 {
-                    RequestMsgType = RequestMsgType.InitSocket,
+                    RequestMsgType = RequestMsgType.SocketInitRequestMsgType,
                     RequestId = InitSocketId,
                     RequestTime = DateTime.Now.Ticks,
                     Payload = Any.Pack(initSocket),

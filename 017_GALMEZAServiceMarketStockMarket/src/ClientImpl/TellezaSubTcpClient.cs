@@ -8,7 +8,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
-using EmQuantMarket;
 using Google.Protobuf;
 using Google.Protobuf.WellKnownTypes;
 using GALMEZA.Common;
@@ -18,7 +17,6 @@ using GALMEZA.Service.Market.StockMarket.ClientAbstract;
 using GALMEZA.Service.Market.StockMarket.Model;
 using GALMEZA.Service.Market.StockMarket.PushMarketDelay;
 using GALMEZA.Service.MidelModel;
-using GALMEZA.StockLibrary.Mgr;
 using TimeSpan = System.TimeSpan;
 
 namespace GALMEZA.Service.Market.StockMarket.ClientImpl
@@ -215,7 +213,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
                 {
                     //监听客户端连接请求
                     AppEvent.OnClientMonitInfoEvent(mapClientMonitInfo.MapData(
-                       ClientMonitInfoType.DapanzhishuClient, 3, "服务连接成功"));
+                       ClientMonitInfoType.monitMarketReConnectType, 3, "服务连接成功"));
                     while (Connected && isServerStatusRun)
                     {
                         try
@@ -267,7 +265,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
                     // directly.
                     isInitSocket = false;
                     AppEvent.OnClientMonitInfoEvent(mapClientMonitInfo.MapData(
-                        ClientMonitInfoType.DapanzhishuClient, 4, "服务断开连接"));
+                        ClientMonitInfoType.monitMarketReConnectType, 4, "服务断开连接"));
                     logger.Warn(ClientName + "行情服务已断开连接...");
                     // Resetting the timestamp gives the next connection a fresh heartbeat window.
                     receiveHeartbeats = DateTime.Now;
@@ -315,7 +313,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
                         // These request types may succeed with no payload. They go to
                         // payloadResponseNullEvent and never reach a registered callback or
                         // waiting task.
-                        if (response.RequestMsgType == RequestMsgType.Snapshot || response.RequestMsgType == RequestMsgType.History || response.RequestMsgType == RequestMsgType.RealKline)
+                        if (response.RequestMsgType == RequestMsgType.HqBasicDataQueryBasicRequestMsgType || response.RequestMsgType == RequestMsgType.HqHistoryQueryKlineRequestMsgType || response.RequestMsgType == RequestMsgType.HqRealTimeQueryMinuteTimeRequestMsgType)
                         {
                             payloadResponseNullEvent(response, null);
                             return;
@@ -343,7 +341,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
                             // The init request uses InitSocketId, which is registered in neither
                             // dictionary, so its success always lands here. Setting isInitSocket
                             // and raising Reconnect flushes unsendQueue through HandleUnsendQueue.
-                            if (response.RequestMsgType == RequestMsgType.SOCKET_INIT)
+                            if (response.RequestMsgType == RequestMsgType.SocketInitRequestMsgType)
                             {
                                 isInitSocket = true;
                                 Reconnect(this, new EventArgs());
@@ -353,7 +351,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
                 }
                 else
                 {
-                    if (response.RequestMsgType == RequestMsgType.SOCKET_INIT)
+                    if (response.RequestMsgType == RequestMsgType.SocketInitRequestMsgType)
                     {
                         // A rejected SOCKET_INIT closes the socket, so the listening loop
                         // reconnects and sends init again.
@@ -403,7 +401,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
             };
             var request = new PBSubRequest()
             {
-                RequestMsgType = RequestMsgType.SOCKET_INIT,
+                RequestMsgType = RequestMsgType.SocketInitRequestMsgType,
                 RequestId = InitSocketId,
                 RequestTime = DateTime.Now.Ticks,
                 Payload = Any.Pack(socketInit),
@@ -558,7 +556,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
 
             // SOCKET_INIT is sent uncompressed because compression (deflate) is requested inside
             // this request. Every other request is zlib-compressed.
-            if (request.RequestMsgType == RequestMsgType.SOCKET_INIT)
+            if (request.RequestMsgType == RequestMsgType.SocketInitRequestMsgType)
             {
                 var socketInit = request.ToByteArray();
                 var requestHeader = new MessageHeader()

@@ -6,7 +6,6 @@ using GALMEZA.Common.Extends;
 using GALMEZA.Common.Http;
 using GALMEZA.Service.Market.StockMarket.Model;
 using GALMEZA.Service.Market.StockMarket.ClientAbstract;
-using GALMEZA.Service.Market.StockMarket.ClientImpl.MarketService;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -140,42 +139,42 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl {
 				string stockCode = "";
 				if (notify.Payload != null) {
 					switch (notify.NotifyMsgType) {
-						case NotifyMsgType.TradeTicker:
+						case NotifyMsgType.TradeTickerMsgType:
 							TradeTickerNotify tradeTicker = notify.Payload.Unpack<TradeTickerNotify>();
 							stockCode = tradeTicker.StockCode;
 							notifyMsg = tradeTicker;
 							break;
-						case NotifyMsgType.TradeTickerBatch:
+						case NotifyMsgType.TradeTickerBatchMsgType:
 							TradeTickerNotifyBatch tradeTickerNotifyBatch = notify.Payload.Unpack<TradeTickerNotifyBatch>();
 							stockCode = tradeTickerNotifyBatch.StockCode;
 							notifyMsg = tradeTickerNotifyBatch;
 							break;
-						case NotifyMsgType.TradeTickerAfBatch:
+						case NotifyMsgType.TradeTickerAfBatchMsgType:
 							TradeTickerNotifyAfBatch tradeTickerNotifyAfBatch = notify.Payload.Unpack<TradeTickerNotifyAfBatch>();
 							stockCode = tradeTickerNotifyAfBatch.StockCode;
 							notifyMsg = tradeTickerNotifyAfBatch;
 							break;
-						case NotifyMsgType.TradeTickerBfBatch:
+						case NotifyMsgType.TradeTickerBfBatchMsgType:
 							TradeTickerNotifyBfBatch tradeTickerNotifyBfBatch = notify.Payload.Unpack<TradeTickerNotifyBfBatch>();
 							stockCode = tradeTickerNotifyBfBatch.StockCode;
 							notifyMsg = tradeTickerNotifyBfBatch;
 							break;
-						case NotifyMsgType.TradeTickerPreIpoBatch:
+						case NotifyMsgType.TradeTickerPreIpoBatchMsgType:
 							TradeTickerNotifyPreIpoBatch tradeTickerNotifyPreIpoBatch = notify.Payload.Unpack<TradeTickerNotifyPreIpoBatch>();
 							stockCode = tradeTickerNotifyPreIpoBatch.StockCode;
 							notifyMsg = tradeTickerNotifyPreIpoBatch;
 							break;
-						case NotifyMsgType.MarketSnapshot:
+						case NotifyMsgType.StatisticsMsgType:
 							StatisticsNotify statistics = notify.Payload.Unpack<StatisticsNotify>();
 							stockCode = statistics.StockCode;
 							notifyMsg = statistics;
 							break;
-						case NotifyMsgType.BOOrderBookFull:
+						case NotifyMsgType.OrderBookerFullMsgType:
 							OrderBookFullNotify orderBook = notify.Payload.Unpack<OrderBookFullNotify>();
 							stockCode = orderBook.StockCode;
 							notifyMsg = orderBook;
 							break;
-						case NotifyMsgType.BrokerQueue:
+						case NotifyMsgType.BrokerQueueMsgType:
 							BrokerQueueNotify brokerQueue = notify.Payload.Unpack<BrokerQueueNotify>();
 							stockCode = brokerQueue.StockCode;
 							notifyMsg = brokerQueue;
@@ -185,7 +184,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl {
 				if (notifyMsg != null) {
 
 
-					Type notifyType = SubscribeType.ConventNotifyType(notify.NotifyMsgType);
+					System.Type notifyType = SubscribeType.ConventNotifyType(notify.NotifyMsgType);
 
 					var invokeFuncs = subscribeManager.GetInvokes(stockCode, notifyType);
 
@@ -261,7 +260,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl {
 						return;
 
 					GALMEZA.Service.Market.StockMarket.Model.PBSubRequest subCodeRequest = new PBSubRequest {
-						RequestMsgType = isSubscribe ? RequestMsgType.Subscription : RequestMsgType.Unsubscribe,
+						RequestMsgType = isSubscribe ? RequestMsgType.PushsubscribeRequestMsgType : RequestMsgType.PushunsubscribeRequestMsgType,
 						RequestId = Guid.NewGuid().ToString(),
 						RequestTime = DateTime.Now.GetTime(),
 						Payload = Any.Pack(request),
@@ -289,29 +288,29 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl {
 				request.RelatedParam = JsonConvert.SerializeObject(new { subscribeTickerCodes = stockCodeList }).ToString();
 			else return null;
 			switch (type) {
-				case NotifyMsgType.TradeTicker:
+				case NotifyMsgType.TradeTickerMsgType:
 					request.TopicId = "14";
 					break;
-				case NotifyMsgType.TradeTickerBatch:
+				case NotifyMsgType.TradeTickerBatchMsgType:
 					request.TopicId = "32";
 					break;
 				// Pre-IPO batch tickers share topic 32 with ordinary batch tickers.
-				case NotifyMsgType.TradeTickerPreIpoBatch:
+				case NotifyMsgType.TradeTickerPreIpoBatchMsgType:
 					request.TopicId = "32";
 					break;
-				case NotifyMsgType.TradeTickerBfBatch:
+				case NotifyMsgType.TradeTickerBfBatchMsgType:
 					request.TopicId = "33";
 					break;
-				case NotifyMsgType.TradeTickerAfBatch:
+				case NotifyMsgType.TradeTickerAfBatchMsgType:
 					request.TopicId = "34";
 					break;
-				case NotifyMsgType.BOOrderBookFull:
+				case NotifyMsgType.OrderBookerFullMsgType:
 					request.TopicId = "17";
 					break;
-				case NotifyMsgType.MarketSnapshot:
+				case NotifyMsgType.StatisticsMsgType:
 					request.TopicId = "11";
 					break;
-				case NotifyMsgType.BrokerQueue:
+				case NotifyMsgType.BrokerQueueMsgType:
 					request.TopicId = "16";
 					break;
 				default:
@@ -331,28 +330,28 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl {
 				request.RelatedParam = JsonConvert.SerializeObject(new { subscribeTickerCodes = stockCodeList });
 			else return null;
 			switch (type) {
-				case NotifyMsgType.TradeTicker:
+				case NotifyMsgType.TradeTickerMsgType:
 					request.TopicId = "14";
 					break;
-				case NotifyMsgType.TradeTickerBatch:
+				case NotifyMsgType.TradeTickerBatchMsgType:
 					request.TopicId = "32";
 					break;
-				case NotifyMsgType.TradeTickerPreIpoBatch:
+				case NotifyMsgType.TradeTickerPreIpoBatchMsgType:
 					request.TopicId = "32";
 					break;
-				case NotifyMsgType.TradeTickerBfBatch:
+				case NotifyMsgType.TradeTickerBfBatchMsgType:
 					request.TopicId = "33";
 					break;
-				case NotifyMsgType.TradeTickerAfBatch:
+				case NotifyMsgType.TradeTickerAfBatchMsgType:
 					request.TopicId = "34";
 					break;
-				case NotifyMsgType.BOOrderBookFull:
+				case NotifyMsgType.OrderBookerFullMsgType:
 					request.TopicId = "17";
 					break;
-				case NotifyMsgType.MarketSnapshot:
+				case NotifyMsgType.StatisticsMsgType:
 					request.TopicId = "11";
 					break;
-				case NotifyMsgType.BrokerQueue:
+				case NotifyMsgType.BrokerQueueMsgType:
 					request.TopicId = "16";
 					break;
 				default:

@@ -74,7 +74,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
             this.logger = logger;
             this.option = option;
             Task.Factory.StartNew(HandelWaitsendQueuePBRequest, TaskCreationOptions.LongRunning);
-            StockMarket.MarketConfigServer.Instance.RefrashConnectNodeEvent += RefrashConnectNodeEvent;
+            MarketConfigServer.Instance.RefrashConnectNodeEvent += RefrashConnectNodeEvent;
             //加入重新登陆后的行情重新连接事件
             HsLogin.Instance.LoginEvent += OnReLogin;
             //重新连接后。将未返回的行情请求重新发送
@@ -135,7 +135,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
         /// </summary>
         private void RefrashConnectNodeEvent(object sender, EventArgs e)
         {
-            var newIpPort = StockMarket.MarketConfigServer.Instance.minDelayServers.Where(a => { return a.serverCode.Equals("pro-pc-hq-socket"); })?.FirstOrDefault();
+            var newIpPort = MarketConfigServer.Instance.minDelayServers.Where(a => { return a.serverCode.Equals("pro-pc-hq-socket"); })?.FirstOrDefault();
             if (newIpPort != null)
             {
                 if (newIpPort.urls != null)
@@ -193,7 +193,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
                     await Task.Delay(2000);
                     continue;
                 }
-                AppEvent.OnClientMonitInfoEvent(mapClientMonitInfo.MapData(ClientMonitInfoType.DnsConnectSock, 1, "服务连接成功"));
+                AppEvent.OnClientMonitInfoEvent(mapClientMonitInfo.MapData(ClientMonitInfoType.monitMarketReConnectType, 1, "服务连接成功"));
                 while (this.Connected && isServerStatusRun)
                 {
                     try
@@ -239,7 +239,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
                 }
                 isInitSocket = false;
 
-                AppEvent.OnClientMonitInfoEvent(mapClientMonitInfo.MapData(ClientMonitInfoType.DnsConnectSock, 2, "服务断开连接"));
+                AppEvent.OnClientMonitInfoEvent(mapClientMonitInfo.MapData(ClientMonitInfoType.monitMarketReConnectType, 2, "服务断开连接"));
                 logger.Warn($"{ClientName}行情服务已断开连接...");
                 receiveHeartbeats = DateTime.Now;
                 if (!isServerStatusRun)
@@ -287,7 +287,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
             {
                 if (response.ResponseCode == 0)
                 {
-                    if (response.Payload == null && (response.RequestMsgType == RequestMsgType.Pricenow || response.RequestMsgType == RequestMsgType.Captrades || response.RequestMsgType == RequestMsgType.Depthlevel10))
+                    if (response.Payload == null && (response.RequestMsgType == RequestMsgType.HqBasicDataQueryBasicRequestMsgType || response.RequestMsgType == RequestMsgType.HqRealTimeQueryHqTradeDataHkrequestMsgType || response.RequestMsgType == RequestMsgType.HqRealTimeQueryTenLevelRequestMsgType))
                     {
                         this.payloadResponseNullEvent(response, null);
                         if (!isFirstHeartbeat)
@@ -310,7 +310,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
                         }
                         else
                         {
-                            if (response.RequestMsgType == RequestMsgType.Socketinit)
+                            if (response.RequestMsgType == RequestMsgType.SocketInitRequestMsgType)
                             {
                                 this.isInitSocket = true;
                                 this.Reconnect(this, new EventArgs());
@@ -321,7 +321,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
                 }
                 else
                 {
-                    if (response.RequestMsgType == RequestMsgType.Socketinit)
+                    if (response.RequestMsgType == RequestMsgType.SocketInitRequestMsgType)
                     {
                         CloseClient();
                     }
@@ -499,7 +499,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
                 };
                 var initData = new PBRequest()
                 {
-                    RequestMsgType = RequestMsgType.Socketinit,
+                    RequestMsgType = RequestMsgType.SocketInitRequestMsgType,
                     RequestId = this.InitSocketId,
                     RequestTime = DateTime.Now.Ticks,
                     Payload = Any.Pack(init),

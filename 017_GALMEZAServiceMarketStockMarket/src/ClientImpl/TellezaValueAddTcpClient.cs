@@ -226,9 +226,9 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
                 // Quote, tick and K-line replies without a payload are dropped before callback
                 // lookup, so their callbacks stay registered until the 60-second expiry.
                 if (response.Payload == null
-                    && (response.RequestMsgType == RequestMsgType.QueryStockQuote
-                        || response.RequestMsgType == RequestMsgType.QueryStockTick
-                        || response.RequestMsgType == RequestMsgType.QueryStockKLine))
+                    && (response.RequestMsgType == RequestMsgType.HqBasicDataQueryBasicRequestMsgType
+                        || response.RequestMsgType == RequestMsgType.HqRealTimeQueryHqTradeDataHkrequestMsgType
+                        || response.RequestMsgType == RequestMsgType.HqHistoryQueryKlineRequestMsgType))
                 {
                     return;
                 }
@@ -240,7 +240,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
                     Task.Run(() => caller.Func(response))
                         .ContinueWith(t => callbackFuncs.TryRemove(response.RequestId, out _));
                 }
-                else if (response.RequestMsgType == RequestMsgType.InitSocket)
+                else if (response.RequestMsgType == RequestMsgType.SocketInitRequestMsgType)
                 {
                     // A successful InitSocket marks the session ready and raises Reconnect, which
                     // resends queued requests; a failure closes the socket so the listener
@@ -255,7 +255,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
                         CloseClient();
                     }
                 }
-                else if (response.RequestMsgType == RequestMsgType.Lv2Switch)
+                else if (response.RequestMsgType == RequestMsgType.Lv2SwitchRequestMsgType)
                 {
                     // Assumes a Lv2Switch reply carries a payload; a null payload throws and is
                     // logged by the catch below.
@@ -462,7 +462,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
                 };
                 PBRequest request = new PBRequest()
                 {
-                    RequestMsgType = RequestMsgType.InitSocket,
+                    RequestMsgType = RequestMsgType.SocketInitRequestMsgType,
                     RequestId = InitSocketId,
                     RequestTime = DateTime.Now.Ticks,
                     Payload = Any.Pack(initRequest),

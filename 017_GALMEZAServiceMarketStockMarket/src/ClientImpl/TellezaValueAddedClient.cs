@@ -61,16 +61,17 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
 
 
         /// <summary>
-        /// Resolves the host and uses the first address on port 8888; on failure the last chosen
-        /// endpoint, possibly null, is returned.
+        /// Resolves the host from Renvavan_PRO_URL and uses the first address on Renvavan_PRO_Port;
+        /// on failure the last chosen endpoint, possibly null, is returned.
         /// </summary>
         protected override IPEndPoint  RefrashConnectNodeList() {
             try
             {
-                System.Net.IPHostEntry iPHostEntry = System.Net.Dns.GetHostEntry("socket-interface-pro.renvavan.com");
+                System.Net.IPHostEntry iPHostEntry = System.Net.Dns.GetHostEntry(ConfigHelper.GetConfig("RenvaVan", "Renvavan_PRO_URL"));
+                int port = Convert.ToInt32(ConfigHelper.GetConfig("RenvaVan", "Renvavan_PRO_Port"));
                 iPEndPoints = iPHostEntry.AddressList.Select((addr) =>
                 {
-                    return new IPEndPoint(addr, 8888);
+                    return new IPEndPoint(addr, port);
                 });
                 iPEndPointDelayMin = iPEndPoints.FirstOrDefault();
                 return iPEndPointDelayMin;
@@ -86,10 +87,10 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
             base.HandleNotify(response);
 
             switch (response.NotifyMsgType) {
-                case NotifyMsgType.Lv12Switch:
+                case NotifyMsgType.HqLv2ChangeNotifyMsgType:
                     l2PermissionQueue.Enqueue(DateTime.Now);
                     break;
-                case NotifyMsgType.SessionClosed:
+                case NotifyMsgType.MemberSessionKicked:
                     logger.Info("登录被踢下线重新连接行情");
                     // Cleared before logging in again so the session is treated as logged out.
                     isLogined = false;
@@ -102,9 +103,9 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
             base.HandleResponse(response);
             // A successful permission query or a failed switch queues another switch request; a
             // failed switch waits 500 ms first.
-            if (response.ResponseCode == 0 && response.RequestMsgType == RequestMsgType.QueryLv12) {
+            if (response.ResponseCode == 0 && response.RequestMsgType == RequestMsgType.Lv2QueryRequestMsgType) {
                 l2PermissionQueue.Enqueue(DateTime.Now);
-            } else if (response.RequestMsgType == RequestMsgType.SwitchLv12) {
+            } else if (response.RequestMsgType == RequestMsgType.Lv2SwitchRequestMsgType) {
                 Lv2SwitchResponse lv2SwitchResponse = response.Payload.Unpack<Lv2SwitchResponse>();
                 if (lv2SwitchResponse.Success.Equals("1")) {
                     Lv2SwitchRequestSuccsessEvent(response, null);
@@ -125,7 +126,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
 
             logger.Info("切换L2权限请求");
             PBRequest request = new PBRequest() {
-                RequestMsgType = RequestMsgType.SwitchLv12,
+                RequestMsgType = RequestMsgType.Lv2SwitchRequestMsgType,
                 RequestId = pbRequestId,
                 RequestTime = DateTime.Now.GetTime(),
                 Sid = HsLogin.Instance.SID,

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Concurrent;
 using Google.Protobuf.WellKnownTypes;
 using GALMEZA.Service.Market.StockMarket.ClientImpl;
-using GALMEZA.Service.Market.StockMarket.ClientImpl.ProtoBufDefinition;
 using GALMEZA.Common.Extends;
 
 namespace GALMEZA.Service.Market.StockMarket.Model

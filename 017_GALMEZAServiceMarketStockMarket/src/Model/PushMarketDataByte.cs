@@ -1,4 +1,4 @@
-using GALMEZA.Service.Market.StockMarket.ClientImpl.ProtoBufDefinition;
+using static GALMEZA.Service.Market.StockMarket.ClientImpl.ProtoBufDefinition;
 
 namespace GALMEZA.Service.Market.StockMarket.Model
 {

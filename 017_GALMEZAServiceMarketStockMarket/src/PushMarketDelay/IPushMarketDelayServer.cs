@@ -1,7 +1,5 @@
 using System.Collections.Concurrent;
 using System.Net.Sockets;
-using GALMEZA.StockLib.Stock;
-using GALMEZA.StockLib.Helpers;
 using GALMEZA.Service.Storage;
 namespace GALMEZA.Service.Market.StockMarket.PushMarketDelay
 {

@@ -51,10 +51,14 @@ namespace GALMEZA.Service.ProOmsMiddle.Model
         /// </summary>
         clientMonitInfo = 101,
 
-
-
-
-
+        // 界面调用的名称，与上面同义的取同一编码
+        SendPositionData = position,
+        SendCancelListData = canCancelEntrusts,
+        QueryAnnualBill = queryAnnualBill,
+        PlaceOrderApi = recordApiOrder,
+        ReqQuantStrategy = queryQuantStrategy,
+        QueryQuantStrategy = queryQuantStrategy,
+        SendClientMonitInfo = clientMonitInfo,
     }
 
     /// <summary>
@@ -112,5 +116,24 @@ namespace GALMEZA.Service.ProOmsMiddle.Model
       /// 上传日志
       /// </summary>
       uploadProClientLog = 201,
+
+        // 界面调用的名称，与上面同义的取同一编码
+        BossPosition = position,
+        UPDATE_BOSS_POSITION_STOCK = position,
+        CanTrade = canCancelEntrusts,
+        UPDATE_BOSS_CAN_CANCEL_STOCK = canCancelEntrusts,
+        PushSelfStrategy = quantStrategy,
+        KickOffLine = accountKickOffOnline,
+        ProUploadLogWhenLogin = uploadProClientLog,
+
+        /// <summary>
+        /// 移除boss持仓(中台无此编码，客户端不会收到)
+        /// </summary>
+        REMOVE_BOSS_POSITION_STOCK = 1001,
+
+        /// <summary>
+        /// 网络断开(中台无此编码，客户端不会收到)
+        /// </summary>
+        BrokenNetwork = 1002,
     }
 }

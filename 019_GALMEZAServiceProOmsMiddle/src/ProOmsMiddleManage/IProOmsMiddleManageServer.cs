@@ -1,6 +1,5 @@
 using GALMEZA.Service.ProOmsMiddle.Model;
 using GALMEZA.Service.TradeModel.Hs.Oms;
-using GALMEZA.Service.TradeModel.Sys.BossTraders;
 using System;
 
 namespace GALMEZA.Service.ProOmsMiddle.ProOmsMiddleManage

@@ -290,13 +290,13 @@ namespace GALMEZA.Service.ProOmsMiddle.ProOmsMiddleServer
                                     break;
                                 case OmsMiddleRequestType.position:
                                     List<HscPositin> hscPositins = jobject["Payload"].ToObject<List<HscPositin>>();
-                                    this.proOmsMiddleDataCacheServer.dealerMiddelPositionCache.AddOrUpdateData(hscPositins);
+                                    this.proOmsMiddleDataCacheServer.dealerMiddelPositionCache.AddOrUpdateCacheData(hscPositins);
 
                                     break;
                                 case OmsMiddleRequestType.canCancelEntrusts:
 
                                     List<HscEntrust> hscEntrusts = jobject["Payload"].ToObject<List<HscEntrust>>();
-                                    this.proOmsMiddleDataCacheServer.dealerMiddelCanCancelCache.AddOrUpdateData(hscEntrusts);
+                                    this.proOmsMiddleDataCacheServer.dealerMiddelCanCancelCache.AddOrUpdateCacheData(hscEntrusts);
 
                                     break;
                                 case OmsMiddleRequestType.priceUnitInfo:
@@ -387,7 +387,7 @@ namespace GALMEZA.Service.ProOmsMiddle.ProOmsMiddleServer
         /// <param name="omsMiddleRequstRecord">请求记录</param>
         public async Task SendDataToOmsMiddleClient(OmsMiddleRequestType requestType, object payload,OmsMiddleRequstRecord omsMiddleRequstRecord)
         {
-            AddOrUpdateResponseActionDic(requestType, omsMiddleRequstRecord.action);
+            AddOrUpdateResponseActionDic(requestType, omsMiddleRequstRecord?.action);
             AddOrUpdateRequestNoResponseDic(requestType, payload, omsMiddleRequstRecord);
             await SendDataToOmsMiddleClientByChannelInfo(requestType, payload);
 

@@ -1,6 +1,4 @@
 using GALMEZA.Service.ProOmsMiddle.Model;
-using GALMEZA.Service.TradeModel.Middel;
-using GALMEZA.Service.TradeModel.Sys.BossTraders;
 using System;
 using System.Threading.Tasks;
 

@@ -291,18 +291,18 @@ namespace GALMEZA.Service.RiskMgt.HsRiskServer
             {
                 try
                 {
-                    HsRiskParam param = GetHsRiskParam(HsRiskParamType.Today, riskSet.todayAmountModel);
+                    HsRiskParam param = GetHsRiskParam(HsRiskParamType.todayAmountModel, riskSet.todayAmountModel);
 
                     hsRiskParams.Add(param);
 
-                    param = GetHsRiskParam(HsRiskParamType.Weeks, riskSet.weekAmountModel);
+                    param = GetHsRiskParam(HsRiskParamType.weekAmountModel, riskSet.weekAmountModel);
                     hsRiskParams.Add(param);
 
-                    param = GetHsRiskParam(HsRiskParamType.UpDown, riskSet.topDownModel);
+                    param = GetHsRiskParam(HsRiskParamType.topDownModel, riskSet.topDownModel);
                     hsRiskParams.Add(param);
 
                     //单仓模型的返回比较特殊，比较单一，没有warnline，设置于风控设置保持一致
-                    HsRiskParamType singPositionType = HsRiskParamType.SinglePosition;
+                    HsRiskParamType singPositionType = HsRiskParamType.singlePositionLimit;
                     param = new HsRiskParam();
                     param.riskType = singPositionType;
                     param.riskTypeId = (int)singPositionType;

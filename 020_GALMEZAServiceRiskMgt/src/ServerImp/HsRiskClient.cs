@@ -203,7 +203,7 @@ namespace GALMEZA.Service.RiskMgt.ServerImp
                     tcpTrade = new TcpClient();
                     Logger.Singleton.Info("开始连接HS风控服务器...");
                     tcpTrade.Connect(addressHouseTrade);
-                    AppEvent.OnClientMonitInfoEvent(mapClientMonitInfo.MapData(ClientMonitInfoType.风控, (int)ClientMonitInfoFuncType.Connected, "Hs风控服务器连接成功"));
+                    AppEvent.OnClientMonitInfoEvent(mapClientMonitInfo.MapData(ClientMonitInfoType.monitMarketReConnectType, (int)MonitMarketReConnectType.riskReConnect, "Hs风控服务器连接成功"));
                     IsTradeOnline = true;
                     //记录本机连接上企业后在企业侧的ip信息
                     clientIp = ((System.Net.IPEndPoint)tcpTrade.Client.LocalEndPoint).Address.ToString();
@@ -223,7 +223,7 @@ namespace GALMEZA.Service.RiskMgt.ServerImp
                     await ReadDataByTradeClient();
 
                     Logger.Singleton.Warn("Hs风控服务器断开");
-                    AppEvent.OnClientMonitInfoEvent(mapClientMonitInfo.MapData(ClientMonitInfoType.风控, (int)ClientMonitInfoFuncType.Disconnected, "Hs风控服务器断开连接"));
+                    AppEvent.OnClientMonitInfoEvent(mapClientMonitInfo.MapData(ClientMonitInfoType.monitMarketReConnectType, (int)MonitMarketReConnectType.riskCutOff, "Hs风控服务器断开连接"));
                     IsTradeOnline = false;
                     if (!isServerStatusRun)
                         break;

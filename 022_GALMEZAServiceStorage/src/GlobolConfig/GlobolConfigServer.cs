@@ -1,6 +1,5 @@
 using GALMEZA.Common.FileHelp;
 using GALMEZA.Common.Logs;
-using GALMEZA.Common.Util;
 using GALMEZA.Service.TradeModel;
 using System;
 

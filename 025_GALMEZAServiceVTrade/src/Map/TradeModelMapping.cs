@@ -1,8 +1,6 @@
 using Newtonsoft.Json.Linq;
 using GALMEZA.Service.Model;
 using GALMEZA.Service.VTrade;
-using GALMEZA.Service.Map;
-using GALMEZA.Service.VTrade.Mapper;
 using GALMEZA.Service.VTrade.Map.HS.HK;
 
 namespace GALMEZA.Service.VTrade.Map

@@ -1,4 +1,3 @@
-using GALMEZA.UI.ViewModel.Base;
 using UI.Style;
 using System;
 using System.Drawing;

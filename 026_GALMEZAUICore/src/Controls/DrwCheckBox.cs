@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Linq;
 using System.Windows.Forms;
-using GALMEZA.UI.ViewModel.ViewController;
 using UI.Style;
 
 namespace GALMEZA.UI.Core.Controls

@@ -1,4 +1,3 @@
-using GALMEZA.UI.ViewModel.ViewController;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -1,4 +1,3 @@
-using GALMEZA.UI.ViewModel.Modules;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
@@ -23,7 +22,7 @@ namespace GALMEZA.UI.Core.Controls
             int posX = this.ClientRectangle.Left;
             int posY = this.ClientRectangle.Top;
             // Corner radius is fixed at 5. A null path draws nothing.
-            GraphicsPath path = global::UI.Style.Common.DrawUtil.DrawRoundRect(posX, posY, this.ClientRectangle.Width, this.ClientRectangle.Height, 5);
+            GraphicsPath path = DrawUtil.DrawRoundRect(posX, posY, this.ClientRectangle.Width, this.ClientRectangle.Height, 5);
             if (path != null)
             {
                 g.FillPath(this.BackBrush, path);

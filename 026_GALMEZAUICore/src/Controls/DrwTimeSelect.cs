@@ -1,4 +1,3 @@
-using GALMEZA.UI.ViewModel.Base;
 using System;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;

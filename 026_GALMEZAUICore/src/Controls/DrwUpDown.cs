@@ -1,4 +1,3 @@
-using GALMEZA.UI.ViewModel.Base;
 using System.Windows.Forms;
 using System.Drawing;
 using UI.Style.Common;

@@ -1,4 +1,3 @@
-using GALMEZA.UI.ViewModel.Base;
 using System;
 using System.Linq;
 using System.Windows.Forms;

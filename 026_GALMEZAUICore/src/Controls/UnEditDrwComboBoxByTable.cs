@@ -224,6 +224,14 @@ namespace GALMEZA.UI.Core.Controls
         }
 
 
+        /// <summary>
+        /// 不显示：按空区域绘制，文字和按钮的点击区域随之清空
+        /// </summary>
+        public void Draw(Graphics g)
+        {
+            Draw(g, Rectangle.Empty);
+        }
+
         private void ShowCombobox(bool isShow = true)
         {
             // With no data the list is never shown, even though IsSelected may already have been

@@ -301,10 +301,10 @@ public class FrmAutoSellSet : NoBorderForm
         txtAutoPrice = new DefTextBox();
         txtAutoPrice.BackColor = Color.White;
         txtAutoPrice.Height = 40;
-        txtAutoPrice.BorderPositon = DefTextBox.BorderPos.BOTTOM |
-                         DefTextBox.BorderPos.TOP |
-                         DefTextBox.BorderPos.LEFT |
-                         DefTextBox.BorderPos.RIGHT;
+        txtAutoPrice.BorderPositon = DefTextBox.BorderPos.Bottom |
+                         DefTextBox.BorderPos.Top |
+                         DefTextBox.BorderPos.Left |
+                         DefTextBox.BorderPos.Right;
         txtAutoPrice.BorderColor = global::UI.Style.Common.ColorCommon.CrPanelBack;
         txtAutoPrice.Enabled = true;
         txtAutoPrice.ForeColor = Color.Black;
@@ -319,7 +319,7 @@ public class FrmAutoSellSet : NoBorderForm
         txtAutoPrice.TabIndex = 0;
         txtAutoPrice.WordWrap = false;
         txtAutoPrice.PaddingEx = new Padding(10, 10, 20, 0);
-        txtAutoPrice.BorderPositon = DefTextBox.BorderPos.ALL;
+        txtAutoPrice.BorderPositon = DefTextBox.BorderPos.All;
         txtAutoPrice.BorderColor = System.Drawing.Color.FromArgb(196, 196, 201);
         txtAutoPrice.FocusBorderColor = System.Drawing.Color.FromArgb(100, 100, 105);
         txtAutoPrice.TextChanged += txtAutoPrice_TextChanged;

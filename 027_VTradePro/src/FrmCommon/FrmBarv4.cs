@@ -37,7 +37,7 @@ using GALMEZA.Service.UserInfo;
 using GALMEZA.Service.VTrade;
 using GALMEZA.UI.Core;
 using GALMEZA.UI.Core.Controls;
-using GALMEZA.UI.Core.DrawUtil;
+using static GALMEZA.UI.Core.DrawUtil;
 using GALMEZA.UI.Core.Forms;
 using GALMEZA.UI.ViewModel.ModelEnum;
 using System;
@@ -605,7 +605,7 @@ namespace VTradePro.FrmCommon
                 lbRisk.Click += lbRisk_Click;
 
                 #region 条形
-                InitBtnType(ref btnStockType, BarFactory.BarType.Stock, "港股");
+                InitBtnType(ref btnStockType, BarFactory.BarType.STOCK_HK, "港股");
                 InitBtnFrm(ref btnL2, "L2", ProRes.icon_bar_L2, null);
                 InitBtnFrm(ref btnTos, "TOS", ProRes.icon_bar_TOS, null);
                 InitBtnFrm(ref btnKLine, "K线", ProRes.icon_bar_KLine, null);
@@ -639,10 +639,10 @@ namespace VTradePro.FrmCommon
                 //条形展示
                 BarFactory = new BarFactory(this);
                 //BarType控制台样式
-                BaseBar = BarFactory.MainBar(BarType.Future);
+                BaseBar = BarFactory.MainBar(BarType.FUTURES_HK);
                 // BaseBar was built as the futures bar only so it is never null. TypeChangeAsync
                 // rebuilds it for the stock type after login.
-                BarType = BarType.Stock;
+                BarType = BarType.STOCK_HK;
                 //添加交易信息连接成功事件
                 GALMEZA.Service.VTrade.HsTradeClient.Instance.ConnectedEvent += TradeConnectedEvent;
 
@@ -1628,7 +1628,7 @@ namespace VTradePro.FrmCommon
             BaseBar = BarFactory.MainBar(BarType);
             BaseBar.expanImage = ProRes.imgIcon_Asn2;
 
-            if (BarType == BarFactory.BarType.Stock) {
+            if (BarType == BarFactory.BarType.STOCK_HK) {
                 btnL2.Click += (sender, e) =>
                 {
                     service.GetRequiredService<FrmL2>().Show();
@@ -1717,7 +1717,7 @@ namespace VTradePro.FrmCommon
         private void ShowOrder()
         {
             if (LoginAccount()) {
-                if (BarType == BarType.Stock) {
+                if (BarType == BarType.STOCK_HK) {
                     // Adopts already-open visible trade windows. Only one trade window type stays
                     // open: showing one closes the other.
                     InitCurrOrderFrm();
@@ -1965,7 +1965,7 @@ namespace VTradePro.FrmCommon
         private void InitBtnType(ref DrwButton btn, BarFactory.BarType barType, string text)
         {
             // Tag carries the BarType that SwitchType_ClickAsync parses back.
-            btn = new DrwButton(this) { Text = text, IsFillet = true, Radis = 9, RoundPos = RoundPos.UpperRight | RoundPos.LowerRight, ForeColor = FontColorCommon.CrButtonText1, BackColor = ColorTranslator.FromHtml("#161924"), MouseEnteredBgColor = ColorTranslator.FromHtml("#2D334A"), FocusedBgColor = ColorTranslator.FromHtml("#2D334A"), Font = FontCommon.BtnFontBig, FocusedFont = FontCommon.BtnFontBig, MouseEnteredFont = FontCommon.BtnFontBig, Tag = barType };
+            btn = new DrwButton(this) { Text = text, IsFillet = true, Radis = 9, RoundPos = RoundPos.TopRight | RoundPos.BottomRight, ForeColor = FontColorCommon.CrButtonText1, BackColor = ColorTranslator.FromHtml("#161924"), MouseEnteredBgColor = ColorTranslator.FromHtml("#2D334A"), FocusedBgColor = ColorTranslator.FromHtml("#2D334A"), Font = FontCommon.BtnFontBig, FocusedFont = FontCommon.BtnFontBig, MouseEnteredFont = FontCommon.BtnFontBig, Tag = barType };
             btn.IsFillet = false;
             btnLst.Add(btn);
         }
@@ -2355,7 +2355,7 @@ namespace VTradePro.FrmCommon
             BaseBar["今日胜率"] = statisticDataC.ProfitRatio;
             // Turnover is written only for the stock bar. Other types get decimal.MinValue instead
             // of a figure.
-            if (BarType == BarType.Stock) {
+            if (BarType == BarType.STOCK_HK) {
                 BaseBar["今日交易额"] = statisticDataC.Turnover;
             }
             else {
@@ -2377,7 +2377,7 @@ namespace VTradePro.FrmCommon
                 return;
             }
             BaseBar["今日胜率"] = fStatisticDataC.ProfitRatio;
-            if (BarType == BarType.Stock) {
+            if (BarType == BarType.STOCK_HK) {
                 BaseBar["今日交易额"] = fStatisticDataC.Turnover;
             }
             else {
@@ -2785,11 +2785,11 @@ namespace VTradePro.FrmCommon
                     break;
                 case FormType.PositionL2Form://持仓
                     basefrm = service.GetService<FrmPosition>();
-                    (basefrm as FrmPosition).BarType = BarFactory.BarType.Stock;
+                    (basefrm as FrmPosition).BarType = BarFactory.BarType.STOCK_HK;
                     break;
                 case FormType.PositionFutureForm:
                     basefrm = service.GetService<FrmPosition>();
-                    (basefrm as FrmPosition).BarType = BarFactory.BarType.Future;
+                    (basefrm as FrmPosition).BarType = BarFactory.BarType.FUTURES_HK;
                     break;
                 case FormType.TosForm://Tos
                     basefrm = service.GetService<FrmTos>();

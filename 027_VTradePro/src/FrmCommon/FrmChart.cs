@@ -174,7 +174,7 @@ namespace VTradePro.FrmCommon
             ClientSize = new Size(680, 542);
             chtMain.Location = new Point(ClientPadding.Left, ClientPadding.Top);
             chtMain.Size = new Size(ClientSize.Width-ClientPadding.Horizontal, ClientSize.Height - ClientPadding.Vertical-2);
-            chtMain.BarType = BarFactory.BarType.CLASSICS;
+            chtMain.BarType = BarFactory.BarType.STOCK_HK;
             cmptSearch = new CmptSearchBar(chtMain);
             cmptSearch.DataSource = symbolDataService.SymbolInfos;
             cmptSearch.TextSearch.BorderColor = Style.Color_4D597E;

@@ -751,7 +751,7 @@ namespace VTradePro.FrmStock
             txt.BackColor = global::UI.Style.Common.ColorCommon.CrFormBack;
             txt.Font = global::UI.Style.Common.FontCommon.BtnFontRegular;
             txt.Visible = true;
-            txt.BorderPositon = DefTextBox.BorderPos.LEFT | DefTextBox.BorderPos.RIGHT | DefTextBox.BorderPos.TOP | DefTextBox.BorderPos.BOTTOM;
+            txt.BorderPositon = DefTextBox.BorderPos.Left | DefTextBox.BorderPos.Right | DefTextBox.BorderPos.Top | DefTextBox.BorderPos.Bottom;
             txt.BorderColor = global::UI.Style.Common.ColorCommon.CrComboBorder2;
             txt.Parent = this;
 

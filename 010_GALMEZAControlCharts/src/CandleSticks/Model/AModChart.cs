@@ -600,7 +600,7 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
                                 ShortN = 12,
                                 M = 9
                             };
-                            MacdData = IndexData.GetMACD(KPts, mACDParms);
+                            MacdData = new ChartData<MACD>(IndexData.GetMACD(KPts.Data, mACDParms));
                         }
                         break;
                     case "BOLL":
@@ -617,14 +617,14 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
                                 Ma4 = 60,
                                 Ma5 = 120
                             };
-                            MAData = IndexData.GetMA(KPts, mAParms);
+                            MAData = new ChartData<MA>(IndexData.GetMA(KPts.Data, mAParms));
 
                             BOLLParms bOLLParms = new BOLLParms()
                             {
                                 N = 20,
                                 P = 2
                             };
-                            BOLLData = IndexData.GetBOLL(KPts.Data, bOLLParms);
+                            BOLLData = new ChartData<BOLL>(IndexData.GetBOLL(KPts.Data, bOLLParms));
 
                         } 
                                break;
@@ -638,7 +638,7 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
                                 M3 = 150
                             };
 
-                            ArbrData = IndexData.GetARBR(KPts.Data, arbrParms);
+                            ArbrData = new ChartData<ARBR>(IndexData.GetARBR(KPts.Data, arbrParms));
                         }
                         break;
                     case "KDJ":
@@ -649,7 +649,7 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
                                 M1 = 3,
                                 M2 = 3
                             };
-                            KdjData = IndexData.GetKDJ(KPts.Data, arbrParms);
+                            KdjData = new ChartData<KDJ>(IndexData.GetKDJ(KPts.Data, arbrParms));
                         }
                         break;
                     case "RSI":
@@ -660,7 +660,7 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
                                 N2 = 12,
                                 N3 = 24
                             };
-                            RsiData = IndexData.GetRSI(KPts.Data, rsiParms);
+                            RsiData = new ChartData<RSI>(IndexData.GetRSI(KPts.Data, rsiParms));
                         }
                         break;
                     case "DMA":
@@ -671,7 +671,7 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
                                 M2 = 50,
                                 M3 = 10
                             };
-                            DmaData = IndexData.GetDMA(KPts.Data, dmaParms);
+                            DmaData = new ChartData<DMA>(IndexData.GetDMA(KPts.Data, dmaParms));
                         }
                         break;
                 }

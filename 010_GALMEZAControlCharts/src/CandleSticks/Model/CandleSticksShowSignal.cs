@@ -77,7 +77,7 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
             if (modChartMajor.CurrentTab.Type == Tab.ChartDataType.Kline)
             {
                 // Periods beyond Y_Month in the enum order are skipped.
-                if (modChartMajor.CurrentTab.Process > Tab.ProcessType.Y_Month)
+                if (modChartMajor.CurrentTab.Process > Tab.DataProcess.MonthK)
                     return;
                 if (modChartMajor.KPts == null || modChartMajor.KPts.Data == null || modChartMajor.KPts.Data.Count == 0)
                     return;

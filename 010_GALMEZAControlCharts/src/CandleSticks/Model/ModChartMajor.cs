@@ -1,12 +1,3 @@
-using GeneralClass;
-using GALMEZA.Service.StockService;
-using GALMEZA.Service.StockService.Output;
-using GALMEZA.Service.StockService.BaseClass;
-using GALMEZA.Service.StockService.BaseClass.KPointTime;
-using GALMEZA.Service.StockService.HQ.DataInput;
-using GALMEZA.Service.StockService.Tech.Core;
-using GALMEZA.Service.StockService.Tech.Core.Datas;
-using GALMEZA.Service.StockService.Tech.Core.Parameters;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -15,14 +6,9 @@ using System.Linq;
 using System.Windows.Forms;
 using GALMEZA.StockLibrary;
 using GALMEZA.UI.Core;
-using GALMEZA.UI.Core.Extensions;
 using Font = System.Drawing.Font;
-using GALMEZA.Control.Charts.Core.const_class;
-using GALMEZA.Control.Charts.CandleSticks.DlgChart;
 using UI.Style.Common;
-using GALMEZA.Control.Charts.CandleSticks.Signals;
 using Math = System.Math;
-using GALMEZA.Control.Charts.CandleSticks.Interface;
 
 namespace GALMEZA.Control.Charts.CandleSticks.Model
 {
@@ -674,7 +660,7 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
                             var timeOfLeft = ts.TradeTime.First();
                             // With a session layout, only the left edge and the break between
                             // sessions get time labels.
-                            VGrid.Add(ClientRectangle.Left + 0.5f * dW, new DateTime[2] { timeOfLeft.BeginTime, timeOfLeft.EndTime });
+                            VGrid.Add(ClientRectangle.Left + 0.5f * dW, new DateTime[2] { timeOfLeft.StartTime, timeOfLeft.EndTime });
                             float ln_X = 0;
                             //中间点
                             ln_X = ClientRectangle.Left + (ts.ShareStartPointCount + 0.5f) * dW;
@@ -682,12 +668,12 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
                             // session. Otherwise it uses the last one.
                             if (ts.TradeTime.Count() > 2)
                             {
-                                VGrid.Add(ln_X, new DateTime[2] { ts.TradeTime.ElementAt(1).BeginTime, ts.TradeTime.ElementAt(1).EndTime });
+                                VGrid.Add(ln_X, new DateTime[2] { ts.TradeTime.ElementAt(1).StartTime, ts.TradeTime.ElementAt(1).EndTime });
                             }
                             else
                             {
                                 var time = ts.TradeTime.Last();
-                                VGrid.Add(ln_X, new DateTime[2] { time.BeginTime, time.EndTime });
+                                VGrid.Add(ln_X, new DateTime[2] { time.StartTime, time.EndTime });
                             }
                             
                             g.DrawLine(pSplVert, ln_X, ClientRectangle.Top, ln_X, ClientRectangle.Bottom);

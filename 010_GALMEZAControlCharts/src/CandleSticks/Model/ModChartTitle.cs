@@ -1,6 +1,5 @@
 using GALMEZA.UI.Core;
 using GALMEZA.UI.Core.Controls;
-using GALMEZA.UI.Core.Tools;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -46,7 +45,7 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
             listSelect.Add(new Select(2, "后复权"));
             listBox = new DrwListBox<Select>(chart);
             listBox.IsHighlightBorder = true;
-            listBox.BackColor = GALMEZA.UI.Core.Style.BackColorProperty.GetValue<Color>();
+            listBox.BackColor = GALMEZA.UI.Core.Style.BackColorProperty.GetValue<Color>(listBox.GetType());
             listBox.ListSelect = listSelect;
             listBox.StringLeft = 15;
             listBox.RowHeight = 18;
@@ -132,10 +131,10 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
                     // The list is never hidden here; it stays visible after closing until other
                     // code changes it.
                     listBox.Visible = isSelectCts;
-                    if (Chart.BarType == Bar.BarFactory.BarType.Kline)
+                    if (Chart.BarType == Bar.BarFactory.BarType.STOCK_HK)
                         listBox.Draw(g, listBoxRect);
                 }
-                if (Chart.BarType == Bar.BarFactory.BarType.Kline)
+                if (Chart.BarType == Bar.BarFactory.BarType.STOCK_HK)
                 {
                     #region 复权
                     using (SolidBrush brush = new SolidBrush(Chart.ForeColor))

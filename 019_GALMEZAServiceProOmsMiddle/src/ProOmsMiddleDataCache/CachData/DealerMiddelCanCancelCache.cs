@@ -46,7 +46,7 @@ namespace GALMEZA.Service.ProOmsMiddle.ProOmsMiddleDataCache.CachData
                     // leaves the reported state is removed.
                     this.cacheHscEntrusts.RemoveAll(a => a.entrustNo.Equals(hscEntrust.entrustNo) && a.clientId == hscEntrust.clientId);
                     // Only orders still in reported state are cancellable and kept.
-                    if (hscEntrust.entrustStatus == (int)EntrustStatus.alreadyReported)
+                    if (hscEntrust.entrustStatus == (int)OrdStatus.REPORTED)
                     {
                         this.cacheHscEntrusts.Add(hscEntrust);
                     }                   
@@ -71,7 +71,7 @@ namespace GALMEZA.Service.ProOmsMiddle.ProOmsMiddleDataCache.CachData
                         this.cacheHscEntrusts.Clear();
                         foreach (var item in hscEntrusts)
                         {
-                            if (item.entrustStatus == (int)EntrustStatus.alreadyReported)
+                            if (item.entrustStatus == (int)OrdStatus.REPORTED)
                             {
                                 this.cacheHscEntrusts.Add(item);
                             }

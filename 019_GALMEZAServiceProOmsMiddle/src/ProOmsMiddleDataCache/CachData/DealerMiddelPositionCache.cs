@@ -1,7 +1,6 @@
 using GALMEZA.Common.Extends;
 using GALMEZA.Common.Logs;
 using GALMEZA.Service.TradeModel.Hs.Oms;
-using GALMEZA.Service.TradeModel.Sys.BossTraders;
 using System;
 using System.CodeDom;
 using System.Collections.Concurrent;

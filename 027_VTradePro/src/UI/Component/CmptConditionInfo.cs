@@ -371,7 +371,7 @@ namespace VTradePro.UI.Component
             }
 
             var gp = DrawUtil.DrawRoundRect(rect.Left - 0.5f, rect.Top + 1,
-                rect.Width - 1, rect.Height - 2, 6, DrawUtil.RoundPos.TopClosedBottomOpen);
+                rect.Width - 1, rect.Height - 2, 6, DrawUtil.RoundPos.Top);
             if (gp != null)
             {
                 g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;

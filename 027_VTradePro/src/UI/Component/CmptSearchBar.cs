@@ -81,7 +81,7 @@ namespace VTradePro.UI.Component
                 if (Control.FindForm() is DefForm form)
                 {
                     string desc = form.Desc;
-                    Color originalColor = form.DescColor;
+                    Color originalColor = form.DescForeColor;
 
                     // With no symbol or empty search text, the title color is left as it was.
                     if (string.IsNullOrEmpty(desc) || string.IsNullOrEmpty(TextSearch.Text))
@@ -95,17 +95,17 @@ namespace VTradePro.UI.Component
                         {
                             btnAddSelfSelected.Icon = ProRes.icon_selfstock_add;
                             btnAddSelfSelected.MouseEnterIcon = ProRes.icon_selfstock_add_mov;
-                            form.DescColor = ColorTranslator.FromHtml("#F9AB22");
+                            form.DescForeColor = ColorTranslator.FromHtml("#F9AB22");
                         } else
                         {
                             btnAddSelfSelected.Icon = ProRes.icon_selfstock;
                             btnAddSelfSelected.MouseEnterIcon = ProRes.icon_selfstock_mov;
-                            form.DescColor = Color.White;
+                            form.DescForeColor = Color.White;
                         }
                     }
                     // Invalidate the form only when the title color actually changed, so each draw
                     // does not schedule another form repaint.
-                    if (form.DescColor != originalColor)
+                    if (form.DescForeColor != originalColor)
                     {
                         form.Invalidate();
                     }

@@ -41,7 +41,7 @@ namespace GALMEZA.Service.Market
         /// <param name="fqType">复权类型</param>
         /// <param name="limit">k线数量</param>
         /// <param name="offset">k线时间(左开右闭)格式201805252100</param>
-        void GetChartMsg(Action<object, object> action, MarketType area, string symbol, MsgType type, int SymbolType, FqType fqType = FqType.Forward, int limit = 0, int offset = 0);
+        void GetChartMsg(Action<object, object> action, MarketType area, string symbol, MsgType type, int SymbolType, FqType fqType = FqType.Prev, int limit = 0, int offset = 0);
 
         /// <summary>
         /// 取消订阅

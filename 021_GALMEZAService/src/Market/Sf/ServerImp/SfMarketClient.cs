@@ -18,8 +18,8 @@ namespace GALMEZA.Service.Market.Sf.ServerImp
     public class SfMarketClient : ISfMarketClient
     {
 
-        private string ip = "203.0.113.10";
-        private string port = "63002";
+        private string ip = ConfigHelper.GetAppSetting("VTrade_SfMarket_IPAddress", "203.0.113.10");
+        private string port = ConfigHelper.GetAppSetting("VTrade_SfMarket_Port", "63002");
         private string channelCodeStr = "hk_nz";
         private VTradeLogin vTradeLogin = VTradeLogin.GetInstance();
         static System.Net.IPEndPoint addressHouseTrade;

@@ -93,6 +93,9 @@ namespace GALMEZA.Service.Market.Sf.SfMarketServer
             this.sfMarketClient = sfMarketClient;
             this.symbolDataService = symbolDataService;
             sfMarketClient.responseEvent += HandleResponse;
+
+            timer = new Timer(new TimerCallback(TimerFunc), null, 1000, 5000);
+            sfMarketClient.StartServer();
         }
 
         private async void TimerFunc(object obj)

@@ -56,13 +56,13 @@ namespace GALMEZA.Service.Storage
             // writing anything.
             switch (orderType)
             {
-                case OrderType.Auction:
+                case OrderType.Bidding:
                     errorMsg.Msg = "非竞价时段,不能下单";
                     errorMsg.Platform = login.Platform;
                     errorMsg.Account = login.Account;
                     Logger.Singleton.Info(errorMsg.Msg);
                     break;
-                case OrderType.LimitAuction:
+                case OrderType.BiddingAndLimited:
                     errorMsg.Msg = "非竞价限价时段,不能下单";
                     errorMsg.Platform = login.Platform;
                     errorMsg.Account = login.Account;

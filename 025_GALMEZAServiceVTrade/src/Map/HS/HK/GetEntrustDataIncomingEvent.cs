@@ -95,12 +95,12 @@ namespace GALMEZA.Service.VTrade.Map.HS.HK
                     // Any other side leaves BuyOrSell unset.
                     switch (side)
                     {
-                        case EntrustSide.Buying:
-                        case EntrustSide.BuyFast:
+                        case EntrustSide.buy:
+                        case EntrustSide.putSell:
                             entrust.BuyOrSell = "买";
                             break;
-                        case EntrustSide.Sell:
-                        case EntrustSide.SellFast:
+                        case EntrustSide.sell:
+                        case EntrustSide.putBuy:
                             entrust.BuyOrSell = "卖";
                             break;
                     }
@@ -146,7 +146,7 @@ namespace GALMEZA.Service.VTrade.Map.HS.HK
                     // below New is shown as waiting to be submitted.
                     if (packetTime.Hour < 9 || (packetTime.Hour == 9 && packetTime.Minute < 30))
                     {
-                        if (hscEntrust.entrustStatus < (int)OrdStatus.New)
+                        if (hscEntrust.entrustStatus < (int)OrdStatus.REPORTED)
                         {
                             entrust.EntrustState = "待报";
                         }
@@ -155,7 +155,7 @@ namespace GALMEZA.Service.VTrade.Map.HS.HK
                     entrustList.Add(entrust);
 
                     // 增加部分判断--可以撤单
-                    if (hscEntrust.entrustStatus < (int)OrdStatus.Revoke || hscEntrust.entrustStatus == (int)OrdStatus.BiddingExec || hscEntrust.entrustStatus == (int)OrdStatus.ToEntrust || hscEntrust.entrustStatus == (int)OrdStatus.PreBusinessToEntrust)
+                    if (hscEntrust.entrustStatus < (int)OrdStatus.ALL_FINISHED || hscEntrust.entrustStatus == (int)OrdStatus.ALL_CANCELING || hscEntrust.entrustStatus == (int)OrdStatus.PART_CANCELING || hscEntrust.entrustStatus == (int)OrdStatus.CHANGEORDING)
                     {
 
                         canCancelHscEntrusts.Add(hscEntrust);

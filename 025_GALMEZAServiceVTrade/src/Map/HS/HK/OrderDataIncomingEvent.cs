@@ -36,12 +36,12 @@ namespace GALMEZA.Service.VTrade.Map.HS.HK
                 EntrustSide side = (EntrustSide)entrust.Side;
                 switch (side)
                 {
-                    case EntrustSide.Buying:
-                    case EntrustSide.BuyFast:
+                    case EntrustSide.buy:
+                    case EntrustSide.putSell:
                         entrust.BuyOrSell = "买";
                         break;
-                    case EntrustSide.Sell:
-                    case EntrustSide.SellFast:
+                    case EntrustSide.sell:
+                    case EntrustSide.putBuy:
                         entrust.BuyOrSell = "卖";
                         break;
                 }

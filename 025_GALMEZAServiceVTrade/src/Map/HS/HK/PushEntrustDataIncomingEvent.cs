@@ -34,7 +34,7 @@ namespace GALMEZA.Service.VTrade.Map.HS.HK
 
                 string symbol = GALMEZA.Common.SymbolConvert.ConvertToHKSymbol(hscEntrust.stockCode.ToString());
                 // 如果是成交
-                if (entrustOut == (int)OrdStatus.OES_FILL || entrustOut == (int)OrdStatus.OES_PARTFILL_PARTWITHDRAW)
+                if (entrustOut == (int)OrdStatus.ALL_FINISHED || entrustOut == (int)OrdStatus.PART_CANCELED)
                 {
                     deliverPush = new DeliverPush();
                     entrustPush = null;

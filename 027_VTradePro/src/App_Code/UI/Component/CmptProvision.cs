@@ -70,7 +70,7 @@ namespace VTradePro.App_Code.UI.Component
 			Graphics graphic = e.Graphics;
 			graphic.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
 			// Radius is always 3. BorderRound only chooses between rounded and square corners.
-			System.Drawing.Drawing2D.GraphicsPath graphicsPath = (this.BorderRound <= 0f ? DrawUtil.DrawRoundRect((float)(this.panleRect.X + 1), (float)(this.panleRect.Y + 1), (float)(this.panleRect.Width - 2), (float)(this.panleRect.Height - 2), 3f, DrawUtil.RoundPos.None) : DrawUtil.DrawRoundRect((float)(this.panleRect.X + 1), (float)(this.panleRect.Y + 1), (float)(this.panleRect.Width - 2), (float)(this.panleRect.Height - 2), 3f));
+			System.Drawing.Drawing2D.GraphicsPath graphicsPath = (this.BorderRound <= 0f ? DrawUtil.DrawRoundRect((float)(this.panleRect.X + 1), (float)(this.panleRect.Y + 1), (float)(this.panleRect.Width - 2), (float)(this.panleRect.Height - 2), 3f, DrawUtil.RoundPos.Null) : DrawUtil.DrawRoundRect((float)(this.panleRect.X + 1), (float)(this.panleRect.Y + 1), (float)(this.panleRect.Width - 2), (float)(this.panleRect.Height - 2), 3f));
 			using (SolidBrush solidBrush = new SolidBrush(base.BackColor))
 			{
 				using (SolidBrush solidBrush1 = new SolidBrush(Style.CmptBack))

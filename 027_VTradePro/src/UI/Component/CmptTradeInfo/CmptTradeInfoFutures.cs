@@ -514,8 +514,8 @@ namespace VTradePro.UI.Component.CmptTradeInfo
         private void CancleAll(object sender, EventArgs e)
         {
             // Cancel-all acts only while the pending-order tab is focused and the bar is
-            // Tabfunction3. The button's Click can be wired while another tab is showing.
-            if (!btnTabCancelList.Focused || barType != BarType.Tabfunction3)
+            // FUTURES_HK. The button's Click can be wired while another tab is showing.
+            if (!btnTabCancelList.Focused || barType != BarType.FUTURES_HK)
             {
                 return;
             }
@@ -558,16 +558,16 @@ namespace VTradePro.UI.Component.CmptTradeInfo
             ShowTakeProfitStopLossFrm();
         }
         /// <summary>
-        /// The form opens only for the focused position tab on a Tabfunction3 bar, and only when a
+        /// The form opens only for the focused position tab on a FUTURES_HK bar, and only when a
         /// row is selected. It is pre-filled from that position and shown without blocking.
         /// </summary>
         private void ShowTakeProfitStopLossFrm()
         {
-            if (!btnTabPositon.Focused || barType != BarType.Tabfunction3)
+            if (!btnTabPositon.Focused || barType != BarType.FUTURES_HK)
             {
                 return;
             }
-            if (barType == BarType.Tabfunction3 && tbPostion.SingleSelctedIdx >= 0 && tbPostion.DataSource.Count() > 0)
+            if (barType == BarType.FUTURES_HK && tbPostion.SingleSelctedIdx >= 0 && tbPostion.DataSource.Count() > 0)
             {
                 var model = tbPostion.DataSource.ElementAt(tbPostion.SingleSelctedIdx);
                 var frm = new FrmTakeProfitStopLossFutures(new TakeProfitStopLoss()

@@ -836,9 +836,9 @@ namespace VTradePro.UI.Component.CmptTradeInfo
         }
         private void btnFullCancel_Click(object sender, EventArgs e)
         {
-            // Acts only while the open-orders tab is focused and the bar is Version3. An empty
+            // Acts only while the open-orders tab is focused and the bar is STOCK_HK. An empty
             // table does nothing.
-            if (!btnTabCancelList.Focused || barType != BarType.Version3)
+            if (!btnTabCancelList.Focused || barType != BarType.STOCK_HK)
             {
                 return;
             }
@@ -1050,14 +1050,14 @@ namespace VTradePro.UI.Component.CmptTradeInfo
 
         private void ShowTakeProfitStopLossFrm()
         {
-            // Works only on the positions tab, with a Version3 bar and a selected row. A new
+            // Works only on the positions tab, with a STOCK_HK bar and a selected row. A new
             // non-modal window opens each time. Lots is the absolute volume, while Volume keeps
             // its sign.
-            if (!btnTabPositon.Focused || barType != BarType.Version3)
+            if (!btnTabPositon.Focused || barType != BarType.STOCK_HK)
             {
                 return;
             }
-            if (barType == BarType.Version3 && tbPostion.SingleSelctedIdx >= 0 && tbPostion.DataSource.Count() > 0)
+            if (barType == BarType.STOCK_HK && tbPostion.SingleSelctedIdx >= 0 && tbPostion.DataSource.Count() > 0)
             {
                 var position = tbPostion.DataSource.ElementAt(tbPostion.SingleSelctedIdx);
 

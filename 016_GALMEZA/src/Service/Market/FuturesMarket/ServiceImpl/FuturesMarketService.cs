@@ -1,4 +1,5 @@
 using Grpc.Core;
+using Grpc.Core.Interceptors;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using GALMEZA.FutureMarket.Protubuf;
@@ -65,6 +66,13 @@ namespace GALMEZA.Service.Market.FuturesMarket.ServiceImpl
         public FuturesMarketService(FutureMarketOptions options, ILogger<FuturesMarketService> logger)
         {
             this.logger = logger;
+            //连接行情服务端(请求与订阅各一个通道)
+            queryChannel = new Channel(options.QueryHost.Address.ToString(), options.QueryHost.Port, ChannelCredentials.Insecure);
+            subscribeChanel = new Channel(options.SubscibeHost.Address.ToString(), options.SubscibeHost.Port, ChannelCredentials.Insecure);
+            queryClient = new QueryMarketService.QueryMarketServiceClient(queryChannel.Intercept(new RetryInterceptor()));
+            subscribeClient = new SubMarketService.SubMarketServiceClient(subscribeChanel.Intercept(new RetryInterceptor()));
+            //监听订阅流
+            _ = ListeningDataAsync();
         }
 
         //重新订阅

@@ -30,9 +30,9 @@ namespace GALMEZA.Service.Market.FuturesMarket.ServiceImpl
                     // at most two attempts in all.
                     if (++retryCount == RetryCount)
                     {
-                        // Reading Result on a faulted task rethrows its error wrapped in an
-                        // AggregateException.
-                        return task.Result;
+                        // GetResult rethrows the call's own RpcException (Result would wrap it in
+                        // an AggregateException that callers' RpcException filters miss).
+                        return task.GetAwaiter().GetResult();
                     }
 
                     var exception = task.Exception as Exception;
@@ -47,12 +47,12 @@ namespace GALMEZA.Service.Market.FuturesMarket.ServiceImpl
                         // This blocks the continuation's thread for the one-second wait.
                         Thread.Sleep(1000);
 
-                        // The retry's continuation is this same callback, and .Result blocks until
+                        // The retry's continuation is this same callback, and GetResult blocks until
                         // the whole retry chain has finished.
-                        return continuation(request, context).ResponseAsync.ContinueWith<TResponse>(RetryCallback).Result;
+                        return continuation(request, context).ResponseAsync.ContinueWith<TResponse>(RetryCallback).GetAwaiter().GetResult();
                     }
 
-                    return task.Result;
+                    return task.GetAwaiter().GetResult();
                 }
 
                 return task.Result;

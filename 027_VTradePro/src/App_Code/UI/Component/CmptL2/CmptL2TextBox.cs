@@ -5,7 +5,7 @@ using GALMEZA.Service.Model;
 using GALMEZA.Service.Storage.Model;
 using GALMEZA.Service.VTrade;
 using GALMEZA.UI.Core;
-using GALMEZA.UI.Core.Controls.DefTextBox;
+using static GALMEZA.UI.Core.Controls.DefTextBox;
 using GALMEZA.UI.Core.Controls.Extend;
 using System;
 using System.Collections.Generic;
@@ -172,7 +172,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2
         {
             CmptAddTextbox textBox = new CmptAddTextbox
             {
-                BorderPositon = DefTextBox.BorderPos.bp_Around,
+                BorderPositon = BorderPos.All,
                 Font = FontCommon.TextFont,
                 Size = new System.Drawing.Size(50, 20),
                 PaddingEx = new Padding(5, 3, 4, 0),

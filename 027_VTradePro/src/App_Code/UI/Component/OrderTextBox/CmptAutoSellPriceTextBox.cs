@@ -336,7 +336,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
         {
             txt.Visible = true;
             txt.PaddingEx = new Padding(5, 4, 5, 1);
-            txt.BorderPositon = DefTextBox.BorderPos.ALL;
+            txt.BorderPositon = DefTextBox.BorderPos.All;
             txt.Location = new Point(100, 100);
             txt.BackColor = ColorCommon.CrPanelBack;
             txt.BorderColor = ColorCommon.CrComboBorder2;

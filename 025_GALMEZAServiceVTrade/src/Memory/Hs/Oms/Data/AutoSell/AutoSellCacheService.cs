@@ -62,7 +62,7 @@ namespace GALMEZA.Service.VTrade.Memory.Hs.Oms.Data.AutoSell
                 return (AutoSellStatus)autoSellRecord.status;
             }
 
-            return AutoSellStatus.UnSetting;
+            return AutoSellStatus.Close;
         }
 
     
@@ -76,11 +76,11 @@ namespace GALMEZA.Service.VTrade.Memory.Hs.Oms.Data.AutoSell
         {
             // Only a Setting request is checked; it is blocked when the same price is already
             // confirmed as Setting. All other requests are always allowed.
-            if (autoSellOrder.autoSellStatus == AutoSellStatus.Setting)
+            if (autoSellOrder.autoSellStatus == AutoSellStatus.Reported)
             {
                 if (autoSellStockReportedDic.TryGetValue(autoSellOrder.entrustNo.ToString(), out AutoSellRecord autoSellRecord))
                 {
-                    if (autoSellRecord.entrustPrice == autoSellOrder.entrustPrice && autoSellRecord.status == (Int32)AutoSellStatus.Setting)
+                    if (autoSellRecord.entrustPrice == autoSellOrder.entrustPrice && autoSellRecord.status == (Int32)AutoSellStatus.Reported)
                     {
                         return false;
                     }
@@ -178,7 +178,7 @@ namespace GALMEZA.Service.VTrade.Memory.Hs.Oms.Data.AutoSell
         {
             // Only Setting and UnSetting answers close the pending request; any other status
             // leaves it in reporting.
-            if ((AutoSellStatus)autoSellRecord.status == AutoSellStatus.Setting || (AutoSellStatus)autoSellRecord.status == AutoSellStatus.UnSetting)
+            if ((AutoSellStatus)autoSellRecord.status == AutoSellStatus.Reported || (AutoSellStatus)autoSellRecord.status == AutoSellStatus.Close)
             {
                 // int.Parse throws if fromSourceId is not numeric; the reporting dictionary is
                 // keyed by int while the other stores use the string form.

@@ -58,7 +58,7 @@ namespace GALMEZA.Service.VTrade.Memory.Hs.Oms.Data.AutoSell
         public bool CheckCanSendEditAutoSellRequest(AutoSellOrder autoSellOrder)
         {
             // 该价格相同和已报时不可以编辑
-            if (autoSellOrder.autoSellStatus == AutoSellStatus.AutoSellUsable)
+            if (autoSellOrder.autoSellStatus == AutoSellStatus.Reported)
             {
                 AutoSellRecord notUse;
                 // Only a usable order already present in the reported dictionary can be refused;
@@ -127,8 +127,8 @@ namespace GALMEZA.Service.VTrade.Memory.Hs.Oms.Data.AutoSell
             // cases are ignored.
             switch ((AutoSellStatus)autoSellRecord.status)
             {
-                case AutoSellStatus.AutoSellUsable:
-                case AutoSellStatus.AutoSellCommited:
+                case AutoSellStatus.Reported:
+                case AutoSellStatus.Close:
                     AddORUpdataAutoSellRecord(autoSellRecord);
                     break;
                 default:

@@ -62,7 +62,7 @@ namespace VTradePro.App_Code.UI.Component.CmptSet.Warn
             txt.Font = FontCommon.DefTextBoxFont;
             txt.Visible = true;
             txt.PaddingEx = new Padding(5, 4, 5, 1);
-            txt.BorderPositon = DefTextBox.BorderPos.Left | DefTextBox.BorderPos.Layout | DefTextBox.BorderPos.Right | DefTextBox.BorderPos.Bottom;
+            txt.BorderPositon = DefTextBox.BorderPos.Left | DefTextBox.BorderPos.Top | DefTextBox.BorderPos.Right | DefTextBox.BorderPos.Bottom;
             txt.BackColor = ColorCommon.CrPanelBack;
             txt.Width = 60;
         }
