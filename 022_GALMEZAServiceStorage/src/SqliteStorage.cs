@@ -18,7 +18,7 @@ namespace GALMEZA.Service.Storage
     /// </summary>
     public class SqliteStorage : IStorage
     {
-        private static readonly string _DBPassword = "<DB_PASSWORD>";
+        private static readonly string _DBPassword = ConfigHelper.GetAppSetting("Storage_DBPassword", "<DB_PASSWORD>");
         private static readonly string _DBFileName = "OrderInfoTest.db";
 
         public static SqliteStorage Instance { get; set; }
