@@ -452,6 +452,9 @@ namespace GALMEZA.Service.Market.StockMarket
                 case MsgType.TOSBatchAf:
                     sub = new Subscribe(NotifyMsgType.TradeTickerAfBatchMsgType, symbolArray, method);
                     break;
+                case MsgType.TOSBatchBf:
+                    sub = new Subscribe(NotifyMsgType.TradeTickerBfBatchMsgType, symbolArray, method);
+                    break;
                 case MsgType.L2:
                     sub = new Subscribe(NotifyMsgType.OrderBookerFullMsgType, symbolArray, method);
                     break;
@@ -512,6 +515,9 @@ namespace GALMEZA.Service.Market.StockMarket
                     break;
                 case MsgType.TOSBatchAf:
                     sub = new Subscribe(NotifyMsgType.TradeTickerAfBatchMsgType, symbolArray, method, cert);
+                    break;
+                case MsgType.TOSBatchBf:
+                    sub = new Subscribe(NotifyMsgType.TradeTickerBfBatchMsgType, symbolArray, method, cert);
                     break;
                 case MsgType.L2:
                     sub = new Subscribe(NotifyMsgType.OrderBookerFullMsgType, symbolArray, method, cert);

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using GALMEZA.Control.Bar.BarFactory;
+using static GALMEZA.Control.Bar.BarFactory;
 using GALMEZA.UI.Core;
 using GALMEZA.UI.Core.Controls;
 using GALMEZA.UI.ViewModel;
@@ -68,7 +68,7 @@ namespace VTradePro
             MinimumSize = new System.Drawing.Size(100, 100);
             // ORs one extra bit into the current window style so the others are kept; reading
             // Handle here creates the window handle inside the constructor.
-            Win32.SetWindowLong(Handle, (int)Win32.WindowLongFlags.GWL_STYLE, Win32.GetWindowLong(Handle, (int)Win32.WindowLongFlags.GWL_STYLE) | 0x80000000);
+            Win32.SetWindowLong(Handle, Win32.GWL_STYLE, Win32.GetWindowLong(Handle, Win32.GWL_STYLE) | 0x80000000);
 
             this.service = service;
             this.symbolDataService = symbolDataService;

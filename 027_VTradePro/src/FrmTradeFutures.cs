@@ -82,7 +82,7 @@ namespace VTradePro
             GroupId = '*';
 
             Model.Type = ModelEnum.FormType.TradeFutures;
-            BackColor = UI.Style.Common.ColorCommon.CrFormBack;
+            BackColor = global::UI.Style.Common.ColorCommon.CrFormBack;
             Shown += FrmTradeFutures_Shown;
         }
 

@@ -471,7 +471,7 @@ namespace GALMEZA.UI.Core.Controls
             offsetY = Math.Min(Math.Max(0, ScrollY.AutoScrollOffset.Y), maxOffset);
 
             var oldClip = g.Clip;
-            g.SetClip(bodyRect);
+            g.SetClip(bodyRect, System.Drawing.Drawing2D.CombineMode.Intersect);
             DrawRows(g);
             g.Clip = oldClip;
             if (IsHaveHeader)
@@ -514,12 +514,14 @@ namespace GALMEZA.UI.Core.Controls
             float total = layoutCols.Sum(i => Columns[i].Width);
             bool canScrollX = (ScrollBar & ScrollBars.Horizontal) != 0 && total > rect.Width;
             float scale = total > 0 && !canScrollX ? rect.Width / total : 1f;
+            // 都没给宽度时平分表格宽度
+            float even = total > 0 || layoutCols.Count == 0 ? 0 : (float)rect.Width / layoutCols.Count;
             float x = rect.X;
             float shift = canScrollX ? ScrollX.ScrolledWidth : 0f;
             for (int n = 0; n < layoutCols.Count; n++)
             {
                 var col = Columns[layoutCols[n]];
-                float width = Math.Max(col.MinWidth, col.Width * scale);
+                float width = Math.Max(col.MinWidth, total > 0 ? col.Width * scale : even);
                 float left = n < RowHeaderIndex ? x : x + shift;
                 layoutColRects.Add(new RectangleF(left, rect.Y, width, RowHeight));
                 x += width;
@@ -536,7 +538,7 @@ namespace GALMEZA.UI.Core.Controls
                 }
             }
             var oldClip = g.Clip;
-            g.SetClip(headerRect);
+            g.SetClip(headerRect, System.Drawing.Drawing2D.CombineMode.Intersect);
             for (int k = 0; k < layoutCols.Count; k++)
             {
                 int n = DrawIndex(k);

@@ -29,6 +29,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml;
 using UI.Style;
+using Common = UI.Style.Common;
 using VTradePro.App_Code.Resources;
 using WinFormAnimation;
 using Control = System.Windows.Forms.Control;

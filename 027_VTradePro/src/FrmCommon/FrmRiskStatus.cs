@@ -129,11 +129,11 @@ namespace VTradePro.FrmCommon
                 // 150-high client area.
                 g.FillRectangle(brush, new Rectangle(1, 41, 434, 108));
             }
-            var font = UI.Style.Common.FontCommon.TextFontBig;
+            var font = global::UI.Style.Common.FontCommon.TextFontBig;
             SolidBrush fontBrush = new SolidBrush(ColorTranslator.FromHtml("#222222"));
 
             #region 顶部标题栏
-            g.DrawString(frmTitle, UI.Style.Common.FontCommon.TextFontBigBold, fontBrush, 10, 10);
+            g.DrawString(frmTitle, global::UI.Style.Common.FontCommon.TextFontBigBold, fontBrush, 10, 10);
 
             #endregion
 
@@ -164,7 +164,7 @@ namespace VTradePro.FrmCommon
                     // lineHeight grows by lineSpace twice, to 14+2+2 = 18, so the warning's second
                     // line sits at y 68+18 = 86.
                     lineHeight += lineSpace;
-                    g.DrawString(riskStatusStr,font, UI.Style.Common.BrushCommon.WarnContentBrush,curX,curY);
+                    g.DrawString(riskStatusStr,font, global::UI.Style.Common.BrushCommon.WarnContentBrush,curX,curY);
                     curX += 30;
                     lineHeight += lineSpace;
                     g.DrawString($"({riskParamTypeStr})已达到预警线，请注意仓位,", font, fontBrush, curX, curY);
@@ -178,7 +178,7 @@ namespace VTradePro.FrmCommon
                     g.DrawString(bodyPre, font, fontBrush, curX, curY);
                     curX += 100;
                     lineHeight += lineSpace;
-                    g.DrawString(riskStatusStr, font, UI.Style.Common.BrushCommon.LabelErrorBrush, curX, curY);
+                    g.DrawString(riskStatusStr, font, global::UI.Style.Common.BrushCommon.LabelErrorBrush, curX, curY);
                     curX += 30;
                     lineHeight += lineSpace;
                     g.DrawString($"({riskParamTypeStr})已达到平仓线，请注意仓位。", font, fontBrush, curX, curY);

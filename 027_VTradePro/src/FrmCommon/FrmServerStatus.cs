@@ -177,12 +177,12 @@ namespace VTradePro.FrmCommon
             lbTitle = new DrwLabel(this);
             lbTitle.Text = "服务已连接";
             lbTitle.ForeColor = ColorTranslator.FromHtml("#FF222222");
-            lbTitle.Font = UI.Style.Common.FontCommon.FormTitleFontBold;
+            lbTitle.Font = global::UI.Style.Common.FontCommon.FormTitleFontBold;
 
             lbBody = new DrwLabel(this);
             lbBody.Text = "我们已为您重新连接成功";
             lbBody.ForeColor = ColorTranslator.FromHtml("#FF222222");
-            lbBody.Font = UI.Style.Common.FontCommon.TextFontBig;
+            lbBody.Font = global::UI.Style.Common.FontCommon.TextFontBig;
 
             // tradeTypeDesc is still null here, so the prefixes hold only the service names until
             // TradeType is set.
@@ -205,7 +205,7 @@ namespace VTradePro.FrmCommon
             var lbStatus = new DrwLabel(this);
             lbStatus.Text = ServerType + "已连接";
             lbStatus.ForeColor = ColorTranslator.FromHtml("#FF555555");
-            lbStatus.Font = UI.Style.Common.FontCommon.TextFontBig;
+            lbStatus.Font = global::UI.Style.Common.FontCommon.TextFontBig;
             return lbStatus;
         }
 

@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using GALMEZA.UI.Core.Forms;
-using GALMEZA.UI.Core.Style;
+using static GALMEZA.UI.Core.Style;
 using UI.Style.Common;
 using VTradePro.App_Code.Resources;
 

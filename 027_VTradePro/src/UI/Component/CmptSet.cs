@@ -13,7 +13,7 @@ using GALMEZA.UI.Core.ExtendEventArgs;
 using GALMEZA.UI.Core.Skins;
 using GALMEZA.Common.Events;
 using VTradePro.FrmCommon;
-using GALMEZA.UI.Core.ShortCuts;
+using static GALMEZA.UI.Core.ShortCuts;
 using GALMEZA.UI.Core.Forms;
 using GALMEZA.UI.Core.Services;
 using static UI.Style.Common.CfgWholeSet;

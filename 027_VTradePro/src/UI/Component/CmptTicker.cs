@@ -134,7 +134,7 @@ public class CmptTicker: AModule
         listBoxSet.ModalRectangle      = new Rectangle(100, 100, 0, 0);
         listBoxSet.MouseEnteredBgColor = ColorCommon.CrComboSelectedBack;
     }
-    void listBox_CellMouseClick(object sender, ExtendEventArgs.TableCellMouseClickEventArgs<Select> e)
+    void listBox_CellMouseClick(object sender, GALMEZA.UI.Core.ExtendEventArgs.TableCellMouseClickEventArgs<Select> e)
     {
         // Clicking a row toggles its check mark and the popup stays open. Invalidate repaints it
         // so the icon change shows.

@@ -2,6 +2,7 @@ using GALMEZA.Common.Logs;
 using GALMEZA.Service.Storage;
 using GALMEZA.UI.Core;
 using GALMEZA.UI.Core.Controls;
+using UI.Style.Common;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -143,7 +143,7 @@ namespace VTradePro.UI.IComponent
                 {
                     var form = Control.FindForm();
                     var point = form.PointToScreen(e.Location);
-                    Win32.SendMessage(form.Handle, Win32MessageConst.WM_MOUSEWHEEL, e.Delta << 16, (point.Y << 16) | point.X);
+                    Win32.SendMessage(form.Handle, Win32.WM_MOUSEWHEEL, e.Delta << 16, (point.Y << 16) | point.X);
                 }
             }
         }

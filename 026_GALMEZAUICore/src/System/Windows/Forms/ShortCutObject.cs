@@ -364,6 +364,12 @@ namespace System.Windows.Forms
             }
         }
         /// <summary>
+        /// 系统快捷键：不绑定窗体
+        /// </summary>
+        public ShortCutObject(string name, Keys defaultKey, string flag, string groupName) : this(name, defaultKey, flag, groupName, true, null)
+        {
+        }
+        /// <summary>
         /// 指示是否为系统快捷键
         /// </summary>
         public readonly bool IsSystem;

@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 using GALMEZA.Common;
 using GALMEZA.Common.Logs;
 using GALMEZA.Control.Bar;
-using GALMEZA.Control.Bar.BarFactory;
+using static GALMEZA.Control.Bar.BarFactory;
 using GALMEZA.Control.Mask;
 using GALMEZA.Service;
 using GALMEZA.Service.DataExport;

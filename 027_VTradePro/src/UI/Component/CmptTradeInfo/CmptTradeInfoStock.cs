@@ -19,7 +19,7 @@ using GALMEZA.Service.Trade.Abstract;
 using VTradePro.App_Code.UI.Component.OrderTextBox;
 using UI.Style.Common;
 using GALMEZA.Service.Storage.Model;
-using GALMEZA.Control.Bar.BarFactory;
+using static GALMEZA.Control.Bar.BarFactory;
 using GALMEZA.Control.Mask;
 using UI.Style.Vtrade;
 using GALMEZA.UI.ViewModel;

@@ -9,6 +9,7 @@ using GALMEZA.Service.UserInfo;
 using GALMEZA.Service.VTrade;
 using GALMEZA.Service.VTrade.Memory.Hs.Oms;
 using GALMEZA.Service.VTrade.Memory.Hs.Oms.Data.AutoSell;
+using GALMEZA.UI.Core;
 using GALMEZA.UI.Core.Controls;
 using System;
 using System.Collections.Generic;

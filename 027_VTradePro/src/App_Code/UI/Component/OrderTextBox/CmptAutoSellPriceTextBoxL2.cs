@@ -615,7 +615,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
             else if (row == maxNum)
             {
                 Rectangle r = new Rectangle((int)rctDrw.X, (int)rctDrw.Y + 4, (int)rctDrw.Width, (int)rctDrw.Height);
-                g.DrawString(entrust.AutoSellPrice.ToString(), FontCommon.CaptionTitleFont, UI.Style.Common.BrushCommon.LabelBrush2, r);
+                g.DrawString(entrust.AutoSellPrice.ToString(), FontCommon.CaptionTitleFont, global::UI.Style.Common.BrushCommon.LabelBrush2, r);
             }
             if (row < maxNum)
             {
@@ -661,7 +661,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                 else
                 {
                     Rectangle r = new Rectangle((int)rctDrw.X, (int)rctDrw.Y + 4, (int)rctDrw.Width, (int)rctDrw.Height);
-                    g.DrawString(entrust.AutoSellPrice.ToString(), FontCommon.CaptionTitleFont, UI.Style.Common.BrushCommon.LabelBrush2, r);
+                    g.DrawString(entrust.AutoSellPrice.ToString(), FontCommon.CaptionTitleFont, global::UI.Style.Common.BrushCommon.LabelBrush2, r);
 
                     //进行缓存列表控件的删除
                     if (cmptAddTextboxDic.TryGetValue(entrust.EntrustId, out var txt3))

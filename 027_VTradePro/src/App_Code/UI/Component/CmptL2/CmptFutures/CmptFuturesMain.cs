@@ -1516,7 +1516,7 @@ public class CmptFuturesMain : AModule
     /// It does nothing when there is no position or no futures permission. ParaDefaultPrice is the
     /// number of ticks to price beyond the touch.
     /// </summary>
-    [ShortCutObjectAttribute("L2一键平仓（限期货）", Keys.D | Keys.Control, "L2一键平仓（限期货）", "交易快捷键", false, typeof(FrmL2Futures), ParaDefaultPrice = 20)]
+    [ShortCutObject("L2一键平仓（限期货）", Keys.D | Keys.Control, "L2一键平仓（限期货）", "交易快捷键", false, typeof(FrmL2Futures), ParaDefaultPrice = 20)]
     private void Cmd_Onejian_Ping(ShortCutObject st)
     {
         Logger.Singleton.Info("触发一键平仓");

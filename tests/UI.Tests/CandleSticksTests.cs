@@ -1,0 +1,50 @@
+using System;
+using System.Collections.Generic;
+using GALMEZA.Control.Charts.CandleSticks;
+using GALMEZA.Control.Charts.CandleSticks.Model;
+using GALMEZA.StockLibrary;
+using Xunit;
+
+namespace UI.Tests
+{
+    public class CandleSticksTests
+    {
+        private static KPt Day(int day, float open, float close, float high, float low, long vol)
+        {
+            return new KPt { Time = new DateTime(2024, 1, day), Open = open, Close = close, High = high, Low = low, Vol = vol };
+        }
+
+        [Fact]
+        public void WeekTabMergesDailyBarsAndRangeIndexesFollowTheData()
+        {
+            using (var chart = new CandleSticksChart())
+            {
+                // 2024-01-01 is a Monday: five days of one week, then two of the next
+                var days = new List<KPt>
+                {
+                    Day(1, 10, 11, 12, 9, 100), Day(2, 11, 12, 13, 10, 100), Day(3, 12, 11, 15, 11, 100),
+                    Day(4, 11, 10, 12, 8, 100), Day(5, 10, 13, 14, 10, 100), Day(8, 13, 14, 15, 12, 50), Day(9, 14, 12, 14, 11, 50),
+                };
+                chart.Render(null, 0, days, null, "00700");
+                var weekTab = new Tab(new ModTab(chart, TabType.Times), Tab.ChartDataType.Kline, Tab.DataProcess.WeekK);
+
+                var weeks = weekTab.KPts.Data;
+                Assert.Equal(2, weeks.Count);
+                Assert.Equal(new DateTime(2024, 1, 1), weeks[0].Time);
+                Assert.Equal(10, weeks[0].Open);
+                Assert.Equal(13, weeks[0].Close);
+                Assert.Equal(15, weeks[0].High);
+                Assert.Equal(8, weeks[0].Low);
+                Assert.Equal(500, weeks[0].Vol);
+                Assert.Equal(new DateTime(2024, 1, 8), weeks[1].Time);
+                Assert.Equal(12, weeks[1].Close);
+
+                var range = new ChartData<KPt>(days, 3);
+                Assert.Equal(6, range.RIndex);
+                Assert.Equal(3, range.LIndex);
+                range.Data = weeks;
+                Assert.Equal(1, range.RIndex);
+            }
+        }
+    }
+}
