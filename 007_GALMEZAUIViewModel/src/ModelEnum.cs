@@ -69,6 +69,67 @@ namespace GALMEZA.UI.ViewModel
             /// 笔记明细表
             /// </summary>
             TICKER_HK = 12,
+            // 以下为窗体保存到布局（Model.Type）并按此恢复的类型
+            /// <summary>
+            /// 股票下单
+            /// </summary>
+            OrderForm = 13,
+            /// <summary>
+            /// 期货下单
+            /// </summary>
+            OrderFutureForm = 14,
+            /// <summary>
+            /// 股票交易信息
+            /// </summary>
+            PositionL2Form = 15,
+            /// <summary>
+            /// 期货交易信息
+            /// </summary>
+            PositionFutureForm = 16,
+            /// <summary>
+            /// 股票TOS
+            /// </summary>
+            TosForm = 17,
+            /// <summary>
+            /// 期货TOS
+            /// </summary>
+            TosFutureForm = 18,
+            /// <summary>
+            /// 股票L2
+            /// </summary>
+            L2Form = 19,
+            /// <summary>
+            /// 股票L2（Sf行情）
+            /// </summary>
+            L2SfForm = 20,
+            /// <summary>
+            /// 期货L2
+            /// </summary>
+            L2FutureForm = 21,
+            /// <summary>
+            /// 股票K线
+            /// </summary>
+            KLine = 22,
+            /// <summary>
+            /// 期货K线
+            /// </summary>
+            KLineFuture = 23,
+            /// <summary>
+            /// 条件单
+            /// </summary>
+            ConditionForm = 24,
+            /// <summary>
+            /// Ticker
+            /// </summary>
+            TickerForm = 25,
+            /// <summary>
+            /// 改单输入框所在面板：交易信息
+            /// </summary>
+            TradeInfo = 26,
+            /// <summary>
+            /// 改单输入框所在面板：L2
+            /// </summary>
+            L2Trade = 27,
         }
         /// <summary>
         /// 类型
@@ -88,6 +149,14 @@ namespace GALMEZA.UI.ViewModel
             /// 普通消息
             /// </summary>
             info=2,
+            /// <summary>
+            /// 是/否
+            /// </summary>
+            YesOrNo = 3,
+            /// <summary>
+            /// 是/否/取消
+            /// </summary>
+            YesNoCancel = 4,
         }
     }
 }

@@ -1,15 +1,9 @@
 using GALMEZA.Common;
-using GALMEZA.Common.Event;
 using GALMEZA.Common.Extends;
 using GALMEZA.Common.Logs;
 using GALMEZA.Control.Charts.CandleSticks;
 using GALMEZA.Control.Charts.CandleSticks.Model;
-using GALMEZA.Control.Charts.Line;
-using GALMEZA.Control.Charts.Line.Model;
-using GALMEZA.Control.Paint;
 using GALMEZA.FutureMarket.Protubuf;
-using PG.Proto.News;
-using PG.Proto.QuoteInfo;
 using GALMEZA.Service.Market;
 using GALMEZA.Service.Market.FuturesMarket;
 using GALMEZA.Service.Market.FuturesMarket.Models;
@@ -18,13 +12,7 @@ using GALMEZA.Service.TradeOpenApi;
 using GALMEZA.StockLibrary;
 using GALMEZA.UI.Core;
 using GALMEZA.UI.Core.Forms;
-using GALMEZA.UI.Core.UI;
-using GALMEZA.UI.Core.UI.Graphic;
-using GALMEZA.UI.Core.UI.User;
-using GALMEZA.UI.Core.UI.User.Bar;
 using GALMEZA.UI.ViewModel;
-using PGService.VTrade;
-using PGService.VTrade.Message;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -32,8 +20,6 @@ using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using UI.Style.DataGridCtrl;
-using UI.Style.DataGridCtrl.ModelEx;
 using static GALMEZA.Control.Bar.BarFactory;
 using VTradePro.App_Code.Resources;
 using VTradePro.FrmAbstract;
@@ -63,7 +49,7 @@ namespace VTradePro
             InitializeComponent();
             this.futuresMarketService = futuresMarketService;
             this.symbolDataService = symbolDataService;
-            this.Model.Type = ModelEnum.FormType.KLine_F_Vertical;
+            this.Model.Type = ModelEnum.FormType.KLineFuture;
 
             // Reading Handle forces the window handle to be created inside the constructor. The
             // existing style is kept and one bit is added to it.

@@ -12,7 +12,6 @@ using VTradePro.UI.Component;
 using GALMEZA.Common;
 using global::UI.Style.Common;
 using System.Threading.Tasks;
-using GALMEZA.StockLibrary.Model;
 
 namespace VTradePro
 {
@@ -70,7 +69,7 @@ namespace VTradePro
 			this.MinimumSize = new Size(300, 350);
 			this.Size = new Size(300, 350);
 			this.GroupId = '*';
-			this.Model.Type = GALMEZA.UI.ViewModel.ModelEnum.FormType.ChildFormCondition;
+			this.Model.Type = GALMEZA.UI.ViewModel.ModelEnum.FormType.ConditionForm;
 		}
 
 		/// <summary>

@@ -7,7 +7,6 @@ using GALMEZA.Service.Storage;
 using GALMEZA.Service.Trade.Abstract;
 using GALMEZA.UI.Core;
 using GALMEZA.UI.Core.Controls;
-using GALMEZA.UI.ExtendMethod;
 using GALMEZA.UI.ViewModel;
 using System;
 using System.Collections.Generic;
@@ -98,7 +97,7 @@ namespace VTradePro
 			this.InitializeComponent();
 			// Overrides the 205x140 minimum set in InitializeComponent, so it must come after it.
 			this.MinimumSize = new Size(100, 100);
-			base.Model.Type = ModelEnum.FormType.KChart;
+			base.Model.Type = ModelEnum.FormType.L2FutureForm;
 			this.cmptSearch = new CmptSearchBar(this);
 			this.cmptSearch.DataSource = symbolDataService.SymbolInfos;
 			this.cmptSearch.MarginR = 35;
@@ -204,7 +203,7 @@ namespace VTradePro
         }
 		private void Init()
 		{
-			base.Model.Type = ModelEnum.FormType.KChart;
+			base.Model.Type = ModelEnum.FormType.L2FutureForm;
 			this.listBox = new DrwListBox<Select>(this);
 			this.listBox.Visible = false;
 			// Row 0 is the modern layout and row 1 the classic layout. These match L2StyleMode 0/1
@@ -240,7 +239,7 @@ namespace VTradePro
                 }
                 return string.Empty;
             };
-            this.listBox.CellMouseClick += delegate (object s, ExtendEventArgs.TableCellMouseClickEventArgs<Select> e)
+            this.listBox.CellMouseClick += delegate (object s, GALMEZA.UI.Core.ExtendEventArgs.TableCellMouseClickEventArgs<Select> e)
 			{
 				// A choice applies only when the preceding form click armed isCanSelectCts. The
 				// flag is reset after every cell click, so each click applies at most one choice.

@@ -90,7 +90,7 @@ namespace VTradePro
             this.IConImage = App_Code.Resources.ProRes.icon_form_tradeinfo;
             Icon = Icon.FromHandle(App_Code.Resources.ProRes.icon_form_tradeinfo.GetHicon());
             this.GroupId = '*';
-            this.Model.Type = GALMEZA.UI.ViewModel.ModelEnum.FormType.Position;
+            this.Model.Type = GALMEZA.UI.ViewModel.ModelEnum.FormType.PositionL2Form;
 
             this.btnFutures = new DrwButton(this) { Text = "期货" };
             this.btnStock = new DrwButton(this) { Text = "港股" };
@@ -127,12 +127,12 @@ namespace VTradePro
             switch (barType)
             {
                 case BarType.STOCK_HK:
-                    Model.Type = GALMEZA.UI.ViewModel.ModelEnum.FormType.Position;
+                    Model.Type = GALMEZA.UI.ViewModel.ModelEnum.FormType.PositionL2Form;
                     btnStock.Focused = true;
                     btnFutures.Focused = false;
                     break;
                 case BarType.FUTURES_HK:
-                    Model.Type = GALMEZA.UI.ViewModel.ModelEnum.FormType.FuturesPosition;
+                    Model.Type = GALMEZA.UI.ViewModel.ModelEnum.FormType.PositionFutureForm;
                     btnStock.Focused = false;
                     btnFutures.Focused = true;
                     break;

@@ -2,16 +2,13 @@ using Microsoft.Extensions.DependencyInjection;
 using GALMEZA.Common;
 using GALMEZA.Common.Extends;
 using GALMEZA.Common.Logs;
-using GALMEZA.Control.Core;
 using GALMEZA.Service.Market;
 using GALMEZA.Service.Storage;
 using GALMEZA.Service.VTrade;
 using GALMEZA.StockLibrary;
 using GALMEZA.UI.Core;
 using GALMEZA.UI.Core.Forms;
-using GALMEZA.UI.Core.GDI;
 using GALMEZA.UI.ViewModel;
-using GALMEZA.UI.ViewModel.WatchItems;
 using System;
 using System.Collections.Concurrent;
 using System.Data;
@@ -66,7 +63,7 @@ namespace VTradePro
             base.ClientSize = new Size(230, 416);
             IConImage = ProRes.icon_32_tos;
             base.Icon = Icon.FromHandle(ProRes.icon_32_tos.GetHicon());
-            Model.Type = GALMEZA.UI.ViewModel.ModelEnum.FormType.Tos;
+            Model.Type = GALMEZA.UI.ViewModel.ModelEnum.FormType.TosForm;
             // The same queue instance is shared with cmptTos. Later resets drain it in place
             // rather than replacing it, so the component never holds a stale reference.
             TosDataSource = new ConcurrentQueue<Model.Tos>();

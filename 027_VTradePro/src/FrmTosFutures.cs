@@ -20,7 +20,6 @@ using VTradePro.UI.Component;
 using System.Linq;
 using GALMEZA.Service.Storage;
 using GALMEZA.ChineseBrokerCompliance;
-using GALMEZA.UI.ViewModel.Model;
 
 namespace VTradePro
 {
@@ -103,7 +102,7 @@ namespace VTradePro
 
             IConImage = ProRes.icon_32_tos;
             Icon = Icon.FromHandle(ProRes.icon_32_tos.GetHicon());
-            this.Model.Type = GALMEZA.UI.ViewModel.ModelEnum.FormType.FormTos;
+            this.Model.Type = GALMEZA.UI.ViewModel.ModelEnum.FormType.TosFutureForm;
             cmptSearch = new CmptSearchBar(this);
             cmptSearch.DataSource = symbolDataService.SymbolInfos;
             cmptSearch.Search += async (_, e) =>

@@ -13,9 +13,7 @@ using static GALMEZA.Common.OrderCacheInfo;
 
 namespace VTradePro
 {
-    using Ext;
     using GALMEZA.Common;
-    using GALMEZA.Control.Core;
     using GALMEZA.Service;
     using GALMEZA.Service.Model;
     using GALMEZA.Service.Storage;
@@ -23,7 +21,6 @@ namespace VTradePro
     using GALMEZA.Service.VTrade;
     using GALMEZA.StockLibrary;
     using GALMEZA.UI.Core;
-    using GALMEZA.UI.Core.GDI;
     using GALMEZA.UI.ViewModel;
     using VTradePro.App_Code.Resources;
 
@@ -97,7 +94,7 @@ namespace VTradePro
             ClientSize = new Size(DefaultWidth, DefaultHeight);
             this.GroupId = '*';
 
-            this.Model.Type = ModelEnum.FormType.TradeForm;
+            this.Model.Type = ModelEnum.FormType.OrderForm;
 
             Shown += FrmTrade_Shown;
 

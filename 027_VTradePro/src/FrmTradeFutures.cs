@@ -2,9 +2,7 @@ using GALMEZA.Common;
 using GALMEZA.Common.Extends;
 using GALMEZA.Service.Market;
 using GALMEZA.Service.Storage;
-using GALMEZA.StockLibrary.Model.Communication.Packets;
 using GALMEZA.UI.ViewModel;
-using GALMEZA.UI.ViewModel.Services;
 using System;
 using System.CodeDom;
 using System.ComponentModel;
@@ -12,11 +10,8 @@ using System.Drawing;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using VTradePro.App_Code.Resources;
-using VTradePro.App_Code.Trade;
-using VTradePro.App_Code.Trade.Watch;
 using VTradePro.App_Code.UI.Component.CmptOrder;
 using VTradePro.FrmAbstract;
-using VTradePro.Resources;
 using static VTradePro.FrmAbstract.SwitchableFrom;
 
 namespace VTradePro
@@ -81,7 +76,7 @@ namespace VTradePro
             ClientSize = new Size(DefaultWidth, DefaultHeight);
             GroupId = '*';
 
-            Model.Type = ModelEnum.FormType.TradeFutures;
+            Model.Type = ModelEnum.FormType.OrderFutureForm;
             BackColor = global::UI.Style.Common.ColorCommon.CrFormBack;
             Shown += FrmTradeFutures_Shown;
         }

@@ -79,7 +79,7 @@ namespace VTradePro
             var loginManageService = task.Result.GetService<IProLoginManageClient>();
             if (new FrmLogin(symbolDataService, omsService, loginManageService).ShowDialog() == DialogResult.OK)
             {
-                FrmCommon.FrmLoading.RunAnimation();
+                FrmCommon.FrmLoading.RunAnimation(ctsLoadAnimation.Token);
                 IServiceProvider serviceProvider = task.Result;
                 ShortCuts.Start(new System.Reflection.Assembly[]
                 {

@@ -1,6 +1,4 @@
-using GALMEZA.Common.Util;
 using GALMEZA.Service.Trade.Abstract;
-using GALMEZA.Service.Trade.CIT;
 using static GALMEZA.Service.Trade.Abstract.IOrderProcess;
 
 namespace VTradePro

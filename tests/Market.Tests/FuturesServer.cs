@@ -124,7 +124,9 @@ namespace Market.Tests
 
         public void Dispose()
         {
+            System.IO.File.AppendAllText("/tmp/vtb_b/trace.txt", System.DateTime.Now.ToString("ss.fff") + " kill\n");
             server.KillAsync().Wait();
+            System.IO.File.AppendAllText("/tmp/vtb_b/trace.txt", System.DateTime.Now.ToString("ss.fff") + " killed\n");
         }
     }
 }

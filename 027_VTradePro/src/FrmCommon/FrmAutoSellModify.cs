@@ -12,7 +12,6 @@ using GALMEZA.Service.Storage.Model;
 using VTradePro.App_Code.UI.Component;
 using GALMEZA.Service.Storage;
 using System.Linq;
-using GALMEZA.Service.Storage.Query;
 using System.Data.Common;
 namespace VTradePro.FrmCommon
 {
@@ -40,7 +39,7 @@ namespace VTradePro.FrmCommon
         public FrmAutoSellModify()
         {
 
-            Icon = Icon.FromHandle(Resources.CoreRes.icon_popFrm.GetHicon());
+            Icon = Icon.FromHandle(GALMEZA.UI.Core.Resources.CoreRes.icon_popFrm.GetHicon());
             ClientSize = new System.Drawing.Size(280, 185);
             Margin = new Padding(4, 5, 4, 5);
             MinimizeBox = false;

@@ -15,7 +15,6 @@ using GALMEZA.Service.Storage;
 using System.Linq;
 using System.Data;
 using System.Collections;
-using GALMEZA.Service.Storage.Query;
 using System.Data.Common;
 namespace VTradePro.FrmCommon
 {
@@ -56,7 +55,7 @@ namespace VTradePro.FrmCommon
             // the price does not move.
             PriceUnitInfos = symbolDataService.PriceUnitInfos;
 
-            Icon = Icon.FromHandle(Resources.CoreRes.icon_popFrm.GetHicon());
+            Icon = Icon.FromHandle(GALMEZA.UI.Core.Resources.CoreRes.icon_popFrm.GetHicon());
             Desc = "开启自动卖出";
             ClientSize = new System.Drawing.Size(280, 185);
             Margin = new Padding(4, 5, 4, 5);

@@ -39,7 +39,7 @@ using GALMEZA.UI.Core;
 using GALMEZA.UI.Core.Controls;
 using static GALMEZA.UI.Core.DrawUtil;
 using GALMEZA.UI.Core.Forms;
-using GALMEZA.UI.ViewModel.ModelEnum;
+using static GALMEZA.UI.ViewModel.ModelEnum;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -2772,7 +2772,7 @@ namespace VTradePro.FrmCommon
 
             BaseForm basefrm = null;
             switch (frmType) {
-                case FormType.ChartForm:
+                case FormType.SELF_SELECT:
                     basefrm = service.GetService<FrmSelfSelect>();
                     break;
                 case FormType.OrderForm:

@@ -10,15 +10,11 @@ using GALMEZA.Service.Storage;
 using GALMEZA.StockLibrary;
 using GALMEZA.UI.Core;
 using GALMEZA.UI.Core.Forms;
-using GALMEZA.UI.Core.Stock;
 using GALMEZA.UI.ViewModel;
-using GALMEZA.UI.ViewModel.ExViewModel;
-using GALMEZA.UI.ViewModel.Model;
-using GALMEZA.UI.ViewModel.ModelEnum;
+using static GALMEZA.UI.ViewModel.ModelEnum;
 using VTradePro.App_Code;
 using VTradePro.App_Code.Resources;
 using VTradePro.FrmAbstract;
-using VTradePro.Services;
 using VTradePro.UI.Component;
 using GALMEZA.Service;
 using System;
@@ -70,7 +66,7 @@ namespace VTradePro.FrmCommon
         {
             InitializeComponent();
             symbolDataService = SymbolDataService;
-            Model.Type = FormType.Chart;
+            Model.Type = FormType.KLine;
             MinKLineData = new Dictionary<string, List<KPt>>();
             // ORs one extra style bit into the current GWL_STYLE so the styles already set are
             // kept, not replaced.

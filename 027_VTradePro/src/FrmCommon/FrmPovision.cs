@@ -6,8 +6,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Security.Policy;
-using VTrade;
-using VTrade.Pooled;
 using VTradePro.App_Code.Resources;
 using static VTradePro.App_Code.Resources.ProRes;
 

@@ -96,7 +96,7 @@ namespace VTradePro.FrmCommon {
 
         private void Init()
         {
-            Model.Type = GALMEZA.UI.ViewModel.ModelEnum.FormType.SelfSelectStock;
+            Model.Type = GALMEZA.UI.ViewModel.ModelEnum.FormType.SELF_SELECT;
 
             #region 图片
             base.IConImage = ProRes.icon_32_selfsel;

@@ -16,14 +16,8 @@ using GALMEZA.Service.ProOmsMiddle.Model;
 using GALMEZA.Common.Logs;
 using Microsoft.Extensions.DependencyInjection;
 using GALMEZA.Service.ProOmsMiddle.ProOmsMiddleDataCache;
-using UI.Style.UI.Form;
-using GALMEZA.Common.Configuration;
 using GALMEZA.Service.ProOmsMiddle.ProOmsMiddleManage;
-using GALMEZA.Service.ProOmsMiddle.ProOmsMiddleRecord;
-using VTradePro.FrmSet;
-using GALMEZA.Common.Helper;
 using GALMEZA.UI.Core.ExtendEventArgs;
-using VTrade.Component.Grid;
 
 namespace VTradePro.FrmQuant
 {

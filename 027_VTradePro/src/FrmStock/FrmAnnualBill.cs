@@ -1,33 +1,18 @@
 using Newtonsoft.Json.Linq;
-using PG.Android.Api.Shareds;
 using GALMEZA.Common.Logs;
 using GALMEZA.Service.ProLoginManage.Model;
-using GALMEZA.Service.ProLoginManage.Utility;
-using GALMEZA.Service.ProLoginManage.WebApi;
-using GALMEZA.Service.ProLoginManage.WebApi.Request;
-using GALMEZA.Service.ProLoginManage.WebApi.Result;
 using GALMEZA.Service.ProOmsMiddle.Model;
 using GALMEZA.Service.ProOmsMiddle.Model.AnnualBill;
-using GALMEZA.Service.ProOmsMiddle.Model.Message;
 using GALMEZA.Service.ProOmsMiddle.ProOmsMiddleManage;
 using GALMEZA.Service.ProOmsMiddle.ProOmsMiddleServer;
-using GALMEZA.Service.ProOmsMiddle.Proto.Model;
 using GALMEZA.Service.Storage.GlobolConfig;
-using GALMEZA.Service.Storage.UserConfig;
 using GALMEZA.UI.Core;
-using GALMEZA.UI.Core.Core;
 using GALMEZA.UI.Core.Forms;
-using GALMEZA.UI.ViewModel.Events;
-using GALMEZA.UI.ViewModel.OmsProxy.Models.Account;
-using GALMEZA.UI.ViewModel.OmsProxy.Models.Request;
-using GALMEZA.UI.ViewModel.OmsProxy.ProOmsManage;
-using GALMEZA.UI.ViewModel.OmsProxy.ProOmsProxyServer;
 using System;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using VTradePro.App_Code.UI.Component;
-using VTradePro.App_Code.UI.Component.CmptLogin;
 
 namespace VTradePro.FrmStock
 {

@@ -10,7 +10,7 @@ using System.Windows.Forms;
 using GALMEZA.UI.ViewModel;
 using GALMEZA.UI.Core;
 using GALMEZA.UI.Core.Controls;
-using GALMEZA.UI.ViewModel.ModelEnum;
+using static GALMEZA.UI.ViewModel.ModelEnum;
 using VTradePro.FrmAbstract;
 using VTradePro.UI.Component;
 using GALMEZA.Common;
@@ -18,7 +18,6 @@ using GALMEZA.Common.Logs;
 using GALMEZA.Service.Storage;
 using GALMEZA.Service.Storage.Model;
 using VTradePro.Global;
-using VTradePro.UI.Setting;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using GALMEZA.Service.Trade.Abstract;
@@ -81,7 +80,7 @@ namespace VTradePro.FrmStock
             autoSellRct = new Rectangle(100, ClientRectangle.Bottom - 27, ClientRectangle.Width, 26);
             InitializeComponent();
 
-            Model.Type = FormType.L2;
+            Model.Type = FormType.L2Form;
             MinimumSize = new System.Drawing.Size(100, 100);
             cmptSearch = new CmptSearchBar(this);
             cmptSearch.DataSource = symbolDataService.SymbolInfos;
@@ -281,7 +280,7 @@ namespace VTradePro.FrmStock
         /// </summary>
         private void Init()
         {
-            Model.Type = FormType.L2;
+            Model.Type = FormType.L2Form;
             #region 初始画listbox
             listBox = new DrwListBox<Select>(this);
             listBox.ListSelect = new List<Select>()

@@ -1,6 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
 using GALMEZA.Common;
-using GALMEZA.Common.Events;
 using GALMEZA.Common.Extends;
 using GALMEZA.Common.Logs;
 using GALMEZA.Control.Bar;
@@ -114,7 +113,7 @@ namespace VTradePro.FrmStock
             // click test reads only its X and Y.
             this.autoSellRct = new Rectangle(100, base.ClientRectangle.Bottom - 27, base.ClientRectangle.Width, 26);
             this.InitializeComponent();
-            this.Model.Type = GALMEZA.UI.ViewModel.ModelEnum.FormType.L2;
+            this.Model.Type = GALMEZA.UI.ViewModel.ModelEnum.FormType.L2SfForm;
             this.MinimumSize = new Size(100, 100);
             this.cmptSearch = new VTradePro.UI.Component.CmptSearchBar((Form)this);
             this.cmptSearch.DataSource = symbolDataService.SymbolInfos;
@@ -277,7 +276,7 @@ namespace VTradePro.FrmStock
 
         private void Init()
         {
-            this.Model.Type = GALMEZA.UI.ViewModel.ModelEnum.FormType.L2;
+            this.Model.Type = GALMEZA.UI.ViewModel.ModelEnum.FormType.L2SfForm;
             this.listBox = new DrwListBox<Select>(this);
             this.listBox.ListSelect = new List<Select>()
             {

@@ -9,7 +9,6 @@ using GALMEZA.Service.VTrade;
 using GALMEZA.StockLibrary;
 using GALMEZA.UI.Core;
 using GALMEZA.UI.Core.Controls;
-using GALMEZA.UI.Core.Extensions;
 using GALMEZA.UI.Core.Forms;
 using GALMEZA.UI.ViewModel;
 using System;

@@ -14,12 +14,9 @@ using GALMEZA.Service.Market.StockMarket;
 using System.Threading;
 using System.Threading.Tasks;
 using GALMEZA.Service.Model;
-using GALMEZA.Service.Opra.Market;
 using GALMEZA.StockLibrary;
 using GALMEZA.UI.Core.Forms;
 using GALMEZA.UI.Core.ExtendEventArgs;
-using VTradePro.FrmSet;
-using GALMEZA.Common.Helper;
 using GALMEZA.Service.Market;
 using System.ComponentModel.Design;
 using Microsoft.Extensions.DependencyInjection;
@@ -74,7 +71,7 @@ namespace VTradePro.FrmStock
             ClientSize = new System.Drawing.Size(230, 416);
             IConImage = App_Code.Resources.ProRes.icon_Ticker;
             Icon = Icon.FromHandle(App_Code.Resources.ProRes.icon_Ticker.GetHicon());
-            Model.Type = GALMEZA.UI.ViewModel.ModelEnum.FormType.Ticker;
+            Model.Type = GALMEZA.UI.ViewModel.ModelEnum.FormType.TickerForm;
 
             TosDataSource = new ConcurrentQueue<Ticker>();
             MouseMove += FrmTos_MouseMove;

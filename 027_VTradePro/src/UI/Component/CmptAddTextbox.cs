@@ -4,12 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 
 using GALMEZA.UI.Core.Controls;
-using GALMEZA.UI.Core.Frame;
-using GALMEZA.UI.Core.Utils;
-using GALMEZA.UI.Core.Theme;
-using GALMEZA.UI.Core.Res;
 using VTradePro.App_Code.Resources;
-using VTradePro.App_Code.Theme;
 using GALMEZA.UI.Core;
 
 namespace VTradePro.UI.Component

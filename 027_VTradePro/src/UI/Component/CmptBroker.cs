@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using GALMEZA.UI.Core;
-using GALMEZA.UI.Core.Theme;
-using GALMEZA.UI.Core.Res;
 using GALMEZA.Service.Model;
 using GALMEZA.UI.Core.Controls;
-using GALMEZA.UI.Core.Frame;
 
 namespace VTradePro.UI.Component
 {

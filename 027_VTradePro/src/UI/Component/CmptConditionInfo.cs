@@ -1,8 +1,6 @@
 using GALMEZA.Common;
-using GALMEZA.Common.AppEnroll;
 using GALMEZA.Common.Extends;
 using GALMEZA.Service.Market.StockMarket;
-using GALMEZA.Service.ProLoginManage.Msg;
 using GALMEZA.Service.Storage;
 using GALMEZA.UI.Core;
 using GALMEZA.UI.Core.Controls;
@@ -14,7 +12,6 @@ using System.Linq;
 using System.Windows.Forms;
 using UI.Style.Common;
 using VTradePro.App_Code.Resources;
-using VTradePro.App_Code.Utilities.Def;
 
 namespace VTradePro.UI.Component
 {

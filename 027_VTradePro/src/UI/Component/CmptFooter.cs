@@ -2,7 +2,7 @@ using GALMEZA.UI.Core;
 using GALMEZA.UI.Core.Controls;
 using GALMEZA.UI.Core.ExtendEventArgs;
 using GALMEZA.UI.Core.Forms;
-using GALMEZA.UI.ViewModel.ModelEnum;
+using static GALMEZA.UI.ViewModel.ModelEnum;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using UI.Style.Common;
 using VTradePro.App_Code.Resources;
-using VTradePro.Config;
 using VTradePro.FrmAbstract;
 using VTradePro.FrmCommon;
 using VTradePro.FrmStock;
@@ -191,20 +190,17 @@ namespace VTradePro.UI.Component
             {
                 switch (Parent.Model.Type)
                 {
-                    case FormType.ChartMain:
-                    case FormType.ChartNew:
+                    case FormType.TosForm:
                         ButtonVisible.Add(btnL2);
                         ButtonVisible.Add(btnChart);
                         break;
 
-                    case FormType.L2Main:
-                    case FormType.L2New:
+                    case FormType.L2Form:
                         ButtonVisible.Add(btnTos);
                         ButtonVisible.Add(btnChart);
                         break;
 
-                    case FormType.ChartLinkage:
-                    case FormType.ChartFloat:
+                    case FormType.KLine:
                         ButtonVisible.Add(btnTos);
                         ButtonVisible.Add(btnChart);
                         break;
@@ -363,8 +359,8 @@ namespace VTradePro.UI.Component
             // The leading spaces leave room for the add icon that CustomFirstRow draws on this
             // row.
             var tableNames = new List<TableFormName> { new TableFormName { Name = "    创建" } };
-            // Undefind acts as a sentinel: if no case replaces this list, no window menu is shown.
-            IEnumerable<FormType> frmType = new List<FormType> { FormType.Undefind };
+            // NULL acts as a sentinel: if no case replaces this list, no window menu is shown.
+            IEnumerable<FormType> frmType = new List<FormType> { FormType.NULL };
             Point point = new Point(0, 0);
             Size formSize = new Size(0, 0);
             // The watchlist tool is enabled only while its own menu is shown.
@@ -372,14 +368,14 @@ namespace VTradePro.UI.Component
             switch (fbt)
             {
                 case FooterButtonType.TOS:
-                    frmType = new List<FormType> { FormType.ChartNew, FormType.ChartMain };
+                    frmType = new List<FormType> { FormType.TosForm };
                     SetFrmToolCustomDrw(btnTos);
                     tbTosList.DataSource = tableNames;
                     point = btnTos.ClientRectangle.Location;
                     break;
 
                 case FooterButtonType.L2:
-                    frmType = new List<FormType> { FormType.L2New, FormType.L2Main };
+                    frmType = new List<FormType> { FormType.L2Form };
                     frmType.ToString();
                     SetFrmToolCustomDrw(btnL2);
                     tbL2List.DataSource = tableNames;
@@ -387,7 +383,7 @@ namespace VTradePro.UI.Component
                     break;
 
                 case FooterButtonType.KLINE:
-                    frmType = new List<FormType> { FormType.ChartLinkage, FormType.ChartFloat };
+                    frmType = new List<FormType> { FormType.KLine };
                     SetFrmToolCustomDrw(btnChart);
                     tbChartList.DataSource = tableNames;
                     point = btnChart.ClientRectangle.Location;
@@ -412,7 +408,7 @@ namespace VTradePro.UI.Component
 
                     break;
             }
-            if (!frmType.Contains(FormType.Undefind))
+            if (!frmType.Contains(FormType.NULL))
             {
                 // Appends every open BaseForm whose type is in frmType, in Application.OpenForms
                 // order, after the "create" row.

@@ -11,7 +11,6 @@ using GALMEZA.UI.ViewModel;
 using GALMEZA.Service.Model;
 using System.Drawing.Drawing2D;
 using UI.Style.Common;
-using PG.Util.Log;
 
 namespace VTradePro.UI.Component
 {

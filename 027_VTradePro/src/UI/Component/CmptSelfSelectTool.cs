@@ -1,6 +1,5 @@
 using GALMEZA.Service.DataExport;
 using GALMEZA.Service.Market;
-using GALMEZA.Service.Market.Futures;
 using GALMEZA.Service.Market.StockMarket;
 using GALMEZA.Service.Model;
 using GALMEZA.StockLibrary;

@@ -6,27 +6,18 @@ using System.Linq;
 using System.Windows.Forms;
 using GALMEZA.Service;
 using GALMEZA.UI.Core;
-using GALMEZA.Service.TxAccount;
 using GALMEZA.UI.Core.Controls;
-using GALMEZA.UI.Core.FrmEvent;
 using GALMEZA.UI.Core.ExtendEventArgs;
-using GALMEZA.UI.Core.Skins;
-using GALMEZA.Common.Events;
 using VTradePro.FrmCommon;
 using static GALMEZA.UI.Core.ShortCuts;
 using GALMEZA.UI.Core.Forms;
-using GALMEZA.UI.Core.Services;
 using static UI.Style.Common.CfgWholeSet;
 using UI.Style.Common;
 using VTradePro.App_Code.Global;
 using VTradePro.App_Code.Resources;
-using VTradePro.App_Code.Utility;
 using VTradePro.App_Code.UI.Component.CmptSet.Warn;
-using VTradePro.Component.Input;
-using VTradePro.Component;
 using VTradePro.App_Code.UI.Component.CmptSet;
 using VTradePro.App_Code.UI.Component.CmptSet.TradeSet;
-using VTradePro.App_Code.UI.Component.Modules;
 using VTradePro.Global;
 namespace VTradePro.UI.Component
 {
@@ -128,7 +119,7 @@ namespace VTradePro.UI.Component
             LineAlignment = StringAlignment.Center
         };
 
-        internal class PageStockTradeSet : AModule, GALMEZA.UI.Core.Controls.ITabPage, System.Windows.Forms.IInjectToControl
+        internal class PageStockTradeSet : AModule, GALMEZA.UI.Core.ITabPage, System.Windows.Forms.IInjectToControl
         {
             PositionSet positionSet;
             public PageStockTradeSet(FrmCommon.FrmSetting frm) : base(frm)
@@ -180,7 +171,7 @@ namespace VTradePro.UI.Component
         /// Eight on/off rows, each bound to a CfgWholeSet setting. Index 0 of each group means on;
         /// for the style group it is the mode number.
         /// </summary>
-        class CmptSetPageWholeSet : AModule, GALMEZA.UI.Core.Controls.ITabPage, System.Windows.Forms.IInjectToControl
+        class CmptSetPageWholeSet : AModule, GALMEZA.UI.Core.ITabPage, System.Windows.Forms.IInjectToControl
         {
 
             bool HadInjectEventToControl;
@@ -485,7 +476,7 @@ namespace VTradePro.UI.Component
         /// Three sub-tabs (time alarms, sound alarms, price alerts) share one drawing area below
         /// the button strip.
         /// </summary>
-        internal class PageAlarm : AModule, GALMEZA.UI.Core.Controls.ITabPage, System.Windows.Forms.IInjectToControl
+        internal class PageAlarm : AModule, GALMEZA.UI.Core.ITabPage, System.Windows.Forms.IInjectToControl
         {
             FrmSetting frmSetting;
             DrwTable<AlarmTimeOption> tbTimeAlarm;//时间报警
@@ -839,7 +830,7 @@ namespace VTradePro.UI.Component
         /// Shows the saved window layout, or a placeholder when none is saved. The button saves the
         /// current layout.
         /// </summary>
-        private class CmptSetPageLayout : AModule, GALMEZA.UI.Core.Controls.ITabPage, System.Windows.Forms.IInjectToControl
+        private class CmptSetPageLayout : AModule, GALMEZA.UI.Core.ITabPage, System.Windows.Forms.IInjectToControl
         {
             FrmSetting frmSetting;
             CmptLayout cmptLayout1;
@@ -933,7 +924,7 @@ namespace VTradePro.UI.Component
         /// System and trade shortcuts are edited here. Futures shortcuts are split out into a
         /// separate dialog that edits the same objects.
         /// </summary>
-        private class CmptSetPageShortCut : AModule, GALMEZA.UI.Core.Controls.ITabPage, System.Windows.Forms.IInjectToControl
+        private class CmptSetPageShortCut : AModule, GALMEZA.UI.Core.ITabPage, System.Windows.Forms.IInjectToControl
         {
             private FrmSetting frmSetting;
             private DrwTable<ShortCutObject> tbShortCuts;

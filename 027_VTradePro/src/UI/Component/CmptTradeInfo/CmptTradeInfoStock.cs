@@ -21,7 +21,6 @@ using UI.Style.Common;
 using GALMEZA.Service.Storage.Model;
 using static GALMEZA.Control.Bar.BarFactory;
 using GALMEZA.Control.Mask;
-using UI.Style.Vtrade;
 using GALMEZA.UI.ViewModel;
 using GALMEZA.Common.Logs;
 using GALMEZA.UI.Core.Resources;
@@ -31,17 +30,13 @@ using GALMEZA.Service.TradeModel.Hs.Oms;
 using System.Linq.Expressions;
 using VTradePro.App_Code.Resources;
 using Microsoft.Extensions.DependencyInjection;
-using GALMEZA.Service.Model.Hs.Oms;
 using GALMEZA.Service.Storage;
 using GALMEZA.Service.VTrade.Memory.Hs.Oms.Data;
 using VTradePro.Global;
 using GALMEZA.Service.DataExport;
-using UI.Style.Vtrade.Dialog;
 using GALMEZA.UI.Core.ExtendEventArgs;
-using GALMEZA.Service.UserInfo.Model.LoginRecord;
 using Select = GALMEZA.UI.Core.Select;
 using GALMEZA.Service.Market.StockMarket.MarketCache;
-using GALMEZA.Service.VTrade.Memory.ProOms;
 
 namespace VTradePro.UI.Component.CmptTradeInfo
 {
@@ -199,9 +194,9 @@ namespace VTradePro.UI.Component.CmptTradeInfo
             this.userInforService = userInforService;
             tradeCacheService = TradeCacheService.Instance;
             cmptChangeOrderTextBox = new CmptChangeOrderPriceTextBox(symbolDataService, this.Control);
-            cmptChangeOrderTextBox.sourceFormType = GALMEZA.UI.ViewModel.ModelEnum.FormType.FutureStockTrady;
+            cmptChangeOrderTextBox.sourceFormType = GALMEZA.UI.ViewModel.ModelEnum.FormType.TradeInfo;
             cmptChangeOrderVolTextBox = new CmptChangeOrderVolTextBox(symbolDataService, this.Control);
-            cmptChangeOrderVolTextBox.sourceFormType = GALMEZA.UI.ViewModel.ModelEnum.FormType.FutureStockTrady;
+            cmptChangeOrderVolTextBox.sourceFormType = GALMEZA.UI.ViewModel.ModelEnum.FormType.TradeInfo;
             cmptAutoSellPriceTextBox = new CmptAutoSellPriceTextBox(symbolDataService, this.Control, userInforService);
             // conditionInfo is created before Init. SetVisiable, SetTabelVisiableFalse and
             // ResetTBCol use its tbConditionOrder without a null check.

@@ -16,7 +16,6 @@ using System.Collections.Generic;
 
 using GALMEZA.Service.Storage.Model;
 using GALMEZA.Service.Storage;
-using VTradePro.FrmCommon.FrmMarket;
 using static GALMEZA.UI.Core.Controls.DefTextBox;
 
 namespace VTradePro.App_Code.UI.Component.CmptL2

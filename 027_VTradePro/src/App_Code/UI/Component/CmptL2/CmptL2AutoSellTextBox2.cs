@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using VTradePro.F10;
 using VTradePro.FrmCommon;
 using VTradePro.UI.Component;
 using UI.Style.Common;

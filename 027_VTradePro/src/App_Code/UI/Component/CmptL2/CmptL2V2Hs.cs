@@ -1,7 +1,4 @@
-using GALMEZA.Core;
-using GALMEZA.Model;
 using GALMEZA.Service;
-using GALMEZA.StockLib;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;

@@ -5,7 +5,6 @@ using GALMEZA.Service.Model;
 using GALMEZA.Service.Storage;
 using GALMEZA.Service.Storage.Map;
 using GALMEZA.Service.VTrade;
-using GALMEZA.UI.ViewModel.Models.Hk;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-using GALMEZA.Common.Resources.MouseAction;
 using GALMEZA.Common;
 using GALMEZA.Common.Logs;
 using GALMEZA.Service;
@@ -11,12 +10,8 @@ using GALMEZA.Service.TradeModel.Hs.Oms;
 using GALMEZA.Service.TradeModel.Hs;
 using GALMEZA.Service.VTrade.Memory.Hs.Oms.Data.AutoSell;
 using GALMEZA.Service.VTrade.Memory.Hs.Oms.Data;
-using GALMEZA.Service.VTrade.Memory.Hs.Venus.Data;
-using GALMEZA.Service.VTrade.Memory.Hs.Venus;
 using GALMEZA.Service.VTrade;
 using GALMEZA.UI.Core.Controls;
-using GALMEZA.UI.ViewModel.VTradePro.BidAsk;
-using GALMEZA.UI.ViewModel.VTradePro.BrokerMode;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -24,17 +19,10 @@ using System.Linq;
 using System.Windows.Forms;
 using UI.Style.Common;
 using VTradePro.UI.Component;
-using VTradePro.UI.Container.HkFrm;
 using GALMEZA.Service.AutoSell;
-using GALMEZA.Service.Market.Abstract.Model.Option;
 using GALMEZA.Service.Market.StockMarket.Model;
 using GALMEZA.Service.ProLoginManage;
 using GALMEZA.Service.ProOmsMiddle;
-using GALMEZA.Service.ProOmsMiddle.API;
-using GALMEZA.Common.Resources.Api;
-using GALMEZA.UI.ProModule;
-using GALMEZA.Service.ProOmsMiddle.API.Models;
-using GALMEZA.Service.ProOmsMiddle.API.Response;
 
 namespace VTradePro.App_Code.UI.Component.OrderTextBox
 {

@@ -6,7 +6,7 @@ using GALMEZA.Service.TradeModel.Hs.Oms;
 using GALMEZA.Service.VTrade;
 using GALMEZA.Service.VTrade.Memory.Hs.Oms.Data;
 using GALMEZA.UI.Core.Controls;
-using GALMEZA.UI.ViewModel.ModelEnum;
+using static GALMEZA.UI.ViewModel.ModelEnum;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -64,10 +64,10 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
         {
             switch (sourceFormType)
             {
-                case FormType.OrderInformationForm:
+                case FormType.TradeInfo:
                     this.selectEntrust = this.tradeCacheService.tradeInfoSelectEntrust;
                     break;
-                case FormType.L2TradeForm:
+                case FormType.L2Trade:
                     this.selectEntrust = this.tradeCacheService.l2SelectEntrust;
                     break;
             }
@@ -80,10 +80,10 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
         {
             switch (sourceFormType)
             {
-                case FormType.OrderInformationForm:
+                case FormType.TradeInfo:
                     this.tradeCacheService.tradeInfoSelectEntrust = entrust;
                     break;
-                case FormType.L2TradeForm:
+                case FormType.L2Trade:
                     this.tradeCacheService.l2SelectEntrust = entrust;
                     break;
             }
@@ -181,7 +181,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
         /// </summary>
         public void DrawTextBox(DrwTable<GALMEZA.Service.Model.Entrust> tbCancelList, int row, GALMEZA.Service.Model.Entrust entrust, RectangleF rctDrw)
         {
-            if (this.sourceFormType == FormType.OrderInformationForm)
+            if (this.sourceFormType == FormType.TradeInfo)
             {
                 this.DrawTextBoxTradeInfo(tbCancelList, row, entrust, rctDrw);
             }

@@ -7,7 +7,7 @@ using GALMEZA.Service.TradeModel.Hs.Oms;
 using GALMEZA.Service.VTrade;
 using GALMEZA.Service.VTrade.Memory.Hs.Oms.Data;
 using GALMEZA.UI.Core.Controls;
-using GALMEZA.UI.ViewModel.ModelEnum;
+using static GALMEZA.UI.ViewModel.ModelEnum;
 using VTradePro.UI;
 using System;
 using System.Collections.Generic;
@@ -90,7 +90,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                 case FormType.TradeInfo:
                     selectEntrust = tradeCacheService.tradeInfoSelectEntrust;
                     break;
-                case FormType.L2:
+                case FormType.L2Trade:
                     selectEntrust = tradeCacheService.l2SelectEntrust;
                     break;
             }
@@ -112,7 +112,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                     tradeCacheService.tradeInfoSelectEntrust = entrust;
                     preSelectEntrust = entrust;
                     break;
-                case FormType.L2:
+                case FormType.L2Trade:
                     tradeCacheService.l2SelectEntrust = entrust;
                     preSelectEntrust = entrust;
                     break;

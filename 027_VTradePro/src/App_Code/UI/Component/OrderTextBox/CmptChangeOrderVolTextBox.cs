@@ -6,7 +6,7 @@ using GALMEZA.Service.Storage.Model;
 using GALMEZA.Service.TradeModel.Hs.Oms;
 using GALMEZA.Service.VTrade.Memory.Hs.Oms.Data;
 using GALMEZA.UI.Core.Controls;
-using GALMEZA.UI.ViewModel.ModelEnum;
+using static GALMEZA.UI.ViewModel.ModelEnum;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -84,10 +84,10 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
             }
             switch (sourceFormType)
             {
-                case FormType.frmTradeInfor:
+                case FormType.TradeInfo:
                     selectEntrust = tradeCacheService.tradeInfoSelectEntrust;
                     break;
-                case FormType.frmLv2Panel:
+                case FormType.L2Trade:
                     selectEntrust = tradeCacheService.l2SelectEntrust;
                     break;
             }
@@ -101,10 +101,10 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
         {
             switch (sourceFormType)
             {
-                case FormType.frmTradeInfor:
+                case FormType.TradeInfo:
                     tradeCacheService.tradeInfoSelectEntrust = entrust;
                     break;
-                case FormType.frmLv2Panel:
+                case FormType.L2Trade:
                     tradeCacheService.l2SelectEntrust = entrust;
                     break;
             }
@@ -211,7 +211,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
         public void DrawTextBox(DrwTable<Entrust> tbCancelList, int row, Entrust entrust, RectangleF rctDrw)
         {
             // Only the trade-info form draws boxes here. Any other form type draws nothing.
-            if (sourceFormType == FormType.frmTradeInfor)
+            if (sourceFormType == FormType.TradeInfo)
             {
                 this.DrawTextBoxTradeInfo(tbCancelList, row, entrust, rctDrw);
             }

@@ -6,7 +6,7 @@ using GALMEZA.Service.Storage.Model;
 using GALMEZA.Service.TradeModel.Hs.Oms;
 using GALMEZA.Service.VTrade.Memory.Hs.Oms.Data;
 using GALMEZA.UI.Core.Controls;
-using GALMEZA.UI.ViewModel.ModelEnum;
+using static GALMEZA.UI.ViewModel.ModelEnum;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -91,10 +91,10 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
             }
             switch (sourceFormType)
             {
-                case FormType.frmTradeInfor:
+                case FormType.TradeInfo:
                     selectEntrust = tradeCacheService.tradeInfoSelectEntrust;
                     break;
-                case FormType.frmLv2Panel:
+                case FormType.L2Trade:
                     selectEntrust = tradeCacheService.l2SelectEntrust;
                     break;
             }
@@ -108,10 +108,10 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
         {
             switch (sourceFormType)
             {
-                case FormType.frmTradeInfor:
+                case FormType.TradeInfo:
                     tradeCacheService.tradeInfoSelectEntrust = entrust;
                     break;
-                case FormType.frmLv2Panel:
+                case FormType.L2Trade:
                     tradeCacheService.l2SelectEntrust = entrust;
                     preSelectEntrust = entrust;
                     break;

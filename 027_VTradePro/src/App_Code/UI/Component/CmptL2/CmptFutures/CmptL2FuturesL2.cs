@@ -7,7 +7,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using UI.Style.Common;
-using VTradePro.App_Code.Common;
 
 namespace VTradePro.App_Code.UI.Component.CmptL2.CmptFutures
 {

@@ -11,27 +11,17 @@ using VTradePro.UI.Component;
 using GALMEZA.UI.ViewModel;
 using GALMEZA.Service.Storage.Model;
 using GALMEZA.Service.Model;
-using UI.Style.L2;
-using GALMEZA.UI.ViewModel.Data;
-using GALMEZA.UI.ViewModel.ModelEnum;
-using PG_Stock;
+using static GALMEZA.UI.ViewModel.ModelEnum;
 using VTradePro.Global;
-using GALMEZA.Service.TradeModel.Abstract;
 using UI.Style.Common;
 using GALMEZA.Service.VTrade.Memory;
 using GALMEZA.Service.VTrade;
-using VTradePro.Container;
-using GALMEZA.Common.Logger;
-using VTradePro.App_Code.UI.Model;
 using Grpc.Core;
 using System.Runtime.CompilerServices;
-using VTradePro.UI.Container.Form;
 using VTradePro.App_Code.UI.Component.OrderTextBox;
 using GALMEZA.Service.Market.StockMarket.MarketCache;
-using VTradePro.MainForm;
 using GALMEZA.Service.DataExport;
 using VTradeUpdater;
-using GALMEZA.Service.TradeModel.Hs.FieldEnum;
 
 namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
 {

@@ -21,7 +21,6 @@ using GALMEZA.Common.Extends;
 using System.Collections.Concurrent;
 using Microsoft.Extensions.DependencyInjection;
 using VTradePro.App_Code.Resources;
-using GALMEZA.Service.SfMarket.Futures;
 using GALMEZA.Common.Logs;
 
 namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
