@@ -58,9 +58,9 @@ namespace VTradePro
 
 		private DrwListBox<Select> listBox;
 
-		private Bitmap bmpSelectYes = new Bitmap(Resources.ProRes.YesSelect);
+		private Bitmap bmpSelectYes = new Bitmap(App_Code.Resources.ProRes.YesSelect);
 
-		private Bitmap bmpSelectNo = new Bitmap(Resources.ProRes.NoSelect);
+		private Bitmap bmpSelectNo = new Bitmap(App_Code.Resources.ProRes.NoSelect);
 
 		private int ShowSelectRow;
 
@@ -109,7 +109,7 @@ namespace VTradePro
 			this.initClientHeight = base.ClientSize.Height;
 			this.initClientWidth = base.ClientSize.Width;
 			base.BackColor = ColorCommon.CrFormBack;
-			base.Icon = Icon.FromHandle(Resources.ProRes.icon_from_L2.GetHicon());
+			base.Icon = Icon.FromHandle(App_Code.Resources.ProRes.icon_from_L2.GetHicon());
 			base.MaximizeBox = false;
 			base.Text = "L2";
 			this.FormName = "L2";
@@ -258,7 +258,7 @@ namespace VTradePro
 				this.listBox.Invalidate();
 				this.isCanSelectCts = false;
 			};
-            BmpClothes = Resources.ProRes.icon_clothes_white;
+            BmpClothes = App_Code.Resources.ProRes.icon_clothes_white;
 			this.cmptFooter = new CmptFooter(this);
 
 			this.isShowL2v2 = CfgWholeSet.Current.L2StyleMode == 0;
@@ -284,7 +284,7 @@ namespace VTradePro
 			if (this.RctClothes.Contains(e.Location))
 			{
 				this.listBox.Visible = (this.isCanSelectCts = true);
-                this.BmpClothes = Resources.ProRes.icon_clothes_blue;
+                this.BmpClothes = App_Code.Resources.ProRes.icon_clothes_blue;
 			}
 			else
 			{
@@ -299,7 +299,7 @@ namespace VTradePro
 					this.isCanSelectCts = false;
 				}
 				this.listBox.Visible = false;
-				this.BmpClothes = Resources.ProRes.icon_clothes_white;
+				this.BmpClothes = App_Code.Resources.ProRes.icon_clothes_white;
 			}
 			Invalidate();
 		}
@@ -396,7 +396,7 @@ namespace VTradePro
             // RctClothes is rebuilt on every paint. The mouse handlers hit-test against the last
             // painted position.
             RctClothes = new Rectangle(rctSearch.Right - 28, rctSearch.Top + 9, 16, 16);
-			Bitmap bitmap = (!isCanSelectCts && RctClothes.Contains(base.PointToClient(Control.MousePosition))) ? Resources.ProRes.icon_clothes_mov : BmpClothes;
+			Bitmap bitmap = (!isCanSelectCts && RctClothes.Contains(base.PointToClient(Control.MousePosition))) ? App_Code.Resources.ProRes.icon_clothes_mov : BmpClothes;
 			g.DrawImage(bitmap, this.RctClothes);
 			cmptFuturesMain.Draw(g, base.ClientRectangle);
             // Width 264 gives x = 153. The height of 52 fits both rows at RowHeight 26.

@@ -221,12 +221,12 @@ namespace VTradePro
         private void SendPositionToRisk()
         {
             //订阅资产
-            hsTradePB.SubscribeMsg(GetTradeInfo, GALMEZA.Service.Model.MarketType.Value_Stock_Hk_A, GALMEZA.Service.Model.MsgType.Value_trade_push);//订阅推送，订阅后，发生交易就会告知
+            hsTradePB.SubscribeMsg(GetTradeInfo, GALMEZA.Service.Model.MarketType.HK, GALMEZA.Service.Model.MsgType.Trade);//订阅推送，订阅后，发生交易就会告知
         }
 
         private void GetTradeInfo(object arg1, object arg2)
         {
-            hsTradePB.GetMsg(SendFundsMsgToRisk, GALMEZA.Service.Model.MarketType.Value_Stock_Hk_A, GALMEZA.Service.Model.MsgType.Value_top30, false);
+            hsTradePB.GetMsg(SendFundsMsgToRisk, GALMEZA.Service.Model.MarketType.HK, GALMEZA.Service.Model.MsgType.Funds, false);
         }
 
         private void SendFundsMsgToRisk(object obj, object obj2)

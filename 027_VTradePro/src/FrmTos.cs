@@ -88,7 +88,7 @@ namespace VTradePro
                 // Nothing is requested before a first search.
                 if (e == ConnectionState.Open && !string.IsNullOrEmpty(currentSymbol))
                 {
-                    market.GetMsg(GetTos, GALMEZA.Service.Model.MarketType.HuShen, currentSymbol, GALMEZA.Service.Model.MsgType.REQ_TOS_F);
+                    market.GetMsg(GetTos, GALMEZA.Service.Model.MarketType.HK, currentSymbol, GALMEZA.Service.Model.MsgType.TOS);
                 }
             };
         }
@@ -249,13 +249,13 @@ namespace VTradePro
                 return;
             }
 
-            market.GetMsg(GetTos, GALMEZA.Service.Model.MarketType.HuShen, symbol, GALMEZA.Service.Model.MsgType.REQ_TOS_F);
+            market.GetMsg(GetTos, GALMEZA.Service.Model.MarketType.HK, symbol, GALMEZA.Service.Model.MsgType.TOS);
 
-            tosSubscribeResult = market.SubscribeMsg(ReceiveTos, GALMEZA.Service.Model.MarketType.HuShen, symbol, GALMEZA.Service.Model.MsgType.RES_TOS, tosSubscribeResult);
+            tosSubscribeResult = market.SubscribeMsg(ReceiveTos, GALMEZA.Service.Model.MarketType.HK, symbol, GALMEZA.Service.Model.MsgType.TOS, tosSubscribeResult);
 
-            tosAfSubscribeResult = market.SubscribeMsg(ReceiveTos, GALMEZA.Service.Model.MarketType.HuShen, symbol, GALMEZA.Service.Model.MsgType.RES_TOS_AF, tosAfSubscribeResult);
+            tosAfSubscribeResult = market.SubscribeMsg(ReceiveTos, GALMEZA.Service.Model.MarketType.HK, symbol, GALMEZA.Service.Model.MsgType.TOSBatchAf, tosAfSubscribeResult);
 
-            tosBfSubscribeResult = market.SubscribeMsg(ReceiveTos, GALMEZA.Service.Model.MarketType.HuShen, symbol, GALMEZA.Service.Model.MsgType.RES_TOS_BF, tosBfSubscribeResult);
+            tosBfSubscribeResult = market.SubscribeMsg(ReceiveTos, GALMEZA.Service.Model.MarketType.HK, symbol, GALMEZA.Service.Model.MsgType.TOSBatchBf, tosBfSubscribeResult);
 
             Desc = Model.Code = symbol;
             TitleSymbolIcon();
@@ -271,7 +271,7 @@ namespace VTradePro
                 bool singeStocks = (bool)obj;
                 if (!singeStocks)
                 {
-                    market.GetMsg(GetTos, GALMEZA.Service.Model.MarketType.HuShen, currentSymbol, GALMEZA.Service.Model.MsgType.REQ_TOS_F);
+                    market.GetMsg(GetTos, GALMEZA.Service.Model.MarketType.HK, currentSymbol, GALMEZA.Service.Model.MsgType.TOS);
                     return;
                 }
             }

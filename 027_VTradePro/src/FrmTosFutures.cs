@@ -395,17 +395,17 @@ namespace VTradePro
             }
 
             // Bid maps to BUY, Ask to SALE, and any other side to NEUTRAL.
-            if (tosFutures.Side == GALMEZA.FutureMarket.Protubuf.SideType.Bid)
+            if (tosFutures.Side == GALMEZA.FutureMarket.Protubuf.SideType.Buy)
             {
-                tos.Side = Side.BUY;
+                tos.Side = Side.Buy;
             }
-            else if (tosFutures.Side == GALMEZA.FutureMarket.Protubuf.SideType.Ask)
+            else if (tosFutures.Side == GALMEZA.FutureMarket.Protubuf.SideType.Sell)
             {
-                tos.Side = Side.SALE;
+                tos.Side = Side.Sell;
             }
             else
             {
-                tos.Side = Side.NEUTRAL;
+                tos.Side = Side.Mid;
             }
 
             return tos;

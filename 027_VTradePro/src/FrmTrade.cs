@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using VTradePro.App_Code.UI.Component.CmptOrder;
 using VTradePro.FrmAbstract;
-using static GALMEZA.Common.OrderCacheInfo;
 
 namespace VTradePro
 {

@@ -1,5 +1,4 @@
 using GALMEZA.Service.Trade.Abstract;
-using static GALMEZA.Service.Trade.Abstract.IOrderProcess;
 
 namespace VTradePro
 {

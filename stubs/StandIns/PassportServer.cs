@@ -62,6 +62,7 @@ namespace StandIns
                 return Fail("1003", "账号或密码错误");
             }
             string sid = Store.Issue("sid", account.account);
+            Market.SidRegistry.Register(sid, account.lv2 != 0);
             return HttpReply.Json(new
             {
                 sid,

@@ -274,7 +274,7 @@ namespace StandIns
             {
                 return $"委托数量须为每手{stock.lot}股的整数倍";
             }
-            if (!market && (price <= 0 || Prices.Tick(price, stock.type) != price))
+            if (!market && !Prices.OnTick(code, price))
             {
                 return "委托价格不符合价位";
             }
@@ -358,11 +358,27 @@ namespace StandIns
             order.FrozenCash -= amount;
         }
 
+        /// <summary>
+        /// Forced liquidation (risk server): cancels the open orders and closes every position at market.
+        /// </summary>
+        public static void Liquidate(Account account)
+        {
+            foreach (StockOrder order in account.Orders.Where(o => IsOpen(o.Entrust)).ToList())
+            {
+                Cancel(account, order.Entrust.entrustNo, out _);
+            }
+            foreach (Holding holding in account.Holdings.Values.Where(h => h.longQty != 0).ToList())
+            {
+                Place(account, holding.stockCode, 0, Math.Abs(holding.longQty), holding.longQty > 0 ? 2 : 3, 5, out _);
+            }
+        }
+
         private static bool SetAutoSell(Account account, AutoSellOrder request, out string error)
         {
             StockOrder buy = request == null ? null : account.Orders.FirstOrDefault(o => o.Entrust.entrustNo == request.entrustNo.ToString());
             error = buy == null ? "买入委托不存在" : buy.Entrust.side != 1 ? "只有买入委托可以设置自动卖出"
-                : request.status != 0 && (request.entrustPrice <= 0 || Prices.Tick(request.entrustPrice, Store.Stocks[buy.Entrust.stockCode].type) != request.entrustPrice) ? "自动卖出价格不符合价位"
+                : buy.Entrust.entrustStatus == (int)OrdStatus.ALL_CANCELED ? "委托已撤销，不能设置自动卖出"
+                : request.status != 0 && !Prices.OnTick(buy.Entrust.stockCode, request.entrustPrice) ? "自动卖出价格不符合价位"
                 : null;
             if (error != null)
             {
@@ -394,7 +410,7 @@ namespace StandIns
             {
                 return;
             }
-            string sellNo = Place(account, buy.stockCode, record.entrustPrice, buy.entrustQty, 2, 3, out string error);
+            string sellNo = Place(account, buy.stockCode, record.entrustPrice, buy.cumQty, 2, 3, out string error);
             record.triggerStatus = sellNo == null ? 2 : 1;
             record.errorMsg = sellNo == null ? error : $"自动卖出已委托，委托号{sellNo}";
             Send(account, Reply(0, 0, null, record, string.Empty, 105));

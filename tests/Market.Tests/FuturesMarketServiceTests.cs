@@ -6,9 +6,12 @@ using System.Threading;
 using System.Threading.Tasks;
 using Google.Protobuf;
 using GALMEZA.FutureMarket.Protubuf;
+using GALMEZA.Extension.DependencyInjection;
 using GALMEZA.FutureMarket.Protubuf.Rpc;
+using GALMEZA.Service.Market;
 using GALMEZA.Service.Market.FuturesMarket;
 using GALMEZA.Service.Market.FuturesMarket.ServiceImpl;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
 
@@ -19,11 +22,11 @@ namespace Market.Tests
         private static readonly TimeSpan Wait = TimeSpan.FromSeconds(15);
 
         /// <summary>
-        /// Builds the service as AddFutureMarket does and waits until its stream is open and replayed.
+        /// Resolves the service as the program registers it (AddFutureMarket, no logger) and waits until its stream is open and replayed.
         /// </summary>
-        private static FuturesMarketService Connect(FuturesServer server, BlockingCollection<int> reconnects)
+        private static IFuturesMarketService Connect(FuturesServer server, BlockingCollection<int> reconnects)
         {
-            var service = new FuturesMarketService(server.Options, NullLogger<FuturesMarketService>.Instance);
+            var service = new ServiceCollection().AddFutureMarket(server.Options).BuildServiceProvider().GetService<IFuturesMarketService>();
             service.Reconnect += (s, e) => reconnects.Add(1);
             Assert.True(reconnects.TryTake(out _, Wait), "stream not opened");
             return service;
@@ -37,7 +40,7 @@ namespace Market.Tests
                 var service = Connect(server, new BlockingCollection<int>());
                 Assert.Equal(ConnectionState.Open, service.State);
 
-                var received = new TaskCompletionSource<float>();
+                var received = new TaskCompletionSource<float>(TaskCreationOptions.RunContinuationsAsynchronously);
                 var cert = await service.SubscribeTosAsync(new TosSubscribe((symbol, tos) => received.TrySetResult(tos.Price), "HSI2406"));
                 Assert.True(server.Subscribes.TryTake(out var req, Wait));
                 Assert.Equal(("HSI2406", "T1", SubscribeType.SubTos), (req.Symbol, req.Token, req.Type));
@@ -71,7 +74,7 @@ namespace Market.Tests
 
                 // "请先连接流" drops the stream; the new one brings T2 and every stored subscription is sent again.
                 Assert.True(reconnects.TryTake(out _, Wait), "stream not rebuilt");
-                var replayed = new[] { server.Subscribes.Take(), server.Subscribes.Take() };
+                var replayed = server.Subscribes.GetConsumingEnumerable(new CancellationTokenSource(Wait).Token).Take(2).ToArray();
                 Assert.All(replayed, m => Assert.Equal("T2", m.Token));
                 Assert.Equal(new[] { ("HHI2406", SubscribeType.SubKline), ("MHI2406", SubscribeType.SubLv2) },
                     replayed.Select(m => (m.Symbol, m.Type)).OrderBy(m => m.Item1));

@@ -90,12 +90,13 @@ namespace Market.Tests
             subscribed.Clear();
         }
 
-        public Task PushAsync(PushMarketData data)
+        public async Task PushAsync(PushMarketData data)
         {
             var stream = liveStream;
-            if (stream == null || !subscribed.ContainsKey(data.Symbol))
-                return Task.CompletedTask;
-            return stream.WriteAsync(data);
+            if (stream != null && subscribed.ContainsKey(data.Symbol))
+                await stream.WriteAsync(data);
+            // Leave the server's completion thread, so that blocking calls made by the caller next cannot stall it.
+            await Task.Yield();
         }
 
         private async Task BuildConnection(SubscribeBuilder request, IServerStreamWriter<PushMarketData> stream, ServerCallContext context)
@@ -124,9 +125,7 @@ namespace Market.Tests
 
         public void Dispose()
         {
-            System.IO.File.AppendAllText("/tmp/vtb_b/trace.txt", System.DateTime.Now.ToString("ss.fff") + " kill\n");
             server.KillAsync().Wait();
-            System.IO.File.AppendAllText("/tmp/vtb_b/trace.txt", System.DateTime.Now.ToString("ss.fff") + " killed\n");
         }
     }
 }

@@ -37,5 +37,20 @@ namespace GALMEZA.Service.Model
         /// </summary>
         [Description("市价单")]
         Market = 5,
+        /// <summary>
+        /// 条件单
+        /// </summary>
+        [Description("条件单")]
+        Conditional = 6,
+        /// <summary>
+        /// 二选一条件单
+        /// </summary>
+        [Description("二选一条件单")]
+        OcoCondition = 7,
+        /// <summary>
+        /// 撤单
+        /// </summary>
+        [Description("撤单")]
+        CancelOrder = 8,
     }
 }

@@ -81,7 +81,7 @@ namespace VTradePro.FrmAbstract
 
         public override void LoadTableHeadAsync()
         {
-            var heads = Global.TableHeadLayout.TablesHead.Models;
+            var heads = App_Code.Global.TableHeadLayout.TablesHead.Models;
             var form = heads.Find(a => a.Type == Model.Type && a.Rect == this.Bounds);
             if (form != null)
             {

@@ -50,7 +50,7 @@ namespace VTradePro.FrmCommon
             StartPosition = FormStartPosition.CenterScreen;
             MessageColor = Style.FrmTitleDescFore;
             DescBackColor =Style.FrmTitleBack;
-            codeType = CodeType.EMPTY;
+            codeType = CodeType.stock;
 
 
             btnCloseAutoSell = new DrwButton(this)

@@ -45,7 +45,7 @@ namespace VTradePro.FrmCommon
         /// <summary>
         /// Never changed in this class, so tick lookups only match entries whose codeType is EMPTY.
         /// </summary>
-        CodeType codeType = CodeType.EMPTY;
+        CodeType codeType = CodeType.stock;
         private readonly ISymbolDataService symbolDataService;
         private System.ComponentModel.IContainer components;
         public FrmAutoSellModify1(ISymbolDataService symbolDataService)

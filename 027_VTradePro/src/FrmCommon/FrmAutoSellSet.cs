@@ -77,7 +77,7 @@ public class FrmAutoSellSet : NoBorderForm
     /// <summary>
     /// Only price bands of this code type are used when looking up the tick size.
     /// </summary>
-    private CodeType codeType = CodeType.Stock;
+    private CodeType codeType = CodeType.stock;
 
     /// <summary>
     /// 构造函数

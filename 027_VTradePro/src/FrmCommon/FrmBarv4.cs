@@ -1014,12 +1014,12 @@ namespace VTradePro.FrmCommon
                 case 2:
                     //警告状态
                     lbRisk.ForeColor = lbRisk.EnterColor = FontColorCommon.CrLableTextYellow;
-                    ShowFrmRiskStatusMain(riskStatus.index, HsRiskFrmType.Other, riskStatus);
+                    ShowFrmRiskStatusMain(riskStatus.index, HsRiskFrmType.Warn, riskStatus);
                     break;
                 case 3:
                     lbRisk.ForeColor = lbRisk.EnterColor = FontColorCommon.CrLableTextRise;
                     //风险状态
-                    ShowFrmRiskStatusMain(riskStatus.index, HsRiskFrmType.Risk, riskStatus);
+                    ShowFrmRiskStatusMain(riskStatus.index, HsRiskFrmType.Danger, riskStatus);
                     break;
                 // Index 4 leaves the label colour as it was.
                 case 4:
@@ -1375,12 +1375,12 @@ namespace VTradePro.FrmCommon
 
         private void RefreshStatisticDataFutures()
         {
-            FuturesTradeMsg.GetMsg(GetFStatisticDataC, MarketType.HK, MsgType.StatisticData);        
+            FuturesTradeMsg.GetMsg(GetFStatisticDataC, MarketType.HK, MsgType.StatisticDataC);        
         }
 
         private void RefreshStatisticDataStock(object obj)
         {
-            StockTradeMsg.GetMsg(GetStatisticDataC, MarketType.HK, MsgType.StatisticData);            
+            StockTradeMsg.GetMsg(GetStatisticDataC, MarketType.HK, MsgType.StatisticDataC);            
         }
 
 
@@ -2273,7 +2273,7 @@ namespace VTradePro.FrmCommon
                 // shown as "09:15".
                 g.DrawString("你的账号于" + DateTime.Now.ToUniversalTime().AddHours(8).ToString("HH:mm") + "在另一台电脑上登录。", FontCommon.MsgTextFontBig, BrushCommon.LabelBrush2, new Rectangle(rct.X + 30, rct.Y + (rct.Height / 2) - 30, rct.Width, 30));
                 g.DrawString("如非本人操作，则密码可能已泄露。", FontCommon.MsgTextFontBig, BrushCommon.LabelBrush2, new Rectangle(rct.X + 40, rct.Y + (rct.Height / 2), rct.Width, 30));
-            }), new Size(338, 190), "账号退出", "", FormMsgType.CustomMsg, "保存并退出", "退出");
+            }), new Size(338, 190), "账号退出", "", FormMsgType.kittoff, "保存并退出", "退出");
             if (dialogResult == DialogResult.Cancel) {
                 isShowFrmMsg = false;
                 return;
@@ -2322,7 +2322,7 @@ namespace VTradePro.FrmCommon
                 _rct.Width = width3;
                 g.DrawString(text3, this.Font, BrushCommon.LabelBrush3, _rct, StringFormats.MiddleLeft);
 
-            }), new Size(338, 190), "账号退出", "", FormMsgType.LoginOut, "保存并退出", "退出");
+            }), new Size(338, 190), "账号退出", "", FormMsgType.exit, "保存并退出", "退出");
             if (dialogResult == DialogResult.Cancel) {
                 return;
             }
@@ -2459,7 +2459,7 @@ namespace VTradePro.FrmCommon
             if (info.Status.Equals("已撤销")) {
                 var otherStopOrder = new OpenedStopOrder();
                 otherStopOrder.EntrustId = info.EntrustId;
-                SqliteStorage.Instance.UpdateOpenedStopOrder(otherStopOrder, OpenedStopOrderType.CancelStatus);
+                SqliteStorage.Instance.UpdateOpenedStopOrder(otherStopOrder, OpenedStopOrderType.CancelUpdate);
             }
             //异常结束的平台会出现这种问题
             if (VTradeFuturesLogin.Instance.Platform.Equals("2")) {
@@ -2541,7 +2541,7 @@ namespace VTradePro.FrmCommon
                             // gets a Sell condition, and any other EntrustSide value is treated as
                             // a sell entry.
                             if (item.EntrustSide.Equals("Buy")) {
-                                orderDirection = TradeDirection.Sell;
+                                orderDirection = TradeDirection.SELL;
                                 // For a buy entry the fee per contract unit is added to the fill
                                 // price. Example: DeliverPrice 20000, FeeTotal2C 100, StopAmount
                                 // 2, ContractMulti 50 gives 100 / 2 / 50 = 1, so deliverPrice is
@@ -2564,7 +2564,7 @@ namespace VTradePro.FrmCommon
                                 tosTrigger.TriggerPrice = item.StopPrice - item.EntrustPrice + deliverPush.DeliverPrice;//点位转换为动态变化的点位
                             }
                             else {
-                                orderDirection = TradeDirection.Buy;
+                                orderDirection = TradeDirection.BUY;
                                 // For a sell entry the per-unit fee is subtracted instead.
                                 // Example: DeliverPrice 20000, FeeTotal2C 100, StopAmount 2,
                                 // ContractMulti 50 gives 19999.
@@ -2583,10 +2583,10 @@ namespace VTradePro.FrmCommon
                             }
 
                             tosTrigger.Symbol = marketSymbol;
-                            tosTrigger.Type = ConditionEntrustType.Auction;
+                            tosTrigger.Type = ConditionEntrustType.LIMIT_PRICE;
                             // StopType is compared with the name of StopOrderType.StopLoss. Any
                             // other value is sent as a take-profit.
-                            if (item.StopType.Equals(StopOrderType.StopLoss.ToString())) {
+                            if (item.StopType.Equals(StopOrderType.Loss.ToString())) {
                                 GALMEZA.Common.Logs.Logger.Singleton.Info("发送止损单,止损合约为：" + tosTrigger.Symbol.ToString());
                                 StopId = conditionFutruesService.StopLoss(tosTrigger.Symbol, item.StopAmount, item.StopAmount, deliverPrice, orderDirection, (ITosTrigger)tosTrigger, profitLossRadio);
 
@@ -2598,7 +2598,7 @@ namespace VTradePro.FrmCommon
                             // The returned condition ID is saved on the row so
                             // FutruesConditionChange can later find the order paired with it.
                             item.StopId = StopId;
-                            SqliteStorage.Instance.UpdateOpenedStopOrder(item, OpenedStopOrderType.StopIdStatus);
+                            SqliteStorage.Instance.UpdateOpenedStopOrder(item, OpenedStopOrderType.StopIdUpdate);
                         }
                     }
                 }
@@ -2620,7 +2620,7 @@ namespace VTradePro.FrmCommon
             var conditions = (sender as IConditionService).AllCondition.Where(a => a.ID.Equals(StopId)).ToList();
             if (conditions.Count > 0) {
                 // Only the Triggered status acts here. Every other status change is ignored.
-                if (conditions[0].Status.Equals(ConditionStatus.Triggered)) {
+                if (conditions[0].Status.Equals(ConditionStatus.Tirggered)) {
                     GALMEZA.Common.Logs.Logger.Singleton.Info("已触发条件单号：" + StopId.ToString());
                     // A condition named "止盈单" is looked up as "Profit", and any other name as
                     // "Loss". The stored row found with this ID and type supplies the StopId that

@@ -24,7 +24,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using static GALMEZA.StockLibrary.CandleSticksHelper;
 
 namespace VTradePro.FrmCommon
 {
@@ -179,7 +178,7 @@ namespace VTradePro.FrmCommon
             // cache entry exists.
             MinKLineCount = 10;
             FristSymbol = string.Empty;
-            fqType = FqType.Regular;
+            fqType = FqType.Non;
             SendKeys.Send("{Tab}");
             AppEvent.FqTypeChangeEvent += FqTypeChangeAsync;
         }
@@ -193,13 +192,13 @@ namespace VTradePro.FrmCommon
             switch (int.Parse(e.String))
             {
                 case 0:
-                    fqType = FqType.Regular;
+                    fqType = FqType.Non;
                     break;
                 case 1:
-                    fqType = FqType.FrontAdjusted;
+                    fqType = FqType.Prev;
                     break;
                 case 2:
-                    fqType = FqType.BackAdjustment;
+                    fqType = FqType.Next;
                     break;
                 default:
                     break;
@@ -223,9 +222,9 @@ namespace VTradePro.FrmCommon
                 if (!string.IsNullOrEmpty(Desc))
                 {
                     MinKLineCount = FristSymbol != Desc ? 10 : 1;
-                    market.GetChartMsg(ReceiveTimeShare, MarketType.Hs, Desc, MsgType.TimeSharing, symbolType,
-                        FqType.Regular, 0, 0);
-                    market.GetChartMsg(ReceiveMinKLineMsg, MarketType.Hs, Desc, MsgType.MinKLine, symbolType,
+                    market.GetChartMsg(ReceiveTimeShare, MarketType.HK, Desc, MsgType.TimeShare, symbolType,
+                        FqType.Non, 0, 0);
+                    market.GetChartMsg(ReceiveMinKLineMsg, MarketType.HK, Desc, MsgType.MinKline, symbolType,
                         fqType, MinKLineCount, 0);
 
                 }
@@ -320,14 +319,14 @@ namespace VTradePro.FrmCommon
             Desc = Model.Code = symbol;
             // Reset because ReceiveKLineMsg appends every page it receives.
             lstKLineData = new List<KPt>();
-            market.GetChartMsg(ReceiveTimeShare, MarketType.Hs, symbol, MsgType.TimeSharing, symbolType, FqType.Regular, 0, 0);
+            market.GetChartMsg(ReceiveTimeShare, MarketType.HK, symbol, MsgType.TimeShare, symbolType, FqType.Non, 0, 0);
             int multiple = 3;
             for (int i = 0; i < multiple; i++)//防止数据错乱（服务器上限500），否则历史K线会错乱，求的范围：1 ～ 500*multiple
             {
-                market.GetChartMsg(ReceiveKLineMsg, MarketType.Hs, symbol, MsgType.KLine, symbolType, fqType, 500 * 1, 500 * i);
+                market.GetChartMsg(ReceiveKLineMsg, MarketType.HK, symbol, MsgType.Kline, symbolType, fqType, 500 * 1, 500 * i);
             }
 
-            market.GetChartMsg(ReceiveMinKLineMsg, MarketType.Hs, symbol, MsgType.MinKLine, symbolType, fqType, MinKLineCount, 0);
+            market.GetChartMsg(ReceiveMinKLineMsg, MarketType.HK, symbol, MsgType.MinKline, symbolType, fqType, MinKLineCount, 0);
             TitleSymbolIcon();
             Invalidate(TitleRect);
         }

@@ -14,7 +14,7 @@ namespace VTradePro.FrmCommon
     /// </summary>
     public class FrmMsg : NoBorderForm
     {
-        private ModelEnum.FormMsgType formMsgType = ModelEnum.FormMsgType.OK;
+        private ModelEnum.FormMsgType formMsgType = ModelEnum.FormMsgType.info;
 
         public FrmMsg()
         {

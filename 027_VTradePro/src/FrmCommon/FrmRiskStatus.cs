@@ -75,13 +75,13 @@ namespace VTradePro.FrmCommon
             {
                 switch (riskStatus.hsRiskType)
                 {
-                    case GALMEZA.Service.TradeModel.Hs.Risk.HsRiskType.CurDayPositionRisk:
+                    case GALMEZA.Service.TradeModel.Hs.Risk.HsRiskType.todayAmountModel:
                         riskParamTypeStr = "今日亏损";
                         break;
-                    case GALMEZA.Service.TradeModel.Hs.Risk.HsRiskType.CurWeekPositionRisk:
+                    case GALMEZA.Service.TradeModel.Hs.Risk.HsRiskType.weekAmountModel:
                         riskParamTypeStr = "本周亏损";
                         break;
-                    case GALMEZA.Service.TradeModel.Hs.Risk.HsRiskType.topFallbackRisk:
+                    case GALMEZA.Service.TradeModel.Hs.Risk.HsRiskType.topDownModel:
                         riskParamTypeStr = "顶部回落";
                         break;
                     default:
@@ -94,24 +94,24 @@ namespace VTradePro.FrmCommon
             switch (hsRiskType)
             {
                 //解除强平
-                case GALMEZA.Service.TradeModel.Hs.Risk.HsRiskFrmType.isClearForcedClosing:
+                case GALMEZA.Service.TradeModel.Hs.Risk.HsRiskFrmType.Safe:
                     frmTitle = "风控状态提醒";
                     body =  $"回调成功，您的交易权限已开放，请注意仓位风险。";
                     break;
                 //预警线
-                case GALMEZA.Service.TradeModel.Hs.Risk.HsRiskFrmType.early:
+                case GALMEZA.Service.TradeModel.Hs.Risk.HsRiskFrmType.Warn:
                     frmTitle = "风控状态提醒";
                     riskStatusStr = "警告";
                     bodyLate = $"({riskParamTypeStr})已打到预警线，请注意仓位。";
                     break;
                 //警戒线
-                case GALMEZA.Service.TradeModel.Hs.Risk.HsRiskFrmType.alert:
+                case GALMEZA.Service.TradeModel.Hs.Risk.HsRiskFrmType.Danger:
                     frmTitle = "风控状态提醒";
                     riskStatusStr = "危险";
                     bodyLate = $"({riskParamTypeStr})已达到预警线，请注意仓位，继续扩大亏损可能存在强平风险";
                     break;
                 //强平线
-                case GALMEZA.Service.TradeModel.Hs.Risk.HsRiskFrmType.forcedClosing:
+                case GALMEZA.Service.TradeModel.Hs.Risk.HsRiskFrmType.ClosePosition:
                     frmTitle = "平仓提醒";
                     body = $"您触发了({riskParamTypeStr})的平仓风控，请前往交易信息中查看订单信息。注意：平仓风控只会触发一次，如未平仓成功请及 时处理仓位。";
                     break;
@@ -152,11 +152,11 @@ namespace VTradePro.FrmCommon
             // and the message at x 156.
             switch (riskType)
             {
-                case GALMEZA.Service.TradeModel.Hs.Risk.HsRiskFrmType.isClearForcedClosing:
+                case GALMEZA.Service.TradeModel.Hs.Risk.HsRiskFrmType.Safe:
                     // 解除风控
                     g.DrawString(body, font, fontBrush, curX, curY);
                     break;
-                case GALMEZA.Service.TradeModel.Hs.Risk.HsRiskFrmType.early:
+                case GALMEZA.Service.TradeModel.Hs.Risk.HsRiskFrmType.Warn:
                     //预警
                     riskStatusStr = "警示";
                     g.DrawString(bodyPre,font,fontBrush,curX,curY);
@@ -172,7 +172,7 @@ namespace VTradePro.FrmCommon
                     curY += lineHeight;
                     g.DrawString("继续扩大亏损可能存在强平风险。", font, fontBrush, curX, curY);
                     break;
-                case GALMEZA.Service.TradeModel.Hs.Risk.HsRiskFrmType.alert:
+                case GALMEZA.Service.TradeModel.Hs.Risk.HsRiskFrmType.Danger:
                     //警戒
                     riskStatusStr = "危险";
                     g.DrawString(bodyPre, font, fontBrush, curX, curY);
@@ -183,7 +183,7 @@ namespace VTradePro.FrmCommon
                     lineHeight += lineSpace;
                     g.DrawString($"({riskParamTypeStr})已达到平仓线，请注意仓位。", font, fontBrush, curX, curY);
                     break;
-                case GALMEZA.Service.TradeModel.Hs.Risk.HsRiskFrmType.forcedClosing:
+                case GALMEZA.Service.TradeModel.Hs.Risk.HsRiskFrmType.ClosePosition:
                     //强平
                     float width = g.MeasureString(body, font).Width;
 

@@ -821,7 +821,7 @@ namespace VTradePro.FrmCommon {
                                 // Characters in the format string that are not date specifiers are
                                 // copied literally, so the file name is the fixed prefix followed
                                 // by the date and .xls.
-                                ExportToExcel.TableToExcel(table, f.SelectedPath + "\\" + DateTime.Today.ToString("自选导出yyyy-MM-dd") + ".xls");
+                                CommonLb.ExcelHelper.TableToExcelNpoi(table, f.SelectedPath + "\\" + DateTime.Today.ToString("自选导出yyyy-MM-dd") + ".xls");
                                 FrmMsg.ShowDialog(null, new Size(240, 116), "导出结果", "导出成功");
                             }
                         }

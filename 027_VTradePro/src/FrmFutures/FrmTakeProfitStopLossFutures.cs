@@ -189,7 +189,7 @@ namespace VTradePro.FrmFutures
                 DownBoxHight = 30
             };
             // This is the only entry, so trigger.Type is always Limit.
-            cbbProfitOrderType.Items.Add("对价委托", ConditionEntrustType.Limit);
+            cbbProfitOrderType.Items.Add("对价委托", ConditionEntrustType.RIVAL_PRICE);
             cbbProfitOrderType.BackColor = Color.FromArgb(251, 251, 251);   // #FBFBFB
             cbbProfitOrderType.SelectedIndex = 0;
             // 止盈触发价文本框
@@ -749,7 +749,7 @@ namespace VTradePro.FrmFutures
                 Invalidate();
                 return;
             }
-            var direction = model.BuyOrSell == "买" ? GALMEZA.Service.Trade.Abstract.TradeDirection.Buy : GALMEZA.Service.Trade.Abstract.TradeDirection.Sell;
+            var direction = model.BuyOrSell == "买" ? GALMEZA.Service.Trade.Abstract.TradeDirection.BUY : GALMEZA.Service.Trade.Abstract.TradeDirection.SELL;
             var trigger = new GALMEZA.Service.Trade.Abstract.FuturesTosTrigger();
             trigger.Symbol = model.Symbol.Replace(" ", "");
             // This parses the same string that was written to the trigger box, not the raw

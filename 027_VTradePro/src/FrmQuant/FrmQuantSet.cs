@@ -117,7 +117,7 @@ namespace VTradePro.FrmQuant
             {
                 // With no saved setting for quant1, the defaults are: alerts off, start delay 10,
                 // both boxes disabled. The duration box stays empty, so confirming saves it as 0.
-                if (quantFrmSetService.GetQuantWarnSetByQuantType(QuantType.quant1, out QuantWarnSet quantWarnSet))
+                if (quantFrmSetService.GetQuantWarnSetByQuantType(QuantType.AhSpeedUp, out QuantWarnSet quantWarnSet))
                 {
                     openQuantWarnRadio[0].Checked = quantWarnSet.isShowQuantWarn;
                     openQuantWarnRadio[1].Checked = !quantWarnSet.isShowQuantWarn;
@@ -192,7 +192,7 @@ namespace VTradePro.FrmQuant
             // quantType must match the quant1 type read in InitData, or the saved setting would
             // not be found next time.
             QuantWarnSet model = new QuantWarnSet();
-            model.quantType = QuantType.quant1;
+            model.quantType = QuantType.AhSpeedUp;
             model.isShowQuantWarn = openQuantWarnRadio[0].Checked;
             // A leading zero cannot be typed, so 0 is entered by leaving the box empty. Per the
             // hints, 0 means monitor from the open, or close the popup by hand.

@@ -51,7 +51,7 @@ namespace VTradePro.FrmStock
         private Bitmap bmpSelect;
         private Bitmap bmpSelectYes = new Bitmap(ProRes.YesSelect);
         private Bitmap bmpSelectNo = new Bitmap(ProRes.NoSelect);
-        BossCanTradeDirection bossCanTradeDirection = BossCanTradeDirection.NULL;
+        BossCanTradeDirection bossCanTradeDirection = BossCanTradeDirection.None;
         TradeDataSetCache tradeDataSetCache = TradeDataSetCache.Instance;
         #region 控件
         CmptSearchBar cmptSearch;//搜索框
@@ -543,19 +543,19 @@ namespace VTradePro.FrmStock
                         symbolInfo = symbolDataService.SymbolInfos.FirstOrDefault(x => x.Symbol == symbol);
                         if (symbolInfo == null)
                             return false;
-                        CodeType codeType = CodeType.Stock;
+                        CodeType codeType = CodeType.stock;
                         // Only HkEtf, HkStock and Stock pass through to the order text boxes;
                         // every other type, futures included, is treated as Stock there. Futures
                         // are redirected further down.
                         switch ((int)symbolInfo.SymbolType.Code)
                         {
-                            case (int)CodeType.HkEtf:
-                            case (int)CodeType.HkStock:
-                            case (int)CodeType.Stock:
+                            case (int)CodeType.fund:
+                            case (int)CodeType.stock:
+                            case (int)CodeType.stock:
                                 codeType = (CodeType)symbolInfo.SymbolType.Code;
                                 break;
                             default:
-                                codeType = CodeType.Stock;
+                                codeType = CodeType.stock;
                                 break;
                         }
 
@@ -584,7 +584,7 @@ namespace VTradePro.FrmStock
                     {
                         SymbolTypeCode = account[0].SymbolType.Code;
                         //搜索结果为期货则切换期货视图
-                        if (SymbolTypeCode == (int)CodeType.StockTypeCodeFutures)
+                        if (SymbolTypeCode >= 11000)
                         {
                             #region 切换至期货界面
                             // A futures symbol hands off to the futures window, broadcasts if
@@ -649,12 +649,12 @@ namespace VTradePro.FrmStock
                 {
                     if (bossPosition.longQty > 0)
                     {
-                        bossCanTradeDirection = BossCanTradeDirection.CAN_CALL;
+                        bossCanTradeDirection = BossCanTradeDirection.call;
                         return;
                     }
                     else if (bossPosition.longQty < 0)
                     {
-                        bossCanTradeDirection = BossCanTradeDirection.CAN_PUT;
+                        bossCanTradeDirection = BossCanTradeDirection.put;
                         return;
                     }
                 }
@@ -666,17 +666,17 @@ namespace VTradePro.FrmStock
                     // side, or no entry, leaves the direction NULL.
                     if (bossCanCancelStock.side == 1)
                     {
-                        bossCanTradeDirection = BossCanTradeDirection.CAN_CALL;
+                        bossCanTradeDirection = BossCanTradeDirection.call;
                         return;
                     }
                     else if (bossCanCancelStock.side == 4)
                     {
-                        bossCanTradeDirection = BossCanTradeDirection.CAN_PUT;
+                        bossCanTradeDirection = BossCanTradeDirection.put;
                         return;
                     }
                 }
             }
-            bossCanTradeDirection = BossCanTradeDirection.NULL;
+            bossCanTradeDirection = BossCanTradeDirection.None;
         }
 
         /// <summary>
@@ -706,7 +706,7 @@ namespace VTradePro.FrmStock
                 {
                     switch (bossCanTradeDirection)
                     {
-                        case BossCanTradeDirection.CAN_CALL:
+                        case BossCanTradeDirection.call:
                             rtX = ClientRectangle.Width / 2 - (initClientWidth / 2 - 50);
                             using (SolidBrush brushY = new SolidBrush(Color.Red))
                             {
@@ -718,7 +718,7 @@ namespace VTradePro.FrmStock
                                 g.DrawString("多", FontCommon.TextFontSmallBold, brushY, new Point(rtX + 1, ClientRectangle.Top + 5));
                             }
                             break;
-                        case BossCanTradeDirection.CAN_PUT:
+                        case BossCanTradeDirection.put:
                             rtX = ClientRectangle.Width / 2 - (initClientWidth / 2 - 50);
                             using (SolidBrush brushY = new SolidBrush(ColorTranslator.FromHtml("#3FB776")))
                             {

@@ -623,12 +623,12 @@ namespace VTradePro.FrmStock
             {
                 if (bossPositionStock.longQty > 0)
                 {
-                    this.bossCanTradeDirection = BossCanTradeDirection.Sell;
+                    this.bossCanTradeDirection = BossCanTradeDirection.call;
                     return;
                 }
                 if (bossPositionStock.longQty < 0)
                 {
-                    this.bossCanTradeDirection = BossCanTradeDirection.Buy;
+                    this.bossCanTradeDirection = BossCanTradeDirection.put;
                     return;
                 }
             }
@@ -637,12 +637,12 @@ namespace VTradePro.FrmStock
             {
                 if (bossCanCancelStock.side == 1)
                 {
-                    this.bossCanTradeDirection = BossCanTradeDirection.Sell;
+                    this.bossCanTradeDirection = BossCanTradeDirection.call;
                     return;
                 }
                 if (bossCanCancelStock.side == 4)
                 {
-                    this.bossCanTradeDirection = BossCanTradeDirection.Buy;
+                    this.bossCanTradeDirection = BossCanTradeDirection.put;
                     return;
                 }
             }
@@ -672,7 +672,7 @@ namespace VTradePro.FrmStock
                 {
                     switch (this.bossCanTradeDirection)
                     {
-                        case BossCanTradeDirection.Sell:
+                        case BossCanTradeDirection.call:
                             // Same centring as the short badge: x 50 at the initial width.
                             letfPostion90 = this.ClientRectangle.Width / 2 - (this.initClientWidth / 2 - 50);
                             using (SolidBrush brush94 = new SolidBrush(Color.Red))
@@ -684,7 +684,7 @@ namespace VTradePro.FrmStock
                                 g.DrawString("多", FontCommon.TextFontSmallBold, brush95, new Point(letfPostion90 + 1, ClientRectangle.Top + 5));
                             }
                             break;
-                        case BossCanTradeDirection.Buy:
+                        case BossCanTradeDirection.put:
                             letfPostion90 = this.ClientRectangle.Width / 2 - (this.initClientWidth / 2 - 50);
                             using (SolidBrush brush96 = new SolidBrush(ColorTranslator.FromHtml("#3FB776")))
                             {

@@ -116,11 +116,11 @@ namespace VTradePro.FrmStock
         {
             market = GALMEZA.Service.Market.StockMarket.HsMarket.Instance;
             // 取L2行情（仅取最新转发）
-            market.GetMsg(GetL2, MarketType.HKStock, takeProfitStopLoss.Symbol, MsgType.L2Quotes);
-            market.GetMsg(RecievePosition, MarketType.HKStock, takeProfitStopLoss.Symbol, MsgType.Position);
+            market.GetMsg(GetL2, MarketType.HK, takeProfitStopLoss.Symbol, MsgType.L2);
+            market.GetMsg(RecievePosition, MarketType.HK, takeProfitStopLoss.Symbol, MsgType.Position);
             // The subscription keeps the quote current after the one-off fetch. Its cert is what
             // FormClosing passes to UnsubscribMsg.
-            l2Cert = market.SubscribeMsg(ReceiveL2, MarketType.HKStock, takeProfitStopLoss.Symbol, MsgType.L2Quotes, l2Cert);
+            l2Cert = market.SubscribeMsg(ReceiveL2, MarketType.HK, takeProfitStopLoss.Symbol, MsgType.L2, l2Cert);
             model = takeProfitStopLoss;
             this.conditionService = conditionService;
             this.symbolDataService = symbolDataService;
@@ -186,7 +186,7 @@ namespace VTradePro.FrmStock
                 DownBoxHight = 30 //下拉列表高度
             };
 
-            this.cbbProfitOrderType.Items.Add("对价委托", ConditionEntrustType.WhilePrice);
+            this.cbbProfitOrderType.Items.Add("对价委托", ConditionEntrustType.RIVAL_PRICE);
             this.cbbProfitOrderType.BackColor = ColorTranslator.FromHtml("#FBFBFB");
             this.cbbProfitOrderType.SelectedIndex = 0;
 
@@ -476,7 +476,7 @@ namespace VTradePro.FrmStock
             // GetStockBasic as the callback.
             if (!market.basicDataCachDic.ContainsKey(symbol))
             {
-                market.GetMsg(GetStockBasic, MarketType.HKStock, symbol, MsgType.BasicData);
+                market.GetMsg(GetStockBasic, MarketType.HK, symbol, MsgType.BasicData);
             }
             else
             {
@@ -663,14 +663,14 @@ namespace VTradePro.FrmStock
                 {
                     model.ID =
                         conditionService.StopLoss(trigger.Symbol, model.Volume, model.Lots, model.CostPrice,
-                        TradeDirection.Auto,
+                        TradeDirection.NULL,
                         trigger,
                         decimal.Parse(addTbRadio.Text));
                 }
                 else
                 {
                     model.ID = conditionService.TakeProfit(trigger.Symbol, model.Volume, model.Lots, model.CostPrice,
-                        TradeDirection.Auto,
+                        TradeDirection.NULL,
                         trigger,
                         decimal.Parse(addTbRadio.Text));
                 }
@@ -838,7 +838,7 @@ namespace VTradePro.FrmStock
             // A false result re-sends the same request. Any other result is handled as quotes.
             if (obj is bool b && b == false)
             {
-                market.GetMsg(GetL2, MarketType.HKStock, model.Symbol, MsgType.L2Quotes);
+                market.GetMsg(GetL2, MarketType.HK, model.Symbol, MsgType.L2);
             }
             else
             {

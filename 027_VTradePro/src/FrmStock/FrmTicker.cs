@@ -206,7 +206,7 @@ namespace VTradePro.FrmStock
 
             // The previous certificate is passed in and the result replaces it, so the form keeps
             // one handle, which FormClosed unsubscribes.
-            tosSubscribeResult = market.SubscribeMsg(ReceiveTos, MarketType.None, symbols, MsgType.Trades, tosSubscribeResult);
+            tosSubscribeResult = market.SubscribeMsg(ReceiveTos, MarketType.HK, symbols, MsgType.TOS, tosSubscribeResult);
         }
 
         /// <summary>

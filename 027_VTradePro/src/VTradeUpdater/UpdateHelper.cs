@@ -10,16 +10,15 @@ using System.Xml.Linq;
 namespace VTradeUpdater
 {
     /// <summary>
-    /// 自动更新。更新说明（VTradePro_Update_URL）是一个 XML，含 Version（新版本号）和 FileName（安装包名）：
-    /// &lt;AutoUpdateService&gt;&lt;Version&gt;1.0.0.1&lt;/Version&gt;&lt;FileName&gt;VTradeProSetup.exe&lt;/FileName&gt;&lt;/AutoUpdateService&gt;
-    /// 安装包从 VTradePro_Update_Info 下的 FileName 取得。
+    /// 自动更新。更新说明（VTradePro_Update_URL）是 AutoUpdateService.xml：Version 为最新版本号，
+    /// Files 下每个 File 的 Name 是 VTradePro_Update_Info 下可下载的文件，其中的 .exe 为安装包。
     /// </summary>
     public class UpdateHelper
     {
         private readonly string url;
         private readonly string infoUrl;
         private readonly Version current;
-        private string fileName;
+        private XDocument updateInfo;
 
         public UpdateHelper(string url, string infoUrl, Version current)
         {
@@ -35,12 +34,11 @@ namespace VTradeUpdater
         {
             using (var client = new WebClient { Encoding = Encoding.UTF8 })
             {
-                var doc = XDocument.Parse(client.DownloadString(url));
-                string version = Element(doc, "Version");
-                fileName = Element(doc, "FileName");
-                Logger.Singleton.Info($"最新版本 V{version}，当前版本 V{current}");
-                return new Version(version) > current && !string.IsNullOrEmpty(fileName);
+                updateInfo = XDocument.Parse(client.DownloadString(url));
             }
+            var version = new Version(updateInfo.Root.Element("Version").Value.Trim());
+            Logger.Singleton.Info($"最新版本 V{version}，当前版本 V{current}");
+            return version > current;
         }
 
         /// <summary>
@@ -48,18 +46,20 @@ namespace VTradeUpdater
         /// </summary>
         public bool StartUpdate()
         {
-            string path = Path.Combine(Path.GetTempPath(), Path.GetFileName(fileName));
+            string fileName = updateInfo?.Descendants("File").Select(f => (string)f.Attribute("Name"))
+                .FirstOrDefault(n => n != null && n.EndsWith(".exe", StringComparison.OrdinalIgnoreCase));
+            if (fileName == null)
+            {
+                Logger.Singleton.Info("更新说明中没有安装包");
+                return false;
+            }
+            string path = Path.Combine(Path.GetTempPath(), fileName);
             using (var client = new WebClient())
             {
-                client.DownloadFile(new Uri(new Uri(infoUrl), fileName), path);
+                client.DownloadFile(new Uri(new Uri(infoUrl), Uri.EscapeDataString(fileName)), path);
             }
             Logger.Singleton.Info("启动更新程序:" + path);
             return Process.Start(path) != null;
-        }
-
-        private static string Element(XDocument doc, string name)
-        {
-            return doc.Descendants().FirstOrDefault(e => e.Name.LocalName.Equals(name, StringComparison.OrdinalIgnoreCase))?.Value.Trim();
         }
     }
 }

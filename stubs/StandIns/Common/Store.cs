@@ -91,6 +91,7 @@ namespace StandIns
         [JsonIgnore] public decimal FuturesFrozen;
         [JsonIgnore] public List<FuturesOrder> FuturesOrders = new List<FuturesOrder>();
         [JsonIgnore] public List<DeliverJson> FuturesFills = new List<DeliverJson>();
+        [JsonIgnore] public List<decimal> FuturesClosedProfits = new List<decimal>();
 
         public Holding Holding(string code)
         {
@@ -123,23 +124,36 @@ namespace StandIns
         public decimal FrozenMargin;
     }
 
+    /// <summary>
+    /// A Hong Kong stock the gateway trades: an instrument of the market stand-ins, by its code without ".HK".
+    /// </summary>
     public class StockInfo
+    {
+        public string code;
+        public string name;
+        public int lot;
+        public int type;
+        public bool shortable;
+        internal Market.Instrument Instrument;
+    }
+
+    /// <summary>
+    /// A futures contract of the market stand-ins (current and next month of each root).
+    /// </summary>
+    public class FuturesInfo
+    {
+        public string symbol;
+        public string name;
+        public decimal multiplier;
+        public decimal margin;
+        internal Market.Instrument Instrument;
+    }
+
+    public class AShare
     {
         public string code { get; set; }
         public string name { get; set; }
         public decimal prevClose { get; set; }
-        public int lot { get; set; } = 100;
-        public int type { get; set; } = 10000;
-        public bool shortable { get; set; }
-    }
-
-    public class FuturesInfo
-    {
-        public string symbol { get; set; }
-        public string name { get; set; }
-        public decimal prevClose { get; set; }
-        public decimal multiplier { get; set; }
-        public decimal margin { get; set; }
     }
 
     public class AhPair
@@ -162,7 +176,7 @@ namespace StandIns
         public static JObject Market { get; private set; }
         public static Dictionary<string, Account> Accounts { get; private set; }
         public static Dictionary<string, StockInfo> Stocks { get; private set; }
-        public static Dictionary<string, StockInfo> AShares { get; private set; }
+        public static Dictionary<string, AShare> AShares { get; private set; }
         public static Dictionary<string, FuturesInfo> Futures { get; private set; }
         public static List<AhPair> AhPairs { get; private set; }
         public static decimal FeeRate { get; private set; }
@@ -172,10 +186,26 @@ namespace StandIns
         {
             DataDir = dataDir;
             Config = JObject.Parse(File.ReadAllText(Path.Combine(dataDir, "config.json")));
-            Market = JObject.Parse(File.ReadAllText(Path.Combine(dataDir, "market.json")));
-            Stocks = Market["stocks"].ToObject<List<StockInfo>>().ToDictionary(s => s.code);
-            AShares = Market["aShares"].ToObject<List<StockInfo>>().ToDictionary(s => s.code);
-            Futures = Market["futures"].ToObject<List<FuturesInfo>>().ToDictionary(s => s.symbol);
+            Market = JObject.Parse(File.ReadAllText(Path.Combine(dataDir, "trade.json")));
+            HashSet<string> shortable = new HashSet<string>(Market["shortable"].Values<string>());
+            Stocks = StandIns.Market.MarketData.Stocks.ToDictionary(i => i.Code.Replace(".HK", string.Empty), i => new StockInfo
+            {
+                code = i.Code.Replace(".HK", string.Empty),
+                name = i.Name,
+                lot = i.Lot,
+                type = int.Parse(i.Type),
+                shortable = shortable.Contains(i.Code.Replace(".HK", string.Empty)),
+                Instrument = i
+            });
+            Futures = StandIns.Market.MarketData.Futures.ToDictionary(i => i.Code, i => new FuturesInfo
+            {
+                symbol = i.Code,
+                name = i.Alias,
+                multiplier = (decimal)i.ContractSize,
+                margin = (decimal)i.InitialMargin,
+                Instrument = i
+            });
+            AShares = Market["aShares"].ToObject<List<AShare>>().ToDictionary(s => s.code);
             AhPairs = Market["ahPairs"].ToObject<List<AhPair>>();
             FeeRate = Market.Value<decimal>("feeRate");
             MinFee = Market.Value<decimal>("minFee");
@@ -183,8 +213,11 @@ namespace StandIns
             Accounts = accounts["accounts"].ToObject<List<Account>>().ToDictionary(a => a.account);
             foreach (Account a in Accounts.Values)
             {
+                // Futures positions name the contract root (HSI, MHI, HHI); they hold the current month's contract.
+                a.futuresPositions.ForEach(p => p.Symbol = Futures.Keys.First(k => k.StartsWith(p.Symbol)));
                 a.Enable = a.cash;
-                a.FuturesEnable = a.futuresCash;
+                a.FuturesFrozen = a.futuresPositions.Sum(p => Futures[p.Symbol].margin * p.Amount);
+                a.FuturesEnable = a.futuresCash - a.FuturesFrozen;
                 foreach (Holding h in a.positions)
                 {
                     a.Holdings[h.stockCode] = new Holding { stockCode = h.stockCode, longQty = h.longQty, costValue = h.costValue };
@@ -240,49 +273,50 @@ namespace StandIns
     }
 
     /// <summary>
-    /// The price model every stand-in quotes from: each symbol swings around its previous close on its own cycle,
-    /// rounded to the tick of its price band (market.json priceUnits).
+    /// Prices as the market stand-ins quote them (Market/MarketData: the last trade now); A shares, which those do not
+    /// quote, swing around their previous close (trade.json aShares) on a cycle of their own.
     /// </summary>
     public static class Prices
     {
         public static decimal PrevClose(string code)
         {
-            if (Store.Stocks.TryGetValue(code, out StockInfo s) || Store.AShares.TryGetValue(code, out s))
+            Market.Instrument instrument = Market.MarketData.Find(code);
+            if (instrument != null)
             {
-                return s.prevClose;
+                return (decimal)Market.MarketData.Stats(instrument).PreClose;
             }
-            return Store.Futures.TryGetValue(code, out FuturesInfo f) ? f.prevClose : 0;
+            return Store.AShares.TryGetValue(code, out AShare a) ? a.prevClose : 0;
         }
 
         public static decimal Now(string code)
         {
-            return At(code, DateTime.Now);
-        }
-
-        public static decimal At(string code, DateTime time)
-        {
-            decimal prev = PrevClose(code);
-            int seed = code.Aggregate(7, (h, c) => h * 31 + c) & 0x7FFF;
-            double cycle = 23 + seed % 29;
-            double amplitude = Store.Market.Value<double>("amplitude");
-            double swing = amplitude * Math.Sin(2 * Math.PI * time.TimeOfDay.TotalMinutes / cycle + seed);
-            if (Store.Futures.ContainsKey(code))
-            {
-                return Math.Round(prev * (decimal)(1 + swing), 0);
-            }
-            int type = Store.Stocks.TryGetValue(code, out StockInfo s) ? s.type : 10000;
-            return Tick(prev * (decimal)(1 + swing), type);
+            return At(code, Market.MarketData.Now);
         }
 
         /// <summary>
-        /// Rounds a price to the tick of its band, e.g. 15.013 to 15.02 in the 10-20 band of stocks.
+        /// Price at a Hong Kong time.
         /// </summary>
-        public static decimal Tick(decimal price, int codeType = 10000)
+        public static decimal At(string code, DateTime hkt)
         {
-            JObject band = Store.Market["priceUnits"].Children<JObject>()
-                .FirstOrDefault(u => u.Value<int>("codeType") == codeType && price >= u.Value<decimal>("LowPrice") && price < u.Value<decimal>("HightPrice"));
-            decimal unit = band == null ? 0.01m : band.Value<decimal>("UnitPrice");
-            return Math.Round(price / unit, MidpointRounding.AwayFromZero) * unit;
+            Market.Instrument instrument = Market.MarketData.Find(code);
+            if (instrument != null)
+            {
+                return (decimal)Market.MarketData.PriceAt(instrument, Market.MarketData.TickOf(instrument, hkt));
+            }
+            decimal prev = PrevClose(code);
+            int seed = code.Aggregate(7, (h, c) => h * 31 + c) & 0x7FFF;
+            double swing = Store.Market.Value<double>("aShareAmplitude") * Math.Sin(2 * Math.PI * hkt.TimeOfDay.TotalMinutes / (23 + seed % 29) + seed);
+            return Math.Round(prev * (decimal)(1 + swing), 2);
+        }
+
+        /// <summary>
+        /// Whether a price lies on the tick of its band in the market stand-ins (e.g. 15.02 for a stock at 10-20).
+        /// </summary>
+        public static bool OnTick(string code, decimal price)
+        {
+            Market.Instrument instrument = Market.MarketData.Find(code);
+            decimal tick = (decimal)Market.MarketData.TickSize(instrument, (double)price);
+            return price > 0 && price % tick == 0;
         }
     }
 }

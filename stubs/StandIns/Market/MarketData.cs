@@ -2,7 +2,8 @@
 // instruments, base prices, sessions and brokers from Data/market/market.json. A price moves around its base as a
 // fixed function of time (one trade every 'interval' seconds, around the clock), so any past trade, bar or day can
 // be computed again; books, broker queues, statistics, time-share and K-lines are derived from it.
-// Times are Hong Kong time (UTC+8); sessions only decide which minutes a time-share chart shows.
+// Times are the machine's local time, the clock the client reads (Hong Kong time on a machine in Hong Kong); sessions
+// only decide which minutes a time-share chart shows.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -64,8 +65,9 @@ namespace StandIns.Market
     internal static class MarketData
     {
         public static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
-        /// <summary>Unix time 0 in Hong Kong time.</summary>
-        private static readonly DateTime Origin = new DateTime(1970, 1, 1, 8, 0, 0);
+        /// <summary>Trade k happens k * Interval wall-clock seconds after this.</summary>
+        private static readonly DateTime Origin = new DateTime(1970, 1, 1);
+        private static readonly DateTime UnixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         private static readonly double[] Periods = { 41 * 86400.0, 9.7 * 86400.0, 5.1 * 3600.0, 23 * 60.0 };
         private static readonly double[] Amps = { 0.06, 0.03, 0.012, 0.004 };
         private static readonly ConcurrentDictionary<string, Bar> dayBars = new ConcurrentDictionary<string, Bar>();
@@ -74,8 +76,8 @@ namespace StandIns.Market
         public static List<Instrument> Futures = new List<Instrument>();
         public static List<(int Code, string Name)> Brokers = new List<(int, string)>();
 
-        public static DateTime Now => DateTime.SpecifyKind(DateTime.UtcNow.AddHours(8), DateTimeKind.Unspecified);
-        public static long UnixMs(DateTime hkt) => (long)(hkt - Origin).TotalMilliseconds;
+        public static DateTime Now => DateTime.Now;
+        public static long UnixMs(DateTime local) => (long)(local.ToUniversalTime() - UnixEpoch).TotalMilliseconds;
 
         public static void Load(string dataDir)
         {
@@ -242,10 +244,10 @@ namespace StandIns.Market
         }
 
         /// <summary>The last trade at or before the time.</summary>
-        public static long TickOf(Instrument i, DateTime hkt) => (long)Math.Floor((hkt - Origin).TotalSeconds / i.Interval);
+        public static long TickOf(Instrument i, DateTime time) => (long)Math.Floor((time - Origin).TotalSeconds / i.Interval);
 
         /// <summary>The first trade at or after the time.</summary>
-        public static long FirstTickFrom(Instrument i, DateTime hkt) => (long)Math.Ceiling((hkt - Origin).TotalSeconds / i.Interval);
+        public static long FirstTickFrom(Instrument i, DateTime time) => (long)Math.Ceiling((time - Origin).TotalSeconds / i.Interval);
 
         public static double Turnover(Instrument i, double price, long qty) => price * qty * (i.IsFuture ? i.ContractSize : 1);
 
@@ -269,7 +271,7 @@ namespace StandIns.Market
         #region statistics and bars
 
         /// <summary>
-        /// Today's (Hong Kong calendar day) open, high, low, last, volume and turnover up to now; kept up to date incrementally.
+        /// Today's (calendar day) open, high, low, last, volume and turnover up to now; kept up to date incrementally.
         /// </summary>
         public static DayStats Stats(Instrument i)
         {
@@ -325,7 +327,7 @@ namespace StandIns.Market
         }
 
         /// <summary>
-        /// Day bar of a Hong Kong calendar day: today's from the statistics, past days sampled (about 300 points) and cached.
+        /// Day bar of a calendar day: today's from the statistics, past days sampled (about 300 points) and cached.
         /// </summary>
         public static Bar DayBar(Instrument i, DateTime date)
         {

@@ -56,7 +56,7 @@ namespace StandIns.Market
             }
         }
 
-        public void Start()
+        public virtual void Start()
         {
             var listener = new TcpListener(IPAddress.Loopback, Port);
             listener.Start();

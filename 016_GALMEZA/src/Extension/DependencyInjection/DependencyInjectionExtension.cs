@@ -27,8 +27,8 @@ namespace GALMEZA.Extension.DependencyInjection
             // per container, on first resolve.
             return services.AddSingleton<IFuturesMarketService, FuturesMarketService>((service) =>
             {
-                // GetService yields null when no logger is registered.
-                var logger = service.GetService<Microsoft.Extensions.Logging.ILogger<FuturesMarketService>>();
+                // GetService yields null when no logger is registered; the service then logs nowhere.
+                var logger = service.GetService<Microsoft.Extensions.Logging.ILogger<FuturesMarketService>>() ?? Microsoft.Extensions.Logging.Abstractions.NullLogger<FuturesMarketService>.Instance;
                 var s = new FuturesMarketService(options, logger);
                 return s;
             });

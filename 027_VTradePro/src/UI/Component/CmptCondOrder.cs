@@ -151,9 +151,9 @@ namespace VTradePro.UI.Component
             //
             btnOrderTypes = new DrwRadio[]
             {
-                CreateRadio(OrderType.限价单, true),
-                CreateRadio(OrderType.竞价单, false),
-                CreateRadio(OrderType.竞价限价单, false),
+                CreateRadio(OrderType.Limited, true),
+                CreateRadio(OrderType.Bidding, false),
+                CreateRadio(OrderType.BiddingAndLimited, false),
             };
             foreach (var item in btnOrderTypes)
             {
@@ -485,7 +485,7 @@ namespace VTradePro.UI.Component
                     // ignores its arguments and reads the cache by the current symbol text.
                     if (!market.basicDataCachDic.ContainsKey(txtSymbol.Text))
                     {
-                        market.GetMsg(GetStockBasic, MarketType.Hs, txtSymbol.Text, MsgType.GetHSStockBasicData);
+                        market.GetMsg(GetStockBasic, MarketType.HK, txtSymbol.Text, MsgType.BasicData);
                     }
                     else
                     {
@@ -552,7 +552,7 @@ namespace VTradePro.UI.Component
                 ExControl.Text(txtVolume, stockInfo.LotSize.ToString());
                 // Single requires exactly one order-type radio to be checked. btnOrderTypes_Click
                 // keeps that true; with none or two checked this throws.
-                if ((OrderType)btnOrderTypes.Single(m => m.Checked).Value == OrderType.竞价单)
+                if ((OrderType)btnOrderTypes.Single(m => m.Checked).Value == OrderType.Bidding)
                 {
                     GetBiddingPrice(txtSymbol.Text);
                 }
@@ -571,7 +571,7 @@ namespace VTradePro.UI.Component
             if (market.basicDataCachDic.TryGetValue(txtSymbol.Text, out var stockInfo) && stockInfo != null)
             {
                 ExControl.Text(txtVolume, stockInfo.LotSize.ToString());
-                if ((OrderType)btnOrderTypes.Single(m => m.Checked).Value == OrderType.竞价单)
+                if ((OrderType)btnOrderTypes.Single(m => m.Checked).Value == OrderType.Bidding)
                 {
                     GetBiddingPrice(txtSymbol.Text);
                 }
@@ -591,12 +591,12 @@ namespace VTradePro.UI.Component
             (sender as DrwRadio).Checked = true;
             switch ((OrderType)((sender as DrwRadio).Value))
             {
-                case OrderType.限价单:
+                case OrderType.Limited:
                     txtPrice.Enabled = true;
                     cbxBuy.Enabled = cbxSell.Enabled = true;
                     break;
 
-                case OrderType.竞价单:
+                case OrderType.Bidding:
                     txtPrice.Enabled = false;
                     if (!string.IsNullOrWhiteSpace(txtSymbol.Text))
                     {
@@ -605,7 +605,7 @@ namespace VTradePro.UI.Component
                     _DisableRedioInBidding();
                     break;
 
-                case OrderType.竞价限价单:
+                case OrderType.BiddingAndLimited:
                     txtPrice.Enabled = true;
                     _DisableRedioInBidding();
                     break;
@@ -656,13 +656,13 @@ namespace VTradePro.UI.Component
                 txtSymbol.Text = e.Symbol;
                 // In bidding mode the price comes from GetBiddingPrice, so the price carried by
                 // the event must not overwrite it.
-                if ((OrderType)btnOrderTypes.Single(m => m.Checked).Value != OrderType.竞价单)
+                if ((OrderType)btnOrderTypes.Single(m => m.Checked).Value != OrderType.Bidding)
                 {
                     txtPrice.Text = e.Price.ToString();
                 }
                 if (!this.market.basicDataCachDic.ContainsKey(txtSymbol.Text))
                 {
-                    market.GetMsg(GetStockBasicF, MarketType.Hs, txtSymbol.Text, MsgType.GetHSStockBasicData);
+                    market.GetMsg(GetStockBasicF, MarketType.HK, txtSymbol.Text, MsgType.BasicData);
                 }
                 else
                 {
@@ -717,7 +717,7 @@ namespace VTradePro.UI.Component
                 {
                     if (!market.basicDataCachDic.ContainsKey(txtSymbol.Text))
                     {
-                        market.GetMsg(GetStockBasic2, MarketType.Hs, txtSymbol.Text, MsgType.GetHSStockBasicData);
+                        market.GetMsg(GetStockBasic2, MarketType.HK, txtSymbol.Text, MsgType.BasicData);
                     }
                     else
                     {
@@ -761,7 +761,7 @@ namespace VTradePro.UI.Component
                 var price = decimal.Parse(txtPrice.Text);
                 var vol = int.Parse(txtVolume.Text);
                 var buyOrSell = cbxBuy.Checked ? "1" : "2";
-                var isBidding = btnOrderTypes.Single(m => (OrderType)m.Value == OrderType.竞价单).Checked;
+                var isBidding = btnOrderTypes.Single(m => (OrderType)m.Value == OrderType.Bidding).Checked;
                 // With the confirmation setting off, the order goes straight through. With it on,
                 // it goes through only when the dialog returns Yes.
                 if (!CfgWholeSet.Current.Trade.ShowTradeMsg || FrmMsg.ShowDialog((g, rect) =>
@@ -806,7 +806,7 @@ namespace VTradePro.UI.Component
                     {
                         // Arguments go in the order symbol, price, volume, side ("1" buy, "2"
                         // sell), then type. OrderResoult receives the outcome.
-                        tradeMsg.GetMsg(OrderResoult, MarketType.Hs, MsgType.Order, false, new object[] { symbol, price, vol, buyOrSell, type });
+                        tradeMsg.GetMsg(OrderResoult, MarketType.HK, MsgType.Order, false, new object[] { symbol, price, vol, buyOrSell, type });
                     }
                     else
                     {
@@ -1321,14 +1321,14 @@ namespace VTradePro.UI.Component
                 {
                     if (!flag)
                     {
-                        market.GetMsg(onBiddingPrice, MarketType.Hs, symbol, MsgType.GetHSBiddingPrice);
+                        market.GetMsg(onBiddingPrice, MarketType.HK, symbol, MsgType.L2);
                         return;
                     }
                 }
                 var l2s = a as List<L2>;
                 txtPrice.Invoke(new EventHandler((s, e) => { txtPrice.Text = l2s[0].AskPrice.ToString(); }));
             };
-            market.GetMsg(onBiddingPrice, MarketType.Hs, symbol, MsgType.GetHSBiddingPrice);
+            market.GetMsg(onBiddingPrice, MarketType.HK, symbol, MsgType.L2);
         }
     }
 }

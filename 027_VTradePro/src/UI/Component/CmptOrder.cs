@@ -209,9 +209,9 @@ namespace VTradePro.UI.Component
 
             btnOrderTypes = new DrwRadio[]
             {
-                CreateRadio(OrderType.增强限价盘, true),
-                CreateRadio(OrderType.竞价盘, false),
-                CreateRadio(OrderType.限价盘, false),
+                CreateRadio(OrderType.EnhanceLimited, true),
+                CreateRadio(OrderType.Bidding, false),
+                CreateRadio(OrderType.Limited, false),
             };
 
             foreach (var rd in btnOrderTypes) rd.Click += BtnOrderTypes_Click;
@@ -482,7 +482,7 @@ namespace VTradePro.UI.Component
                     // Basic info comes from the market cache when present; otherwise it is
                     // requested and GetStockBasic runs as the callback.
                     if (!market.basicDataCachDic.ContainsKey(txtSymbol.Text))
-                        market.GetMsg(GetStockBasic, MarketType.Stock, txtSymbol.Text, MsgType.BasicInfo);
+                        market.GetMsg(GetStockBasic, MarketType.HK, txtSymbol.Text, MsgType.BasicData);
                     else GetStockBasic(null, null);
                 }
                 else
@@ -508,7 +508,7 @@ namespace VTradePro.UI.Component
                 spreadLevel = stock.SpreadLevel;
                 txtVolume.Text(stock.LotSize.ToString());
                 var btnType = btnOrderTypes.Single(m => m.Checked).Value as OrderType?;
-                if (btnType == OrderType.竞价盘)
+                if (btnType == OrderType.Bidding)
                 {
                     GetBiddingPrice(txtSymbol.Text);
                 }
@@ -549,16 +549,16 @@ namespace VTradePro.UI.Component
 
             switch (ordertype)
             {
-                case OrderType.竞价盘:
+                case OrderType.Bidding:
                     txtPrice.Enabled = false;
                     if (!string.IsNullOrWhiteSpace(txtSymbol.Text)) GetBiddingPrice(txtSymbol.Text);
                     _DisableRedioInBidding();
                     break;
-                case OrderType.限价盘:
+                case OrderType.Limited:
                     txtPrice.Enabled = true;
                     _DisableRedioInBidding();
                     break;
-                case OrderType.增强限价盘:
+                case OrderType.EnhanceLimited:
                     txtPrice.Enabled = true;
                     cbxBuy.Enabled = cbxSell.Enabled = true;
                     break;
@@ -606,12 +606,12 @@ namespace VTradePro.UI.Component
                     txtSymbol.Text = e.Symbol;
                     // An auction order keeps its price box as it is. For other types, the clicked
                     // level's price is used.
-                    if ((OrderType?)btnOrderTypes.Single(m => m.Checked).Value != OrderType.竞价盘)
+                    if ((OrderType?)btnOrderTypes.Single(m => m.Checked).Value != OrderType.Bidding)
                     {
                         txtPrice.Text = e.Price.ToString();
                     }
                     if (!market.basicDataCachDic.ContainsKey(txtSymbol.Text))
-                        market.GetMsg(GetStockBasicF, MarketType.Stock, txtSymbol.Text, MsgType.BasicInfo);
+                        market.GetMsg(GetStockBasicF, MarketType.HK, txtSymbol.Text, MsgType.BasicData);
                     else GetStockBasicF(null, null);
                 }
                 else
@@ -665,7 +665,7 @@ namespace VTradePro.UI.Component
                 if (isNeedSearch)
                 {//查询symbol对应数据
                     if (!market.basicDataCachDic.ContainsKey(txtSymbol.Text))
-                        market.GetMsg(GetStockBasic2, MarketType.Stock, txtSymbol.Text, MsgType.BasicInfo);
+                        market.GetMsg(GetStockBasic2, MarketType.HK, txtSymbol.Text, MsgType.BasicData);
                     else GetStockBasic2(null, null);
                 }
             }
@@ -684,7 +684,7 @@ namespace VTradePro.UI.Component
             {
                 txtVolume.Text(stock.LotSize.ToString());
                 var btnType = btnOrderTypes.Single(m => m.Checked).Value as OrderType?;
-                if (btnType == OrderType.竞价盘)
+                if (btnType == OrderType.Bidding)
                 {
                     GetBiddingPrice(txtSymbol.Text);
                 }
@@ -708,7 +708,7 @@ namespace VTradePro.UI.Component
                     var price = decimal.Parse(txtPrice.Text);
                     var vol = int.Parse(txtVolume.Text);
                     string side = cbxBuy.Checked ? "1" : "2";//1买入，2卖出
-                    bool isBidding = btnOrderTypes.Single(m => (OrderType?)m.Value == OrderType.竞价盘).Checked;
+                    bool isBidding = btnOrderTypes.Single(m => (OrderType?)m.Value == OrderType.Bidding).Checked;
                     // The confirmation dialog is skipped when ShowTradeMsg is off; otherwise the
                     // order is sent only on Yes.
                     if (!CfgWholeSet.Current.Trade.ShowTradeMsg || DialogResult.Yes == FrmMsg.ShowDialog((g, rect) =>
@@ -757,7 +757,7 @@ namespace VTradePro.UI.Component
                             // sell), then order type. tradeMsg is only assigned when the account
                             // has HK stock permission, which is why this call sits behind the same
                             // check.
-                            tradeMsg.GetMsg(OrderResoult, MarketType.Stock, MsgType.EntrustOrder, false, new object[] { symbol, price, vol, side, orderType });
+                            tradeMsg.GetMsg(OrderResoult, MarketType.HK, MsgType.Order, false, new object[] { symbol, price, vol, side, orderType });
                         }
                         else
                         {
@@ -1088,7 +1088,7 @@ namespace VTradePro.UI.Component
             // Auction and limit orders add a trading-hours note below the button: 10 pixels of
             // spacing plus 60 for the text.
             var op_type = (OrderType?)btnOrderTypes.Single(m => m.Checked).Value;
-            if (op_type == OrderType.增强限价盘)
+            if (op_type == OrderType.EnhanceLimited)
             {
                 y += posRowHeight;
             }
@@ -1101,12 +1101,12 @@ namespace VTradePro.UI.Component
                 // Disposed manually after both hint branches.
                 SolidBrush brush = new SolidBrush(ColorTranslator.FromHtml("#999"));
 
-                if (op_type == OrderType.竞价盘)
+                if (op_type == OrderType.Bidding)
                 {
                     g.DrawString("早盘竞价交易需在交易日9：00至9：20下单，9：15后将不得撤销。收市竞价交易需在16：01-16：10下单，16：06后将不得撤销。",
                     Font, brush, new RectangleF(x, y, width, 70));
                 }
-                else if (op_type == OrderType.限价盘)
+                else if (op_type == OrderType.Limited)
                 {
                     g.DrawString("早盘竞价限价交易可在交易日9：00至9：15下单，9：15后将不得撤销。收市竞价限价交易需在16：01-16：10下单，16：06后将不得撤销。",
                     Font, brush, new RectangleF(x, y, width, 70));
@@ -1319,7 +1319,7 @@ namespace VTradePro.UI.Component
                 if (a is bool result)
                 {
                     if (!result)
-                        market.GetMsg(OnDepthQuote, MarketType.Stock, symbol, MsgType.DepthQuote);
+                        market.GetMsg(OnDepthQuote, MarketType.HK, symbol, MsgType.L2);
                 }
                 else if (a is List<L2> l2)
                 {
@@ -1330,7 +1330,7 @@ namespace VTradePro.UI.Component
                 }
             }
 
-            market.GetMsg(OnDepthQuote, MarketType.Stock, symbol, MsgType.DepthQuote);
+            market.GetMsg(OnDepthQuote, MarketType.HK, symbol, MsgType.L2);
 
         }
     }

@@ -82,9 +82,9 @@ namespace VTradePro.UI.Component
             // Resubscribing on every list change keeps the subscribed symbols in step with the
             // watchlist. All three trade message types feed ReceiveTos.
             var symbols = string.Join(",", dicSelfSelected.Keys.ToArray());
-            tosSubscribeResult = market.SubscribeMsg(ReceiveTos, MarketType.Wormhole, symbols, MsgType.TOS, tosSubscribeResult);
-            tosAfSubscribeResult = market.SubscribeMsg(ReceiveTos, MarketType.Wormhole, symbols, MsgType.TOS_AF, tosAfSubscribeResult);
-            tosBfSubscribeResult = market.SubscribeMsg(ReceiveTos, MarketType.Wormhole, symbols, MsgType.TOS_BF, tosBfSubscribeResult);
+            tosSubscribeResult = market.SubscribeMsg(ReceiveTos, MarketType.HK, symbols, MsgType.TOS, tosSubscribeResult);
+            tosAfSubscribeResult = market.SubscribeMsg(ReceiveTos, MarketType.HK, symbols, MsgType.TOSBatchAf, tosAfSubscribeResult);
+            tosBfSubscribeResult = market.SubscribeMsg(ReceiveTos, MarketType.HK, symbols, MsgType.TOSBatchBf, tosBfSubscribeResult);
         }
 
         private void SelfSelectedStockChange(object sender, EventArgs e)

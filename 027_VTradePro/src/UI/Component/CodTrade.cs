@@ -118,7 +118,7 @@ namespace VTradePro.UI.Component
                                 // IsOrder is set before sending so later ticks don't send again.
                                 // The "2" matches the sell side used in ReceiveL2.
                                 so.IsOrder = true;
-                                TradeMsg.GetMsg((s, s1) => { }, MarketType.HK, MsgType.QEURYCREATEORDER, false,
+                                TradeMsg.GetMsg((s, s1) => { }, MarketType.HK, MsgType.Order, false,
                                     new object[] { obj2, so.Price,so.StockNum, "2", 2 });
                             }
                         }
@@ -164,7 +164,7 @@ namespace VTradePro.UI.Component
                                     if (float.Parse(buy.Trim('K')) * 1000 >= so.ConditionStockNum)
                                     {
                                         so.IsOrder = true;
-                                        TradeMsg.GetMsg((b, b1) => { }, MarketType.HK, MsgType.QEURYCREATEORDER, false,
+                                        TradeMsg.GetMsg((b, b1) => { }, MarketType.HK, MsgType.Order, false,
                                             new object[] { obj2, so.Price, so.StockNum, "1", 2 });
                                     }
                                 }
@@ -177,7 +177,7 @@ namespace VTradePro.UI.Component
                                     if (float.Parse(sell.Trim('K')) * 1000 >= so.ConditionStockNum)
                                     {
                                         so.IsOrder = true;
-                                        TradeMsg.GetMsg((s, s1) => { }, MarketType.HK, MsgType.QEURYCREATEORDER, false,
+                                        TradeMsg.GetMsg((s, s1) => { }, MarketType.HK, MsgType.Order, false,
                                             new object[] { obj2, so.Price, so.StockNum, "2", 2 });
                                     }
                                 }

@@ -20,7 +20,11 @@ namespace GALMEZA.Service.TradeModel.Hs.Oms
         /// <summary>
         /// 启用
         /// </summary>
-        Open
+        Open,
+        /// <summary>
+        /// 失败
+        /// </summary>
+        Failed
         
     }
 }

@@ -357,7 +357,7 @@ namespace VTradePro.UI.Component.CmptTradeInfo
             // ConditionChange must not be raised before that assignment runs.
             conditionService.ConditionChange += (_, id) =>
             {
-                tbTakeProfitStopLossList.DataSource = ConvertTakeProfitStopLoss(conditionService.AllCondition.Where(m => m.MarketType == PgEnum.ConditionMarketType.Futures));
+                tbTakeProfitStopLossList.DataSource = ConvertTakeProfitStopLoss(conditionService.AllCondition.Where(m => m.MarketType == PgEnum.ConditionMarketType.FUTURES));
                 tbTakeProfitStopLossList.Invalidate();
             };
             #endregion
@@ -372,7 +372,7 @@ namespace VTradePro.UI.Component.CmptTradeInfo
                 // click handlers both rely on that position.
                 if (row >= 0 && col == 5)
                 {
-                    if (model.Status == ConditionStatus.Waitting.GetDescription())
+                    if (model.Status == ConditionStatus.UnTrigger.GetDescription())
                     {
                         g.DrawImage(bmpCnlListDel, imagePoint);
                     }
@@ -389,12 +389,12 @@ namespace VTradePro.UI.Component.CmptTradeInfo
                 // Clicks on the column while the tab is not focused are ignored.
                 if (rowInfo.RowIndex >= 0 && rowInfo.ColumnIndex == 5 && btnTabTakeProfitStopLossList.Focused)
                 {
-                    if (rowInfo.Element.Status == ConditionStatus.Waitting.GetDescription())
+                    if (rowInfo.Element.Status == ConditionStatus.UnTrigger.GetDescription())
                         conditionService.CancleOne(rowInfo.Element.ID);
                 }
             };
 
-            tbTakeProfitStopLossList.DataSource = ConvertTakeProfitStopLoss(conditionService.AllCondition.Where(m => m.MarketType == PgEnum.ConditionMarketType.Futures));
+            tbTakeProfitStopLossList.DataSource = ConvertTakeProfitStopLoss(conditionService.AllCondition.Where(m => m.MarketType == PgEnum.ConditionMarketType.FUTURES));
             FuturesCurrentInfo.Instance.FHistoryDeliverDataChange +=
             (s, e) =>
             {
@@ -439,7 +439,7 @@ namespace VTradePro.UI.Component.CmptTradeInfo
                         if (ShowConfirm(concelMsg) == DialogResult.Yes)
                         {
                             string result = SymbolConvert.ConvertToTradeSymbol(e.Element.Symbol);
-                            TradeMsg.GetMsg(UnOrderResoult, Service.Model.MarketType.Futrues, MsgType.UnOrderFut, false, e.Element.EntrustId, e.Element.EntrustPrice, e.Element.EntrustVolume, result);
+                            TradeMsg.GetMsg(UnOrderResoult, Service.Model.MarketType.Futures, MsgType.UnOrder, false, e.Element.EntrustId, e.Element.EntrustPrice, e.Element.EntrustVolume, result);
                         }
                     }
                 }
@@ -546,8 +546,8 @@ namespace VTradePro.UI.Component.CmptTradeInfo
                         {
                             RefreshCancelList();
                             RefreshRealEntrust();
-                            TradeMsg.GetMsg(GetMsg, Service.Model.MarketType.Futrues, MsgType.QryPositionFut, false, new object[] { });
-                        }, Service.Model.MarketType.Futrues, MsgType.UnOrderFut, false, entrust.EntrustId, entrust.EntrustPrice, entrust.EntrustVolume, SymbolName);
+                            TradeMsg.GetMsg(GetMsg, Service.Model.MarketType.Futures, MsgType.Position, false, new object[] { });
+                        }, Service.Model.MarketType.Futures, MsgType.UnOrder, false, entrust.EntrustId, entrust.EntrustPrice, entrust.EntrustVolume, SymbolName);
 
                     }
                 }
@@ -866,7 +866,7 @@ namespace VTradePro.UI.Component.CmptTradeInfo
             CalcPosCount();
 
             //计算浮动盈亏        
-            tosSubscribeResult = market.SubscribeMsg(ReceiveTos, Service.Model.MarketType.Futrues, string.Join(",", list.Select(p => p.Symbol)), MsgType.Tos, tosSubscribeResult);
+            tosSubscribeResult = market.SubscribeMsg(ReceiveTos, Service.Model.MarketType.Futures, string.Join(",", list.Select(p => p.Symbol)), MsgType.TOS, tosSubscribeResult);
         }
         public void ReceiveTos(object obj, object obj2)
         {
@@ -1141,7 +1141,7 @@ namespace VTradePro.UI.Component.CmptTradeInfo
             flag = 4;
             // This tab is not refreshed from the server. It only recounts the waiting futures
             // conditions.
-            profitLossCount = conditionService.AllCondition.Count(m => m.Status == ConditionStatus.Waitting && m.MarketType == PgEnum.ConditionMarketType.Futures);
+            profitLossCount = conditionService.AllCondition.Count(m => m.Status == ConditionStatus.UnTrigger && m.MarketType == PgEnum.ConditionMarketType.FUTURES);
             drwTbCtrl.Invalidate();
         }
         public void TabHistoryDeliverList()
@@ -1186,7 +1186,7 @@ namespace VTradePro.UI.Component.CmptTradeInfo
         private IEnumerable<TakeProfitStopLoss> ConvertTakeProfitStopLoss(IEnumerable<Condition> condition)
         {
             SetTabTxt(
-                condition.Where(item => item.Status == ConditionStatus.Waitting).Count(),
+                condition.Where(item => item.Status == ConditionStatus.UnTrigger).Count(),
                 "止盈止损",
                 btnTabTakeProfitStopLossList
                 );

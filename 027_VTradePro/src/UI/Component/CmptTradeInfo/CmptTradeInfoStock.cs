@@ -180,7 +180,7 @@ namespace VTradePro.UI.Component.CmptTradeInfo
         string concelAllMsg = "请确认是否全部撤单";
         bool isShowBuy = true;
         bool isShowSell = true;
-        CodeType codeType = CodeType.买;
+        CodeType codeType = CodeType.stock;
         private Dictionary<string, CmptAddTextbox> cmptAddTextboxDic = new Dictionary<string, CmptAddTextbox>();
 
         DefTextBox focusDefTextBox = new DefTextBox();
@@ -622,7 +622,7 @@ namespace VTradePro.UI.Component.CmptTradeInfo
             // market type 证券 are listed.
             this.conditionService.ConditionChange += (_, id) =>
             {
-                this.tbTakeProfitStopLossList.DataSource = ConvertTakeProfitStopLoss(this.conditionService.AllCondition.Where(m => m.MarketType == GALMEZA.Service.Trade.Abstract.Enum.ConditionMarketType.证券 ));
+                this.tbTakeProfitStopLossList.DataSource = ConvertTakeProfitStopLoss(this.conditionService.AllCondition.Where(m => m.MarketType == GALMEZA.Service.Trade.Abstract.Enum.ConditionMarketType.STOCK ));
                 this.tbTakeProfitStopLossList.Invalidate();
             };
             tbTakeProfitStopLossList = new DrwTable<TakeProfitStopLoss>(Control);
@@ -637,7 +637,7 @@ namespace VTradePro.UI.Component.CmptTradeInfo
 
                     // Cancel is offered only when the status text equals the 未触发 description.
                     // Other statuses get the alternate icon, and clicks on them do nothing.
-                    if (model.Status == ConditionStatus.未触发.GetDescription())
+                    if (model.Status == ConditionStatus.UnTrigger.GetDescription())
                     {
                         g.DrawImage(this.bmpCnlListDel, point);
                     }
@@ -655,14 +655,14 @@ namespace VTradePro.UI.Component.CmptTradeInfo
                 // focused, and only for untriggered conditions.
                 if (rowInfo.RowIndex >= 0 && rowInfo.ColumnIndex == 5 && btnTabTakeProfitStopLossList.Focused)
                 {
-                    if (rowInfo.Element.Status == ConditionStatus.未触发.GetDescription())
+                    if (rowInfo.Element.Status == ConditionStatus.UnTrigger.GetDescription())
                     {
                         this.conditionService.CancleOne(rowInfo.Element.ID);
                     }
 
                 }
             };
-            tbTakeProfitStopLossList.DataSource = ConvertTakeProfitStopLoss(this.conditionService.AllCondition.Where(m => m.MarketType == GALMEZA.Service.Trade.Abstract.Enum.ConditionMarketType.证券 ));
+            tbTakeProfitStopLossList.DataSource = ConvertTakeProfitStopLoss(this.conditionService.AllCondition.Where(m => m.MarketType == GALMEZA.Service.Trade.Abstract.Enum.ConditionMarketType.STOCK ));
 
             CurrentInfo.Instance.HistoryDeliverDataChange += (s, e) =>
             {
@@ -869,8 +869,8 @@ namespace VTradePro.UI.Component.CmptTradeInfo
                 {
                     this.RefreshCancelList();
                     this.RefreshRealEntrust();
-                    TradeMsg.GetMsg(GetMsg, GALMEZA.Service.Model.MarketType.HS, GALMEZA.Service.Model.MsgType.DeliverList, false);
-                }, GALMEZA.Service.Model.MarketType.HS, GALMEZA.Service.Model.MsgType.UnOrder, false, entrust.EntrustId, entrust.EntrustPrice, entrust.EntrustVolume, entrust.Symbol);
+                    TradeMsg.GetMsg(GetMsg, GALMEZA.Service.Model.MarketType.HK, GALMEZA.Service.Model.MsgType.RealDeliver, false);
+                }, GALMEZA.Service.Model.MarketType.HK, GALMEZA.Service.Model.MsgType.UnOrder, false, entrust.EntrustId, entrust.EntrustPrice, entrust.EntrustVolume, entrust.Symbol);
 
             }
         }
@@ -904,7 +904,7 @@ namespace VTradePro.UI.Component.CmptTradeInfo
                         if (screenRect.Contains(e.Location) && CheckShowConfirm(concelMsg))
                         {
                             CurrentInfo.Instance.PageSize = 10;
-                            TradeMsg.GetMsg(UnOrderResoult, GALMEZA.Service.Model.MarketType.HS, GALMEZA.Service.Model.MsgType.UnOrder, false, e.Element.EntrustId, e.Element.EntrustPrice, e.Element.EntrustVolume, e.Element.Symbol);
+                            TradeMsg.GetMsg(UnOrderResoult, GALMEZA.Service.Model.MarketType.HK, GALMEZA.Service.Model.MsgType.UnOrder, false, e.Element.EntrustId, e.Element.EntrustPrice, e.Element.EntrustVolume, e.Element.Symbol);
                         }
                     }
                     else if (e.ColumnIndex == 3)
@@ -941,7 +941,7 @@ namespace VTradePro.UI.Component.CmptTradeInfo
                             if (!frmProvision.Visible)
                             {
                                 frmProvision = service.GetService<FrmProvision2>();
-                                market.GetMsg(ReceiveL2, GALMEZA.Service.Model.MarketType.HS, e.Element.Symbol, GALMEZA.Service.Model.MsgType.L2);
+                                market.GetMsg(ReceiveL2, GALMEZA.Service.Model.MarketType.HK, e.Element.Symbol, GALMEZA.Service.Model.MsgType.L2);
                                 frmProvision.StartPosition = FormStartPosition.CenterParent;
                                 if (frmProvision.ShowDialog() == DialogResult.Yes)
                                 {
@@ -1399,7 +1399,7 @@ namespace VTradePro.UI.Component.CmptTradeInfo
             CalcPosCount();
             // Subscribes TOS for all held symbols as one comma-joined string, passing the previous
             // subscription back. Dispose releases it.
-            tosSubscribeResult = market.SubscribeMsg(ReceiveTos, GALMEZA.Service.Model.MarketType.HS, string.Join(",", result.Select(p => p.Symbol)), GALMEZA.Service.Model.MsgType.TOS, tosSubscribeResult);
+            tosSubscribeResult = market.SubscribeMsg(ReceiveTos, GALMEZA.Service.Model.MarketType.HK, string.Join(",", result.Select(p => p.Symbol)), GALMEZA.Service.Model.MsgType.TOS, tosSubscribeResult);
         }
 
         /// <summary>
@@ -1717,7 +1717,7 @@ namespace VTradePro.UI.Component.CmptTradeInfo
             flag = 4;
             // This tab does not refresh data. It only recounts untriggered 证券 conditions into
             // profitLossCount.
-            profitLossCount = this.conditionService.AllCondition.Count(m => m.Status == ConditionStatus.未触发 && m.MarketType == GALMEZA.Service.Trade.Abstract.Enum.ConditionMarketType.证券 );
+            profitLossCount = this.conditionService.AllCondition.Count(m => m.Status == ConditionStatus.UnTrigger && m.MarketType == GALMEZA.Service.Trade.Abstract.Enum.ConditionMarketType.STOCK );
             drwTbCtrl.Invalidate();
         }
 
@@ -1752,7 +1752,7 @@ namespace VTradePro.UI.Component.CmptTradeInfo
         /// </summary>
         private IEnumerable<TakeProfitStopLoss> ConvertTakeProfitStopLoss(IEnumerable<Condition> condition)
         {
-            this.SetTabTxt(condition.Count(item => item.Status == ConditionStatus.未触发), "止盈止损", this.btnTabTakeProfitStopLossList);
+            this.SetTabTxt(condition.Count(item => item.Status == ConditionStatus.UnTrigger), "止盈止损", this.btnTabTakeProfitStopLossList);
             var result = condition.Select(item => new TakeProfitStopLoss
             {
                 Name = item.Name,

@@ -30,7 +30,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2
         public IEnumerable<PriceUnitInfo> PriceUnitInfos { get; set; }
         public List<Entrust> StockCancelList { get; set; }
         private HsTradeClient hsTradePB = null;
-        public CodeType codeType { get; set; } = CodeType.OTHER;
+        public CodeType codeType { get; set; } = CodeType.stock;
         public int lotSize { get; set; } = 1;// 交易单位
         private float lastVolume { get; set; }
         private decimal curPrice = 0;

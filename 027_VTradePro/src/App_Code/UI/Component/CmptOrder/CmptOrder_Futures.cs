@@ -608,7 +608,7 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
                             openedStopOrder.StopPrice = BuyStopLossPrice;
                             openedStopOrder.EntrustSide = "Buy";
                             openedStopOrder.CreateTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                            openedStopOrder.StopType = StopOrderType.StopLoss.ToString();
+                            openedStopOrder.StopType = StopOrderType.Loss.ToString();
 
                             // The row is stored before the order is sent, so it already exists
                             // when OrderResoult updates it with the entrust id.
@@ -627,7 +627,7 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
                             openedStopOrder.StopPrice = BuyStopProfitPrice;
                             openedStopOrder.EntrustSide = "Buy";
                             openedStopOrder.CreateTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                            openedStopOrder.StopType = StopOrderType.StopProfit.ToString();
+                            openedStopOrder.StopType = StopOrderType.Profit.ToString();
 
                             SqliteStorage.Instance.SaveOpenedStopOrder(openedStopOrder);
                             useHightGradeTrade = true;
@@ -637,11 +637,11 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
                     // saved. A stop value of 0 saves nothing.
                     if (useHightGradeTrade)
                     {
-                        hsTradePBFutures.GetMsg(OrderResoult, MarketType.FUTURES, MsgType.MT_OrderInsert, false, tradeSymbol, tradeBuyPrice, vol, tradeSide, 2, ConditionId);
+                        hsTradePBFutures.GetMsg(OrderResoult, MarketType.Futures, MsgType.Order, false, tradeSymbol, tradeBuyPrice, vol, tradeSide, 2, ConditionId);
                     }
                     else
                     {
-                        hsTradePBFutures.GetMsg(OrderResoult, MarketType.FUTURES, MsgType.MT_OrderInsert, false, tradeSymbol, tradeBuyPrice, vol, tradeSide, 2);
+                        hsTradePBFutures.GetMsg(OrderResoult, MarketType.Futures, MsgType.Order, false, tradeSymbol, tradeBuyPrice, vol, tradeSide, 2);
                     }
 
                 }
@@ -756,7 +756,7 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
                             openedStopOrder.StopPrice = SellStopLossPrice;
                             openedStopOrder.EntrustSide = "Sell";
                             openedStopOrder.CreateTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                            openedStopOrder.StopType = StopOrderType.StopLoss.ToString();
+                            openedStopOrder.StopType = StopOrderType.Loss.ToString();
 
                             SqliteStorage.Instance.SaveOpenedStopOrder(openedStopOrder);
                             useHightGradeTrade = true;
@@ -773,7 +773,7 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
                             openedStopOrder.StopPrice = SellStopProfitPrice;
                             openedStopOrder.EntrustSide = "Sell";
                             openedStopOrder.CreateTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                            openedStopOrder.StopType = StopOrderType.StopProfit.ToString();
+                            openedStopOrder.StopType = StopOrderType.Profit.ToString();
 
                             SqliteStorage.Instance.SaveOpenedStopOrder(openedStopOrder);
                             useHightGradeTrade = true;
@@ -781,11 +781,11 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
                     }
                     if (useHightGradeTrade)
                     {
-                        hsTradePBFutures.GetMsg(OrderResoult, MarketType.FUTURES, MsgType.MT_OrderInsert, false, tradeSymbol, tradeSellPrice, vol, tradeSide, 2, ConditionId);
+                        hsTradePBFutures.GetMsg(OrderResoult, MarketType.Futures, MsgType.Order, false, tradeSymbol, tradeSellPrice, vol, tradeSide, 2, ConditionId);
                     }
                     else
                     {
-                        hsTradePBFutures.GetMsg(OrderResoult, MarketType.FUTURES, MsgType.MT_OrderInsert, false, tradeSymbol, tradeSellPrice, vol, tradeSide, 2);
+                        hsTradePBFutures.GetMsg(OrderResoult, MarketType.Futures, MsgType.Order, false, tradeSymbol, tradeSellPrice, vol, tradeSide, 2);
                     }
 
                 }
@@ -860,7 +860,7 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
                     openedStopOrder.ConditionId = ids[3];
                     Logger.Singleton.Info("期货手动下单版回报：委托编号" + openedStopOrder.EntrustId + "条件单编号" + openedStopOrder.ConditionId);
                     // Writes the entrust id onto the stored stop rows that carry this ConditionId.
-                    SqliteStorage.Instance.UpdateOpenedStopOrder(openedStopOrder, OpenedStopOrderType.UpdateEntrustIdForConditionId);
+                    SqliteStorage.Instance.UpdateOpenedStopOrder(openedStopOrder, OpenedStopOrderType.EntrustIdUpdate);
                 }
             }
         }
@@ -1598,10 +1598,10 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
             {
                 switch (item.Side)
                 {
-                    case SideType.STBuy:
+                    case SideType.Buy:
                         buyOnePrice = decimal.Parse(item.Price.ToString());
                         break;
-                    case SideType.STSell:
+                    case SideType.Sell:
                         sellOnePrice = decimal.Parse(item.Price.ToString());
                         break;
                 }
@@ -1817,7 +1817,7 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
         }
         private static int ErrorTxtHeight = 20;
 
-        private void OnTosPushed(string tosOrderSymbol, Tos tosResponse)
+        private void OnTosPushed(string tosOrderSymbol, GALMEZA.FutureMarket.Protubuf.Tos tosResponse)
         {
             // Only 最新价 mode moves the order price with each trade. Limit and over-price modes keep
             // their own values.

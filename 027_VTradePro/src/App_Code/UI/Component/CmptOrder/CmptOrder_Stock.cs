@@ -126,7 +126,7 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
             {
                 CreateRadio(OrderType.Limited, true),
                 CreateRadio(OrderType.Bidding, false),
-                CreateRadio(OrderType.BiddingLimitOrder, false)
+                CreateRadio(OrderType.BiddingAndLimited, false)
             };
             foreach (var btn in btnOrderTypes)
                 btn.Click += btnOrderTypes_Click;
@@ -331,7 +331,7 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
                         if (!string.IsNullOrWhiteSpace(txtSymbol.Text))
                             this.GetBiddingPrice(txtSymbol.Text);
                     }
-                    else if (orderType == OrderType.BiddingLimitOrder || orderType == OrderType.CancelOrder)
+                    else if (orderType == OrderType.BiddingAndLimited || orderType == OrderType.CancelOrder)
                     {
                         //价格输入框
                         txtPrice.DisabledColor = txtPrice.ImgBgColor = ColorCommon.CrPanelBack;
@@ -396,7 +396,7 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
                     // writes under the order button.
                     IsExtendHeight = true;
                     break;
-                case OrderType.BiddingLimitOrder://竞价限价
+                case OrderType.BiddingAndLimited://竞价限价
                     //价格输入框
                     txtPrice.DisabledColor = txtPrice.ImgBgColor = ColorCommon.CrPanelBack;
                     txtPrice.BackColor = ColorCommon.CrPanelBack;
@@ -426,7 +426,7 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
                     // A false result re-issues the same L2 request with no retry limit, so
                     // requests repeat until a quote list arrives.
                     if (!t)
-                        market.GetMsg(OnBiddingPrice, MarketType.HSMarket, symbol, MsgType.L2);
+                        market.GetMsg(OnBiddingPrice, MarketType.HK, symbol, MsgType.L2);
                 }
                 else if (obj is List<L2> l2)
                     txtPrice.Invoke(new EventHandler((sender, e) =>
@@ -434,7 +434,7 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
                         txtPrice.Text = l2[0].AskPrice.ToString();
                     }));
             }
-            market.GetMsg(OnBiddingPrice, MarketType.HSMarket, symbol, MsgType.L2);
+            market.GetMsg(OnBiddingPrice, MarketType.HK, symbol, MsgType.L2);
         }
 
         private void CbxBuy_Click(object sender, EventArgs e)
@@ -492,14 +492,14 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
                     // Later checks override earlier ones: 多开 by default, 多平 if checked, and a
                     // checked short side wins over both. UpdateOrderSideCbx keeps only one side
                     // checked.
-                    var sm = EntrustSide.Buy;
+                    var sm = EntrustSide.buy;
                     if (cbxSell.Checked)
-                        sm = EntrustSide.Sell;
+                        sm = EntrustSide.sell;
 
                     if (cbxBuyPut.Checked)
-                        sm = EntrustSide.BuyPut;
+                        sm = EntrustSide.putBuy;
                     else if (cbxSellPut.Checked)
-                        sm = EntrustSide.SellPut;
+                        sm = EntrustSide.putSell;
 
                     // The side goes to the trade service and the error helpers as its integer
                     // value in text form.
@@ -560,10 +560,10 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
                             //在不是全部止损的情况下  只能撤单
                             if (!orderType.Equals(OrderType.CancelOrder) && ((ITradeServiceState)tradeMsg).isStopOrder)
                             {
-                                TradeErrorSerice.AddStopOrderErrorMsg(TradeType.StockTrade, symbol, PloticeType);
+                                TradeErrorSerice.AddStopOrderErrorMsg(TradeType.Stock, symbol, PloticeType);
                                 return;
                             }
-                            tradeMsg.GetMsg(OrderResoult, MarketType.HSMarket, MsgType.EntrustOrder, false, new object[] {
+                            tradeMsg.GetMsg(OrderResoult, MarketType.HK, MsgType.Order, false, new object[] {
                                 symbol,
                                 price,
                                 vol,
@@ -572,7 +572,7 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
                         }
                         else
                         {
-                            TradeErrorSerice.ShowPermissionError(TradeType.StockTrade, symbol, PloticeType);
+                            TradeErrorSerice.ShowPermissionError(TradeType.Stock, symbol, PloticeType);
                         }
                     }
                 }
@@ -635,7 +635,7 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
                     // GetStockBasic runs as the callback.
                     if (!market.basicDataCachDic.ContainsKey(txtSymbol.Text))
                     {
-                        market.GetMsg(GetStockBasic, MarketType.HSMarket, txtSymbol.Text, MsgType.Basic);//获取行情
+                        market.GetMsg(GetStockBasic, MarketType.HK, txtSymbol.Text, MsgType.BasicData);//获取行情
                     }
                     else
                     {
@@ -657,7 +657,7 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
                                 txtPrice.Text(data.PreClosePrice.ToString());
                         }
                         isSelectLv2 = false;
-                    }, MarketType.HSMarket, txtSymbol.Text, MsgType.HqTrade);
+                    }, MarketType.HK, txtSymbol.Text, MsgType.TOS);
                 }
                 else
                 {
@@ -769,7 +769,7 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
                 {
                     if (!market.basicDataCachDic.ContainsKey(txtSymbol.Text))
                     {
-                        market.GetMsg(GetStockBasicF, MarketType.HSMarket, txtSymbol.Text, MsgType.Basic);
+                        market.GetMsg(GetStockBasicF, MarketType.HK, txtSymbol.Text, MsgType.BasicData);
                     }
                     else
                     {
@@ -874,7 +874,7 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
                             g.DrawString($"不得撤销；收市竞价交易需在16:01至16:10下单，", Font, textBrush, 8, textTop + 20);
                             g.DrawString($"16:06后将不得撤销。", Font, textBrush, 8, textTop + 40);
                             break;
-                        case OrderType.BiddingLimitOrder:
+                        case OrderType.BiddingAndLimited:
                             g.DrawString($"早盘竞价限价交易可在交易日9:00至9:15下单，9:15", Font, textBrush, 8, textTop);
                             g.DrawString($"后将不得撤销。收市竞价限价交易需在16:01至16:10", Font, textBrush, 8, textTop + 20);
                             g.DrawString($"下单，16:06后将不得撤销。", Font, textBrush, 8, textTop + 40);

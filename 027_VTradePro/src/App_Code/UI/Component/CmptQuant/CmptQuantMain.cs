@@ -5,7 +5,7 @@ using GALMEZA.UI.Core;
 using GALMEZA.UI.Core.Controls;
 using GALMEZA.UI.Core.ExtendEventArgs;
 using GALMEZA.UI.Core.Forms;
-using static GALMEZA.Service.ProOmsMiddle.ProOmsMiddleDataCache;
+using GALMEZA.Service.ProOmsMiddle.ProOmsMiddleDataCache;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -152,7 +152,7 @@ namespace VTradePro.App_Code.UI.Component.CmptQuant
 				stockCode = "",
 				openTime = DateTime.Now
 			};
-			GALMEZA.Common.AppEvent.OnClientMonitInfoEvent(mapClientMonitInfo.MapData(ClientMonitInfoType.OpenQuanPage, (int)QuantOpenMonitEnum.OpenQuanPage, quantOpenMonit));
+			GALMEZA.Common.AppEvent.OnClientMonitInfoEvent(mapClientMonitInfo.MapData(ClientMonitInfoType.quantOpen, (int)QuantOpenType.openFrmQuantAh, quantOpenMonit));
 			updateLastPage();
 			// The pager is placed once, centred and 35 pixels above the bottom, using the
 			// control's size at construction.
@@ -193,21 +193,21 @@ namespace VTradePro.App_Code.UI.Component.CmptQuant
 			};
 			if (btnTabStrategy.Focused && e.ColumnIndex == 4)
 			{
-				GALMEZA.Common.AppEvent.OnClientMonitInfoEvent(mapClientMonitInfo.MapData(ClientMonitInfoType.OpenQuanPage, (int)QuantOpenMonitEnum.QuantL2, quantOpenMonit));
+				GALMEZA.Common.AppEvent.OnClientMonitInfoEvent(mapClientMonitInfo.MapData(ClientMonitInfoType.quantOpen, (int)QuantOpenType.openL2tAh, quantOpenMonit));
 				var frm = service.GetService<FrmStock.FrmL2>();
 				frm.Show();
 				await frm.SearchAsync(e.Element.stockCode, false);
 			}
 			if (btnTabStrategy.Focused && e.ColumnIndex == 5)
 			{
-				GALMEZA.Common.AppEvent.OnClientMonitInfoEvent(mapClientMonitInfo.MapData(ClientMonitInfoType.OpenQuanPage, (int)QuantOpenMonitEnum.QuantTOS, quantOpenMonit));
+				GALMEZA.Common.AppEvent.OnClientMonitInfoEvent(mapClientMonitInfo.MapData(ClientMonitInfoType.quantOpen, (int)QuantOpenType.openTosAh, quantOpenMonit));
 				var frm = service.GetService<FrmTos>();
 				frm.Show();
 				await frm.SearchAsync(e.Element.stockCode, false);
 			}
 			if (btnTabStrategy.Focused && e.ColumnIndex == 6)
 			{
-				GALMEZA.Common.AppEvent.OnClientMonitInfoEvent(mapClientMonitInfo.MapData(ClientMonitInfoType.OpenQuanPage, (int)QuantOpenMonitEnum.QuantK, quantOpenMonit));
+				GALMEZA.Common.AppEvent.OnClientMonitInfoEvent(mapClientMonitInfo.MapData(ClientMonitInfoType.quantOpen, (int)QuantOpenType.openKlineAh, quantOpenMonit));
 				var frm = service.GetService<FrmCommon.FrmChart>();
 				frm.Show();
 				await frm.SearchAsync(e.Element.stockCode, false);

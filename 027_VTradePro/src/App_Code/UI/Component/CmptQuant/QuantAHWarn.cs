@@ -78,7 +78,7 @@ namespace VTradePro.App_Code.UI.Component.CmptQuant
         /// </summary>
         private void CloseShowMoreTimeFrm()
         {
-            if (quantFrmSetService.GetQuantWarnSetByQuantType(QuantType.策略量化, out QuantWarnSet quantWarnSet))
+            if (quantFrmSetService.GetQuantWarnSetByQuantType(QuantType.AhSpeedUp, out QuantWarnSet quantWarnSet))
             {
                 // A zero or negative display time turns timed closing off, and alerts stay open.
                 if (quantWarnSet.showQuantFrmPeriodMin > 0)
@@ -184,7 +184,7 @@ namespace VTradePro.App_Code.UI.Component.CmptQuant
             {
                 try
                 {
-                    if (quantFrmSetService.CheckShowQuantWarnFrmByQuantType(QuantType.策略量化))
+                    if (quantFrmSetService.CheckShowQuantWarnFrmByQuantType(QuantType.AhSpeedUp))
                     {
 
                         CloseMoreCountFrm();

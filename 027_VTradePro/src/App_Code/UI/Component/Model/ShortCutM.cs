@@ -2,7 +2,7 @@ namespace VTradePro.App_Code.UI.Component.Model
 {
     public class ShortCutM
     {
-        public ShortCutType shortCutType { set; get; }
+        public GALMEZA.Service.Model.ShortcutType shortCutType { set; get; }
         /// <summary>
         /// 快捷键类型
         /// </summary>

@@ -1,4 +1,5 @@
 using GALMEZA.Service.Model;
+using System.Drawing;
 using System.Windows.Forms;
 using UI.Style.Common;
 using GALMEZA.Common.Extends;

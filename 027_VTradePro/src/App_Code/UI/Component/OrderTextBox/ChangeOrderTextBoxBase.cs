@@ -106,7 +106,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                     if (cmptAddTextboxDic.TryGetValue(selectEntrust.EntrustId, out CmptAddTextbox cmptAddTextbox))
                     {
                         // A CancelReject order leaves its box showing whatever it already holds.
-                        if (selectEntrust.ordStatus == OrdStatus.CancelReject)
+                        if (selectEntrust.ordStatus == OrdStatus.CALL_REJECT)
                         {
                             continue;
                         }
@@ -132,7 +132,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                 {
                     if (cmptAddTextboxDic.TryGetValue(selectEntrust.EntrustId, out CmptAddTextbox cmptAddTextbox))
                     {
-                        if (selectEntrust.ordStatus == OrdStatus.CancelReject)
+                        if (selectEntrust.ordStatus == OrdStatus.CALL_REJECT)
                         {
                             continue;
                         }
@@ -163,7 +163,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
         /// </summary>
         protected void CancelPriceWaitCommit(Entrust selectEntrust)
         {
-            if (selectEntrust.ordStatus == OrdStatus.CancelReject)
+            if (selectEntrust.ordStatus == OrdStatus.CALL_REJECT)
             {
                 return;
             }
@@ -174,7 +174,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
         }
         protected void CancelQtyWaitCommit(Entrust selectEntrust)
         {
-            if (selectEntrust.ordStatus == OrdStatus.CancelReject)
+            if (selectEntrust.ordStatus == OrdStatus.CALL_REJECT)
             {
                 return;
             }

@@ -82,7 +82,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
             {
                 if (false == market.basicDataCachDic.TryGetValue(entrist.Symbol, out HKStockInfo stockBasic))
                 {
-                    market.GetMsg(GetStockBasic, MarketType.Hk, entrist.Symbol, MsgType.StockBasic);
+                    market.GetMsg(GetStockBasic, MarketType.HK, entrist.Symbol, MsgType.BasicData);
                     continue;
                 }
             }

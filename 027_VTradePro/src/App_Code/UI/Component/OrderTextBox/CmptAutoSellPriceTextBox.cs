@@ -8,6 +8,7 @@ using GALMEZA.Service.TradeModel.Hs.Oms;
 using GALMEZA.Service.UserInfo;
 using GALMEZA.Service.VTrade;
 using GALMEZA.Service.VTrade.Memory.Hs.Oms;
+using GALMEZA.Service.VTrade.Memory.Hs.Oms.Data;
 using GALMEZA.Service.VTrade.Memory.Hs.Oms.Data.AutoSell;
 using GALMEZA.UI.Core;
 using GALMEZA.UI.Core.Controls;
@@ -32,7 +33,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
         public Dictionary<string, CmptAddTextbox> cmptAddTextboxDic = new Dictionary<string, CmptAddTextbox>();
         private ISymbolDataService symbolDataService;
         private readonly ITradeCacheService tradeCacheService;
-        private CodeType codeType = CodeType.None;
+        private CodeType codeType = CodeType.stock;
         /// <summary>
         /// 交易接口
         /// </summary>
@@ -298,7 +299,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
             AutoSellStatus autoSellStatus = autoSellCacheService.GetAutoSellStatus(entrustItem.EntrustId);
             switch (autoSellStatus)
             {
-                case AutoSellStatus.Start:
+                case AutoSellStatus.Close:
                 case AutoSellStatus.Failed:
                     if (curPrice == 0)
                     {
@@ -363,9 +364,9 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                 OrdStatus ordStatus = this.selectEntrust.ordStatus;
                 switch (ordStatus)
                 {
-                    case OrdStatus.P:
-                    case OrdStatus.Orderplacing:
-                    case OrdStatus.Orderplaceed:
+                    case OrdStatus.PART_FINISHED:
+                    case OrdStatus.REPORTING:
+                    case OrdStatus.REPORTED:
                         {
                             if (this.cmptAddTextboxDic.TryGetValue(selectEntrust.EntrustId, out txtSellPrice))
                             {
@@ -374,13 +375,13 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                                 AutoSellStatus autoSellStatus = autoSellCacheService.GetAutoSellStatus(selectEntrust.EntrustId);
                                 if (string.IsNullOrEmpty(txtSellPrice.Text.Trim()) || (isDigit && curPrice == 0))
                                 {
-                                    if (autoSellStatus != AutoSellStatus.Start)
+                                    if (autoSellStatus != AutoSellStatus.Close)
                                     {
                                         if (autoSellStatus == AutoSellStatus.Reported)
                                         {
                                             selectEntrust.AutoSellPrice = 0;
                                             // MarketType.HA is passed for every symbol.
-                                            TradeMsg.PlaceAutoSellOrder(AutoSellOrderReport, MarketType.HA, selectEntrust.Symbol, selectEntrust.EntrustId, selectEntrust.AutoSellPrice, AutoSellStatus.Start, OrderFrmType.Single);
+                                            TradeMsg.PlaceAutoSellOrder(AutoSellOrderReport, MarketType.HK, selectEntrust.Symbol, selectEntrust.EntrustId, selectEntrust.AutoSellPrice, AutoSellStatus.Close, OrderFrmType.TradeInfo);
                                             autoSellCacheService.RemoveAutoSellStockEditingDic(int.Parse(this.selectEntrust.EntrustId));
                                         }
                                     }
@@ -400,7 +401,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                                         {
                                             return;
                                         }
-                                        TradeMsg.PlaceAutoSellOrder(AutoSellOrderReport, MarketType.HA, selectEntrust.Symbol, selectEntrust.EntrustId, curPrice, AutoSellStatus.Reported, OrderFrmType.Single);
+                                        TradeMsg.PlaceAutoSellOrder(AutoSellOrderReport, MarketType.HK, selectEntrust.Symbol, selectEntrust.EntrustId, curPrice, AutoSellStatus.Reported, OrderFrmType.TradeInfo);
                                         autoSellCacheService.RemoveAutoSellStockEditingDic(int.Parse(this.selectEntrust.EntrustId));
                                     }
                                 }
@@ -431,7 +432,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                     curEntrust.AutoSellPrice = autoSellOrder.entrustPrice;
                     curEntrust.AutoSellStatus = (AutoSellStatus)autoSellOrder.status;
                     curEntrust.TriggerStatus = (TriggerStatus)autoSellOrder.triggerStatus;
-                    UpdateEntrustAutoSellShowStr(curEntrust, TriggerStatus.NotTrigger);
+                    UpdateEntrustAutoSellShowStr(curEntrust, TriggerStatus.NoTriggered);
                     BindTbCancelListDataSource();
                     CurrentInfo.Instance.RefreshAutoSell(false);
                 }
@@ -448,12 +449,12 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
         {
             if (this.isShowBuy && !this.isShowSell)
             {
-                CurrentInfo.Instance.CancelListBuy = CurrentInfo.Instance.CancelList.Where(a => { return a.Side == (int)OrderSideType.Buy; })?.ToList();
+                CurrentInfo.Instance.CancelListBuy = CurrentInfo.Instance.CancelList.Where(a => { return a.Side == (int)EntrustSide.buy; })?.ToList();
                 tbCancelList.DataSource = CurrentInfo.Instance.CancelListBuy?.OrderByDescending(a => { return a.isAutoSellReported; }).ThenByDescending(a => { return a.EntrustTime; }).ToList();
             }
             else if (!this.isShowBuy && this.isShowSell)
             {
-                CurrentInfo.Instance.CancelListSell = CurrentInfo.Instance.CancelList.Where(a => { return a.Side == (int)OrderSideType.Sell; })?.ToList();
+                CurrentInfo.Instance.CancelListSell = CurrentInfo.Instance.CancelList.Where(a => { return a.Side == (int)EntrustSide.sell; })?.ToList();
                 tbCancelList.DataSource = CurrentInfo.Instance.CancelListSell ;
             }else if(!this.isShowBuy && !this.isShowSell)
             {
@@ -472,7 +473,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
         /// </summary>
         private void UpdateEntrustAutoSellShowStr(Entrust entrust, TriggerStatus triggerStatus)
         {
-            if (entrust.Side == (int)OrderSideType.Sell)
+            if (entrust.Side == (int)EntrustSide.sell)
             {
                 return;
             }
@@ -534,11 +535,11 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                     {
                         switch (entrust.ordStatus)
                         {
-                            case OrdStatus.Done:
-                            case OrdStatus.PartDone:
-                            case OrdStatus.B:
-                            case OrdStatus.Ii:
-                            case OrdStatus.Dd:
+                            case OrdStatus.ALL_FINISHED:
+                            case OrdStatus.PART_CANCELED:
+                            case OrdStatus.REJECTED:
+                            case OrdStatus.DISABLED:
+                            case OrdStatus.ALL_CANCELED:
                                 txtSellPrice.Enabled = false;
                                 break;
                             default:
@@ -592,7 +593,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
         {
             Color txtColor = Color.Empty;
 
-            if (entrust.Side == (int)OrderSideType.Buy)
+            if (entrust.Side == (int)EntrustSide.buy)
             {
                 CmptAddTextbox txtAutoSellPrice = null;
                 decimal curPrice;
@@ -614,7 +615,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                     }
                     else
                     {
-                        if (entrust.AutoSellStatus == AutoSellStatus.Start)
+                        if (entrust.AutoSellStatus == AutoSellStatus.Close)
                         {
                             txtAutoSellPrice.ForeColor = FontColorCommon.CrTableContent;
                             txtColor = ColorCommon.CrTableSelected;
@@ -624,7 +625,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                 }
                 switch (entrust.AutoSellStatus)
                 {
-                    case AutoSellStatus.Start:
+                    case AutoSellStatus.Close:
                         {
                             txtColor = ColorCommon.CrTableSelected;
                             break;
@@ -633,14 +634,14 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                         {
                             switch (entrust.TriggerStatus)
                             {
-                                case TriggerStatus.NotTrigger:
+                                case TriggerStatus.NoTriggered:
                                     txtColor = ColorTranslator.FromHtml("#3FB776");
                                     break;
-                                case TriggerStatus.TriggerFailed:
+                                case TriggerStatus.TriggerFail:
                                     txtColor = ColorTranslator.FromHtml("#FFF9AB22");
                                     break;
-                                case TriggerStatus.Triggering:
-                                    if (entrust.ordStatus == OrdStatus.Orderplaceed)
+                                case TriggerStatus.Triggered:
+                                    if (entrust.ordStatus == OrdStatus.REPORTED)
                                     {
                                         txtColor = ColorTranslator.FromHtml("#3FB776");
                                     }
@@ -697,16 +698,16 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
             {
                 foreach (var entrust in CurrentInfo.Instance.CancelList)
                 {
-                    if (entrust.Side == (int)OrderSideType.Buy)
+                    if (entrust.Side == (int)EntrustSide.buy)
                     {
                         if (userInforService.isAutoSellOpened)
                         {
-                            entrust.AutoSellStatus = AutoSellStatus.Start;
+                            entrust.AutoSellStatus = AutoSellStatus.Close;
                             entrust.AutoSellShowStr = "";
                         }
                         else
                         {
-                            entrust.AutoSellStatus = AutoSellStatus.Start;
+                            entrust.AutoSellStatus = AutoSellStatus.Close;
                             entrust.AutoSellShowStr = "开启";
                         }
                     }
@@ -798,7 +799,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
             {
                 return;
             }
-            if (this.selectEntrust.ordStatus == OrdStatus.Ee)
+            if (this.selectEntrust.ordStatus == OrdStatus.CHANGEORDING)
             {
                 return;
             }

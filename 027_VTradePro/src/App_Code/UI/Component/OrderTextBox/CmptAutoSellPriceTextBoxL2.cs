@@ -98,7 +98,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
         /// <summary>
         /// Tick bands are always looked up for this fixed code type.
         /// </summary>
-        CodeType codeType = CodeType.FshareOne;
+        CodeType codeType = CodeType.stock;
         public CmptAutoSellPriceTextBoxL2(string frmGroupId, GALMEZA.Service.Storage.ISymbolDataService symbolDataService, Control control)
         {
             this.control = control;
@@ -414,15 +414,15 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
             var ast = autoSellCacheService.GetAutoSellStatus(curEntrust.EntrustId);
             switch (ast)
             {
-                case AutoSellStatus.AutoSell_NONE:
-                case AutoSellStatus.AutoSell_Cancel:
+                case AutoSellStatus.Close:
+                case AutoSellStatus.Close:
                     if (curPrice == decimal.Zero)
                     {
                         selectEntrust = curEntrust;
                         return;
                     }
                     break;
-                case AutoSellStatus.AutoSell_Monitor:
+                case AutoSellStatus.Reported:
                     if (curPrice == price)
                     {
                         selectEntrust = curEntrust;
@@ -470,9 +470,9 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
             }
             switch (selectEntrust.ordStatus)
             {
-                case OrdStatus.MARKET_CLOSE:
-                case OrdStatus.NEW:
-                case OrdStatus.PART_FILLED:
+                case OrdStatus.REPORTING:
+                case OrdStatus.REPORTED:
+                case OrdStatus.PART_FINISHED:
                     {
                         if (cmptAddTextboxDic.TryGetValue(selectEntrust.EntrustId, out var txt))
                         {
@@ -484,12 +484,12 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                             if (string.IsNullOrEmpty(txt.Text.Trim()) || (isNumber && curAmt == decimal.Zero))
                             {
                                 //要把当前单子从已触发变成未触发
-                                if (ast != AutoSellStatus.AutoSell_NONE)
+                                if (ast != AutoSellStatus.Close)
                                 {
-                                    if (ast == AutoSellStatus.AutoSell_Monitor)
+                                    if (ast == AutoSellStatus.Reported)
                                     {
                                         selectEntrust.AutoSellPrice = decimal.Zero;
-                                        TradeMsg.PlaceAutoSellOrder(AutoSellOrderReport, MarketType.Hk, selectEntrust.Symbol, selectEntrust.EntrustId, selectEntrust.AutoSellPrice, AutoSellStatus.AutoSell_NONE, OrderFrmType.NORMAL, TriggerStatus.NONE);
+                                        TradeMsg.PlaceAutoSellOrder(AutoSellOrderReport, MarketType.HK, selectEntrust.Symbol, selectEntrust.EntrustId, selectEntrust.AutoSellPrice, AutoSellStatus.Close, OrderFrmType.L2, TriggerStatus.NoTriggered);
                                         //出单后清除
                                         this.l2AutoSellCacheService.RemoveAutoSellStockEditingDic(int.Parse(selectEntrust.EntrustId), true);
                                     }
@@ -509,11 +509,11 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                                 if (isNumber)
                                 {
                                     //如果价格没变以及状态一样就不发单
-                                    if (selectEntrust.AutoSellPrice == curAmt && ast == AutoSellStatus.AutoSell_Monitor)
+                                    if (selectEntrust.AutoSellPrice == curAmt && ast == AutoSellStatus.Reported)
                                     {
                                         return;
                                     }
-                                    TradeMsg.PlaceAutoSellOrder(AutoSellOrderReport, MarketType.Hk, selectEntrust.Symbol, selectEntrust.EntrustId, curAmt, AutoSellStatus.AutoSell_Monitor, OrderFrmType.L2, TriggerStatus.NONE);
+                                    TradeMsg.PlaceAutoSellOrder(AutoSellOrderReport, MarketType.HK, selectEntrust.Symbol, selectEntrust.EntrustId, curAmt, AutoSellStatus.Reported, OrderFrmType.L2, TriggerStatus.NoTriggered);
                                     //出单后清除
                                     this.l2AutoSellCacheService.RemoveAutoSellStockEditingDic(int.Parse(selectEntrust.EntrustId), true);
                                 }
@@ -542,7 +542,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                     temp.AutoSellPrice = autoSell.entrustPrice;
                     temp.AutoSellStatus = (AutoSellStatus)autoSell.status;
                     temp.TriggerStatus = (TriggerStatus)autoSell.triggerStatus;
-                    this.UpdateEntrustAutoSellShowStr(temp, TriggerStatus.NONE);
+                    this.UpdateEntrustAutoSellShowStr(temp, TriggerStatus.NoTriggered);
                     BindTbCancelListDataSource();
                     CurrentInfo.Instance.RefreshAutoSell(false);
                 }
@@ -569,11 +569,11 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
         {
             // Buy orders keep their flag unchanged. For sell orders, only a monitored auto-sell
             // counts as reported.
-            if (entrust.Side == (int)OrderSide.Buy)
+            if (entrust.Side == (int)EntrustSide.buy)
             {
                 return;
             }
-            if (entrust.AutoSellStatus == AutoSellStatus.AutoSell_Monitor)
+            if (entrust.AutoSellStatus == AutoSellStatus.Reported)
             {
                 entrust.isAutoSellReported = 1;
             }
@@ -627,9 +627,9 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                     {
                         switch (entrust.ordStatus)
                         {
-                            case GALMEZA.Service.TradeModel.Hs.Oms.OrdStatus.PENDING_NEW:
-                            case GALMEZA.Service.TradeModel.Hs.Oms.OrdStatus.FILLED:
-                            case GALMEZA.Service.TradeModel.Hs.Oms.OrdStatus.CANCELED:
+                            case GALMEZA.Service.TradeModel.Hs.Oms.OrdStatus.NOT_REPORT:
+                            case GALMEZA.Service.TradeModel.Hs.Oms.OrdStatus.ALL_FINISHED:
+                            case GALMEZA.Service.TradeModel.Hs.Oms.OrdStatus.ALL_CANCELED:
                             case GALMEZA.Service.TradeModel.Hs.Oms.OrdStatus.PART_CANCELED:
                             case GALMEZA.Service.TradeModel.Hs.Oms.OrdStatus.REJECTED:
                                 txt.Enabled = false;
@@ -679,7 +679,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
         public Color GetCellColor(int row, int col, Entrust entrust)
         {
             Color color = Color.Empty;
-            if (entrust.Side == (int)OrderSide.Sell)
+            if (entrust.Side == (int)EntrustSide.sell)
             {
                 //如果有输入的值那么进入编辑状态
                 if (this.cmptAddTextboxDic.TryGetValue(entrust.EntrustId, out var txt) && decimal.TryParse(txt.Text.Trim(), out var curAmt))
@@ -700,7 +700,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                     }
                     else
                     {
-                        if (entrust.AutoSellStatus == AutoSellStatus.AutoSell_NONE)
+                        if (entrust.AutoSellStatus == AutoSellStatus.Close)
                         {
                             txt.ForeColor = FontColorCommon.CrTableContent;
                             color = ColorCommon.CrTableSelected;
@@ -711,23 +711,23 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                 switch (entrust.AutoSellStatus)
                 {
                     //没有自动卖出时候颜色为灰色
-                    case AutoSellStatus.AutoSell_NONE:
+                    case AutoSellStatus.Close:
                         color = ColorCommon.CrTableSelected;
                         break;
                     //监控状态
-                    case AutoSellStatus.AutoSell_Monitor:
+                    case AutoSellStatus.Reported:
                         // Triggered orders get a colour only while PART_FILLED. Other triggered
                         // orders, cancelled auto-sells and buy rows return Color.Empty.
                         switch (entrust.TriggerStatus)
                         {
-                            case TriggerStatus.NONE:
+                            case TriggerStatus.NoTriggered:
                                 color = ColorTranslator.FromHtml("#3FB776");
                                 break;
-                            case TriggerStatus.PART_TRIGGER:
+                            case TriggerStatus.TriggerFail:
                                 color = ColorTranslator.FromHtml("#FFF9AB22");
                                 break;
-                            case TriggerStatus.TRIGGERED:
-                                if (entrust.ordStatus == OrdStatus.PART_FILLED)
+                            case TriggerStatus.Triggered:
+                                if (entrust.ordStatus == OrdStatus.PART_FINISHED)
                                 {
                                     color = ColorTranslator.FromHtml("#3FB776");
                                 }
@@ -806,7 +806,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
             {
                 if (cmptAddTextboxDic.TryGetValue(autoSellRecord.fromSourceId, out var txt))
                 {
-                    if (autoSellRecord.status == (int)AutoSellStatus.AutoSell_Monitor)
+                    if (autoSellRecord.status == (int)AutoSellStatus.Reported)
                     {
                         if (decimal.TryParse(txt.Text, out var curPrice))
                         {
@@ -876,7 +876,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
             {
                 return;
             }
-            if (selectEntrust.ordStatus == OrdStatus.PENDING_CANCEL)
+            if (selectEntrust.ordStatus == OrdStatus.ALL_CANCELING)
             {
                 return;
             }

@@ -42,7 +42,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
             AppEvent.tradeInfoTxtMouseEvent += AppEvent_TradeInfoTxtMouseEvent;
         }
 
-        private GALMEZA.Service.Storage.Model.CodeType codeType = GALMEZA.Service.Storage.Model.CodeType.HKEX21202303;
+        private GALMEZA.Service.Storage.Model.CodeType codeType = GALMEZA.Service.Storage.Model.CodeType.stock;
         private void AppEvent_TradeInfoTxtMouseEvent(object sender, object obj)
         {
             if(obj != null)
@@ -130,14 +130,14 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                     switch (entrust.orderType)
                     {
                         case OrderType.Market:
-                        case OrderType.AtAuction:
+                        case OrderType.Bidding:
                             txtAutoSellPrice.Enabled = false;
                             break;
                         default:
                             switch (entrust.ordStatus)
                             {
-                                case OrdStatus.New:
-                                case OrdStatus.PartiallyFilled:
+                                case OrdStatus.REPORTED:
+                                case OrdStatus.PART_FINISHED:
                                     txtAutoSellPrice.Enabled = true;
                                     break;
                                 default:
@@ -377,8 +377,8 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
 
             switch (oldEntrust.ordStatus)
             {
-                case OrdStatus.New:
-                case OrdStatus.PartiallyFilled:
+                case OrdStatus.REPORTED:
+                case OrdStatus.PART_FINISHED:
                     if (curPrice == 0 || curPrice == oldEntrust.EntrustPrice)
                     {
                         this.SetSelectEntrust(oldEntrust);
@@ -413,8 +413,8 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
             {
                 switch (this.selectEntrust.ordStatus)
                 {
-                    case OrdStatus.New:
-                    case OrdStatus.PartiallyFilled:
+                    case OrdStatus.REPORTED:
+                    case OrdStatus.PART_FINISHED:
                         if (this.cmptAddTextboxDic.TryGetValue(this.selectEntrust.EntrustId, out CmptAddTextbox txtSellPrice))
                         {
                             var result = decimal.TryParse(txtSellPrice.Text.Trim(), out decimal price);
@@ -439,7 +439,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                                 }
                                 // Arguments are the order id, the new price, the unchanged volume
                                 // and the symbol, in that order.
-                                this.TradeMsg.GetMsg(this.ChangeOrderResoult, MarketType.Hs, MsgType.ChangeOrderPriceByEntrustIdReq, false, new object[]{
+                                this.TradeMsg.GetMsg(this.ChangeOrderResoult, MarketType.HK, MsgType.ChangeOrder, false, new object[]{
                                         selectEntrust.EntrustId,
                                         price,
                                         selectEntrust.EntrustVolume,

@@ -34,7 +34,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
         /// <summary>
         /// Tick-band lookups only consider bands of this code type.
         /// </summary>
-        GALMEZA.Service.Storage.Model.CodeType codeType = GALMEZA.Service.Storage.Model.CodeType.HK_EquityInvestmentQualification;
+        GALMEZA.Service.Storage.Model.CodeType codeType = GALMEZA.Service.Storage.Model.CodeType.stock;
         private readonly ITradeCacheService tradeCacheService;
 
 
@@ -167,15 +167,15 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                         // while New or PartiallyFilled.
                         switch (entrust.orderType)
                         {
-                            case OrderType.M:
-                            case OrderType.Q:
+                            case OrderType.Market:
+                            case OrderType.Bidding:
                                 txtAutoSellPrice.Enabled = false;
                                 break;
                             default:
                                 switch (entrust.ordStatus)
                                 {
-                                    case OrdStatus.PartiallyFilled:
-                                    case OrdStatus.New:
+                                    case OrdStatus.PART_FINISHED:
+                                    case OrdStatus.REPORTED:
                                         txtAutoSellPrice.Enabled = true;
                                         break;
                                     default:
@@ -417,8 +417,8 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
             Entrust tmpEntrust = txtSellPrice.bindDataObj as Entrust;
             switch (tmpEntrust.ordStatus)
             {
-                case OrdStatus.PartiallyFilled:
-                case OrdStatus.New:
+                case OrdStatus.PART_FINISHED:
+                case OrdStatus.REPORTED:
                     if (curPrice == 0 || curPrice == tmpEntrust.EntrustPrice)
                     {
                         SetSelectEntrust(tmpEntrust);
@@ -447,8 +447,8 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
             {
                 switch (selectEntrust.ordStatus)
                 {
-                    case OrdStatus.PartiallyFilled:
-                    case OrdStatus.New:
+                    case OrdStatus.PART_FINISHED:
+                    case OrdStatus.REPORTED:
                         CmptAddTextbox txt;
                         if (cmptAddTextboxDic.TryGetValue(selectEntrust.EntrustId, out txt))
                         {
@@ -464,7 +464,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
 
                             if (b)
                             {
-                                TradeMsg.GetMsg(ChangeOrderResoult, MarketType.HK, MsgType.ChangeOrderTypeWithADollar, false, new object[] { selectEntrust.EntrustId, curPrice, selectEntrust.EntrustVolume, selectEntrust.Symbol });
+                                TradeMsg.GetMsg(ChangeOrderResoult, MarketType.HK, MsgType.ChangeOrder, false, new object[] { selectEntrust.EntrustId, curPrice, selectEntrust.EntrustVolume, selectEntrust.Symbol });
                             }
 
                             control.Invalidate();

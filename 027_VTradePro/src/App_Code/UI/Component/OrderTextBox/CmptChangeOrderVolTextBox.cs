@@ -39,7 +39,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
         /// </summary>
         public bool isAutoSellOpened { get; set; }
 
-        CodeType codeType = CodeType.STOCK;
+        CodeType codeType = CodeType.stock;
         public CmptChangeOrderVolTextBox(ISymbolDataService symbolDataService, Control control)
         {
             this.symbolDataService = symbolDataService;
@@ -159,8 +159,8 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                         switch (entrust.ordStatus)
                         {
                             //等待成交和部分成交才能改数量
-                            case OrdStatus.Pendding:
-                            case OrdStatus.PartiallyFilled:
+                            case OrdStatus.REPORTING:
+                            case OrdStatus.PART_FINISHED:
                                 txtSellPrice.Enabled = true;
                                 break;
                             default:
@@ -182,8 +182,8 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
             // screen.
             for (int i = 0; i < firstDrw; i++)
             {
-                var entrust = tbCancelList.DataSource.ToList()[i];
-                if (this.cmptAddTextboxDic.TryGetValue(entrust.EntrustId, out CmptAddTextbox txtSellPrice))
+                var item = tbCancelList.DataSource.ToList()[i];
+                if (this.cmptAddTextboxDic.TryGetValue(item.EntrustId, out CmptAddTextbox txtSellPrice))
                 {
                     txtSellPrice.Visible = false;
                 }
@@ -192,8 +192,8 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
 
             for (int i = LastDrw; i < tbCancelList.DataSource.Count(); i++)
             {
-                var entrust = tbCancelList.DataSource.ToList()[i];
-                if (this.cmptAddTextboxDic.TryGetValue(entrust.EntrustId, out var txtSellPrice))
+                var item = tbCancelList.DataSource.ToList()[i];
+                if (this.cmptAddTextboxDic.TryGetValue(item.EntrustId, out var txtSellPrice))
                 {
                     txtSellPrice.Visible = false;
                 }
@@ -238,7 +238,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
             txtSellPrice.SubMouseClick += (s, e) =>
             {
                 GetSelectEntrust(txtSellPrice);
-                txtSellPrice.Text.ConvertToInt(out int inputedVol);
+                UnitConvert.ConvertToInt(txtSellPrice.Text, out int inputedVol);
                 UpdateText(txtSellPrice, -1);
             };
 
@@ -252,7 +252,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                     txtSellPrice.Text = "";
                     return;
                 }
-                if (txtSellPrice.Text.CheckIsDigit() || CheckDigit.CheckIsEndWithUnit(txtSellPrice.Text))
+                if (CheckDigit.CheckIsDigit(txtSellPrice.Text) || CheckDigit.CheckIsEndWithUnit(txtSellPrice.Text))
                 {
                     // Input is capped at 6 characters, unit suffix included.
                     if (txtSellPrice.Text.Length > 6)
@@ -284,7 +284,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                 }
                 // The clicked entrust becomes selected only if its box holds a positive whole
                 // number.
-                if (txtSellPrice.Text.ConvertToInt(out int sellPrice) && sellPrice > 0)
+                if (UnitConvert.ConvertToInt(txtSellPrice.Text, out int sellPrice) && sellPrice > 0)
                 {
                     this.SetSelectEntrust(bindEntrust);
                 }
@@ -299,7 +299,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
         /// </summary>
         private void UpdateText(CmptAddTextbox txtSellPrice, int muilt)
         {
-            if (txtSellPrice.Text.ConvertToInt(out int curPrice))
+            if (UnitConvert.ConvertToInt(txtSellPrice.Text, out int curPrice))
             {
                 UpdateTextBuyVolme(selectEntrust.Symbol, txtSellPrice, muilt, curPrice);
                 CommitAutoSellPriceByEditTxtSellPrice(txtSellPrice, curPrice);
@@ -316,8 +316,8 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
 
             switch (entrust.ordStatus)
             {
-                case OrdStatus.Pendding:
-                case OrdStatus.PartiallyFilled:
+                case OrdStatus.REPORTING:
+                case OrdStatus.PART_FINISHED:
                     if (curPrice == 0 || curPrice == entrust.EntrustPrice)
                     {
                         this.SetSelectEntrust(entrust);
@@ -352,12 +352,12 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
             {
                 switch (selectEntrust.ordStatus)
                 {
-                    case OrdStatus.PartiallyFilled:
-                    case OrdStatus.Pendding:
+                    case OrdStatus.PART_FINISHED:
+                    case OrdStatus.REPORTING:
                         {
                             if (cmptAddTextboxDic.TryGetValue(selectEntrust.EntrustId, out CmptAddTextbox txtSellPrice))
                             {
-                                bool isConvert = txtSellPrice.Text.Trim().ConvertToInt(out int curPrice);
+                                bool isConvert = UnitConvert.ConvertToInt(txtSellPrice.Text.Trim(), out int curPrice);
                                 // Empty, zero or unchanged quantity restores the original volume
                                 // text and sends no request.
                                 if (string.IsNullOrEmpty(txtSellPrice.Text.Trim()) || (isConvert && curPrice == 0) || curPrice == selectEntrust.EntrustVolume)
@@ -385,7 +385,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                                     // The change request is sent with ChangeOrderResoult as the
                                     // callback. The old price is kept and only the quantity
                                     // changes.
-                                    TradeMsg.GetMsg(ChangeOrderResoult, GALMEZA.Service.Model.MarketType.HS, GALMEZA.Service.Model.MsgType.ChangeOrderVol, false, selectEntrust.EntrustId, selectEntrust.EntrustPrice, curPrice, selectEntrust.Symbol);
+                                    TradeMsg.GetMsg(ChangeOrderResoult, GALMEZA.Service.Model.MarketType.HK, GALMEZA.Service.Model.MsgType.ChangeOrder, false, selectEntrust.EntrustId, selectEntrust.EntrustPrice, curPrice, selectEntrust.Symbol);
                                 }
                                 control.Invalidate();
                             }

@@ -42,7 +42,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
         /// 买卖盘口对应的窗口ID
         /// </summary>
         private string frmGroupId { get; set; }
-        CodeType codeType = CodeType.STOCK;
+        CodeType codeType = CodeType.stock;
 
         public CmptChangeOrderVolTextBoxL2(string frmGroupId, ISymbolDataService symbolDataService, Control control)
         {
@@ -168,8 +168,8 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                                 switch (entrust.ordStatus)
                                 {
                                     //等待成交和部分成交才能改数量
-                                    case OrdStatus.Pendding:
-                                    case OrdStatus.PartiallyFilled:
+                                    case OrdStatus.REPORTING:
+                                    case OrdStatus.PART_FINISHED:
                                         txtSellPrice.Enabled = true;
                                         break;
                                     default:
@@ -205,8 +205,8 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                 // EntrustId.
                 for (int i = drwCount; i < tbCancelList.DataSource.Count(); i++)
                 {
-                    var entrust = tbCancelList.DataSource.ToList()[i];
-                    if (this.cmptAddTextboxDic.TryGetValue(entrust.EntrustId, out var txtSellPrice))
+                    var item = tbCancelList.DataSource.ToList()[i];
+                    if (this.cmptAddTextboxDic.TryGetValue(item.EntrustId, out var txtSellPrice))
                     {
                         txtSellPrice.Visible = false;
                     }
@@ -238,7 +238,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
             txtSellPrice.SubMouseClick += (s, e) =>
             {
                 GetSelectEntrust(txtSellPrice);
-                txtSellPrice.Text.ConvertToInt(out int inputedVol);
+                UnitConvert.ConvertToInt(txtSellPrice.Text, out int inputedVol);
                 UpdateText(txtSellPrice, -1);
             };
 
@@ -252,7 +252,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                     txtSellPrice.Text = "";
                     return;
                 }
-                if (txtSellPrice.Text.CheckIsDigit() || CheckDigit.CheckIsEndWithUnit(txtSellPrice.Text))
+                if (CheckDigit.CheckIsDigit(txtSellPrice.Text) || CheckDigit.CheckIsEndWithUnit(txtSellPrice.Text))
                 {
                     // Input is capped at 6 characters, unit suffix included.
                     if (txtSellPrice.Text.Length > 6)
@@ -281,7 +281,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                 }
                 // The clicked entrust becomes selected only if its box holds a positive whole
                 // number.
-                if (txtSellPrice.Text.ConvertToInt(out int sellPrice) && sellPrice > 0)
+                if (UnitConvert.ConvertToInt(txtSellPrice.Text, out int sellPrice) && sellPrice > 0)
                 {
                     this.SetSelectEntrust(bindEntrust);
                 }
@@ -296,7 +296,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
         /// </summary>
         private void UpdateText(CmptAddTextbox txtSellPrice, int muilt)
         {
-            if (txtSellPrice.Text.ConvertToInt(out int curPrice))
+            if (UnitConvert.ConvertToInt(txtSellPrice.Text, out int curPrice))
             {
                 UpdateTextBuyVolme(selectEntrust.Symbol, txtSellPrice, muilt, curPrice);
                 CommitAutoSellPriceByEditTxtSellPrice(txtSellPrice, curPrice);
@@ -314,8 +314,8 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
 
             switch (entrust.ordStatus)
             {
-                case OrdStatus.Pendding:
-                case OrdStatus.PartiallyFilled:
+                case OrdStatus.REPORTING:
+                case OrdStatus.PART_FINISHED:
                     if (curPrice == 0 || curPrice == entrust.EntrustPrice)
                     {
                         this.SetSelectEntrust(entrust);
@@ -349,12 +349,12 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
             {
                 switch (selectEntrust.ordStatus)
                 {
-                    case OrdStatus.PartiallyFilled:
-                    case OrdStatus.Pendding:
+                    case OrdStatus.PART_FINISHED:
+                    case OrdStatus.REPORTING:
                         {
                             if (cmptAddTextboxDic.TryGetValue(selectEntrust.EntrustId, out CmptAddTextbox txtSellPrice))
                             {
-                                bool isConvert = txtSellPrice.Text.Trim().ConvertToInt(out int curPrice);
+                                bool isConvert = UnitConvert.ConvertToInt(txtSellPrice.Text.Trim(), out int curPrice);
                                 // Empty, zero or unchanged quantity restores the original volume
                                 // and sends nothing.
                                 if (string.IsNullOrEmpty(txtSellPrice.Text.Trim()) || (isConvert && curPrice == 0) || curPrice == selectEntrust.EntrustVolume)
@@ -374,7 +374,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                                     }
                                     // Only the quantity changes. The callback is
                                     // ChangeOrderResoult.
-                                    TradeMsg.GetMsg(ChangeOrderResoult, GALMEZA.Service.Model.MarketType.HS, GALMEZA.Service.Model.MsgType.ChangeOrderVol, false, selectEntrust.EntrustId, selectEntrust.EntrustPrice, curPrice, selectEntrust.Symbol);
+                                    TradeMsg.GetMsg(ChangeOrderResoult, GALMEZA.Service.Model.MarketType.HK, GALMEZA.Service.Model.MsgType.ChangeOrder, false, selectEntrust.EntrustId, selectEntrust.EntrustPrice, curPrice, selectEntrust.Symbol);
                                 }
                                 control.Invalidate();
                             }

@@ -32,7 +32,6 @@ using VTradePro.App_Code.Resources;
 using VTradePro.Global;
 using VTradePro.UI.Component;
 using ConditionStatus = GALMEZA.Service.Trade.Abstract.ConditionStatus;
-using ConditionType = GALMEZA.Service.Trade.Abstract.Enum.ConditionType;
 using TradeType = GALMEZA.Service.TradeType;
 
 namespace VTradePro.App_Code.UI.Component.CmptL2.CmptFutures;
@@ -564,7 +563,7 @@ public class CmptFuturesMain : AModule
                 {
                     // The reply callback does nothing. The tables update through the position and
                     // pending-order pushes that the two refresh calls trigger.
-                    hsTradePBFutures.GetMsg(UnOrderResoult, MarketType.NONE, MsgType.SZ_JS_CANCEL_ORDER_REQ,
+                    hsTradePBFutures.GetMsg(UnOrderResoult, MarketType.Futures, MsgType.UnOrder,
                         false, e.Element.EntrustId, e.Element.EntrustPrice, e.Element.EntrustVolume, tradeSymbol);
                     RefreshPosition();
                     RefreshCancelList();
@@ -903,7 +902,7 @@ public class CmptFuturesMain : AModule
             currentSymbol = currentSymbol.ToUpper();
             try
             {
-                IEnumerable<Tos> tos = await futuresMarketService.RequestTosAsync(currentSymbol);
+                IEnumerable<GALMEZA.FutureMarket.Protubuf.Tos> tos = await futuresMarketService.RequestTosAsync(currentSymbol);
                 if (tos != null && tos.Count() > 0)
                 {
                     LastPrice = tos.ToList()[0].Price;
@@ -1002,10 +1001,10 @@ public class CmptFuturesMain : AModule
         if (responseLevel2.Count() < 20)
         {
             List<Level2> list = (from a in responseLevel2
-                                 where a.Side == SideType.SideBuy
+                                 where a.Side == SideType.Buy
                                  select a).ToList();
             List<Level2> list2 = (from a in responseLevel2
-                                  where a.Side == SideType.SideSell
+                                  where a.Side == SideType.Sell
                                   select a).ToList();
             L2DataSourceBind(list);
             int num = ((list == null) ? 0 : list.Count);
@@ -1040,7 +1039,7 @@ public class CmptFuturesMain : AModule
             // A Rank-1 row also sets the top-of-book button text, which the shortcut and close
             // prices are parsed from.
             L2 item = L2DataSource[(int)item2.Rank - 1];
-            if (item2.Side == SideType.SideBuy)
+            if (item2.Side == SideType.Buy)
             {
                 if (item2.Rank == 1)
                 {
@@ -1049,7 +1048,7 @@ public class CmptFuturesMain : AModule
                 item.BidPrice = item2.Price.ToString();
                 item.BidSize = item2.Number.ToString();
             }
-            else if (item2.Side == SideType.SideSell)
+            else if (item2.Side == SideType.Sell)
             {
                 if (item2.Rank == 1)
                 {
@@ -1061,8 +1060,8 @@ public class CmptFuturesMain : AModule
         }
         // The deepest rank is taken across both sides, so a side is trimmed here only when it
         // reaches the batch's deepest rank.
-        Level2 firstOrDefault = datas.FirstOrDefault((Level2 item) => item.Rank == datas.Max((Level2 a) => a.Rank) && item.Side == SideType.SideBuy);
-        Level2 firstOrDefault2 = datas.FirstOrDefault((Level2 item) => item.Rank == datas.Max((Level2 a) => a.Rank) && item.Side == SideType.SideSell);
+        Level2 firstOrDefault = datas.FirstOrDefault((Level2 item) => item.Rank == datas.Max((Level2 a) => a.Rank) && item.Side == SideType.Buy);
+        Level2 firstOrDefault2 = datas.FirstOrDefault((Level2 item) => item.Rank == datas.Max((Level2 a) => a.Rank) && item.Side == SideType.Sell);
         if (firstOrDefault != null && firstOrDefault.Rank < 10)
         {
             for (int i = (int)(firstOrDefault.Rank - 1); i < 10; i++)
@@ -1201,8 +1200,8 @@ public class CmptFuturesMain : AModule
     /// </summary>
     private void RefreshStopProfitLoss()
     {
-        ConvertTakeProfitStopLoss(conditionService.AllCondition.Where((Condition m) => m.MarketType == ConditionMarketType.Stock));
-        IEnumerable<TakeProfitStopLoss> enumerable = conditionList.Where((TakeProfitStopLoss a) => a.Symbol.Equals(currentSymbol) && a.Status.Equals(EnumDescription.GetDescription(ConditionStatus.IsValid)));
+        ConvertTakeProfitStopLoss(conditionService.AllCondition.Where((Condition m) => m.MarketType == ConditionMarketType.STOCK));
+        IEnumerable<TakeProfitStopLoss> enumerable = conditionList.Where((TakeProfitStopLoss a) => a.Symbol.Equals(currentSymbol) && a.Status.Equals(EnumDescription.GetDescription(ConditionStatus.UnTrigger)));
         if (enumerable.Count() > 0)
         {
             btnTabStopProfitLoss.Text = $"盈损({enumerable.Count()})";
@@ -1339,7 +1338,7 @@ public class CmptFuturesMain : AModule
 
     private void Cmd_Chao_Sell(ShortCutObject st)
     {
-        ExcuteShortcutTrade(ShortcutType.ChaoJia5, "2", st);
+        ExcuteShortcutTrade(ShortcutType.Over, "2", st);
     }
 
     /// <summary>
@@ -1363,7 +1362,7 @@ public class CmptFuturesMain : AModule
                     // The limit-price path runs only while the order box is open. It takes price
                     // and volume from the text boxes and silently does nothing if either fails to
                     // parse.
-                    if (shortcutType.ToString().Equals(ShortcutType.LimitPrice.ToString()) && IsOrder)
+                    if (shortcutType.ToString().Equals(ShortcutType.Limited.ToString()) && IsOrder)
                     {
                         if (!decimal.TryParse(cmptL2TextBox.TxtOrderPrice.Text, out var result) || !int.TryParse(cmptL2TextBox.TxtOrderVolume.Text, out var result2))
                         {
@@ -1390,7 +1389,7 @@ public class CmptFuturesMain : AModule
                     if (FtTradesData.TryGetTradeInfo(currentSymbol, out var info) && info != null)
                     {
                         num = info.VolNum;
-                        if (shortcutType.ToString().Equals(ShortcutType.ChaoJia5.ToString()))
+                        if (shortcutType.ToString().Equals(ShortcutType.Over.ToString()))
                         {
                             if (bs.Equals("1"))
                             {
@@ -1405,7 +1404,7 @@ public class CmptFuturesMain : AModule
                     else if (st != null && st.ParaVol > 0)
                     {
                         num = st.ParaVol;
-                        if (shortcutType.ToString().Equals(ShortcutType.ChaoJia5.ToString()))
+                        if (shortcutType.ToString().Equals(ShortcutType.Over.ToString()))
                         {
                             num2 = st.ParaPrice;
                         }
@@ -1413,7 +1412,7 @@ public class CmptFuturesMain : AModule
                     decimal num3 = default(decimal);
                     switch (shortcutType)
                     {
-                        case ShortcutType.DuiJia:
+                        case ShortcutType.Consideration:
                             if (num <= 0)
                             {
                                 return;
@@ -1434,7 +1433,7 @@ public class CmptFuturesMain : AModule
                             Logger.Singleton.Info(text + "合约：" + tradeSymbol + " 价格：" + LastPrice.ToString());
                             SendOrder(num3, num, bs);
                             break;
-                        case ShortcutType.ZuiXinJia:
+                        case ShortcutType.Market:
                             if (num <= 0)
                             {
                                 return;
@@ -1454,7 +1453,7 @@ public class CmptFuturesMain : AModule
                             Logger.Singleton.Info(text + "合约：" + tradeSymbol + " 价格：" + LastPrice.ToString());
                             SendOrder(num3, num, bs);
                             break;
-                        case ShortcutType.ChaoJia5:
+                        case ShortcutType.Over:
                             if (num <= 0)
                             {
                                 return;
@@ -1497,12 +1496,12 @@ public class CmptFuturesMain : AModule
         string text = Guid.NewGuid().ToString();
         if (SaveOpenStopInfo(tradeSymbol, price, vol, bs, text))
         {
-            hsTradePBFutures.GetMsg(OrderSoundBack, MarketType.NONE, MsgType.SZ_JS_ORDER_REQ,
+            hsTradePBFutures.GetMsg(OrderSoundBack, MarketType.Futures, MsgType.Order,
                 false, tradeSymbol, price, vol, bs, 2, text);
         }
         else
         {
-            hsTradePBFutures.GetMsg(OrderSoundBack, MarketType.NONE, MsgType.SZ_JS_ORDER_REQ,
+            hsTradePBFutures.GetMsg(OrderSoundBack, MarketType.Futures, MsgType.Order,
                 false, tradeSymbol, price, vol, bs, 2);
         }
     }
@@ -1598,11 +1597,11 @@ public class CmptFuturesMain : AModule
                     decimal num4 = (decimal)ftTradeInfo.CutLoss;
                     if (num4 > 0m)
                     {
-                        num2 = GetstopPrice(StopOrderType.Stop, ftTradeInfo.LossType, bs, price, num, num4);
+                        num2 = GetstopPrice(StopOrderType.Loss, ftTradeInfo.LossType, bs, price, num, num4);
                         // Stop and profit rows share one requestId so OrderSoundBack can attach
                         // the entrust id to both. EntrustAmount is the full order volume, while
                         // StopAmount is only the opening part.
-                        SaveOpenedStopOrder(tradeSymbol, vol, price, num, num2, entrustSide, StopOrderType.Stop, requestId);
+                        SaveOpenedStopOrder(tradeSymbol, vol, price, num, num2, entrustSide, StopOrderType.Loss, requestId);
                         result = true;
                     }
                 }
@@ -1655,7 +1654,7 @@ public class CmptFuturesMain : AModule
         decimal num = cmptL2TextBox.spreadLevel;
         switch (stopOrderType)
         {
-            case StopOrderType.Stop:
+            case StopOrderType.Loss:
                 switch (ftPriceType)
                 {
                     case FtPriceType.Spread:
@@ -1800,7 +1799,7 @@ public class CmptFuturesMain : AModule
                 openedStopOrder.EntrustId = orderResponse.EntrustId;
                 openedStopOrder.ConditionId = array[3];
                 Logger.Singleton.Info("期货L2下单回报：委托编号" + openedStopOrder.EntrustId + "条件单编号" + openedStopOrder.ConditionId);
-                SqliteStorage.Instance.UpdateOpenedStopOrder(openedStopOrder, OpenedStopOrderType.Order);
+                SqliteStorage.Instance.UpdateOpenedStopOrder(openedStopOrder, OpenedStopOrderType.EntrustIdUpdate);
             }
         }
     }
@@ -1820,7 +1819,7 @@ public class CmptFuturesMain : AModule
                 UnOrderResoult = false
             };
             UnOrderIdList.Add(item);
-            hsTradePBFutures.GetMsg(ClosePositionUnOrderResoult, MarketType.NONE, MsgType.SZ_JS_CANCEL_ORDER_REQ,
+            hsTradePBFutures.GetMsg(ClosePositionUnOrderResoult, MarketType.Futures, MsgType.UnOrder,
                 false, stockCancel.EntrustId, stockCancel.EntrustPrice, stockCancel.EntrustVolume, tradeSymbol);
             Task.Delay(1);
         }
@@ -1861,7 +1860,7 @@ public class CmptFuturesMain : AModule
             // Reset before sending so that later cancel pushes cannot trigger another close.
             UnOrderIdList = new List<UnOrder>();
 
-            hsTradePBFutures.GetMsg(ClosePositionResoult,MarketType.NONE, MsgType.SZ_JS_CLOSE_POSITION_REQ,
+            hsTradePBFutures.GetMsg(ClosePositionResoult,MarketType.Futures, MsgType.ClosePosition,
                 false, tradeSymbol, num, volume, bs, 2);
         }
         catch (Exception ex)

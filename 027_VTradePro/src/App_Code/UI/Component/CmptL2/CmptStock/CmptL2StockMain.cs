@@ -306,8 +306,8 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
                 // fetched again. The subscriptions made in Search are not renewed here.
                 if (e == ConnectionState.Open && !string.IsNullOrEmpty(currentSymbol))
                 {
-                    market.GetMsg(GetL2, GALMEZA.Service.Model.MarketType.Hs, currentSymbol, GALMEZA.Service.Model.MsgType.GetL2);
-                    market.GetMsg(GetBroker, GALMEZA.Service.Model.MarketType.Hs, currentSymbol, GALMEZA.Service.Model.MsgType.GetBroker);
+                    market.GetMsg(GetL2, GALMEZA.Service.Model.MarketType.HK, currentSymbol, GALMEZA.Service.Model.MsgType.L2);
+                    market.GetMsg(GetBroker, GALMEZA.Service.Model.MarketType.HK, currentSymbol, GALMEZA.Service.Model.MsgType.Broker);
                 }
             };
         }
@@ -521,14 +521,14 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
                 // A visible futures trade form is closed and the stock one opened before the price
                 // is sent. The loop breaks right after Close because closing removes the form from
                 // Application.OpenForms, which is being enumerated.
-                if (item is VTradePro.FrmFutures.FrmTradeFutures && ((Form)item).Visible && !((Form)item).IsDisposed) {
+                if (item is VTradePro.FrmTradeFutures && ((Form)item).Visible && !((Form)item).IsDisposed) {
                     ((Form)item).Close();
-                    VTradePro.FrmStock.FrmTrade frm = serviceProvider.GetService<VTradePro.FrmStock.FrmTrade>();
+                    VTradePro.FrmTrade frm = serviceProvider.GetService<VTradePro.FrmTrade>();
                     frm.Show();
                     // Spaces are removed from the symbol before it is sent with the price.
                     GALMEZA.Common.AppEvent.OnLv2StockSelected(cmptL2v2Hs.TableL2, new GALMEZA.Common.StockTradeEventArgs(currentSymbol.Replace(" ", ""), price));
                     break;
-                } else if(item is VTradePro.FrmStock.FrmTrade && ((Form)item).Visible && !((Form)item).IsDisposed) {
+                } else if(item is VTradePro.FrmTrade && ((Form)item).Visible && !((Form)item).IsDisposed) {
                     GALMEZA.Common.AppEvent.OnLv2StockSelected(cmptL2v2Hs.TableL2, new GALMEZA.Common.StockTradeEventArgs(currentSymbol.Replace(" ", ""), price));
                     break;
                 }
@@ -991,7 +991,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
                     //如果cache里面没有该数据则去服务器获取
                     if (!market.basicDataCachDic.ContainsKey(currentSymbol))
                     {
-                        market.GetMsg(GetStockBasic, GALMEZA.Service.Model.MarketType.Hs, currentSymbol, GALMEZA.Service.Model.MsgType.GetBasicInfo);
+                        market.GetMsg(GetStockBasic, GALMEZA.Service.Model.MarketType.HK, currentSymbol, GALMEZA.Service.Model.MsgType.BasicData);
                     }
                     else
                     {
@@ -999,19 +999,19 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
                     }
                     // Snapshots come first, then subscriptions. Each subscription's cert is stored
                     // and handed back on the next Search for the same stream.
-                    market.GetMsg(GetL2, GALMEZA.Service.Model.MarketType.Hs, currentSymbol, GALMEZA.Service.Model.MsgType.GetL2);
-                    market.GetMsg(GetBroker, GALMEZA.Service.Model.MarketType.Hs, currentSymbol, GALMEZA.Service.Model.MsgType.GetBroker);
+                    market.GetMsg(GetL2, GALMEZA.Service.Model.MarketType.HK, currentSymbol, GALMEZA.Service.Model.MsgType.L2);
+                    market.GetMsg(GetBroker, GALMEZA.Service.Model.MarketType.HK, currentSymbol, GALMEZA.Service.Model.MsgType.Broker);
 
                     //订阅tos
-                    tosSubscribeResult = market.SubscribeMsg(ReceiveTos, GALMEZA.Service.Model.MarketType.Hs, currentSymbol, GALMEZA.Service.Model.MsgType.Tos, tosSubscribeResult);
+                    tosSubscribeResult = market.SubscribeMsg(ReceiveTos, GALMEZA.Service.Model.MarketType.HK, currentSymbol, GALMEZA.Service.Model.MsgType.TOS, tosSubscribeResult);
                     //订阅tos 开盘前成交
-                    tosAfSubscribeResult = market.SubscribeMsg(ReceiveTos, GALMEZA.Service.Model.MarketType.Hs, currentSymbol, GALMEZA.Service.Model.MsgType.TosAf, tosAfSubscribeResult);
+                    tosAfSubscribeResult = market.SubscribeMsg(ReceiveTos, GALMEZA.Service.Model.MarketType.HK, currentSymbol, GALMEZA.Service.Model.MsgType.TOSBatchAf, tosAfSubscribeResult);
                     //订阅tos 收盘后成交
-                    tosBfSubscribeResult = market.SubscribeMsg(ReceiveTos, GALMEZA.Service.Model.MarketType.Hs, currentSymbol, GALMEZA.Service.Model.MsgType.TosBf, tosBfSubscribeResult);
+                    tosBfSubscribeResult = market.SubscribeMsg(ReceiveTos, GALMEZA.Service.Model.MarketType.HK, currentSymbol, GALMEZA.Service.Model.MsgType.TOSBatchBf, tosBfSubscribeResult);
                     //订阅L2
-                    l2SubscribeResult = market.SubscribeMsg(ReceiveL2, GALMEZA.Service.Model.MarketType.Hs, currentSymbol, GALMEZA.Service.Model.MsgType.GetL2, l2SubscribeResult);
+                    l2SubscribeResult = market.SubscribeMsg(ReceiveL2, GALMEZA.Service.Model.MarketType.HK, currentSymbol, GALMEZA.Service.Model.MsgType.L2, l2SubscribeResult);
 
-                    brokerSubscribeResult = market.SubscribeMsg(GetBroker, GALMEZA.Service.Model.MarketType.Hs, currentSymbol, GALMEZA.Service.Model.MsgType.GetBroker, brokerSubscribeResult);
+                    brokerSubscribeResult = market.SubscribeMsg(GetBroker, GALMEZA.Service.Model.MarketType.HK, currentSymbol, GALMEZA.Service.Model.MsgType.Broker, brokerSubscribeResult);
                 }
                 catch (Exception ex)
                 {
@@ -1152,7 +1152,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
                 // A false value in obj re-requests the broker snapshot instead of taking obj2.
                 if ((bool)obj == false)
                 {
-                    market.GetMsg(GetBroker, GALMEZA.Service.Model.MarketType.Hs, currentSymbol, GALMEZA.Service.Model.MsgType.GetBroker);
+                    market.GetMsg(GetBroker, GALMEZA.Service.Model.MarketType.HK, currentSymbol, GALMEZA.Service.Model.MsgType.Broker);
                     return;
                 }
             }
@@ -1404,11 +1404,11 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         }
         private void RefreshStopProfitLoss()
         {
-            ConvertTakeProfitStopLoss(conditionService.AllCondition.Where(m => m.MarketType == ConditionMarketType.HKStocks));
+            ConvertTakeProfitStopLoss(conditionService.AllCondition.Where(m => m.MarketType == ConditionMarketType.STOCK));
 
             // Shows only HK stock conditions for the current symbol whose status text equals the
             // Processing description.
-            var data = conditionList.Where(a => a.Symbol.Equals(currentSymbol) && a.Status.Equals(ConditionStatus.Processing.GetDescription()));
+            var data = conditionList.Where(a => a.Symbol.Equals(currentSymbol) && a.Status.Equals(ConditionStatus.UnTrigger.GetDescription()));
 
             if (data.Count() > 0)
             {
@@ -1722,7 +1722,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
                         // being enumerated.
                         foreach (var item in StockCancelList)
                         {
-                            hsTradePB.GetMsg(UnOrderResoult, GALMEZA.Service.Model.MarketType.Hs, GALMEZA.Service.Model.MsgType.Unorder, false, new object[] { item.EntrustId, item.EntrustPrice, item.EntrustVolume, currentSymbol });
+                            hsTradePB.GetMsg(UnOrderResoult, GALMEZA.Service.Model.MarketType.HK, GALMEZA.Service.Model.MsgType.UnOrder, false, new object[] { item.EntrustId, item.EntrustPrice, item.EntrustVolume, currentSymbol });
 
                             //绑定挂单数据
                             RefreshCancelList();
@@ -1756,7 +1756,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
                             {
                                 if (item.EntrustPrice == txtPrice)
                                 {
-                                    hsTradePB.GetMsg(UnOrderResoult, GALMEZA.Service.Model.MarketType.Hs, GALMEZA.Service.Model.MsgType.Unorder, false, new object[] { item.EntrustId, item.EntrustPrice, item.EntrustVolume, currentSymbol });
+                                    hsTradePB.GetMsg(UnOrderResoult, GALMEZA.Service.Model.MarketType.HK, GALMEZA.Service.Model.MsgType.UnOrder, false, new object[] { item.EntrustId, item.EntrustPrice, item.EntrustVolume, currentSymbol });
 
                                     //绑定挂单数据
                                     RefreshCancelList();
@@ -1782,7 +1782,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         {
             try
             {
-                ExcuteShortcutTrade(EntrustSide.Buy, OrderType.Stock_Limit_Order);
+                ExcuteShortcutTrade(EntrustSide.buy, OrderType.Limited);
             }
             catch (Exception ex)
             {
@@ -1797,7 +1797,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         {
             try
             {
-                ExcuteShortcutTrade(EntrustSide.Sell, OrderType.Stock_Limit_Order);
+                ExcuteShortcutTrade(EntrustSide.sell, OrderType.Limited);
             }
             catch (Exception ex)
             {
@@ -1814,7 +1814,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         {
             try
             {
-                ExcuteShortcutTrade(EntrustSide.Buy, OrderType.Stock_Bidding_Order);
+                ExcuteShortcutTrade(EntrustSide.buy, OrderType.Bidding);
             }
             catch (Exception ex)
             {
@@ -1829,7 +1829,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         {
             try
             {
-                ExcuteShortcutTrade(EntrustSide.Sell, OrderType.Stock_Bidding_Order);
+                ExcuteShortcutTrade(EntrustSide.sell, OrderType.Bidding);
             }
             catch (Exception ex)
             {
@@ -1845,7 +1845,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         {
             try
             {
-                ExcuteShortcutTrade(EntrustSide.Buy, OrderType.Stock_Bidding_Limit_Order);
+                ExcuteShortcutTrade(EntrustSide.buy, OrderType.BiddingAndLimited);
             }
             catch (Exception ex)
             {
@@ -1860,7 +1860,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         {
             try
             {
-                ExcuteShortcutTrade(EntrustSide.Sell, OrderType.Stock_Bidding_Limit_Order);
+                ExcuteShortcutTrade(EntrustSide.sell, OrderType.BiddingAndLimited);
             }
             catch (Exception ex)
             {
@@ -1878,7 +1878,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         {
             try
             {
-                ExcuteShortcutTrade(EntrustSide.PutBuy, OrderType.Stock_Limit_Order);
+                ExcuteShortcutTrade(EntrustSide.putBuy, OrderType.Limited);
             }
             catch (Exception ex)
             {
@@ -1893,7 +1893,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         {
             try
             {
-                ExcuteShortcutTrade(EntrustSide.PutSell, OrderType.Stock_Limit_Order);
+                ExcuteShortcutTrade(EntrustSide.putSell, OrderType.Limited);
             }
             catch (Exception ex)
             {
@@ -1909,7 +1909,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         {
             try
             {
-                ExcuteShortcutTrade(EntrustSide.PutBuy, OrderType.Stock_Bidding_Limit_Order);
+                ExcuteShortcutTrade(EntrustSide.putBuy, OrderType.BiddingAndLimited);
             }
             catch (Exception ex)
             {
@@ -1924,7 +1924,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         {
             try
             {
-                ExcuteShortcutTrade(EntrustSide.PutSell, OrderType.Stock_Bidding_Limit_Order);
+                ExcuteShortcutTrade(EntrustSide.putSell, OrderType.BiddingAndLimited);
             }
             catch (Exception ex)
             {
@@ -2037,30 +2037,30 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
                                             // Keep this order: the cache entry exists before the
                                             // order carrying the same guid is sent.
                                             cmptL2TbCancelList.cmptAutoSellPriceTextBox.l2AutoSellCacheService.mapL2AutoSell.AddAutoSellFistWaitCommitDic(currentlocalGuid, currentSymbol, autoSellPrice, resTemp);
-                                            hsTradePB.GetMsg(cmptL2TextBox.OrderSoundFeedback, GALMEZA.Service.Model.MarketType.Hs, GALMEZA.Service.Model.MsgType.Order, false, new object[] { currentSymbol, price, resTemp, side, orderType, currentlocalGuid });
+                                            hsTradePB.GetMsg(cmptL2TextBox.OrderSoundFeedback, GALMEZA.Service.Model.MarketType.HK, GALMEZA.Service.Model.MsgType.Order, false, new object[] { currentSymbol, price, resTemp, side, orderType, currentlocalGuid });
                                         }
                                         else
                                         {
-                                            hsTradePB.GetMsg(cmptL2TextBox.OrderSoundFeedback, GALMEZA.Service.Model.MarketType.Hs, GALMEZA.Service.Model.MsgType.Order, false, new object[] { currentSymbol, price, resTemp, side, orderType });
+                                            hsTradePB.GetMsg(cmptL2TextBox.OrderSoundFeedback, GALMEZA.Service.Model.MarketType.HK, GALMEZA.Service.Model.MsgType.Order, false, new object[] { currentSymbol, price, resTemp, side, orderType });
                                         }
                                     }
                                     else
                                     {
-                                        hsTradePB.GetMsg(cmptL2TextBox.OrderSoundFeedback, GALMEZA.Service.Model.MarketType.Hs, GALMEZA.Service.Model.MsgType.Order, false, new object[] { currentSymbol, price, resTemp, side, orderType });
+                                        hsTradePB.GetMsg(cmptL2TextBox.OrderSoundFeedback, GALMEZA.Service.Model.MarketType.HK, GALMEZA.Service.Model.MsgType.Order, false, new object[] { currentSymbol, price, resTemp, side, orderType });
 
                                     }
 
                                 }
                                 else
                                 {
-                                    hsTradePB.GetMsg(cmptL2TextBox.OrderSoundFeedback, GALMEZA.Service.Model.MarketType.Hs, GALMEZA.Service.Model.MsgType.Order, false, new object[] { currentSymbol, price, resTemp, side, orderType });
+                                    hsTradePB.GetMsg(cmptL2TextBox.OrderSoundFeedback, GALMEZA.Service.Model.MarketType.HK, GALMEZA.Service.Model.MsgType.Order, false, new object[] { currentSymbol, price, resTemp, side, orderType });
 
                                 }
 
                             }
                             else
                             {
-                                hsTradePB.GetMsg(cmptL2TextBox.OrderSoundFeedback, GALMEZA.Service.Model.MarketType.Hs, GALMEZA.Service.Model.MsgType.Order, false, new object[] { currentSymbol, price, resTemp, side, orderType });
+                                hsTradePB.GetMsg(cmptL2TextBox.OrderSoundFeedback, GALMEZA.Service.Model.MarketType.HK, GALMEZA.Service.Model.MsgType.Order, false, new object[] { currentSymbol, price, resTemp, side, orderType });
                             }
                         }
                         else

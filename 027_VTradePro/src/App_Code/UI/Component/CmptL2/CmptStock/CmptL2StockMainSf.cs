@@ -809,26 +809,26 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
                     //1：静态信息
                     if (!market.basicDataCachDic.ContainsKey(currentSymbol))
                     {
-                        market.GetMsg(GetStockBasic, MarketType.TradeMsg, currentSymbol, MsgType.rsp_StockBasic);
+                        market.GetMsg(GetStockBasic, MarketType.HK, currentSymbol, MsgType.BasicData);
                     }
                     else
                     {
                         GetStockBasic(null, null);
                     }
                     //2：L2
-                    sfMarketServerIo.GetMarket(GetL2, currentSymbol, SfMarketRequestType.GetL2);
-                    market.GetMsg(GetBroker, MarketType.TradeMsg, currentSymbol, MsgType.rsp_Broker);
+                    sfMarketServerIo.GetMarket(GetL2, currentSymbol, SfMarketRequestType.pullMarketL2);
+                    market.GetMsg(GetBroker, MarketType.HK, currentSymbol, MsgType.Broker);
                     //3：TOS 成交 是否是主动 买
-                    tosSubscribeResult = market.SubscribeMsg(ReceiveTos, MarketType.TradeMsg, currentSymbol, MsgType.push_Tos, tosSubscribeResult);
+                    tosSubscribeResult = market.SubscribeMsg(ReceiveTos, MarketType.HK, currentSymbol, MsgType.TOS, tosSubscribeResult);
                     //盘后成交
-                    tosAfSubscribeResult = market.SubscribeMsg(ReceiveTos, MarketType.TradeMsg, currentSymbol, MsgType.push_AfTos, tosAfSubscribeResult);
+                    tosAfSubscribeResult = market.SubscribeMsg(ReceiveTos, MarketType.HK, currentSymbol, MsgType.TOSBatchAf, tosAfSubscribeResult);
                     //盘前成交
-                    tosBfSubscribeResult = market.SubscribeMsg(ReceiveTos, MarketType.TradeMsg, currentSymbol, MsgType.push_BfTos, tosBfSubscribeResult);
+                    tosBfSubscribeResult = market.SubscribeMsg(ReceiveTos, MarketType.HK, currentSymbol, MsgType.TOSBatchBf, tosBfSubscribeResult);
                     //l2
-                    sfSubscribe = sfMarketServerIo.SubscribeMarket(ReceiveL2, currentSymbol, SfMarketRequestType.L2);
+                    sfSubscribe = sfMarketServerIo.SubscribeMarket(ReceiveL2, currentSymbol, SfMarketRequestType.subMarketL2);
 
                     //5:BrokerL2
-                    brokerSubscribeResult = market.SubscribeMsg(GetBroker, MarketType.TradeMsg, currentSymbol, MsgType.rsp_Broker, brokerSubscribeResult);
+                    brokerSubscribeResult = market.SubscribeMsg(GetBroker, MarketType.HK, currentSymbol, MsgType.Broker, brokerSubscribeResult);
                 }
                 catch (Exception ex)
                 {
@@ -957,7 +957,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
             // delay. Anything else is handed to the broker view.
             if (arg1 is bool && !(bool)arg1)
             {
-                market.GetMsg(GetBroker, MarketType.TradeMsg, currentSymbol, MsgType.rsp_Broker);
+                market.GetMsg(GetBroker, MarketType.HK, currentSymbol, MsgType.Broker);
                 return;
             }
             cmptL2Broker.BrokerDataObj = arg2;
@@ -985,11 +985,11 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
                         pos.AssetBalance = ((price - pos.CostPrice) * pos.Volume).ToString("F2");
                     // A buyer-side trade flashes the ask button and a seller-side trade flashes
                     // the bid button.
-                    if (item.Side == Side.买)
+                    if (item.Side == Side.Buy)
                     {
                         IsNeedFocusBtnAsk = true;
                     }
-                    else if (item.Side == Side.卖)
+                    else if (item.Side == Side.Sell)
                     {
                         IsNeedFocusBtnBid = true;
                     }
@@ -1182,8 +1182,8 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         {
             // Only open stock-market conditions for currentSymbol are listed, and status is
             // compared by its description text.
-            ConvertTakeProfitStopLoss(this.conditionService.AllCondition.Where(m => m.MarketType == ConditionMarketType.StockMarket));
-            var result = this.conditionList.Where(a => a.Symbol.Equals(currentSymbol) && a.Status.Equals(GALMEZA.Service.Trade.Abstract.ConditionStatus.open.GetDescription()));
+            ConvertTakeProfitStopLoss(this.conditionService.AllCondition.Where(m => m.MarketType == ConditionMarketType.STOCK));
+            var result = this.conditionList.Where(a => a.Symbol.Equals(currentSymbol) && a.Status.Equals(GALMEZA.Service.Trade.Abstract.ConditionStatus.UnTrigger.GetDescription()));
             if (result.Count() > 0)
             {
                 this.btnTabStopProfitLoss.Text = $"盈损({result.Count()})";
@@ -1457,7 +1457,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
                             // One cancel request is sent per pending order, with a refresh after
                             // each. The results go to UnOrderResoult, which does nothing with
                             // them.
-                            hsTradePB.GetMsg(UnOrderResoult, MarketType.HsTradeMsg, MsgType.req_F_posUnorder, false
+                            hsTradePB.GetMsg(UnOrderResoult, MarketType.HK, MsgType.UnOrder, false
                                 , entrust.EntrustId, entrust.EntrustPrice, entrust.EntrustVolume, currentSymbol);
                             RefreshCancelList();
                         }
@@ -1488,7 +1488,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
                             if (decimal.TryParse(this.cmptL2TextBox.TxtOrderPrice.Text, out decimal price) && entrust.EntrustPrice == price)
                             {
                                 //撤单
-                                hsTradePB.GetMsg(UnOrderResoult, MarketType.HsTradeMsg, MsgType.req_F_posUnorder, false
+                                hsTradePB.GetMsg(UnOrderResoult, MarketType.HK, MsgType.UnOrder, false
                                       , entrust.EntrustId, entrust.EntrustPrice, entrust.EntrustVolume, currentSymbol);
                                 RefreshCancelList();
                             }
@@ -1507,7 +1507,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         {
             try
             {
-                ExcuteShortcutTrade(EntrustSide.多开, OrderType.LimitTrade);
+                ExcuteShortcutTrade(EntrustSide.buy, OrderType.Limited);
             }
             catch (Exception ex)
             {
@@ -1519,7 +1519,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         {
             try
             {
-                ExcuteShortcutTrade(EntrustSide.多平, OrderType.LimitTrade);
+                ExcuteShortcutTrade(EntrustSide.sell, OrderType.Limited);
             }
             catch (Exception ex)
             {
@@ -1532,7 +1532,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         {
             try
             {
-                ExcuteShortcutTrade(EntrustSide.多开, OrderType.BidOrder);
+                ExcuteShortcutTrade(EntrustSide.buy, OrderType.Bidding);
             }
             catch (Exception ex)
             {
@@ -1544,7 +1544,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         {
             try
             {
-                ExcuteShortcutTrade(EntrustSide.多平, OrderType.BidOrder);
+                ExcuteShortcutTrade(EntrustSide.sell, OrderType.Bidding);
             }
             catch (Exception ex)
             {
@@ -1556,7 +1556,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         {
             try
             {
-                ExcuteShortcutTrade(EntrustSide.多开, OrderType.BidLimit);
+                ExcuteShortcutTrade(EntrustSide.buy, OrderType.BiddingAndLimited);
             }
             catch (Exception ex)
             {
@@ -1568,7 +1568,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         {
             try
             {
-                ExcuteShortcutTrade(EntrustSide.多平, OrderType.BidLimit);
+                ExcuteShortcutTrade(EntrustSide.sell, OrderType.BiddingAndLimited);
             }
             catch (Exception ex)
             {
@@ -1581,7 +1581,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         {
             try
             {
-                ExcuteShortcutTrade(EntrustSide.空开, OrderType.LimitTrade);
+                ExcuteShortcutTrade(EntrustSide.putBuy, OrderType.Limited);
             }
             catch (Exception ex)
             {
@@ -1594,7 +1594,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         {
             try
             {
-                ExcuteShortcutTrade(EntrustSide.空平, OrderType.LimitTrade);
+                ExcuteShortcutTrade(EntrustSide.putSell, OrderType.Limited);
             }
             catch (Exception ex)
             {
@@ -1608,7 +1608,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         {
             try
             {
-                ExcuteShortcutTrade(EntrustSide.空开, OrderType.BidLimit);
+                ExcuteShortcutTrade(EntrustSide.putBuy, OrderType.BiddingAndLimited);
             }
             catch (Exception ex)
             {
@@ -1620,7 +1620,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         {
             try
             {
-                ExcuteShortcutTrade(EntrustSide.空平, OrderType.BidLimit);
+                ExcuteShortcutTrade(EntrustSide.putSell, OrderType.BiddingAndLimited);
             }
             catch (Exception ex)
             {
@@ -1700,16 +1700,16 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
                                     if (autoVol >= 1 && txtSellPrice > 0)
                                     {
                                         this.cmptL2TbCancelList.cmptAutoSellPriceTextBox.l2AutoSellCacheService.mapL2AutoSell.AddAutoSellFistWaitCommitDic(guid, this.currentSymbol, txtSellPrice, lot);
-                                        this.hsTradePB.GetMsg(this.cmptL2TextBox.OrderSoundFeedback, MarketType.HsTradeMsg, MsgType.req_F_posOrder, false, this.currentSymbol, price, lot, str, orderType, guid);
+                                        this.hsTradePB.GetMsg(this.cmptL2TextBox.OrderSoundFeedback, MarketType.HK, MsgType.Order, false, this.currentSymbol, price, lot, str, orderType, guid);
                                     }
                                     else
                                     {
-                                        this.hsTradePB.GetMsg(this.cmptL2TextBox.OrderSoundFeedback, MarketType.HsTradeMsg, MsgType.req_F_posOrder, false, this.currentSymbol, price, lot, str, orderType);
+                                        this.hsTradePB.GetMsg(this.cmptL2TextBox.OrderSoundFeedback, MarketType.HK, MsgType.Order, false, this.currentSymbol, price, lot, str, orderType);
                                     }
                                 }
                                 else
                                 {
-                                    this.hsTradePB.GetMsg(this.cmptL2TextBox.OrderSoundFeedback, MarketType.HsTradeMsg, MsgType.req_F_posOrder, false, this.currentSymbol, price, lot, str, orderType);
+                                    this.hsTradePB.GetMsg(this.cmptL2TextBox.OrderSoundFeedback, MarketType.HK, MsgType.Order, false, this.currentSymbol, price, lot, str, orderType);
                                 }
                             }
                             else

@@ -44,7 +44,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         private Control Control;
         private Control control;
 
-        private CodeType codeType = CodeType.A;
+        private CodeType codeType = CodeType.stock;
         public IAutoSellCacheService autoSellCacheServiceL2 { get; }
 
         private VTradeLogin vTradeLogin = VTradeLogin.GetInstance();
@@ -364,7 +364,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
                             CurrentInfo.Instance.PageSize = 10;
                             // The cancel request carries the id, price, volume and symbol, in that
                             // order.
-                            this.hsTradePB.GetMsg(new Action<object, object>(UnOrderResoult), MarketType.A, MsgType.Order_Cancel, false, new object[] { e.Element.EntrustId, e.Element.EntrustPrice, e.Element.EntrustVolume, e.Element.Symbol });
+                            this.hsTradePB.GetMsg(new Action<object, object>(UnOrderResoult), MarketType.HK, MsgType.UnOrder, false, new object[] { e.Element.EntrustId, e.Element.EntrustPrice, e.Element.EntrustVolume, e.Element.Symbol });
                             // Position and cancel list are refreshed only when a login password is
                             // held.
                             if (!(string.IsNullOrEmpty(vTradeLogin.Password)))
@@ -376,18 +376,18 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
                     }
                     else if (e.ColumnIndex == 3)
                     {
-                        if(e.Element.Side == (int)SideEnum.Sell)
+                        if(e.Element.Side == (int)EntrustSide.sell)
                         {
                             return;
                         }
                         OrdStatus status = e.Element.ordStatus;
                         // Only these statuses trigger an automatic sell refresh, and only while
                         // that editor is shown.
-                        if (status == OrdStatus.Received
-                            || status == OrdStatus.PartiallyFilled
-                            || status == OrdStatus.Pending
-                            || status == OrdStatus.Calculated
-                            || status == OrdStatus.Expired) 
+                        if (status == OrdStatus.REPORTED
+                            || status == OrdStatus.PART_FINISHED
+                            || status == OrdStatus.REPORTING
+                            || status == OrdStatus.ALL_FINISHED
+                            || status == OrdStatus.DISABLED) 
                         {
                             if (this.cmptAutoSellPriceTextBox.isShowAutoSell)
                             {

@@ -15,7 +15,7 @@ namespace VTradePro.App_Code.UI.Component.CmptSet.TradeSet
 	{
 		private VTradeLogin vTradeLogin = VTradeLogin.GetInstance();
 
-		private Global.TradeDataSetCache tradeDataSetCache = Global.TradeDataSetCache.Instance;
+		private VTradePro.Global.TradeDataSetCache tradeDataSetCache = VTradePro.Global.TradeDataSetCache.Instance;
 
 		private bool HadInjectEventToControl;
 
@@ -33,7 +33,7 @@ namespace VTradePro.App_Code.UI.Component.CmptSet.TradeSet
 
 		public PositionSet(FrmCommon.FrmSetting frm) : base(frm)
 		{
-			tradeDataSetCache = Global.TradeDataSetCache.Instance;
+			tradeDataSetCache = VTradePro.Global.TradeDataSetCache.Instance;
 
 			this.frm = frm;
 
