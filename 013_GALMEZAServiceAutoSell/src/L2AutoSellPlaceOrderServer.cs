@@ -136,7 +136,7 @@ namespace GALMEZA.Service.AutoSell
                                     {
                                         StockTradeMsg.PlaceAutoSellOrder(L2AutoSellFeedback, MarketType.HK,
                                             autoSellOrder.symbol, autoSellOrder.buyEntrustNo, autoSellOrder.entrustPrice,
-                                            AutoSellStatus.Open, OrderFrmType.L2, TriggerStatus.NoTriggered);
+                                            AutoSellStatus.Reported, OrderFrmType.L2, TriggerStatus.NoTriggered);
                                     }
                                 }
                             }
@@ -176,7 +176,7 @@ namespace GALMEZA.Service.AutoSell
                 if (l2AutoSellCacheService.mapL2AutoSell.GetAutoSellOrderByEntrustId(entrustId, out var autoSellOrder))
                 {
                     StockTradeMsg.PlaceAutoSellOrder(L2AutoSellFeedback, MarketType.HK, autoSellOrder.symbol,
-                        autoSellOrder.buyEntrustNo, autoSellOrder.entrustPrice, AutoSellStatus.Open,
+                        autoSellOrder.buyEntrustNo, autoSellOrder.entrustPrice, AutoSellStatus.Reported,
                         OrderFrmType.L2, TriggerStatus.NoTriggered);
                 }
             }

@@ -329,7 +329,7 @@ namespace VTradePro
 
                         // Requires an exact match in the known symbols. Otherwise it returns false
                         // before any state changes.
-                        if (!symbolDataService.SymbolInfos.FirstOrDefault(x => x.Symbol == symbol).IsNotNull())
+                        if (symbolDataService.SymbolInfos.FirstOrDefault(x => x.Symbol == symbol) == null)
                         {
                             return false;
                         }

@@ -43,7 +43,7 @@ namespace StandIns
                             new XAttribute("Url", $"http://{request.Url.Authority}{Root}{Uri.EscapeDataString(Path.GetFileName(f))}"));
                     }
                 }));
-                XDocument xml = new XDocument(new XElement("AutoUpdateService",
+                XDocument xml = new XDocument(new XDeclaration("1.0", "utf-8", null), new XElement("AutoUpdateService",
                     new XElement("Version", (string)Store.Config["update"]["version"]),
                     new XElement("Description", (string)Store.Config["update"]["description"]),
                     new XElement("UpdateTime", File.GetLastWriteTime(folder).ToString("yyyy-MM-dd HH:mm:ss")),

@@ -1,6 +1,7 @@
 // Stand-in for WinFormAnimation (falahati/WinFormAnimation, not served here): the members
 // FrmLoginBase and FrmBarv4 use. An Animator walks its Paths on a timer thread and hands each
-// value to a SafeInvoker, which calls back on the UI thread when its target is a control.
+// value to its SafeInvokers on the thread that called Play (the UI thread), or on the thread of
+// the control a SafeInvoker names.
 using System;
 using System.Diagnostics;
 using System.Linq;
@@ -163,6 +164,7 @@ namespace WinFormAnimation
         private System.Threading.Timer timer;
         private SafeInvoker<float> frameCallback;
         private SafeInvoker endCallback;
+        private SynchronizationContext context;
 
         public Animator() : this(FPSLimiterKnownValues.LimitSixty)
         {
@@ -191,6 +193,7 @@ namespace WinFormAnimation
                 Stop();
                 this.frameCallback = frameCallback;
                 this.endCallback = endCallback;
+                context = SynchronizationContext.Current;
                 CurrentStatus = AnimatorStatus.Playing;
                 clock.Restart();
                 timer = new System.Threading.Timer(Tick, null, 0, interval);
@@ -233,6 +236,8 @@ namespace WinFormAnimation
             float value;
             bool ended = false;
             SafeInvoker end;
+            SynchronizationContext post;
+            SafeInvoker<float> frame;
             lock (sync)
             {
                 if (CurrentStatus != AnimatorStatus.Playing || Paths.Length == 0) return;
@@ -259,15 +264,28 @@ namespace WinFormAnimation
                 }
                 value = ended ? path.End : path.ValueAt(ms - begin);
                 end = endCallback;
+                post = context;
+                frame = frameCallback;
                 if (ended)
                 {
                     Stop();
                 }
             }
-            frameCallback?.Invoke(value);
-            if (ended)
+            Action callbacks = () =>
             {
-                end?.Invoke();
+                frame?.Invoke(value);
+                if (ended)
+                {
+                    end?.Invoke();
+                }
+            };
+            if (post != null)
+            {
+                post.Post(_ => callbacks(), null);
+            }
+            else
+            {
+                callbacks();
             }
         }
     }

@@ -113,7 +113,7 @@ namespace Middle.Tests
             Assert.Empty(trade.autoSellOrders);
 
             server.SendAutoSellOrder((int)EntrustSide.buy, OrdStatus.REPORTED, "5001");
-            Assert.Equal(new object[] { MarketType.HK, "00700.HK", "5001", 300.2m, AutoSellStatus.Open, OrderFrmType.L2, TriggerStatus.NoTriggered }, Assert.Single(trade.autoSellOrders));
+            Assert.Equal(new object[] { MarketType.HK, "00700.HK", "5001", 300.2m, AutoSellStatus.Reported, OrderFrmType.L2, TriggerStatus.NoTriggered }, Assert.Single(trade.autoSellOrders));
         }
     }
 }

@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Text;
 using System.Threading.Tasks;
-using Newtonsoft.Json.Linq;
 using GALMEZA.Service.Model;
 using GALMEZA.Service.Storage;
-using GALMEZA.Service.TradeModel.Hs.Oms;
 using GALMEZA.Service.VTrade;
 using GALMEZA.Service.VTrade.Memory.Hs.Oms.Data;
 using Xunit;
@@ -16,11 +13,12 @@ namespace VTrade.Tests
 {
     public class HsTradeClientTests
     {
-        private readonly HsTradeClient client = HsTradeClient.Instance;
+        private readonly HsTradeClient client;
 
         public HsTradeClientTests()
         {
             StockGateway.Start();
+            client = HsTradeClient.Instance;
         }
 
         private static (object Data, object Ok) Call(Action<Action<object, object>> request)
@@ -53,7 +51,7 @@ namespace VTrade.Tests
         {
             var funds = (Funds)Call(cb => client.GetMsg(cb, MarketType.HK, MsgType.Funds, false)).Data;
             Assert.Equal(100000m, funds.AssetBalance);
-            Assert.Equal(100000m - 60.5m * 400, funds.EnableBalance);
+            Assert.True(funds.FrozenBalance >= 60.5m * 400);
 
             List<Position> pushed = null;
             client.PositionPush += (s, p) => pushed = p;

@@ -1375,12 +1375,12 @@ namespace VTradePro.FrmCommon
 
         private void RefreshStatisticDataFutures()
         {
-            FuturesTradeMsg.GetMsg(GetFStatisticDataC, MarketType.HK, MsgType.StatisticDataC);        
+            FuturesTradeMsg.GetMsg(GetFStatisticDataC, MarketType.HK, MsgType.StatisticDataC, false);        
         }
 
         private void RefreshStatisticDataStock(object obj)
         {
-            StockTradeMsg.GetMsg(GetStatisticDataC, MarketType.HK, MsgType.StatisticDataC);            
+            StockTradeMsg.GetMsg(GetStatisticDataC, MarketType.HK, MsgType.StatisticDataC, false);            
         }
 
 
@@ -1389,7 +1389,7 @@ namespace VTradePro.FrmCommon
         /// </summary>
         private void TradeConnectedEvent(object sender, EventArgs e)
         {
-            StockTradeMsg.GetMsg(GetFunds, MarketType.HK, MsgType.Funds);
+            StockTradeMsg.GetMsg(GetFunds, MarketType.HK, MsgType.Funds, false);
             CurrentInfo.Instance.RefreshPosition();
             subscribeHKTrae();
         }
@@ -1536,7 +1536,7 @@ namespace VTradePro.FrmCommon
                 // GetFunds recomputes the totals from the holding value set just above.
                 proOmsMiddleManageServer.SendDataToOmsMiddle(OmsMiddleRequestType.SendPositionData, this.StockTradeMsg.getPositionDataIncomingEvent.GetData());
 
-                StockTradeMsg.GetMsg(GetFunds, MarketType.HK, MsgType.Funds);
+                StockTradeMsg.GetMsg(GetFunds, MarketType.HK, MsgType.Funds, false);
             }
         }
 
@@ -1596,7 +1596,7 @@ namespace VTradePro.FrmCommon
                 UpdateFPosValue();
                 FuturesNoFeePosProfit = lstFuturesPos.Select(a => a.NoFeeProfit).Sum();
                 //持仓数据变化时顺带更新一下资金，因为期货的购买力不是实时字段，需要和持仓的市值等信息一起来计算。
-                this.FuturesTradeMsg.GetMsg(this.GetFuturesFunds, MarketType.HK, MsgType.Funds);
+                this.FuturesTradeMsg.GetMsg(this.GetFuturesFunds, MarketType.HK, MsgType.Funds, false);
             }
         }
 
@@ -1669,7 +1669,7 @@ namespace VTradePro.FrmCommon
                     CurrentInfo.Instance.CancelListDataChange += StockCancelListDataChange;
                     CurrentInfo.Instance.PostionPriceDataChange += StockPostionPriceDataChange;
                     CurrentInfo.Instance.RefreshPosition();
-                    StockTradeMsg.GetMsg(GetFunds, MarketType.HK, MsgType.Funds);
+                    StockTradeMsg.GetMsg(GetFunds, MarketType.HK, MsgType.Funds, false);
                     RefreshStatisticDataStock(null);
                 }
             }

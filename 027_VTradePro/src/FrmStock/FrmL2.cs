@@ -225,7 +225,7 @@ namespace VTradePro.FrmStock
         private void FrmL2_StateSaving(object sender, SatateSaveEventsArgs e)
         {
             // The key must match the one read in FrmL2_StateLoaded; both use buy: false.
-            State["col_hsv2_buy"] = cmptStockMain.cmptL2v2Hs.TableL2.Columns.GetVisibleColIdx(buy: false);
+            State["col_hsv2_buy"] = cmptStockMain.cmptL2v2Hs.TableL2.Columns.GetVisibleColIdx(false);
         }
 
         /// <summary>
@@ -544,13 +544,12 @@ namespace VTradePro.FrmStock
                         if (symbolInfo == null)
                             return false;
                         CodeType codeType = CodeType.stock;
-                        // Only HkEtf, HkStock and Stock pass through to the order text boxes;
-                        // every other type, futures included, is treated as Stock there. Futures
+                        // Only fund (ETF) and stock pass through to the order text boxes;
+                        // every other type, futures included, is treated as stock there. Futures
                         // are redirected further down.
                         switch ((int)symbolInfo.SymbolType.Code)
                         {
                             case (int)CodeType.fund:
-                            case (int)CodeType.stock:
                             case (int)CodeType.stock:
                                 codeType = (CodeType)symbolInfo.SymbolType.Code;
                                 break;
@@ -584,7 +583,7 @@ namespace VTradePro.FrmStock
                     {
                         SymbolTypeCode = account[0].SymbolType.Code;
                         //搜索结果为期货则切换期货视图
-                        if (SymbolTypeCode >= 11000)
+                        if (SymbolTypeCode == 11000)
                         {
                             #region 切换至期货界面
                             // A futures symbol hands off to the futures window, broadcasts if

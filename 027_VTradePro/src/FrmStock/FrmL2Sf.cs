@@ -518,10 +518,10 @@ namespace VTradePro.FrmStock
                         {
                             return false;
                         }
-                        CodeType newCodeType = CodeType.Future;
+                        CodeType newCodeType = (CodeType)11000;
                        
                         // Only these three type codes pass through to CodeType by their value.
-                        // Every other code sets the order boxes to Future.
+                        // Every other code sets the order boxes to the futures type code 11000.
                         switch (symbolInfo.SymbolType.Code)
                         {
                             case 10000:
@@ -530,7 +530,7 @@ namespace VTradePro.FrmStock
                                 newCodeType = (CodeType)symbolInfo.SymbolType.Code;
                                 break;
                             default:
-                                newCodeType = CodeType.Future;
+                                newCodeType = (CodeType)11000;
                                 break;
                         }
                         this.cmptStockMain.cmptL2TextBox.codeType = newCodeType;

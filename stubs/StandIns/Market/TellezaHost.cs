@@ -79,7 +79,8 @@ namespace StandIns.Market
 
         private void Serve(TcpClient client, TellezaSession session)
         {
-            Log.Info(Name, $"client {client.Client.RemoteEndPoint} connected");
+            var remote = client.Client.RemoteEndPoint;
+            Log.Info(Name, $"client {remote} connected");
             try
             {
                 while (true)
@@ -119,7 +120,14 @@ namespace StandIns.Market
                     else
                     {
                         session.Sid = request.Sid;
-                        response = Handle(session, request);
+                        try
+                        {
+                            response = Handle(session, request);
+                        }
+                        catch (Exception ex)
+                        {
+                            response = Reply(request, ResponseMsgType.CommonResponseMsgType, null, 10003, "请求参数错误:" + ex.Message);
+                        }
                     }
                     if (response != null)
                     {
@@ -129,7 +137,7 @@ namespace StandIns.Market
             }
             catch (Exception ex)
             {
-                Log.Info(Name, "client disconnected: " + ex.Message);
+                Log.Info(Name, $"client {remote} disconnected: {ex.Message}");
             }
             session.Closed = true;
             lock (sessions)

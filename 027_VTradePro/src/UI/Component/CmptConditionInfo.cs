@@ -246,7 +246,7 @@ namespace VTradePro.UI.Component
 
 
             //新内核：设置滚动条为滚动条模式
-            tbConditionOrder.SetScrollBar(enable: true);
+            tbConditionOrder.SetScrollBar(true);
             //新内核：设置鼠标移入移出自动设置滚动条模式
             control.MouseLeave += Control_MouseLeave;
             control.MouseEnter += Control_MouseEnter;

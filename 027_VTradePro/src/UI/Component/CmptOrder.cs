@@ -744,7 +744,7 @@ namespace VTradePro.UI.Component
                             g.DrawString(totalPrice.ToString("0.###"), Font, brush2, x + 80, y + 90, StringFormats.MiddleLeft);
                         }
 
-                    }, new Size(276, 156), "下单确认"))
+                    }, new Size(276, 156), "下单确认", ""))
                     {
                         var orderType = (OrderType?)btnOrderTypes.Single(m => m.Checked).Value;
                         if (vol.ToString().Contains("E"))

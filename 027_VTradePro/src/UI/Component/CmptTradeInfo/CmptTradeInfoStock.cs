@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 using GALMEZA.UI.Core.Forms;
 using VTradePro.FrmCommon;
 using GALMEZA.Common;
+using GALMEZA.Common.Extends;
 using VTradePro.FrmStock;
 using GALMEZA.Service.Market;
 using GALMEZA.Service.Trade.Abstract;

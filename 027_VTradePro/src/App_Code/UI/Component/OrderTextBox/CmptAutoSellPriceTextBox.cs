@@ -381,7 +381,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                                         {
                                             selectEntrust.AutoSellPrice = 0;
                                             // MarketType.HA is passed for every symbol.
-                                            TradeMsg.PlaceAutoSellOrder(AutoSellOrderReport, MarketType.HK, selectEntrust.Symbol, selectEntrust.EntrustId, selectEntrust.AutoSellPrice, AutoSellStatus.Close, OrderFrmType.TradeInfo);
+                                            TradeMsg.PlaceAutoSellOrder(AutoSellOrderReport, MarketType.HK, selectEntrust.Symbol, selectEntrust.EntrustId, selectEntrust.AutoSellPrice, AutoSellStatus.Close, OrderFrmType.TradeInfo, TriggerStatus.NoTriggered);
                                             autoSellCacheService.RemoveAutoSellStockEditingDic(int.Parse(this.selectEntrust.EntrustId));
                                         }
                                     }
@@ -401,7 +401,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                                         {
                                             return;
                                         }
-                                        TradeMsg.PlaceAutoSellOrder(AutoSellOrderReport, MarketType.HK, selectEntrust.Symbol, selectEntrust.EntrustId, curPrice, AutoSellStatus.Reported, OrderFrmType.TradeInfo);
+                                        TradeMsg.PlaceAutoSellOrder(AutoSellOrderReport, MarketType.HK, selectEntrust.Symbol, selectEntrust.EntrustId, curPrice, AutoSellStatus.Reported, OrderFrmType.TradeInfo, TriggerStatus.NoTriggered);
                                         autoSellCacheService.RemoveAutoSellStockEditingDic(int.Parse(this.selectEntrust.EntrustId));
                                     }
                                 }

@@ -415,7 +415,6 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
             switch (ast)
             {
                 case AutoSellStatus.Close:
-                case AutoSellStatus.Close:
                     if (curPrice == decimal.Zero)
                     {
                         selectEntrust = curEntrust;
