@@ -26,6 +26,11 @@ if stale "$program"; then
     dotnet build 027_VTradePro/VTradePro.csproj -v q -nologo
 fi
 
+# The program names Windows folders such as %USERPROFILE%\AppData\Roaming; give them a home here, and let
+# %AppData% (Mono's ApplicationData, from XDG_CONFIG_HOME) be that same folder, as on Windows.
+export USERPROFILE="${USERPROFILE:-$HOME}"
+export XDG_CONFIG_HOME="${XDG_CONFIG_HOME:-$USERPROFILE/AppData/Roaming}"
+
 mono "$standins" > "$log" 2>&1 &
 standins_pid=$!
 trap 'kill "$standins_pid" 2>/dev/null || true' EXIT
@@ -41,8 +46,6 @@ echo "stand-ins running (log: $log)"
 
 mono "$standins" --write-files
 
-# The program names Windows folders such as %USERPROFILE%\AppData\Roaming; give them a home here.
-export USERPROFILE="${USERPROFILE:-$HOME}"
 export MONO_IOMAP=all
 if [ -n "${DISPLAY:-}" ]; then
     mono "$program" "$@"

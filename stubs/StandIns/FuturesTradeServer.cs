@@ -199,7 +199,6 @@ namespace StandIns
             }
             FuturesOrder order = new FuturesOrder
             {
-                Account = account.account,
                 Side = side,
                 OrderType = orderType,
                 FrozenMargin = margin,
@@ -256,7 +255,7 @@ namespace StandIns
         {
             EntrustJson e = order.Entrust;
             FuturesInfo info = Store.Futures[e.Symbol];
-            decimal fee = (decimal)Store.Market["futuresFee"] * e.EntrustAmount;
+            decimal fee = (decimal)Store.Trade["futuresFee"] * e.EntrustAmount;
             int left = e.EntrustAmount;
             decimal realized = 0;
             FuturesHolding opposite = account.futuresPositions.FirstOrDefault(p => p.Symbol == e.Symbol && p.Side != order.Side && p.Amount > 0);

@@ -53,6 +53,11 @@ namespace StandIns
                 }
                 session.Account = login.account;
                 session.Token = request.Str("Token");
+                lock (Store.Sync)
+                {
+                    // a new session is told the current status by the next check
+                    shown.Remove(login.account);
+                }
                 session.Send(Reply((int)EnResponseRiskType.Login, 0, new { login.account }));
                 return;
             }

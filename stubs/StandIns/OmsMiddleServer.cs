@@ -81,7 +81,7 @@ namespace StandIns
                         session.Send(Reply(type, 0, apiOrders.Count(o => (string)o["account"] == account.account)));
                         break;
                     case 42:
-                        session.Send(Reply(type, 0, Store.Market["priceUnits"]));
+                        session.Send(Reply(type, 0, Store.Trade["priceUnits"]));
                         break;
                     case 81:
                         session.Send(Reply(type, 0, signals, 81));
@@ -195,8 +195,8 @@ namespace StandIns
         private static List<JObject> NewSignals()
         {
             List<JObject> found = new List<JObject>();
-            int period = Store.Market["quant"].Value<int>("period");
-            decimal threshold = Store.Market["quant"].Value<decimal>("threshold");
+            int period = Store.Trade["quant"].Value<int>("period");
+            decimal threshold = Store.Trade["quant"].Value<decimal>("threshold");
             DateTime now = DateTime.Now;
             DateTime hkt = Market.MarketData.Now;
             signals.RemoveAll(s => s.Value<DateTime>("dateTime").Date != now.Date);

@@ -42,7 +42,7 @@ namespace StandIns
             Account account = Store.ByToken("trade", request.Str("token"));
             if (account == null || session.Account != account.account)
             {
-                session.Send(Error(type, id, session.Account == null && account != null ? -2 : 1001, "token认证失败"));
+                session.Send(session.Kicked ? Error(type, id, -2, "账号在其他地方登录") : Error(type, id, 1001, "token认证失败"));
                 return;
             }
             lock (Store.Sync)
@@ -112,8 +112,10 @@ namespace StandIns
             {
                 other.Send(Reply(0, 0, null, null, "账号在其他地方登录", 201));
                 other.Account = null;
+                other.Kicked = true;
             }
             session.Account = account.account;
+            session.Kicked = false;
             session.Send(Reply(1, 0, id, null));
         }
 
@@ -255,7 +257,7 @@ namespace StandIns
             };
             account.Enable -= freeze;
             account.Frozen += freeze;
-            account.Orders.Add(new StockOrder { Account = account.account, Entrust = entrust, FrozenCash = freeze });
+            account.Orders.Add(new StockOrder { Entrust = entrust, FrozenCash = freeze });
             Push(account, entrust, 0, 0);
             return entrust.entrustNo;
         }

@@ -61,6 +61,9 @@ namespace StandIns
 
         public string Token { get; set; }
 
+        /// <summary>pushed out by a login of the same account elsewhere</summary>
+        public bool Kicked { get; set; }
+
         public bool Closed { get; private set; }
 
         public Stream Stream => stream;

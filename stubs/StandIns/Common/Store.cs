@@ -1,5 +1,6 @@
-// Data and live state shared by the stand-ins: accounts (Data/accounts.json), market reference data and the price
-// model (Data/market.json), keys, channels and network tables (Data/config.json), and the tokens each login hands out.
+// Data and live state shared by the stand-ins: accounts (Data/accounts.json), trade reference data (Data/trade.json),
+// keys, channels and network tables (Data/config.json), the tokens each login hands out, and the prices the trade
+// stand-ins fill at (those the market stand-ins of Market/ quote).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -79,7 +80,6 @@ namespace StandIns
         // ---- live state (changed by the trade stand-ins under Store.Sync) ----
         [JsonIgnore] public decimal Enable;
         [JsonIgnore] public decimal Frozen;
-        [JsonIgnore] public decimal DayProfit;
         [JsonIgnore] public decimal PrevMarketValue;
         [JsonIgnore] public Dictionary<string, Holding> Holdings = new Dictionary<string, Holding>();
         [JsonIgnore] public List<StockOrder> Orders = new List<StockOrder>();
@@ -109,7 +109,6 @@ namespace StandIns
     /// </summary>
     public class StockOrder
     {
-        public string Account;
         public HscEntrust Entrust;
         public decimal FrozenCash;
         public decimal FillValue;
@@ -117,7 +116,6 @@ namespace StandIns
 
     public class FuturesOrder
     {
-        public string Account;
         public EntrustJson Entrust;
         public int Side;
         public int OrderType;
@@ -132,9 +130,7 @@ namespace StandIns
         public string code;
         public string name;
         public int lot;
-        public int type;
         public bool shortable;
-        internal Market.Instrument Instrument;
     }
 
     /// <summary>
@@ -146,7 +142,6 @@ namespace StandIns
         public string name;
         public decimal multiplier;
         public decimal margin;
-        internal Market.Instrument Instrument;
     }
 
     public class AShare
@@ -173,7 +168,7 @@ namespace StandIns
 
         public static string DataDir { get; private set; }
         public static JObject Config { get; private set; }
-        public static JObject Market { get; private set; }
+        public static JObject Trade { get; private set; }
         public static Dictionary<string, Account> Accounts { get; private set; }
         public static Dictionary<string, StockInfo> Stocks { get; private set; }
         public static Dictionary<string, AShare> AShares { get; private set; }
@@ -186,29 +181,26 @@ namespace StandIns
         {
             DataDir = dataDir;
             Config = JObject.Parse(File.ReadAllText(Path.Combine(dataDir, "config.json")));
-            Market = JObject.Parse(File.ReadAllText(Path.Combine(dataDir, "trade.json")));
-            HashSet<string> shortable = new HashSet<string>(Market["shortable"].Values<string>());
-            Stocks = StandIns.Market.MarketData.Stocks.ToDictionary(i => i.Code.Replace(".HK", string.Empty), i => new StockInfo
+            Trade = JObject.Parse(File.ReadAllText(Path.Combine(dataDir, "trade.json")));
+            HashSet<string> shortable = new HashSet<string>(Trade["shortable"].Values<string>());
+            Stocks = Market.MarketData.Stocks.ToDictionary(i => i.Code.Replace(".HK", string.Empty), i => new StockInfo
             {
                 code = i.Code.Replace(".HK", string.Empty),
                 name = i.Name,
                 lot = i.Lot,
-                type = int.Parse(i.Type),
-                shortable = shortable.Contains(i.Code.Replace(".HK", string.Empty)),
-                Instrument = i
+                shortable = shortable.Contains(i.Code.Replace(".HK", string.Empty))
             });
-            Futures = StandIns.Market.MarketData.Futures.ToDictionary(i => i.Code, i => new FuturesInfo
+            Futures = Market.MarketData.Futures.ToDictionary(i => i.Code, i => new FuturesInfo
             {
                 symbol = i.Code,
                 name = i.Alias,
                 multiplier = (decimal)i.ContractSize,
-                margin = (decimal)i.InitialMargin,
-                Instrument = i
+                margin = (decimal)i.InitialMargin
             });
-            AShares = Market["aShares"].ToObject<List<AShare>>().ToDictionary(s => s.code);
-            AhPairs = Market["ahPairs"].ToObject<List<AhPair>>();
-            FeeRate = Market.Value<decimal>("feeRate");
-            MinFee = Market.Value<decimal>("minFee");
+            AShares = Trade["aShares"].ToObject<List<AShare>>().ToDictionary(s => s.code);
+            AhPairs = Trade["ahPairs"].ToObject<List<AhPair>>();
+            FeeRate = Trade.Value<decimal>("feeRate");
+            MinFee = Trade.Value<decimal>("minFee");
             JObject accounts = JObject.Parse(File.ReadAllText(Path.Combine(dataDir, "accounts.json")));
             Accounts = accounts["accounts"].ToObject<List<Account>>().ToDictionary(a => a.account);
             foreach (Account a in Accounts.Values)
@@ -305,7 +297,7 @@ namespace StandIns
             }
             decimal prev = PrevClose(code);
             int seed = code.Aggregate(7, (h, c) => h * 31 + c) & 0x7FFF;
-            double swing = Store.Market.Value<double>("aShareAmplitude") * Math.Sin(2 * Math.PI * hkt.TimeOfDay.TotalMinutes / (23 + seed % 29) + seed);
+            double swing = Store.Trade.Value<double>("aShareAmplitude") * Math.Sin(2 * Math.PI * hkt.TimeOfDay.TotalMinutes / (23 + seed % 29) + seed);
             return Math.Round(prev * (decimal)(1 + swing), 2);
         }
 
