@@ -1,7 +1,10 @@
 using System;
 using System.Linq;
+using System.Net;
 using System.Reflection;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using GALMEZA.Common;
 using GALMEZA.Service.ProLoginManage.ServerImp;
@@ -20,6 +23,13 @@ namespace App.Tests
 {
     public class CompositionRootTests
     {
+        // The market node directory (H1) answers with one node whose servers are a closed local port: the stock
+        // market clients keep retrying in the background instead of holding up the login window.
+        private const string Nodes = "{\"data\":{\"hqConfig\":{\"clientEndpointList\":[{\"endpointId\":1,\"endpointName\":\"test\",\"serverList\":["
+            + "{\"serverCode\":\"pc-platform-socket\",\"urls\":[{\"host\":\"127.0.0.1\",\"port\":\"9\",\"ip\":\"127.0.0.1\"}]},"
+            + "{\"serverCode\":\"pro-pc-hq-socket\",\"urls\":[{\"host\":\"127.0.0.1\",\"port\":\"9\",\"ip\":\"127.0.0.1\"}]},"
+            + "{\"serverCode\":\"pro-pc-hq-push-socket\",\"urls\":[{\"host\":\"127.0.0.1\",\"port\":\"9\",\"ip\":\"127.0.0.1\"}]}]}]}}}";
+
         [Fact]
         public void ProgramBuildsTheServicesOfTheLoginAndTheMainBar()
         {
@@ -29,6 +39,7 @@ namespace App.Tests
                 try
                 {
                     ConfigHelper.InitConfigService();
+                    ServeNodeDirectory(new Uri(ConfigHelper.GetConfig("RenvaVan", "Renvavan_Update_URL")));
                     var initialize = typeof(Startup).Assembly.GetType("VTradePro.Program").GetMethod("Initialize", BindingFlags.NonPublic | BindingFlags.Static);
                     var provider = (IServiceProvider)initialize.Invoke(null, null);
 
@@ -65,6 +76,30 @@ namespace App.Tests
             ui.Start();
             ui.Join();
             Assert.Null(failure);
+        }
+
+        private static void ServeNodeDirectory(Uri url)
+        {
+            var listener = new HttpListener();
+            listener.Prefixes.Add(url.GetLeftPart(UriPartial.Authority) + "/");
+            try
+            {
+                listener.Start();
+            }
+            catch (HttpListenerException)
+            {
+                return; // the stand-in H1 is already running
+            }
+            Task.Run(() =>
+            {
+                while (true)
+                {
+                    var context = listener.GetContext();
+                    byte[] json = Encoding.UTF8.GetBytes(Nodes);
+                    context.Response.OutputStream.Write(json, 0, json.Length);
+                    context.Response.Close();
+                }
+            });
         }
     }
 }
