@@ -86,7 +86,7 @@ namespace App.Tests
             {
                 listener.Start();
             }
-            catch (HttpListenerException)
+            catch (Exception ex) when (ex is HttpListenerException || ex is System.Net.Sockets.SocketException)
             {
                 return; // the stand-in H1 is already running
             }
