@@ -2584,7 +2584,7 @@ namespace VTradePro.FrmCommon
 
                             tosTrigger.Symbol = marketSymbol;
                             tosTrigger.Type = ConditionEntrustType.LIMIT_PRICE;
-                            // StopType is compared with the name of StopOrderType.StopLoss. Any
+                            // StopType is compared with the name of StopOrderType.Loss. Any
                             // other value is sent as a take-profit.
                             if (item.StopType.Equals(StopOrderType.Loss.ToString())) {
                                 GALMEZA.Common.Logs.Logger.Singleton.Info("发送止损单,止损合约为：" + tosTrigger.Symbol.ToString());

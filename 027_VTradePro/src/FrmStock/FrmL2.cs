@@ -224,7 +224,7 @@ namespace VTradePro.FrmStock
         /// <param name="e"></param>
         private void FrmL2_StateSaving(object sender, SatateSaveEventsArgs e)
         {
-            // The key must match the one read in FrmL2_StateLoaded; both use buy: false.
+            // The key must match the one read in FrmL2_StateLoaded; both pass false.
             State["col_hsv2_buy"] = cmptStockMain.cmptL2v2Hs.TableL2.Columns.GetVisibleColIdx(false);
         }
 

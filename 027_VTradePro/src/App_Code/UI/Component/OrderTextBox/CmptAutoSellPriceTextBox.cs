@@ -346,7 +346,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
 
         /// <summary>
         /// A price is sent only while the entry is in the editing or reporting dictionary, and only
-        /// for orders in P, Orderplacing or Orderplaceed. An empty or zero box cancels a Reported
+        /// for orders in PART_FINISHED, REPORTING or REPORTED. An empty or zero box cancels a Reported
         /// auto-sell by sending price 0 with status Start. A positive price is sent as Reported
         /// unless it already equals the reported AutoSellPrice. EntrustId must be integer text, or
         /// int.Parse throws FormatException.
@@ -380,7 +380,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                                         if (autoSellStatus == AutoSellStatus.Reported)
                                         {
                                             selectEntrust.AutoSellPrice = 0;
-                                            // MarketType.HA is passed for every symbol.
+                                            // MarketType.HK is passed for every symbol.
                                             TradeMsg.PlaceAutoSellOrder(AutoSellOrderReport, MarketType.HK, selectEntrust.Symbol, selectEntrust.EntrustId, selectEntrust.AutoSellPrice, AutoSellStatus.Close, OrderFrmType.TradeInfo, TriggerStatus.NoTriggered);
                                             autoSellCacheService.RemoveAutoSellStockEditingDic(int.Parse(this.selectEntrust.EntrustId));
                                         }

@@ -715,7 +715,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                         break;
                     //监控状态
                     case AutoSellStatus.Reported:
-                        // Triggered orders get a colour only while PART_FILLED. Other triggered
+                        // Triggered orders get a colour only while PART_FINISHED. Other triggered
                         // orders, cancelled auto-sells and buy rows return Color.Empty.
                         switch (entrust.TriggerStatus)
                         {

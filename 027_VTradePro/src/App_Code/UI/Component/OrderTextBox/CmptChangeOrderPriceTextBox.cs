@@ -126,7 +126,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                     txtAutoSellPrice.Visible = true;
 
                     // The price stays editable only for orders that are not market or at-auction
-                    // and are New or PartiallyFilled.
+                    // and are REPORTED or PART_FINISHED.
                     switch (entrust.orderType)
                     {
                         case OrderType.Market:
@@ -405,7 +405,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
 
         /// <summary>
         /// Sends the price-change request for the selected order. It acts only when the order is
-        /// New or PartiallyFilled and still has a box.
+        /// REPORTED or PART_FINISHED and still has a box.
         /// </summary>
         public void CommitSelectEntrust()
         {

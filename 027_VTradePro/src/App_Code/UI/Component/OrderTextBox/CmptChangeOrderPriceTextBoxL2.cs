@@ -163,8 +163,8 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
 
                         //设置价格栏可编辑状态
                         txtAutoSellPrice.Visible = true;
-                        // Orders of type M or Q are never editable. Other orders are editable only
-                        // while New or PartiallyFilled.
+                        // Market and at-auction orders are never editable. Other orders are editable only
+                        // while REPORTED or PART_FINISHED.
                         switch (entrust.orderType)
                         {
                             case OrderType.Market:

@@ -145,7 +145,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                 txtSellPrice.Visible = true;
 
                 // Conditional and OCO orders are always read-only. Other orders are editable only
-                // while Pendding or PartiallyFilled.
+                // while REPORTED or PART_FINISHED.
                 switch (entrust.orderType)
                 {
                     //条件单不能改数量
@@ -159,7 +159,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                         switch (entrust.ordStatus)
                         {
                             //等待成交和部分成交才能改数量
-                            case OrdStatus.REPORTING:
+                            case OrdStatus.REPORTED:
                             case OrdStatus.PART_FINISHED:
                                 txtSellPrice.Enabled = true;
                                 break;
@@ -316,7 +316,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
 
             switch (entrust.ordStatus)
             {
-                case OrdStatus.REPORTING:
+                case OrdStatus.REPORTED:
                 case OrdStatus.PART_FINISHED:
                     if (curPrice == 0 || curPrice == entrust.EntrustPrice)
                     {
@@ -353,7 +353,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                 switch (selectEntrust.ordStatus)
                 {
                     case OrdStatus.PART_FINISHED:
-                    case OrdStatus.REPORTING:
+                    case OrdStatus.REPORTED:
                         {
                             if (cmptAddTextboxDic.TryGetValue(selectEntrust.EntrustId, out CmptAddTextbox txtSellPrice))
                             {

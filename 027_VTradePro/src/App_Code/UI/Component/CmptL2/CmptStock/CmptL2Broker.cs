@@ -113,11 +113,9 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
                 rectAcdnBuyBrokerByL2.Width = TableHalfWidth;
                 rect.X = rect.X + TableHalfWidth;
                 rect.Width = rect.Width - TableHalfWidth;
-                using (var font = FontCommon.TabbarFont2)
-                {
-                    g.DrawString("买盘经纪", font, BrushCommon.TableTitleBrush1, rectAcdnBuyBrokerByL2, StringFormats.TopLeft);
-                    g.DrawString("卖盘经纪", font, BrushCommon.TableTitleBrush1, rect, StringFormats.TopLeft);
-                }
+                // TabbarFont2 is the shared style font, so it is not disposed here.
+                g.DrawString("买盘经纪", FontCommon.TabbarFont2, BrushCommon.TableTitleBrush1, rectAcdnBuyBrokerByL2, StringFormats.TopLeft);
+                g.DrawString("卖盘经纪", FontCommon.TabbarFont2, BrushCommon.TableTitleBrush1, rect, StringFormats.TopLeft);
             };
 
             cmptBroker = new CmptBroker(control);
