@@ -59,11 +59,23 @@ namespace GALMEZA.UI.Core
 
         protected void Invalidate(Rectangle rect)
         {
+            if (Control.InvokeRequired)
+            {
+                Control.BeginInvoke(new MethodInvoker(() => Control.Invalidate(rect)));
+                return;
+            }
             Control.Invalidate(rect);
         }
 
         public void Invalidate()
         {
+            // Market pushes call this from worker threads; under Mono a repaint asked from another
+            // thread corrupts the GDI+ regions of the control, so it is asked on the UI thread.
+            if (Control.InvokeRequired)
+            {
+                Control.BeginInvoke(new MethodInvoker(Invalidate));
+                return;
+            }
             // This invalidates only the area from the last layout; it stays empty until
             // ClientRectangle is set.
             Control.Invalidate(ClientRectangle);

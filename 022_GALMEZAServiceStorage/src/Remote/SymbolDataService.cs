@@ -299,7 +299,7 @@ namespace GALMEZA.Service.Storage.Remote
                 {
                     renvaVanStockInfos = SymbolInfos.ToList();//可能第一次网络获取异常
                 }
-                List<SymbolInfo> futuFutures = null;
+                List<SymbolInfo> futuFutures = await GetHKFuturesInfoAsync();
                 if (renvaVanStockInfos!=null)
                 {
                     // Futures codes 11000 and 10009 are removed here, so the saved list holds only

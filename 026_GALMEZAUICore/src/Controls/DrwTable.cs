@@ -52,7 +52,7 @@ namespace GALMEZA.UI.Core.Controls
             /// </summary>
             public bool IsDrawCustom { get; set; }
             /// <summary>
-            /// CustomDrawCell 返回 null 时不再取属性值
+            /// CustomDrawCell 返回 null 或空串时不再取属性值
             /// </summary>
             public bool DontAutoGetValueWhenStringNull { get; set; }
             public StringFormat StringFormat { get; set; }
@@ -649,7 +649,7 @@ namespace GALMEZA.UI.Core.Controls
                     if (col.IsDrawCustom && CustomDrawCell != null)
                     {
                         text = CustomDrawCell(row, colIdx, item, cell, selected, g);
-                        if (text == null && !col.DontAutoGetValueWhenStringNull)
+                        if (string.IsNullOrEmpty(text) && !col.DontAutoGetValueWhenStringNull)
                         {
                             text = GetText(col, item);
                         }

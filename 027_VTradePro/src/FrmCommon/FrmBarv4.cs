@@ -2292,6 +2292,7 @@ namespace VTradePro.FrmCommon
         private void CloseVtrade()
         {
             GALMEZA.Service.Market.StockMarket.HsMarket.CloseHSMarket();
+            futuresMarket?.StopAsync();
             GALMEZA.Service.VTrade.HsTradeClient.CloseVTrade();
             GALMEZA.Service.VTrade.HsTradeFuturesClient.CloseVTrade();
         }
