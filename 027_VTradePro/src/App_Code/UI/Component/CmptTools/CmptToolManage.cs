@@ -158,7 +158,8 @@ namespace VTradePro.App_Code.UI.Component.CmptTools
         /// Layout is a single column stacked top to bottom. leftGap doubles as the vertical offset
         /// from a title to its description, and tabHeitMove is the offset from a description to the
         /// next title. Example with rect.Top = 0: Ticker at 40, its description at 70, AH title at
-        /// 110, its description at 140, PingDelay title at 180, its description at 210.
+        /// 110, its description at 140, PingDelay title at 180, its description at 210, L2_SF title at 250,
+        /// its description at 280.
         /// </summary>
         public override void Draw(Graphics g, Rectangle rect)
         {
@@ -200,6 +201,17 @@ namespace VTradePro.App_Code.UI.Component.CmptTools
             using (var brush = new SolidBrush(fontColor))
             {
                 g.DrawString(lbPingDelayRemarkt, font, brush, drawRect, StringFormats.MiddleCenter);
+            }
+
+            size = g.MeasureString(lbL2Sf.Text, lbL2Sf.Font);
+            drawRect = new Rectangle(drawRect.X, drawRect.Y + tabHeitMove, (int)size.Width + 1, (int)size.Height + 1);
+            lbL2Sf.Draw(g, drawRect);
+            size = g.MeasureString(lbL2SfRemarkt, font);
+
+            drawRect = new Rectangle(drawRect.X, drawRect.Y + leftGap, (int)size.Width + 1, (int)size.Height + 1);
+            using (var brush = new SolidBrush(fontColor))
+            {
+                g.DrawString(lbL2SfRemarkt, font, brush, drawRect, StringFormats.MiddleCenter);
             }
 
         }
