@@ -337,12 +337,20 @@ namespace GALMEZA.Service.DataExport
 
         /// <summary>
         /// Turns the alert off before raising the event, so a later trade on the same symbol cannot
-        /// fire it again. The event is invoked without a null check, so a subscriber must be
-        /// attached before any alert can trigger.
+        /// fire it again. The test and the turning off sit under the alert's lock, because the TOS
+        /// pushes arrive on several threads at once. The event is invoked without a null check, so a
+        /// subscriber must be attached before any alert can trigger.
         /// </summary>
         private void ShowL2(PriceReachWarn priceReachWarnSymbol)
         {
-            priceReachWarnSymbol.isOpen = false;
+            lock (priceReachWarnSymbol)
+            {
+                if (!priceReachWarnSymbol.isOpen)
+                {
+                    return;
+                }
+                priceReachWarnSymbol.isOpen = false;
+            }
             priceWarnReachEvent(priceReachWarnSymbol, null);
         }
 

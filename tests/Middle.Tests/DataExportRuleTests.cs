@@ -99,6 +99,49 @@ namespace Middle.Tests
         }
 
         [Fact]
+        public void PriceWarn_OpensOneWindowWhenTheCrossingArrivesOnSeveralPushesAtOnce()
+        {
+            // The TOS, TOSBatchAf and TOSBatchBf subscriptions hand the same trade to three pool
+            // threads at once; each round lets them judge it together.
+            var tosDic = new ConcurrentDictionary<string, Tos>();
+            var service = Bare<MarketMonitorService>("tosDic", tosDic);
+            var warn = new PriceReachWarn { id = 1, symbol = "00700.HK", warnPrice = 10.10m };
+            service.priceReachWarns = new List<PriceReachWarn> { warn };
+            int fired = 0, roundsWithMore = 0;
+            service.priceWarnReachEvent += (s, e) => Interlocked.Increment(ref fired);
+            var judge = typeof(MarketMonitorService).GetMethod("JudgeShowL2", BindingFlags.NonPublic | BindingFlags.Instance);
+            var trade = new Tos { Price = "10.20", TrdType = "" };
+            using (var together = new Barrier(3, b =>
+            {
+                roundsWithMore += fired > 1 ? 1 : 0;
+                fired = 0;
+                warn.isOpen = true;
+                tosDic["00700.HK"] = new Tos { Price = "10.00", TrdType = "" };
+            }))
+            {
+                var pushes = new Thread[3];
+                for (int t = 0; t < pushes.Length; t++)
+                {
+                    pushes[t] = new Thread(() =>
+                    {
+                        for (int round = 0; round < 300; round++)
+                        {
+                            together.SignalAndWait();
+                            judge.Invoke(service, new object[] { "00700.HK", trade });
+                        }
+                        together.SignalAndWait();
+                    });
+                    pushes[t].Start();
+                }
+                foreach (var push in pushes)
+                {
+                    push.Join();
+                }
+            }
+            Assert.Equal(0, roundsWithMore);
+        }
+
+        [Fact]
         public void L2AutoSell_PlacesTheSellOnlyForAReportedBuyWithAWaitingOrder()
         {
             var cache = new L2AutoSellCacheService();

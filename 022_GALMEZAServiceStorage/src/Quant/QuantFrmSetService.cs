@@ -68,7 +68,7 @@ namespace GALMEZA.Service.Storage.Quant
         {
             try
             {
-                string path =filePath;
+                string path =fullPath;
                 string filesJson = TxtFileHelp.GetFile(fileName, path);
                 if (!string.IsNullOrEmpty(filesJson))
                 {
@@ -101,7 +101,7 @@ namespace GALMEZA.Service.Storage.Quant
                 this.quantWarnSetDic.TryAdd(quantWarnSet.quantType, quantWarnSet);
             }
             // The whole dictionary is rewritten on every change.
-            TxtFileHelp.SaveFile(this.quantWarnSetDic, this.fileName,filePath);
+            TxtFileHelp.SaveFile(this.quantWarnSetDic, this.fileName,fullPath);
         }
 
         /// <summary>

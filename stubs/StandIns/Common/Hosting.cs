@@ -185,9 +185,9 @@ namespace StandIns
 
         private void Read(Session session)
         {
-            Log.Info(Name, $"client {session.Client.Client.RemoteEndPoint} connected");
             try
             {
+                Log.Info(Name, $"client {session.Client.Client.RemoteEndPoint} connected");
                 StreamReader reader = Framing == Framing.Line ? new StreamReader(session.Stream, new UTF8Encoding(false)) : null;
                 while (true)
                 {

@@ -75,6 +75,8 @@ namespace StandIns.Market
         public static List<Instrument> Stocks = new List<Instrument>();
         public static List<Instrument> Futures = new List<Instrument>();
         public static List<(int Code, string Name)> Brokers = new List<(int, string)>();
+        /// <summary>How far (ms) the source time of a push lies before the push ("sourceLagMs", 0 when absent).</summary>
+        public static long SourceLagMs;
 
         public static DateTime Now => DateTime.Now;
         public static long UnixMs(DateTime local) => (long)(local.ToUniversalTime() - UnixEpoch).TotalMilliseconds;
@@ -82,6 +84,7 @@ namespace StandIns.Market
         public static void Load(string dataDir)
         {
             var root = JObject.Parse(File.ReadAllText(Path.Combine(dataDir, "market", "market.json")));
+            SourceLagMs = (long?)root["sourceLagMs"] ?? 0;
             var stockSessions = ParseSessions(root["stockSessions"]);
             var futuresSessions = ParseSessions(root["futuresSessions"]);
             foreach (var s in root["stocks"])

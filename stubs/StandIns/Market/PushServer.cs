@@ -126,7 +126,7 @@ namespace StandIns.Market
                         items.Add(new TradeTickerItemNotify
                         {
                             TradeTime = t.Time.ToString("HH:mm:ss"), Price = MarketData.Px(t.Price), Quantity = t.Qty.ToString(), Side = t.Side, TrdType = "",
-                            Timestamp = ms.ToString(), Volume = t.Qty.ToString(), SourceTime = ms.ToString(), SourceRecvTime = ms.ToString(), SourcePushTime = MarketData.UnixMs(now).ToString()
+                            Timestamp = ms.ToString(), Volume = t.Qty.ToString(), SourceTime = (ms - MarketData.SourceLagMs).ToString(), SourceRecvTime = ms.ToString(), SourcePushTime = MarketData.UnixMs(now).ToString()
                         });
                     }
                     if (topic == "32")
@@ -188,7 +188,7 @@ namespace StandIns.Market
         private static OrderBookFullNotify BookSide(string code, string side, List<Level> levels, DateTime now)
         {
             string ms = MarketData.UnixMs(now).ToString();
-            var notify = new OrderBookFullNotify { StockCode = code, Side = side, SourceTime = ms, SourceRecvTime = ms, SourcePushTime = ms };
+            var notify = new OrderBookFullNotify { StockCode = code, Side = side, SourceTime = (MarketData.UnixMs(now) - MarketData.SourceLagMs).ToString(), SourceRecvTime = ms, SourcePushTime = ms };
             notify.OrderBookItemNotifyList.AddRange(levels.Select(l => new OrderBookItemNotify { Price = MarketData.Px(l.Price), Quantity = l.Qty.ToString(), PriceLevel = l.Rank.ToString(), NumberOfOrders = l.Orders.ToString() }));
             return notify;
         }
@@ -199,7 +199,7 @@ namespace StandIns.Market
         private static BrokerQueueNotify Queue(string code, string side, List<Level> levels, DateTime now)
         {
             string ms = MarketData.UnixMs(now).ToString();
-            var notify = new BrokerQueueNotify { StockCode = code, Side = side, SourceTime = ms, SourceRecvTime = ms, SourcePushTime = ms };
+            var notify = new BrokerQueueNotify { StockCode = code, Side = side, SourceTime = (MarketData.UnixMs(now) - MarketData.SourceLagMs).ToString(), SourceRecvTime = ms, SourcePushTime = ms };
             foreach (var level in levels)
             {
                 if (level.Rank > 1)

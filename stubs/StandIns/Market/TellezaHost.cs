@@ -79,10 +79,11 @@ namespace StandIns.Market
 
         private void Serve(TcpClient client, TellezaSession session)
         {
-            var remote = client.Client.RemoteEndPoint;
-            Log.Info(Name, $"client {remote} connected");
+            EndPoint remote = null;
             try
             {
+                remote = client.Client.RemoteEndPoint;
+                Log.Info(Name, $"client {remote} connected");
                 while (true)
                 {
                     var head = ReadFully(session.Stream, 4);

@@ -362,7 +362,7 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
             MinVal = minVal;
             // RightIndex is pulled back to the last valid index before the loops below read
             // Data[i] up to RightIndex.
-            if(ModChart.KPts!=null && ModChart.RightIndex>=ModChart.MinPts.Data.Count) ModChart.RightIndex = ModChart.MinPts.Data.Count - 1;
+            if(ModChart.KPts!=null && ModChart.RightIndex>=ModChart.KPts.Data.Count) ModChart.RightIndex = ModChart.KPts.Data.Count - 1;
             if (ModChart != null)
             {
                 switch (Type)

@@ -41,6 +41,8 @@ namespace VTradePro.App_Code.UI.Component.CmptQuant
             this.proOmsMiddleServerIo = proOmsMiddleServerIo;
             this.proOmsMiddleDataCacheServer = proOmsMiddleDataCacheServer;
             this.quantFrmSetService = quantFrmSetService;
+            // 读取已保存的异动设置, 否则在打开设置窗口之前不弹窗
+            quantFrmSetService.InitData(GALMEZA.Service.Market.StockMarket.HsLogin.Instance.Account);
             proOmsMiddleServerIo.omsMiddleResponseEvent += ProOmsMiddleServerIo_OmsMiddleResponseEvent;
             this.proOmsMiddleManageServer = proOmsMiddleManageServer;
 
@@ -83,7 +85,8 @@ namespace VTradePro.App_Code.UI.Component.CmptQuant
                 // A zero or negative display time turns timed closing off, and alerts stay open.
                 if (quantWarnSet.showQuantFrmPeriodMin > 0)
                 {
-                    foreach (Form item in Application.OpenForms)
+                    // A copy is walked, because closing an alert removes it from OpenForms.
+                    foreach (Form item in Application.OpenForms.Cast<Form>().ToList())
                     {
                         if (item is FrmStrategyWarn frmStrategyWarn)
                         {
