@@ -204,6 +204,7 @@ namespace VTradePro
             btnStockRect = new Rectangle(2, 34, 104, 28);
             btnStock.Draw(g, btnStockRect);
             btnFuturesRect = new Rectangle(110, 34, 104, 28);
+            btnFutures.Draw(g, btnFuturesRect);
         }
         #endregion
 

@@ -78,7 +78,7 @@ namespace App.Tests
             Assert.Null(failure);
         }
 
-        private static void ServeNodeDirectory(Uri url)
+        internal static void ServeNodeDirectory(Uri url)
         {
             var listener = new HttpListener();
             listener.Prefixes.Add(url.GetLeftPart(UriPartial.Authority) + "/");

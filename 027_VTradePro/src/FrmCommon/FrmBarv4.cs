@@ -1680,7 +1680,7 @@ namespace VTradePro.FrmCommon
             this.Invalidate(errorRct);
         }
 
-        private void ShowCondition()
+        internal void ShowCondition()
         {
             if (LoginAccount()) {
                 if (currFrmCondition == null) {
@@ -2713,14 +2713,20 @@ namespace VTradePro.FrmCommon
             return flag;
         }
 
-        private bool LoginFuturesAccount()
+        internal bool LoginFuturesAccount()
         {
             bool flag = false;
             // An empty stored futures password opens the futures login; otherwise the account
-            // counts as logged in.
+            // counts as logged in. A good login attaches the futures pushes the constructor
+            // attaches when futures permission exists at startup.
             if (string.IsNullOrEmpty(VTradeFuturesLogin.Instance.Password)) {
                 FrmFuturesLogin frmFuturesLogin = new FrmFuturesLogin();
                 if (DialogResult.OK == frmFuturesLogin.ShowDialog()) {
+                    FuturesCurrentInfo.Instance.RefreshFutureInfo();
+                    FuturesCurrentInfo.Instance.SubFuturesOrderChange += NotifyFuturesEntrustInfo;
+                    FuturesCurrentInfo.Instance.SubFuturesTradeChange += GetFuturesTradeInfo;
+                    FuturesCurrentInfo.Instance.SubFuturesOrder();
+                    FuturesCurrentInfo.Instance.SubFuturesTrade();
                     flag = true;
                 }
             }

@@ -131,7 +131,7 @@ namespace VTradePro.UI.Component
                         SqliteStorage.Instance.EditStockOrder(so2);
                         OrderInfos.Remove(so2);
                         if (endOrders.Count > 0)
-                            RefreshAction.Invoke("update", so2);
+                            RefreshAction?.Invoke("update", so2);
                     }
                 }
             }
@@ -190,7 +190,7 @@ namespace VTradePro.UI.Component
                         SqliteStorage.Instance.EditStockOrder(so2);
                         ConditionOrders.Remove(so2);
                         if (endOrders.Count > 0)
-                            RefreshAction.Invoke("update", so2);
+                            RefreshAction?.Invoke("update", so2);
                     }
                 }
             }

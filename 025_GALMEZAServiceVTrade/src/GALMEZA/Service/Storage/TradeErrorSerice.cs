@@ -85,16 +85,15 @@ namespace GALMEZA.Service.Storage
         {
             var instance = VTrade.VTradeLogin.GetInstance();
             ErrorMsg errorMsg = new ErrorMsg();
-            // The Stock branch stores the futures-permission text and the Futures branch the
-            // stock-permission text; other trade types leave Msg unset.
+            // Other trade types leave Msg unset.
             switch (tradeType)
             {
                 case TradeType.Stock:
-                    errorMsg.Msg = "您没有期货交易权限,请先开通权限！";
+                    errorMsg.Msg = "您没有股票交易权限,请先开通权限！";
                     errorMsg.Platform = instance.Platform;
                     break;
                 case TradeType.Futures:
-                    errorMsg.Msg = "您没有股票交易权限,请先开通权限！";
+                    errorMsg.Msg = "您没有期货交易权限,请先开通权限！";
                     errorMsg.Platform = VTrade.VTradeFuturesLogin.Instance.Platform;
                     break;
             }

@@ -569,7 +569,8 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
         private void cmpt_Futures_TradeBtn_Buy_Click(object sender, EventArgs e)
         {
             var tradeSide = "1";
-            if (!VTradeFuturesLogin.FuturesPermission)
+            // Without futures permission the bar's futures login is offered first.
+            if (!VTradeFuturesLogin.FuturesPermission && !Application.OpenForms.OfType<FrmBarv4>().First().LoginFuturesAccount())
             {
                 TradeErrorSerice.ShowPermissionError(TradeType.Futures,tradeSymbol, tradeSide);
                 return;
@@ -720,7 +721,8 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
         private void cmpt_Futures_TradeBtn_Sell_Click(object sender, EventArgs e)
         {
             var tradeSide = "2";
-            if (!VTradeFuturesLogin.FuturesPermission)
+            // Without futures permission the bar's futures login is offered first.
+            if (!VTradeFuturesLogin.FuturesPermission && !Application.OpenForms.OfType<FrmBarv4>().First().LoginFuturesAccount())
             {
                 TradeErrorSerice.ShowPermissionError(TradeType.Futures, tradeSymbol, tradeSide);
                 return;

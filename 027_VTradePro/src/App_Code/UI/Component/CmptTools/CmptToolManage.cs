@@ -1,11 +1,13 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
 using GALMEZA.Common.Logs;
 using GALMEZA.UI.Core;
 using GALMEZA.UI.Core.Controls;
 using UI.Style.Common;
+using VTradePro.FrmCommon;
 using VTradePro.FrmQuant;
 using VTradePro.FrmTool;
 
@@ -23,6 +25,7 @@ namespace VTradePro.App_Code.UI.Component.CmptTools
 
         private DrwLabel lbPingDelay;
         private DrwLabel lbL2Sf;
+        private DrwLabel lbCondition;
 
         private Control control;
         private readonly IServiceProvider service;
@@ -38,6 +41,7 @@ namespace VTradePro.App_Code.UI.Component.CmptTools
 
 
         private readonly string lbL2SfRemarkt = "L2_SF：显示20档行情";
+        private readonly string lbConditionRemarkt = "条件单：行情满足条件时自动下单";
 
         public CmptToolManage(Control control, IServiceProvider service) : base(control)
         {
@@ -55,6 +59,9 @@ namespace VTradePro.App_Code.UI.Component.CmptTools
 
             lbL2Sf = GetLabel("L2_SF");
             lbL2Sf.Click += LbL2Sf_Click;
+
+            lbCondition = GetLabel("条件单");
+            lbCondition.Click += LbCondition_Click;
         }
 
         /// <summary>
@@ -130,6 +137,22 @@ namespace VTradePro.App_Code.UI.Component.CmptTools
             }
         }
 
+        /// <summary>
+        /// The condition window opens through the bar's ShowCondition, which asks for the trade
+        /// login first.
+        /// </summary>
+        private void LbCondition_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                Application.OpenForms.OfType<FrmBarv4>().First().ShowCondition();
+            }
+            catch (Exception ex)
+            {
+                Logger.Singleton.Error($"打开条件单异常:{ex}");
+            }
+        }
+
 
         /// <summary>
         /// All tool titles share one colour, with the same colour used for hover, and a bold 18
@@ -159,7 +182,7 @@ namespace VTradePro.App_Code.UI.Component.CmptTools
         /// from a title to its description, and tabHeitMove is the offset from a description to the
         /// next title. Example with rect.Top = 0: Ticker at 40, its description at 70, AH title at
         /// 110, its description at 140, PingDelay title at 180, its description at 210, L2_SF title at 250,
-        /// its description at 280.
+        /// its description at 280, 条件单 title at 320, its description at 350.
         /// </summary>
         public override void Draw(Graphics g, Rectangle rect)
         {
@@ -212,6 +235,17 @@ namespace VTradePro.App_Code.UI.Component.CmptTools
             using (var brush = new SolidBrush(fontColor))
             {
                 g.DrawString(lbL2SfRemarkt, font, brush, drawRect, StringFormats.MiddleCenter);
+            }
+
+            size = g.MeasureString(lbCondition.Text, lbCondition.Font);
+            drawRect = new Rectangle(drawRect.X, drawRect.Y + tabHeitMove, (int)size.Width + 1, (int)size.Height + 1);
+            lbCondition.Draw(g, drawRect);
+            size = g.MeasureString(lbConditionRemarkt, font);
+
+            drawRect = new Rectangle(drawRect.X, drawRect.Y + leftGap, (int)size.Width + 1, (int)size.Height + 1);
+            using (var brush = new SolidBrush(fontColor))
+            {
+                g.DrawString(lbConditionRemarkt, font, brush, drawRect, StringFormats.MiddleCenter);
             }
 
         }

@@ -29,6 +29,7 @@ using GALMEZA.UI.Core.ExtendEventArgs;
 using GALMEZA.UI.ViewModel;
 using UI.Style.Common;
 using VTradePro.App_Code.Resources;
+using VTradePro.FrmCommon;
 using VTradePro.Global;
 using VTradePro.UI.Component;
 using ConditionStatus = GALMEZA.Service.Trade.Abstract.ConditionStatus;
@@ -115,17 +116,16 @@ public class CmptFuturesMain : AModule
         {
             return isOrder;
         }
-        // Without futures permission, and only when turning on, the login dialog is shown. The
-        // flag is set only if that login grants futures permission. Otherwise, including with HK
-        // stock permission, it stays as it was. The text box always mirrors the final value.
+        // Without futures permission, and only when turning on, the bar's futures login is shown.
+        // The flag is set only if that login grants futures permission. Otherwise it stays as it
+        // was. The text box always mirrors the final value.
         set
         {
             if (!VTradeFuturesLogin.FuturesPermission)
             {
-                if (value && !vTradeLogin.HKStockPermission)
+                if (value)
                 {
-                    FrmStockLogin frmStockLogin = new FrmStockLogin();
-                    if (DialogResult.OK == frmStockLogin.ShowDialog() && VTradeFuturesLogin.FuturesPermission)
+                    if (Application.OpenForms.OfType<FrmBarv4>().First().LoginFuturesAccount() && VTradeFuturesLogin.FuturesPermission)
                     {
                         FuturesCurrentInfo.Instance.RefreshFutureInfo();
                         hsTradePBFutures = HsTradeFuturesClient.Instance;
@@ -429,21 +429,17 @@ public class CmptFuturesMain : AModule
             {
                 if (!VTradeFuturesLogin.FuturesPermission)
                 {
-                    if (!vTradeLogin.HKStockPermission)
+                    if (Application.OpenForms.OfType<FrmBarv4>().First().LoginFuturesAccount() && VTradeFuturesLogin.FuturesPermission)
                     {
-                        FrmStockLogin frmStockLogin = new FrmStockLogin();
-                        if (DialogResult.OK == frmStockLogin.ShowDialog() && VTradeFuturesLogin.FuturesPermission)
-                        {
-                            RefreshPosition();
-                            RefreshCancelList();
-                            acdnPos.Invalidate();
-                        }
-                        else
-                        {
-                            // A cancelled or failed login returns the same value as the collapse
-                            // branch.
-                            result = !result;
-                        }
+                        RefreshPosition();
+                        RefreshCancelList();
+                        acdnPos.Invalidate();
+                    }
+                    else
+                    {
+                        // A cancelled or failed login returns the same value as the collapse
+                        // branch.
+                        result = !result;
                     }
                 }
                 else

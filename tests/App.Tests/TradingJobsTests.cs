@@ -1,0 +1,192 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using GALMEZA.Common;
+using GALMEZA.Service.ProLoginManage.ServerImp;
+using GALMEZA.Service.RiskMgt;
+using GALMEZA.Service.Storage;
+using GALMEZA.Service.Storage.Model;
+using GALMEZA.Service.VTrade;
+using Microsoft.Extensions.DependencyInjection;
+using VTradePro;
+using VTradePro.FrmCommon;
+using Xunit;
+using static GALMEZA.Control.Bar.BarFactory;
+
+// The tests share the program's singletons (logins, trade clients), so they run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace App.Tests
+{
+    /// <summary>
+    /// Trading jobs reached from the main bar as the program joins them: the futures order panel and its
+    /// futures login, the futures tab of 交易信息, the condition window from the toolbox.
+    /// </summary>
+    public class TradingJobsTests
+    {
+        [Fact]
+        public void FuturesBuyWithoutPermissionOffersTheFuturesLoginAndGoesOnAfterAGoodOne()
+        {
+            OnUiThread(provider =>
+            {
+                ServeFuturesLogin(new Uri($"http://127.0.0.1:{ConfigHelper.GetConfig("VTrade", "VTrade_FTrade_LoginPort_Sim")}/"));
+                VTradeLogin.GetInstance().Account = "88001234";
+                Bar(provider);
+                var order = Field(provider.GetRequiredService<FrmTradeFutures>(), "cmptOrder");
+                var buy = (GALMEZA.UI.Core.Controls.DrwButton)Field(order, "cmpt_Futures_TradeBtn_Buy");
+
+                // A closed futures login leaves the order with the futures permission error.
+                WhenShown<FrmFuturesLogin>(login => login.Close());
+                buy.OnClick(EventArgs.Empty);
+                Assert.Equal("您没有期货交易权限,请先开通权限！", SqliteStorage.Instance.GetErrorMsg("88001234", "1", 1, 1)[0].Msg);
+
+                // A good login lets the same click go on to the order's own checks. The dialog's login is awaited
+                // here: Mono runs WinForms continuations only on the first UI thread of the process.
+                WhenShown<FrmFuturesLogin>(login => login.DialogResult = Task.Run(() => VTradeFuturesLogin.Instance.LoginTradeAsync("88001234", "Fut1234")).Result ? DialogResult.OK : DialogResult.Cancel);
+                buy.OnClick(EventArgs.Empty);
+                Assert.True(VTradeFuturesLogin.FuturesPermission);
+                Assert.Equal("合约不存在", order.GetType().GetProperty("ErrorText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(order));
+            });
+        }
+
+        [Fact]
+        public void TradeInfoDrawsItsFuturesTabSoAClickShowsTheFuturesTables()
+        {
+            OnUiThread(provider =>
+            {
+                using (var position = provider.GetRequiredService<FrmPosition>())
+                {
+                    position.Show();
+                    position.Refresh();
+                    Click(position, 160, 48);
+                    Assert.Equal(BarType.FUTURES_HK, position.BarType);
+                }
+            });
+        }
+
+        [Fact]
+        public void ToolboxConditionEntryOpensTheConditionWindow()
+        {
+            OnUiThread(provider =>
+            {
+                Bar(provider);
+                VTradeLogin.GetInstance().HKStockPermission = true;
+                using (var tools = provider.GetRequiredService<FrmToolManage>())
+                {
+                    tools.Show();
+                    tools.Refresh();
+                    Click(tools, 40, 330);
+                    Assert.Single(Application.OpenForms.OfType<FrmCondition>());
+                }
+            });
+        }
+
+        /// <summary>
+        /// The program's services as Program builds them, on a UI thread, after a simulation-platform login.
+        /// </summary>
+        private static void OnUiThread(Action<IServiceProvider> body)
+        {
+            Exception failure = null;
+            var ui = new Thread(() =>
+            {
+                try
+                {
+                    ConfigHelper.InitConfigService();
+                    CompositionRootTests.ServeNodeDirectory(new Uri(ConfigHelper.GetConfig("RenvaVan", "Renvavan_Update_URL")));
+                    var initialize = typeof(Startup).Assembly.GetType("VTradePro.Program").GetMethod("Initialize", BindingFlags.NonPublic | BindingFlags.Static);
+                    var provider = (IServiceProvider)initialize.Invoke(null, null);
+                    VTradeLogin.GetInstance().Platform = FrmLogin.PlatForm = RiskLogin.Instance.Platform = VTradeFuturesLogin.Instance.Platform = "1";
+                    VTradeLogin.GetInstance().channelInfo = RiskLogin.Instance.channelInfo = new ChannelInfo { channelName = "hk", channelCodePro = 4 };
+                    var loginManage = provider.GetService<IProLoginManageClient>();
+                    loginManage.loginMonit.platform = 1;
+                    loginManage.loginMonit.environment = "product";
+                    body(provider);
+                }
+                catch (Exception ex)
+                {
+                    failure = ex;
+                }
+                finally
+                {
+                    Application.OpenForms.OfType<Form>().ToList().ForEach(f => f.Dispose());
+                    VTradeFuturesLogin.FuturesPermission = false;
+                    VTradeFuturesLogin.Instance.Password = string.Empty;
+                }
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            ui.Join();
+            Assert.Null(failure);
+        }
+
+        /// <summary>
+        /// The main bar shown, its trade login dialog closed as soon as it shows.
+        /// </summary>
+        private static FrmBarv4 Bar(IServiceProvider provider)
+        {
+            WhenShown<FrmStockLogin>(login => login.Close());
+            var bar = provider.GetRequiredService<FrmBarv4>();
+            bar.Show();
+            return bar;
+        }
+
+        private static void WhenShown<T>(Action<T> act) where T : Form
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                var form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (form != null)
+                {
+                    timer.Stop();
+                    act(form);
+                }
+            };
+            timer.Start();
+        }
+
+        private static void Click(Form form, int x, int y)
+        {
+            typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(form, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+        }
+
+        private static object Field(object owner, string name)
+        {
+            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        /// <summary>
+        /// The futures login (H19): a token for account 88001234 with its futures password.
+        /// </summary>
+        private static void ServeFuturesLogin(Uri url)
+        {
+            var listener = new HttpListener();
+            listener.Prefixes.Add(url.ToString());
+            try
+            {
+                listener.Start();
+            }
+            catch (Exception ex) when (ex is HttpListenerException || ex is System.Net.Sockets.SocketException)
+            {
+                return; // the stand-in H19 is already running
+            }
+            Task.Run(() =>
+            {
+                while (true)
+                {
+                    var context = listener.GetContext();
+                    string form = new System.IO.StreamReader(context.Request.InputStream).ReadToEnd();
+                    byte[] json = Encoding.UTF8.GetBytes(form.Contains("account=88001234&password=Fut1234&") ? "{\"token\":\"FT9\"}" : "{\"token\":\"\"}");
+                    context.Response.OutputStream.Write(json, 0, json.Length);
+                    context.Response.Close();
+                }
+            });
+        }
+    }
+}
