@@ -12,7 +12,7 @@ namespace GALMEZA.Common
         /// <param name="orderType"></param>
         public static bool CheckTradeTimeByOrderType(OrderType orderType)
         {
-            if (orderType == OrderType.Market || orderType == OrderType.Limited)
+            if (orderType == OrderType.Bidding || orderType == OrderType.BiddingAndLimited)
             {
                 if (DateTime.Now.Hour == 9 && DateTime.Now.Minute < 30)
                 {

@@ -236,9 +236,10 @@ namespace GALMEZA.Service.VTrade
         }
         private void DealDeliver(object deliverInfo, object a)
         {
-            if (a is bool)
+            // The 102 fill push comes as its JSON text; the fill is matched from the DeliverPush of
+            // the 101 order report.
+            if (a is bool && deliverInfo is DeliverPush deliver)
             {
-                var deliver = deliverInfo as DeliverPush;
                 if (DicConditions.TryGetValue(deliver.Symbol, out ConditionModel model))
                 {
                     var condition = model.ListConditions.FirstOrDefault(m => m.OrderNumber == deliver.EntrustId && m.Status == ConditionStatus.Triggering);

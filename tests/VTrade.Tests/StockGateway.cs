@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using GALMEZA.Common;
+using GALMEZA.Service.Market.StockMarket.ClientImpl;
+using GALMEZA.Service.Trade.Abstract;
 using GALMEZA.Service.VTrade;
 
 namespace VTrade.Tests
@@ -10,10 +12,13 @@ namespace VTrade.Tests
     /// <summary>
     /// One HsTradeClient (a process-wide singleton) connected to a local stand-in of the stock
     /// gateway, which answers from its own small book: cash, one position and the day's entrusts.
+    /// The stock conditions service is joined to it as FrmBarv4 joins them, before the session opens.
     /// </summary>
     internal static class StockGateway
     {
         public static readonly TradeServer Server;
+        public static readonly StockConditionsService Conditions;
+        public static readonly PriceMonitor Monitor = new PriceMonitor();
 
         private static readonly List<JObject> entrusts = new List<JObject>
         {
@@ -26,6 +31,12 @@ namespace VTrade.Tests
         {
             Session.Start();
             Server = new TradeServer(int.Parse(ConfigHelper.GetConfig("VTrade", "VTrade_Trade_TradePort_Sim")), true) { Reply = Answer };
+            // The node list HsMarket would read from H1, on a closed port: the service starts without quotes.
+            MarketConfigServer.Instance.minDelayServers = new[] { "pc-platform-socket", "pro-pc-hq-socket", "pro-pc-hq-push-socket" }
+                .Select(code => new global::Server { serverCode = code, urls = new List<Url> { new Url { host = "127.0.0.1", ip = "127.0.0.1", port = "9" } } }).ToList();
+            var conditionOperate = new ConditionOperate(kind => Conditions);
+            conditionOperate.SetConditionInfo(new ConditionInfo { UserID = "A1", TradeEnvironment = "1" });
+            Conditions = new StockConditionsService(Monitor, conditionOperate);
             HsTradeClient.Instance.StartServer();
         }
 

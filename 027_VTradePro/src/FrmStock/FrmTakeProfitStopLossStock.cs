@@ -663,14 +663,14 @@ namespace VTradePro.FrmStock
                 {
                     model.ID =
                         conditionService.StopLoss(trigger.Symbol, model.Volume, model.Lots, model.CostPrice,
-                        TradeDirection.NULL,
+                        model.Volume > 0 ? TradeDirection.SELL : TradeDirection.BUY,
                         trigger,
                         decimal.Parse(addTbRadio.Text));
                 }
                 else
                 {
                     model.ID = conditionService.TakeProfit(trigger.Symbol, model.Volume, model.Lots, model.CostPrice,
-                        TradeDirection.NULL,
+                        model.Volume > 0 ? TradeDirection.SELL : TradeDirection.BUY,
                         trigger,
                         decimal.Parse(addTbRadio.Text));
                 }
