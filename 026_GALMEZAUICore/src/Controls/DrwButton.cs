@@ -14,6 +14,7 @@ namespace GALMEZA.UI.Core.Controls
     {
         private bool focused;
         private bool mouseEntered;
+        private string text;
 
         public DrwButton(Control control) : base(control)
         {
@@ -38,7 +39,18 @@ namespace GALMEZA.UI.Core.Controls
 
         #region 属性
 
-        public string Text { get; set; }
+        public string Text
+        {
+            get { return text; }
+            set
+            {
+                if (text != value)
+                {
+                    text = value;
+                    Invalidate();
+                }
+            }
+        }
         public object Tag { get; set; }
         public Font Font { get; set; }
         public Color ForeColor { get; set; }

@@ -37,9 +37,21 @@ namespace GALMEZA.UI.Core.Controls
         public bool IsHighlightBorder { get; set; }
 
         /// <summary>
-        /// 是否可见
+        /// 是否可见：可见时作为弹出菜单，其下同一控件上的模块不响应鼠标
         /// </summary>
-        public bool Visible { get; set; }
+        public bool Visible
+        {
+            get { return _visible; }
+            set
+            {
+                _visible = value;
+                Popups.Remove(this);
+                if (value)
+                {
+                    Popups.Add(this);
+                }
+            }
+        }
 
         /// <summary>
         /// 模态窗口
@@ -80,6 +92,8 @@ namespace GALMEZA.UI.Core.Controls
 
         #region 私有属性
         private List<Select> _listSelect;
+
+        private bool _visible;
 
         private readonly Control _listBoxControl;
 

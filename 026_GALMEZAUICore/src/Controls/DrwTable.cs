@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -328,6 +329,7 @@ namespace GALMEZA.UI.Core.Controls
         private int mouseRow = -1;
         private int mouseCol = -1;
         private int downCol = -1;
+        private bool downOnPopup;
         private int resizeCol = -1;
 
         #endregion
@@ -426,10 +428,25 @@ namespace GALMEZA.UI.Core.Controls
             if (sortCol != null)
             {
                 var col = sortCol;
-                rows = sortAsc ? rows.OrderBy(x => col.GetValue(x), Comparer<object>.Default)
-                               : rows.OrderByDescending(x => col.GetValue(x), Comparer<object>.Default);
+                rows = sortAsc ? rows.OrderBy(x => col.GetValue(x), SortComparer)
+                               : rows.OrderByDescending(x => col.GetValue(x), SortComparer);
             }
             return rows.ToList();
+        }
+
+        /// <summary>
+        /// 表头排序：两个值都是数字（含 1.5K、2M 这样的简写）时按数值比较，否则按值本身比较
+        /// </summary>
+        private static readonly Comparer<object> SortComparer = Comparer<object>.Create((a, b) =>
+            TryGetNumber(a, out decimal x) && TryGetNumber(b, out decimal y) ? x.CompareTo(y) : Comparer<object>.Default.Compare(a, b));
+
+        private static bool TryGetNumber(object value, out decimal number)
+        {
+            string text = Convert.ToString(value, CultureInfo.InvariantCulture) ?? string.Empty;
+            decimal unit = text.EndsWith("K") ? 1000m : text.EndsWith("M") ? 1000000m : 1m;
+            bool ok = decimal.TryParse(unit == 1m ? text : text.Substring(0, text.Length - 1), NumberStyles.Number, CultureInfo.InvariantCulture, out number);
+            number *= unit;
+            return ok;
         }
 
         private string GetText(ColumnHeader col, T item)
@@ -788,7 +805,9 @@ namespace GALMEZA.UI.Core.Controls
         private void Control_MouseDown(object sender, MouseEventArgs e)
         {
             downCol = -1;
-            if (e.Button != MouseButtons.Left || !HitTest(e.Location, out int row, out int col) || row >= 0)
+            // 按在弹出菜单上：这次点击归菜单，不排序也不选行
+            downOnPopup = IsUnderPopup(e.Location);
+            if (downOnPopup || e.Button != MouseButtons.Left || !HitTest(e.Location, out int row, out int col) || row >= 0)
             {
                 return;
             }
@@ -845,7 +864,7 @@ namespace GALMEZA.UI.Core.Controls
 
         private void Control_MouseClick(object sender, MouseEventArgs e)
         {
-            if (!HitTest(e.Location, out int row, out int col) || row < 0)
+            if (downOnPopup || !HitTest(e.Location, out int row, out int col) || row < 0)
             {
                 return;
             }

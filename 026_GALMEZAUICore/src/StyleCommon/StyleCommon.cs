@@ -111,7 +111,8 @@ namespace UI.Style.Common
 
         private static StringFormat Create(StringAlignment alignment, StringAlignment lineAlignment)
         {
-            return new StringFormat { Alignment = alignment, LineAlignment = lineAlignment };
+            // 单行文字：表格、按钮里的价格不折到第二行
+            return new StringFormat { Alignment = alignment, LineAlignment = lineAlignment, FormatFlags = StringFormatFlags.NoWrap };
         }
     }
 

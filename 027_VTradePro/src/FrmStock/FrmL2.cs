@@ -246,6 +246,7 @@ namespace VTradePro.FrmStock
         private void FrmL2_FormClosing(object sender, FormClosingEventArgs e)
         {
             AppEvent.GroupStockChange -= AppEvent_GroupStockChangeAsync;
+            cmptStockMain.UnRegisterTradeEvent();
         }
 
         /// <summary>

@@ -793,58 +793,63 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         private void RegisterTradeEvent()
         {
             //挂单修改事件
-            GALMEZA.Service.DataExport.CurrentInfo.Instance.CancelListDataChange += (s, e) =>
-            {
-                // Data events can arrive off the UI thread. Invoke blocks the raising thread until
-                // the list is bound on the UI thread.
-                if (!control.InvokeRequired)
-                {
-                    BindCacelListToDataSource(s);
-                }
-                else
-                {
-                    control.Invoke(new Action(() =>
-                    {
-                        BindCacelListToDataSource(s);
-                    }));
-                }
-            };
+            GALMEZA.Service.DataExport.CurrentInfo.Instance.CancelListDataChange += CurrentInfo_CancelListDataChange;
             //持仓修改事件 交易数据 B单个数据修改
-            GALMEZA.Service.DataExport.CurrentInfo.Instance.PostionDataChange += (s, e) =>
-            {
-                if (!control.InvokeRequired)
-                {
-                    BindPostionData(s);
-                }
-                else
-                {
-                    control.Invoke(new Action(() =>
-                    {
-                        BindPostionData(s);
-                    }));
-                }
-            };
+            GALMEZA.Service.DataExport.CurrentInfo.Instance.PostionDataChange += CurrentInfo_PostionDataChange;
             //G 交易中行情返回数据 给持仓行情字段相关进行赋新值
-            GALMEZA.Service.DataExport.CurrentInfo.Instance.PostionPriceDataChange += (s, e) =>
-            {
-                if (!control.InvokeRequired)
-                {
-                    BindPostionData(s);
-                }
-                else
-                {
-                    control.Invoke(new Action(() =>
-                    {
-                        BindPostionData(s);
-                    }));
-                }
-            };
+            GALMEZA.Service.DataExport.CurrentInfo.Instance.PostionPriceDataChange += CurrentInfo_PostionDataChange;
 
             //条件订单事件缓存更改
-            conditionService.ConditionChange += (_, id) =>
+            conditionService.ConditionChange += ConditionService_ConditionChange;
+        }
+
+        /// <summary>
+        /// 窗口关闭时注销交易板块事件并停止闪烁计时器
+        /// </summary>
+        public void UnRegisterTradeEvent()
+        {
+            GALMEZA.Service.DataExport.CurrentInfo.Instance.CancelListDataChange -= CurrentInfo_CancelListDataChange;
+            GALMEZA.Service.DataExport.CurrentInfo.Instance.PostionDataChange -= CurrentInfo_PostionDataChange;
+            GALMEZA.Service.DataExport.CurrentInfo.Instance.PostionPriceDataChange -= CurrentInfo_PostionDataChange;
+            conditionService.ConditionChange -= ConditionService_ConditionChange;
+            timer.Dispose();
+        }
+
+        private void CurrentInfo_CancelListDataChange(object s, EventArgs e)
+        {
+            // Data events can arrive off the UI thread. Invoke blocks the raising thread until
+            // the list is bound on the UI thread.
+            if (!control.InvokeRequired)
             {
-                RefreshStopProfitLoss();
-            };
+                BindCacelListToDataSource(s);
+            }
+            else
+            {
+                control.Invoke(new Action(() =>
+                {
+                    BindCacelListToDataSource(s);
+                }));
+            }
+        }
+
+        private void CurrentInfo_PostionDataChange(object s, EventArgs e)
+        {
+            if (!control.InvokeRequired)
+            {
+                BindPostionData(s);
+            }
+            else
+            {
+                control.Invoke(new Action(() =>
+                {
+                    BindPostionData(s);
+                }));
+            }
+        }
+
+        private void ConditionService_ConditionChange(object sender, string id)
+        {
+            RefreshStopProfitLoss();
         }
 
         private void BindCacelListToDataSource(object s)
