@@ -27,7 +27,7 @@ namespace GALMEZA.UI.ViewModel
         /// <summary>
         /// 表格列不可见
         /// </summary>
-        public Dictionary<string, List<int>> TableColUnvisible;
+        public Dictionary<string, List<int>> TableColUnvisible = new Dictionary<string, List<int>>();
 
         /// <summary>
         /// 用于存储信息的字节数组

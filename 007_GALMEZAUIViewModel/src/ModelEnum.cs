@@ -130,6 +130,14 @@ namespace GALMEZA.UI.ViewModel
             /// 改单输入框所在面板：L2
             /// </summary>
             L2Trade = 27,
+            /// <summary>
+            /// 工具箱
+            /// </summary>
+            ToolManageForm = 28,
+            /// <summary>
+            /// AH异动监控
+            /// </summary>
+            QuantForm = 29,
         }
         /// <summary>
         /// 类型

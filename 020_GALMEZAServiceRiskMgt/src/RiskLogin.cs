@@ -339,7 +339,11 @@ namespace GALMEZA.Service.RiskMgt
 
             try
             {
-                dicMsg.AddOrUpdate(action, msg);
+                // 不要回复的请求(如 InsertMyStock)不带回调: 空键进字典会抛出, 请求就发不出去
+                if (action != null)
+                {
+                    dicMsg.AddOrUpdate(action, msg);
+                }
                 Logger.Singleton.Debug($"发送消息到风控系统。 msg:{msg}");
 
                 byte[] bytes = null;

@@ -91,6 +91,11 @@ namespace VTradePro
                 // successful login.
                 ShortCuts.UnInstallHook();
             }
+            else
+            {
+                // 未登录就关闭: 期货行情的gRPC通道不停, 进程退出时会一直等它们
+                task.Result.GetService<IFuturesMarketService>()?.StopAsync().Wait();
+            }
         }
 
 

@@ -2,8 +2,11 @@
 // (flag 0xFF), each body the UTF-16LE text of base64(3DES-CBC(UTF-8 JSON)) with the key and IV of App.config. Requests
 // {"Key":"Login","Content":{Account,UserName,UserPwd,UserRole,ClientVision}} (version and password check),
 // SelectMyStock / InsertMyStock (watch list), GetLayout / SaveLayout (window layout), StaffPosition (positions report);
-// replies {"Key","Result","Content"}.
+// replies {"Key","Result","Content"}. The watch lists clients save are kept in the temp folder (StandIns/watchlists.json),
+// so that the next run starts with them, as the server's own store would.
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json;
@@ -13,8 +16,26 @@ namespace StandIns
 {
     public static class RiskMgtServer
     {
+        private static string watchListFile;
+
+        /// <summary>the watch lists clients saved, by account</summary>
+        private static Dictionary<string, string> savedWatchLists = new Dictionary<string, string>();
+
         public static void Start(int port)
         {
+            watchListFile = Path.Combine(Path.GetTempPath(), "StandIns", "watchlists.json");
+            if (File.Exists(watchListFile))
+            {
+                savedWatchLists = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(watchListFile));
+                foreach (KeyValuePair<string, string> saved in savedWatchLists)
+                {
+                    Account account = Store.Find(saved.Key);
+                    if (account != null)
+                    {
+                        account.watchList = saved.Value;
+                    }
+                }
+            }
             TcpHost.Start("H13 RiskMgt", port, Framing.Pack, OnMessage);
         }
 
@@ -57,6 +78,9 @@ namespace StandIns
                     return Result(key, !string.IsNullOrEmpty(account.watchList), account.watchList ?? string.Empty);
                 case "InsertMyStock":
                     account.watchList = request.Str("Content") ?? string.Empty;
+                    savedWatchLists[account.account] = account.watchList;
+                    Directory.CreateDirectory(Path.GetDirectoryName(watchListFile));
+                    File.WriteAllText(watchListFile, JsonConvert.SerializeObject(savedWatchLists));
                     return Result(key, true, account.watchList);
                 case "GetLayout":
                     return Result(key, !string.IsNullOrEmpty(account.Layout), account.Layout);

@@ -24,7 +24,7 @@ namespace Market.Tests
         private const string SubService = "GALMEZA.FutureMarket.Protubuf.Rpc.SubMarketService";
         private const string QueryService = "GALMEZA.FutureMarket.Protubuf.Rpc.QueryMarketService";
 
-        private readonly Server server;
+        private readonly Grpc.Core.Server server;
         private int tokenNo;
         private volatile string liveToken;
         private IServerStreamWriter<PushMarketData> liveStream;
@@ -35,7 +35,7 @@ namespace Market.Tests
         public BlockingCollection<UnsubscribeRequest> Unsubscribes { get; } = new BlockingCollection<UnsubscribeRequest>();
         public List<FutureInfo> Contracts { get; } = new List<FutureInfo>();
 
-        public FuturesServer()
+        public FuturesServer(int port = 0)
         {
             var sub = ServerServiceDefinition.CreateBuilder()
                 .AddMethod(Method(MethodType.ServerStreaming, SubService, "BuildConnection", SubscribeBuilder.Parser, PushMarketData.Parser),
@@ -69,10 +69,10 @@ namespace Market.Tests
                         return Task.FromResult(info);
                     }))
                 .Build();
-            server = new Server
+            server = new Grpc.Core.Server
             {
                 Services = { sub, query },
-                Ports = { new ServerPort("127.0.0.1", 0, ServerCredentials.Insecure) }
+                Ports = { new ServerPort("127.0.0.1", port, ServerCredentials.Insecure) }
             };
             server.Start();
             var endPoint = new IPEndPoint(IPAddress.Loopback, server.Ports.Single().BoundPort);

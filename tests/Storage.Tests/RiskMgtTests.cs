@@ -82,6 +82,43 @@ namespace Storage.Tests
             }
         }
 
+        /// <summary>
+        /// The watch list is saved (CurrentInfo.WriteSelf) without a reply handler.
+        /// </summary>
+        [Fact]
+        public void WatchListSaveWithoutReplyHandlerReachesTheServer()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 65096);
+            listener.Start();
+            try
+            {
+                RiskMgtServer server = RiskMgtServer.Instance;
+                const string save = "{\"Key\":\"InsertMyStock\",\"Account\":\"A1\",\"Content\":\"00700.HK,00005.HK\"}";
+                Task<System.Net.Sockets.TcpClient> accept = listener.AcceptTcpClientAsync();
+                if (!accept.Wait(1000))
+                {
+                    // Connected once already: a send while not connected connects again.
+                    server.SendMessage(null, "InsertMyStock", save);
+                    Assert.True(accept.Wait(5000));
+                }
+                using (System.Net.Sockets.TcpClient peer = accept.Result)
+                {
+                    NetworkStream stream = peer.GetStream();
+                    stream.ReadTimeout = 5000;
+                    SpinWait.SpinUntil(() => server.IsConnected, 5000);
+                    Assert.True(server.SendMessage(null, "InsertMyStock", save));
+
+                    uint header = BitConverter.ToUInt32(ReadExactly(stream, 4), 0);
+                    byte[] body = ReadExactly(stream, (int)(header & 0x3FFFFF));
+                    Assert.Equal(save, RiskMgtDataEncryption.Decrypt3Des(Encoding.Unicode.GetString(body), Key, CipherMode.CBC, Iv));
+                }
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
         [Fact]
         public void HsRiskPushesReachTheRiskEvents()
         {

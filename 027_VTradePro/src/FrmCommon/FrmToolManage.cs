@@ -32,6 +32,7 @@ namespace VTradePro.FrmCommon
             this.ClientSize = new System.Drawing.Size(530, 416);
             this.Text = "工具箱";
             this.FormName = "工具箱";
+            this.Model.Type = GALMEZA.UI.ViewModel.ModelEnum.FormType.ToolManageForm;
             cmptToolManage = new CmptToolManage(this, service);
         }
 

@@ -47,6 +47,7 @@ namespace VTradePro.FrmQuant
             IConImage = App_Code.Resources.ProRes.icon_form_tradeinfo;
             Icon = Icon.FromHandle(App_Code.Resources.ProRes.icon_form_tradeinfo.GetHicon());
             Text = "AH异动监控";
+            Model.Type = GALMEZA.UI.ViewModel.ModelEnum.FormType.QuantForm;
             cmptQuantMain = new CmptQuantMain(this, service, proOmsMiddleDataCacheServer);
 
             // Strategy pushes arrive through this event as well as through the request callback
