@@ -2827,6 +2827,12 @@ namespace VTradePro.FrmCommon
                     basefrm.FrmSetParam1 = FrmSetParam1;
                     basefrm.FrmSetParam2 = FrmSetParam2;
                     break;
+                case FormType.ToolManageForm:
+                    basefrm = frmToolManage = service.GetService<FrmToolManage>();
+                    break;
+                case FormType.QuantForm:
+                    basefrm = frmQuant = service.GetService<FrmQuantMain>();
+                    break;
                 default:
                     break;
             }

@@ -683,7 +683,12 @@ namespace VTradePro.FrmCommon
 
         private void ShowProvisionLabel_Click(object sender, EventArgs e)
         {
-            new FormProvision(Icon).ShowDialog();
+            var formProvision = new FormProvision(Icon);
+            // 找不到条款文件时构造函数已Close(即释放), 再ShowDialog会抛出并让登录窗一直禁用(收不到键盘)
+            if (!formProvision.IsDisposed)
+            {
+                formProvision.ShowDialog();
+            }
         }
 
         private void ForgetPwd_Click(object sender, EventArgs e)
