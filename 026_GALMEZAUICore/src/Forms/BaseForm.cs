@@ -144,7 +144,9 @@ namespace GALMEZA.UI.Core.Forms
             keypad.SetBorder(GroupId.ToString());
             Rectangle rect = GroupRect;
             keypad.Location = PointToScreen(new Point(rect.Left, rect.Bottom));
-            keypad.Show(this);
+            // 键盘只有一个，不挂在某个窗口下（换 owner 时 Mono 会把它移出桌面，owner 关闭时会连带关闭），置顶显示
+            keypad.TopMost = true;
+            keypad.Show();
         }
 
         protected override void OnLocationChanged(EventArgs e)

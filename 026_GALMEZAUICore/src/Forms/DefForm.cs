@@ -34,6 +34,8 @@ namespace GALMEZA.UI.Core.Forms
             DescBackColor = Style.FrmTitleBack;
             DescFormat = StringFormats.MiddleLeft;
             Moveable = true;
+            // 窗体先收到输入框里的按键（快捷键、回车下单、快捷键设置页都挂在窗体的按键事件上）
+            KeyPreview = true;
             drwControlBox = new DrwControlBox(this);
             Activated += (s, e) => Invalidate();
             Deactivate += (s, e) => Invalidate();

@@ -709,7 +709,8 @@ namespace VTradePro.FrmCommon
 
         /// <summary>
         /// Hooked on the form and both text boxes. Both boxes have TabStop false, so Tab is routed
-        /// here. Enter goes through the same click path, including the agreement check.
+        /// here. Enter goes through the same click path, including the agreement check. The form
+        /// sees a box's keys first (KeyPreview), so a key it takes is marked handled and not run twice.
         /// </summary>
         private void FrmLogin_KeyPress(object sender, KeyPressEventArgs e)
         {
@@ -717,9 +718,11 @@ namespace VTradePro.FrmCommon
             {
                 case '\t':
                     ProcessTabKeyPress();
+                    e.Handled = true;
                     break;
                 case '\r':
                     BtnLogin.OnClick(null);
+                    e.Handled = true;
                     break;
             }
         }

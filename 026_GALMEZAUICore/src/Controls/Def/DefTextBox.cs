@@ -55,6 +55,22 @@ namespace GALMEZA.UI.Core.Controls
         public string PlaceHolder { get; set; }
 
         /// <summary>
+        /// 掩码字符：多行输入框不掩码，设了掩码字符即改为单行
+        /// </summary>
+        public new char PasswordChar
+        {
+            get { return base.PasswordChar; }
+            set
+            {
+                base.PasswordChar = value;
+                if (value != '\0')
+                {
+                    Multiline = false;
+                }
+            }
+        }
+
+        /// <summary>
         /// 鼠标在输入框内
         /// </summary>
         public bool Entered

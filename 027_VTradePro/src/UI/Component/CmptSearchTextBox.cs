@@ -163,9 +163,9 @@ namespace VTradePro.UI.Component
                 case Keys.Return:
                     if (this.cmptCombobox.Visible && this.tbSearchStock.DataSource != null)
                     {
-                        // The highlighted suggestion replaces the typed text. Enter raises Search
-                        // with the current text whether or not a row was taken.
-                        var item = this.tbSearchStock.DataSource.ElementAt(this.tbSearchStock.SingleSelctedIdx);
+                        // The highlighted suggestion (the first when none is highlighted) replaces
+                        // the typed text. Enter raises Search with the current text.
+                        var item = this.tbSearchStock.DataSource.ElementAt(Math.Max(0, this.tbSearchStock.SingleSelctedIdx));
                         if (item != null)
                         {
                             Text = item.Symbol;

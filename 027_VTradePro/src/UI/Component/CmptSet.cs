@@ -72,6 +72,8 @@ namespace VTradePro.UI.Component
         /// the alarm page clears the trade page's controls instead. The trade page and the price
         /// alert each re-add their controls in Draw when they find none, so they return on their
         /// next paint.
+        /// The keyboard goes back to the form, as an input box just cleared away may have had it;
+        /// the shortcut page reads its keys from the form.
         /// </summary>
         private void tabSet_Click(object sender, EventArgs e)
         {
@@ -83,6 +85,7 @@ namespace VTradePro.UI.Component
             {
                 pageStockTradeSet.Control.Controls.Clear();
             }
+            frmSetting.Focus();
         }
 
         /// <summary>

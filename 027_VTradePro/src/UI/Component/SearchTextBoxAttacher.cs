@@ -273,7 +273,7 @@ public class SearchTextBoxAttacher
             case Keys.Return:
                 if (cmptCombobox.Visible == true && tbSearchStock.DataSource != null)
                 {
-                    var v1 = tbSearchStock.DataSource.ElementAt(tbSearchStock.SingleSelctedIdx);
+                    var v1 = tbSearchStock.DataSource.ElementAt(Math.Max(0, tbSearchStock.SingleSelctedIdx));
                     if (v1 != null)
                     {
                         // OnSearch then overwrites this with the FuncItemToString text when that

@@ -175,13 +175,14 @@ namespace VTradePro.UI.IComponent
             }
             else if (e.KeyCode == Keys.Enter)
             {
-                // Enter copies the highlighted row's symbol into the box only while the list is
-                // open; otherwise the typed text is searched as is.
+                // Enter copies the highlighted row's symbol (the first row when none is
+                // highlighted) into the box only while the list is open; otherwise the typed text
+                // is searched as is.
                 if (cmptCombobox.Visible)
                 {
                     if (tbSearchStock.DataSource != null)
                     {
-                        var stock = tbSearchStock.DataSource.ElementAt(tbSearchStock.SingleSelctedIdx);
+                        var stock = tbSearchStock.DataSource.ElementAt(Math.Max(0, tbSearchStock.SingleSelctedIdx));
                         if (stock != null)
                         {
                             txtBox.Text = stock.Symbol;
