@@ -1,9 +1,5 @@
 using System;
-using System.Linq;
 using System.Reflection;
-using System.Threading;
-using System.Windows.Forms;
-using GALMEZA.Common;
 using GALMEZA.Service.DataExport;
 using GALMEZA.Service.RiskMgt;
 using GALMEZA.Service.Storage.Model;
@@ -21,41 +17,22 @@ namespace App.Tests
         [Fact]
         public void ClosedL2WindowLetsGoOfTheTradeEvents()
         {
-            Exception failure = null;
-            var ui = new Thread(() =>
+            SessionJobsTests.OnUiThread(() =>
             {
-                try
-                {
-                    ConfigHelper.InitConfigService();
-                    typeof(CompositionRootTests).GetMethod("ServeNodeDirectory", BindingFlags.NonPublic | BindingFlags.Static)
-                        .Invoke(null, new object[] { new Uri(ConfigHelper.GetConfig("RenvaVan", "Renvavan_Update_URL")) });
-                    var provider = (IServiceProvider)typeof(Startup).Assembly.GetType("VTradePro.Program").GetMethod("Initialize", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-                    VTradeLogin.GetInstance().Platform = FrmLogin.PlatForm = RiskLogin.Instance.Platform = VTradeFuturesLogin.Instance.Platform = "1";
-                    VTradeLogin.GetInstance().channelInfo = RiskLogin.Instance.channelInfo = new ChannelInfo { channelName = "hk", channelCodePro = 4 };
-                    var l2 = provider.GetRequiredService<FrmL2>();
-                    l2.Show();
-                    var main = l2.cmptStockMain;
-                    l2.Close();
+                var provider = SessionJobsTests.Initialize();
+                VTradeLogin.GetInstance().Platform = FrmLogin.PlatForm = RiskLogin.Instance.Platform = VTradeFuturesLogin.Instance.Platform = "1";
+                VTradeLogin.GetInstance().channelInfo = RiskLogin.Instance.channelInfo = new ChannelInfo { channelName = "hk", channelCodePro = 4 };
+                var l2 = provider.GetRequiredService<FrmL2>();
+                l2.Show();
+                var main = l2.cmptStockMain;
+                l2.Close();
 
-                    foreach (string name in new[] { "CancelListDataChange", "PostionDataChange", "PostionPriceDataChange" })
-                    {
-                        var handlers = (Delegate)typeof(CurrentInfo).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(CurrentInfo.Instance);
-                        Assert.DoesNotContain(handlers?.GetInvocationList() ?? new Delegate[0], h => h.Target == main);
-                    }
-                }
-                catch (Exception ex)
+                foreach (string name in new[] { "CancelListDataChange", "PostionDataChange", "PostionPriceDataChange" })
                 {
-                    failure = ex;
-                }
-                finally
-                {
-                    Application.OpenForms.OfType<Form>().ToList().ForEach(f => f.Dispose());
+                    var handlers = (Delegate)typeof(CurrentInfo).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(CurrentInfo.Instance);
+                    Assert.DoesNotContain(handlers?.GetInvocationList() ?? new Delegate[0], h => h.Target == main);
                 }
             });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
-            ui.Join();
-            Assert.Null(failure);
         }
     }
 }

@@ -95,7 +95,7 @@ namespace App.Tests
             });
         }
 
-        private static IServiceProvider Initialize()
+        internal static IServiceProvider Initialize()
         {
             ConfigHelper.InitConfigService();
             typeof(CompositionRootTests).GetMethod("ServeNodeDirectory", BindingFlags.NonPublic | BindingFlags.Static)
@@ -103,7 +103,7 @@ namespace App.Tests
             return (IServiceProvider)typeof(Startup).Assembly.GetType("VTradePro.Program").GetMethod("Initialize", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
         }
 
-        private static void OnUiThread(Action body)
+        internal static void OnUiThread(Action body)
         {
             Exception failure = null;
             var ui = new Thread(() =>
