@@ -28,6 +28,7 @@ namespace App.Tests
         public void ClosingTheLoginWindowStopsTheFuturesStreamSoTheProcessCanEnd()
         {
             ConfigHelper.InitConfigService();
+            CompositionRootTests.ServeNodeDirectory(new Uri(ConfigHelper.GetConfig("RenvaVan", "Renvavan_Update_URL")));
             using (new Market.Tests.FuturesServer(int.Parse(ConfigHelper.GetConfig("FutureMarket", "SUBSRIBE_PORT"))))
             {
                 // The login window is closed once the futures stream is open (an open gRPC call holds the exit).
@@ -45,6 +46,8 @@ namespace App.Tests
         {
             OnUiThread(() =>
             {
+                // As Program.Main sets it up: a UI-thread exception (WebView2 has no runtime here) is caught, not fatal.
+                Application.ThreadException += (s, e) => { };
                 using (var login = new FrmLogin(Initialize().GetService<GALMEZA.Service.Storage.ISymbolDataService>(), null, null))
                 {
                     login.Show();
@@ -98,8 +101,7 @@ namespace App.Tests
         internal static IServiceProvider Initialize()
         {
             ConfigHelper.InitConfigService();
-            typeof(CompositionRootTests).GetMethod("ServeNodeDirectory", BindingFlags.NonPublic | BindingFlags.Static)
-                .Invoke(null, new object[] { new Uri(ConfigHelper.GetConfig("RenvaVan", "Renvavan_Update_URL")) });
+            CompositionRootTests.ServeNodeDirectory(new Uri(ConfigHelper.GetConfig("RenvaVan", "Renvavan_Update_URL")));
             return (IServiceProvider)typeof(Startup).Assembly.GetType("VTradePro.Program").GetMethod("Initialize", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
         }
 
