@@ -59,8 +59,7 @@ namespace App.Tests
         private static void ServeNodeDirectory()
         {
             ConfigHelper.InitConfigService();
-            typeof(CompositionRootTests).GetMethod("ServeNodeDirectory", BindingFlags.NonPublic | BindingFlags.Static)
-                .Invoke(null, new object[] { new Uri(ConfigHelper.GetConfig("RenvaVan", "Renvavan_Update_URL")) });
+            CompositionRootTests.ServeNodeDirectory(new Uri(ConfigHelper.GetConfig("RenvaVan", "Renvavan_Update_URL")));
         }
 
         [Fact]
@@ -135,8 +134,7 @@ namespace App.Tests
         [Fact]
         public void ShortcutPageGetsTheKeysBackFromAnotherPagesBox()
         {
-            ServeNodeDirectory();
-            var provider = (IServiceProvider)typeof(Startup).Assembly.GetType("VTradePro.Program").GetMethod("Initialize", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            var provider = SessionJobsTests.Initialize();
             using (var form = provider.GetRequiredService<FrmSetting>())
             {
                 form.Show();

@@ -96,10 +96,7 @@ namespace App.Tests
             {
                 try
                 {
-                    ConfigHelper.InitConfigService();
-                    CompositionRootTests.ServeNodeDirectory(new Uri(ConfigHelper.GetConfig("RenvaVan", "Renvavan_Update_URL")));
-                    var initialize = typeof(Startup).Assembly.GetType("VTradePro.Program").GetMethod("Initialize", BindingFlags.NonPublic | BindingFlags.Static);
-                    var provider = (IServiceProvider)initialize.Invoke(null, null);
+                    var provider = SessionJobsTests.Initialize();
                     VTradeLogin.GetInstance().Platform = FrmLogin.PlatForm = RiskLogin.Instance.Platform = VTradeFuturesLogin.Instance.Platform = "1";
                     VTradeLogin.GetInstance().channelInfo = RiskLogin.Instance.channelInfo = new ChannelInfo { channelName = "hk", channelCodePro = 4 };
                     var loginManage = provider.GetService<IProLoginManageClient>();
