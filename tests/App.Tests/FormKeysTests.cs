@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using GALMEZA.Common;
 using GALMEZA.Service.Storage;
 using GALMEZA.Service.Storage.Model;
+using GALMEZA.UI.Core;
 using GALMEZA.UI.Core.Controls;
 using GALMEZA.UI.Core.Forms;
 using Microsoft.Extensions.DependencyInjection;
@@ -85,6 +86,7 @@ namespace App.Tests
             {
                 var box = form.Controls.OfType<DefTextBox>().Single(t => t.PlaceHolder == "请输入交易密码");
                 form.Show();
+                Assert.Equal(form.Controls.OfType<DefTextBox>().Single(t => t.PlaceHolder == "请输入资金账号").Height, box.Height);
                 Assert.Equal(Render(box, "Trade1234"), Render(box, "xyzuv5678"));
             }
         }
@@ -147,6 +149,36 @@ namespace App.Tests
                 Assert.False(box.Focused);
                 Assert.True(form.Focused);
             }
+        }
+
+        [Fact]
+        public void EachShortcutTabListsItsOwnKind()
+        {
+            var provider = SessionJobsTests.Initialize();
+            ShortCuts.Start(typeof(DefForm).Assembly, typeof(Startup).Assembly);    // as Program.Main after the login
+            using (var form = provider.GetRequiredService<FrmSetting>())
+            {
+                form.Show();
+                Application.DoEvents();
+                var page = Member(((System.Collections.IList)Member(Member(Member(form, "cmptSet"), "tabSet"), "Tabs"))[0], "Content");
+                var tabs = ((DrwBtnGroup)Member(page, "btnGroupShortCuts")).Buttons;
+                Assert.Equal(2, tabs.Count);
+                foreach (var tab in tabs)
+                {
+                    tab.OnClick(EventArgs.Empty);
+                    var rows = ((DrwTable<ShortCutObject>)Member(page, "tbShortCuts")).DataSource;
+                    Assert.NotEmpty(rows);
+                    Assert.All(rows, row => Assert.Equal(tab.Text, row.GroupName));
+                }
+            }
+            ShortCuts.UnInstallHook();
+        }
+
+        private static object Member(object owner, string name)
+        {
+            const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
+            var field = owner.GetType().GetField(name, any);
+            return field != null ? field.GetValue(owner) : owner.GetType().GetProperty(name, any).GetValue(owner);
         }
     }
 }

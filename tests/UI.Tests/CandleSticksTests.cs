@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using GALMEZA.Control.Charts.CandleSticks;
 using GALMEZA.Control.Charts.CandleSticks.Model;
 using GALMEZA.StockLibrary;
@@ -44,6 +46,28 @@ namespace UI.Tests
                 Assert.Equal(3, range.LIndex);
                 range.Data = weeks;
                 Assert.Equal(1, range.RIndex);
+            }
+        }
+
+        [Fact]
+        public void DayTabShowsDayBarsAgainAfterAMinuteTab()
+        {
+            using (var chart = new CandleSticksChart())
+            {
+                var days = new List<KPt> { Day(1, 10, 11, 12, 9, 100), Day(2, 11, 12, 13, 10, 100) };
+                var minutes = Enumerable.Range(0, 5).Select(i => new KPt { Time = new DateTime(2024, 1, 2, 9, 30, 0).AddMinutes(i), Open = 20, Close = 21, High = 22, Low = 19, Vol = 10 }).ToList();
+                chart.Render(null, 0, days, minutes, "00700");
+
+                // each period as its tab click selects it: 日K, 1分, 日K
+                var times = (ModTab)typeof(CandleSticksChart).GetField("modTab", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(chart);
+                var tabs = (List<Tab>)typeof(ModTab).GetField("lstTabs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(times);
+                foreach (var process in new[] { Tab.DataProcess.DayK, Tab.DataProcess.MinK1, Tab.DataProcess.DayK })
+                {
+                    times.CurrentTab = tabs.First(t => t.Process == process);
+                    typeof(CandleSticksChart).GetMethod("ModTab_TabChange", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chart, new object[] { times.CurrentTab, null });
+                }
+
+                Assert.Equal(days.Select(k => k.Time), chart.modChartMajor.KPts.Data.Select(k => k.Time));
             }
         }
     }

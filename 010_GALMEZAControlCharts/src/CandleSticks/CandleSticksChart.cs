@@ -95,7 +95,7 @@ namespace GALMEZA.Control.Charts.CandleSticks
             if (modChartMajor.KPts == null)
             {
                 // The first call links the major chart to the shared series; later calls keep
-                // whatever series is set, which is why MinShare and MinK1 copy Data into it.
+                // whatever series is set until the tab below points it at its own.
                 modChartMajor.KPts = ChartDataManager.MinKLine;
             }
             if (modChartMajor.MinPts == null)
@@ -107,7 +107,7 @@ namespace GALMEZA.Control.Charts.CandleSticks
             {
                 case Tab.DataProcess.MinShare:
                 case Tab.DataProcess.MinK1:
-                    modChartMajor.KPts.Data = ChartDataManager.MinKLine.Data;
+                    modChartMajor.KPts = ChartDataManager.MinKLine;
                     break;
                 case Tab.DataProcess.MinK3:
                     modChartMajor.KPts = CalcMin(3);

@@ -71,6 +71,18 @@ namespace GALMEZA.UI.Core.Controls
         }
 
         /// <summary>
+        /// 单行输入框按字体定高：设了掩码字符的框以最小高度留住调用方给的高度
+        /// </summary>
+        protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+        {
+            if (PasswordChar != '\0' && (specified & BoundsSpecified.Height) != 0)
+            {
+                MinimumSize = new Size(0, height);
+            }
+            base.SetBoundsCore(x, y, width, height, specified);
+        }
+
+        /// <summary>
         /// 鼠标在输入框内
         /// </summary>
         public bool Entered

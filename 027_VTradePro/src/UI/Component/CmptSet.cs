@@ -1024,8 +1024,9 @@ namespace VTradePro.UI.Component
                 };
 
                 this.btnGroupShortCuts = new DrwBtnGroup(this.Control) { SwitchSize = new Size(90, 24) };
-                // One button per DicManager key. SetSource only handles indexes 0 and 1.
-                foreach (var str in ShortCuts.DicManager.Keys)
+                // One button per DicManager key, the system group first: SetSource shows the system
+                // list at index 0 and the trade list at 1.
+                foreach (var str in ShortCuts.DicManager.Keys.OrderBy(k => k != "系统快捷键"))
                 {
                     Style.SetStyleToButtonTabHLikeLable(this.btnGroupShortCuts.Add(str, this.SetSource));
                 }
