@@ -65,13 +65,14 @@ namespace GALMEZA.UI.Core.Controls
                 base.PasswordChar = value;
                 if (value != '\0')
                 {
+                    MinimumSize = new Size(0, Height);
                     Multiline = false;
                 }
             }
         }
 
         /// <summary>
-        /// 单行输入框按字体定高：设了掩码字符的框以最小高度留住调用方给的高度
+        /// 单行输入框按字体定高：设了掩码字符的框以最小高度留住调用方给的高度（先给大小再设掩码亦然）
         /// </summary>
         protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
         {
