@@ -2060,7 +2060,7 @@ namespace VTradePro.FrmCommon
                 }
 
                 g.DrawString("v" + Application.ProductVersion, FontCommon.TextFont, BrushCommon.LabelBrush1, 115, 8);
-                SizeF sizeId = g.MeasureString(StockId, FontCommon.TextFont);
+                SizeF sizeId = g.MeasureString(StockId, FontCommon.CaptionTitleFont);
                 int widthId = Convert.ToInt32(sizeId.Width) + 1;
                 idRect = new Rectangle(265, 8, widthId, 16);
                 g.DrawString(StockId, FontCommon.CaptionTitleFont, BrushCommon.LabelBrush2, idRect);
@@ -2171,7 +2171,7 @@ namespace VTradePro.FrmCommon
                 }
 
                 g.DrawString("v" + Application.ProductVersion, FontCommon.TextFont, BrushCommon.LabelBrush1, 115, 8);
-                SizeF sizeId = g.MeasureString(StockId, FontCommon.TextFont);
+                SizeF sizeId = g.MeasureString(StockId, FontCommon.CaptionTitleFont);
                 int widthId = Convert.ToInt32(sizeId.Width) + 1;
                 idRect = new Rectangle(265, 8, widthId, 16);
                 g.DrawString(StockId, FontCommon.CaptionTitleFont, BrushCommon.LabelBrush2, idRect);

@@ -298,9 +298,8 @@ namespace VTradePro.FrmCommon {
                     if (tbCloseRect.Contains(e.Location))
                     {
                         // Every listed row is already a favourite, so toggling its symbol takes it
-                        // out of the favourites. The index is resolved against the current
-                        // data-source order.
-                        CurrentInfo.Instance.ToggleSelfSelctedStock(tbSelfSelect.DataSource.ToList()[e.RowIndex].Symbol);
+                        // out of the favourites. The row is the one shown under the click, sorted or not.
+                        CurrentInfo.Instance.ToggleSelfSelctedStock(e.Element.Symbol);
                     }
                 }
             };
