@@ -146,7 +146,7 @@ namespace StandIns
                         {
                             Turnover = account.FuturesFills.Sum(f => f.DeliverBalance),
                             DeliverCount = account.FuturesFills.Count,
-                            ProfitRatio = closed.Count == 0 ? 0 : Math.Round(100m * closed.Count(c => c > 0) / closed.Count, 2)
+                            ProfitRatio = closed.Count == 0 ? 0 : Math.Round((decimal)closed.Count(c => c > 0) / closed.Count, 4)
                         }));
                         break;
                     case 101:
@@ -175,7 +175,7 @@ namespace StandIns
         /// </summary>
         private static string Place(Account account, JArray payload, out string error)
         {
-            string symbol = payload.Count > 0 ? ((string)payload[0]).Replace(" ", string.Empty) : null;
+            string symbol = payload.Count > 0 ? (string)payload[0] : null;
             int side = payload.Count > 1 ? (int)payload[1] : 0;
             decimal price = payload.Count > 2 ? (decimal)payload[2] : 0;
             int amount = payload.Count > 3 ? (int)payload[3] : 0;

@@ -169,7 +169,7 @@ namespace StandIns
 
         private static object EntrustPage(Account account, int pageSize, int pageNo)
         {
-            List<HscEntrust> all = account.Orders.Select(o => o.Entrust).OrderBy(e => e.entrustNo).ToList();
+            List<HscEntrust> all = account.Orders.Select(o => o.Entrust).OrderByDescending(e => e.entrustNo).ToList();
             pageSize = Math.Max(1, pageSize);
             bool more = pageNo * pageSize < all.Count;
             return new { totalCount = all.Count, pageNo, nextPage = more ? pageNo + 1 : 0, dataList = Page(all, pageSize, pageNo) };
@@ -208,7 +208,7 @@ namespace StandIns
             {
                 Turnover = account.Fills.Sum(f => f.DeliverBalance),
                 DeliverCount = account.Fills.Count,
-                ProfitRatio = account.ClosedProfits.Count == 0 ? 0 : Math.Round(100m * account.ClosedProfits.Count(p => p > 0) / account.ClosedProfits.Count, 2)
+                ProfitRatio = account.ClosedProfits.Count == 0 ? 0 : Math.Round((decimal)account.ClosedProfits.Count(p => p > 0) / account.ClosedProfits.Count, 4)
             };
         }
 

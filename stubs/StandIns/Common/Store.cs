@@ -190,7 +190,8 @@ namespace StandIns
                 lot = i.Lot,
                 shortable = shortable.Contains(i.Code.Replace(".HK", string.Empty))
             });
-            Futures = Market.MarketData.Futures.ToDictionary(i => i.Code, i => new FuturesInfo
+            // Keyed as the futures client writes a contract in its orders: root, space, yyMM ("HSI 2612").
+            Futures = Market.MarketData.Futures.ToDictionary(i => i.Root + " " + i.Code.Substring(i.Root.Length), i => new FuturesInfo
             {
                 symbol = i.Code,
                 name = i.Alias,

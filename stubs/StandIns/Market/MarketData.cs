@@ -160,7 +160,8 @@ namespace StandIns.Market
         }
 
         /// <summary>
-        /// Stocks by code with or without ".HK" and leading zeros; futures by contract code; case-insensitive.
+        /// Stocks by code with or without ".HK" and leading zeros; futures by contract code, with or without the space the
+        /// futures trade client puts after the root ("HSI 2612"); case-insensitive.
         /// </summary>
         public static Instrument Find(string code)
         {
@@ -168,7 +169,7 @@ namespace StandIns.Market
             {
                 return null;
             }
-            code = code.Trim().ToUpperInvariant();
+            code = code.Trim().Replace(" ", string.Empty).ToUpperInvariant();
             var future = Futures.FirstOrDefault(f => f.Code == code);
             if (future != null)
             {
