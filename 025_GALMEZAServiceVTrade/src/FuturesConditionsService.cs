@@ -320,8 +320,9 @@ namespace GALMEZA.Service.VTrade
                         {
                             var status = entrust.Status;
 
-                            // Any status other than reported ends the condition as Invalid.
-                            if (status != "已报")
+                            // A fill is left to DealDeliver, which marks the condition Triggered;
+                            // any other status than reported ends the condition as Invalid.
+                            if (status != "已报" && status != "已成")
                             {
                                 SetConditionStatus(condition, Trade.Abstract.ConditionStatus.Invalid);
                                 Logger.Singleton.Info($"止盈止损委托未报|合约：{condition.Symbol}|ID:{condition.ID}|挂单方向:{EntrustSide}|状态:{status}");
