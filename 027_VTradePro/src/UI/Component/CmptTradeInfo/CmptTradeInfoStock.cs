@@ -375,6 +375,9 @@ namespace VTradePro.UI.Component.CmptTradeInfo
             btnTabTakeProfitStopLossList.Click += (s, e) => { HideTxtAutoSellPrice();TabTakeProfitStopLossList(); };
 
             btnTabConditionList = new DrwButton(Control) { Text = "条件单" };
+            GALMEZA.UI.Core.Style.SetStyleToButtonTabItemCommon(btnTabConditionList);
+            drwTbCtrl.AddTab(btnTabConditionList);
+            btnTabConditionList.Click += (s, e) => { HideTxtAutoSellPrice(); TabConditionOrderList(); };
 
             btnTabHistoryDeliverList = new DrwButton(Control) { Text = "历史成交" };
             GALMEZA.UI.Core.Style.SetStyleToButtonTabItemCommon(btnTabHistoryDeliverList);
@@ -690,6 +693,7 @@ namespace VTradePro.UI.Component.CmptTradeInfo
 
             //更新标题栏的数量
             SetTabTxt(CurrentInfo.Instance.CancelList == null ? 0 : CurrentInfo.Instance.CancelList.Count(), "当前挂单", btnTabCancelList);
+            SetTabTxt(conditionInfo.tbConditionOrder.DataSource.Count(), "条件单", btnTabConditionList);
 
 
             //自动运行"持仓列表","当前挂单","当前成交","当前委托","历史成交"，
@@ -1266,6 +1270,7 @@ namespace VTradePro.UI.Component.CmptTradeInfo
                 TableDraw(btnTabRealEntrustList, tbRealEntrustList, g, rContent);
 
                 TableDraw(btnTabTakeProfitStopLossList, tbTakeProfitStopLossList, g, rContent);
+                ConditionDraw(btnTabConditionList, g, rContent);
                 TableDraw(btnTabRealDeliverList, tbRealDeliverList, g, rContent);
 
                 TableDraw(btnTabHistoryDeliverList, tbHistoryDeliverList, g, rContent);

@@ -1,0 +1,50 @@
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using GALMEZA.Service.RiskMgt;
+using GALMEZA.Service.Storage;
+using GALMEZA.Service.Storage.Model;
+using GALMEZA.Service.VTrade;
+using Microsoft.Extensions.DependencyInjection;
+using VTradePro;
+using VTradePro.FrmCommon;
+using VTradePro.UI.Component;
+using Xunit;
+
+namespace App.Tests
+{
+    public class ConditionTabTests
+    {
+        [Fact]
+        public void TradeInfoConditionTabListsAStoredConditionOrderAndSwitchesItOn()
+        {
+            SessionJobsTests.OnUiThread(() =>
+            {
+                // A pending condition order from an earlier start: it comes back switched off.
+                UserPrm.SysLoginAccount = "T18";
+                SqliteStorage.Instance.GetStockOrders("T18").ToList().ForEach(o => SqliteStorage.Instance.DelStockOrder(o.OrderNo));
+                var order = new StockOrder { OrderType = "条件单", StockCode = "00700.HK", BuyOrSell = "买", Level = 1, ConditionStockNum = int.MaxValue, Price = 500, StockNum = 100 };
+                SqliteStorage.Instance.AddStockOrder(order, "T18");
+
+                var provider = SessionJobsTests.Initialize();
+                VTradeLogin.GetInstance().Platform = FrmLogin.PlatForm = RiskLogin.Instance.Platform = VTradeFuturesLogin.Instance.Platform = "1";
+                VTradeLogin.GetInstance().channelInfo = RiskLogin.Instance.channelInfo = new ChannelInfo { channelName = "hk", channelCodePro = 4 };
+                using (var position = provider.GetRequiredService<FrmPosition>())
+                {
+                    position.Show();
+                    position.Refresh();
+                    Click(position, 618, 74);  // the 条件单 tab
+                    position.Refresh();
+                    Click(position, 173, 128); // 启用 on its row
+                    Assert.True(CodTrade.Instance.ConditionOrders.Single(o => o.OrderNo == order.OrderNo).IsStart);
+                }
+            });
+        }
+
+        private static void Click(Form form, int x, int y)
+        {
+            typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(form, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+        }
+    }
+}
