@@ -247,6 +247,7 @@ namespace VTradePro.FrmStock
         private void FrmL2_FormClosing(object sender, FormClosingEventArgs e)
         {
             AppEvent.GroupStockChange -= new EventHandler<GroupStockChangeEventArgs>(this.AppEvent_GroupStockChangeAsync);
+            this.cmptStockMain.UnRegisterTradeEvent();
         }
 
         private async void AppEvent_GroupStockChangeAsync(object sender, GroupStockChangeEventArgs e)

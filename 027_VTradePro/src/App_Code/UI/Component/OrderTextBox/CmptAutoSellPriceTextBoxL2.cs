@@ -118,6 +118,15 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
         }
 
         /// <summary>
+        /// 窗口关闭时注销应用事件
+        /// </summary>
+        public void UnRegisterEvent()
+        {
+            AppEvent.l2TxtMouseEvent -= AppEvent_L2TxtMouseEvent;
+            AppEvent.CommitAutoSellEvent -= AppEvent_CommitAutoSellEvent;
+        }
+
+        /// <summary>
         /// 通过挂单移除自动交易控件
         /// </summary>
         public void ClearControl()
@@ -167,12 +176,12 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
             // Entrust numbers must parse as int, because the editing dictionaries are keyed by int
             // while cmptAddTextboxDic is keyed by the string EntrustId.
             this.l2AutoSellCacheService.RemoveAutoSellStockEditingDic(int.Parse(entrustNo), false);
-            //界面刷新
+            //界面刷新，已关闭的窗口没有句柄可调用
             if (!this.control.InvokeRequired)
             {
                 this.control.Invalidate();
             }
-            else
+            else if (this.control.IsHandleCreated)
             {
                 this.control.Invoke(new Action(() =>
                 {
@@ -754,12 +763,13 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
         /// </summary>
         public void UpdateEntrustAutoSell(List<Entrust> stockCancels, bool isFromEntrust = true)
         {
-            // Invoke blocks the calling thread until the UI thread has applied the update.
+            // Invoke blocks the calling thread until the UI thread has applied the update; a
+            // closed window has no handle to invoke on and takes no update.
             if (!this.control.InvokeRequired)
             {
                 UpdateEntrustAutoSellToUi(stockCancels, isFromEntrust);
             }
-            else
+            else if (this.control.IsHandleCreated)
             {
                 this.control.Invoke(new Action(() =>
                 {

@@ -812,18 +812,20 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
             GALMEZA.Service.DataExport.CurrentInfo.Instance.PostionDataChange -= CurrentInfo_PostionDataChange;
             GALMEZA.Service.DataExport.CurrentInfo.Instance.PostionPriceDataChange -= CurrentInfo_PostionDataChange;
             conditionService.ConditionChange -= ConditionService_ConditionChange;
+            cmptL2TbCancelList.UnRegisterTradeData();
             timer.Dispose();
         }
 
         private void CurrentInfo_CancelListDataChange(object s, EventArgs e)
         {
             // Data events can arrive off the UI thread. Invoke blocks the raising thread until
-            // the list is bound on the UI thread.
+            // the list is bound on the UI thread. A window closed while the event was on its way
+            // has no handle to invoke on, so the event is dropped.
             if (!control.InvokeRequired)
             {
                 BindCacelListToDataSource(s);
             }
-            else
+            else if (control.IsHandleCreated)
             {
                 control.Invoke(new Action(() =>
                 {
@@ -838,7 +840,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
             {
                 BindPostionData(s);
             }
-            else
+            else if (control.IsHandleCreated)
             {
                 control.Invoke(new Action(() =>
                 {

@@ -688,14 +688,30 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         /// </summary>
         private void RegisterTradeEvent()
         {
-            CurrentInfo.Instance.CancelListDataChange += (s, e) => { this.BindCacelListToDataSource(s); };
-            CurrentInfo.Instance.PostionDataChange += (s, e) => { this.BindPostionData(s); };
-            CurrentInfo.Instance.PostionPriceDataChange += (s, e) => { this.BindPostionData(s); };
-            this.conditionService.ConditionChange += (_, id) =>
-            {
-                RefreshStopProfitLoss();
-            };
+            CurrentInfo.Instance.CancelListDataChange += CurrentInfo_CancelListDataChange;
+            CurrentInfo.Instance.PostionDataChange += CurrentInfo_PostionDataChange;
+            CurrentInfo.Instance.PostionPriceDataChange += CurrentInfo_PostionDataChange;
+            this.conditionService.ConditionChange += ConditionService_ConditionChange;
         }
+
+        /// <summary>
+        /// 窗口关闭时注销交易板块事件并停止闪烁计时器
+        /// </summary>
+        public void UnRegisterTradeEvent()
+        {
+            CurrentInfo.Instance.CancelListDataChange -= CurrentInfo_CancelListDataChange;
+            CurrentInfo.Instance.PostionDataChange -= CurrentInfo_PostionDataChange;
+            CurrentInfo.Instance.PostionPriceDataChange -= CurrentInfo_PostionDataChange;
+            this.conditionService.ConditionChange -= ConditionService_ConditionChange;
+            this.cmptL2TbCancelList.UnRegisterTradeData();
+            this.timer.Dispose();
+        }
+
+        private void CurrentInfo_CancelListDataChange(object s, EventArgs e) { this.BindCacelListToDataSource(s); }
+
+        private void CurrentInfo_PostionDataChange(object s, EventArgs e) { this.BindPostionData(s); }
+
+        private void ConditionService_ConditionChange(object sender, string id) { RefreshStopProfitLoss(); }
         /// <summary>
         /// 绑定L2挂单表格的数据源
         /// </summary>

@@ -125,6 +125,11 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         {
             if (control.InvokeRequired)
             {
+                // A window closed while the list was on its way has no handle to invoke on.
+                if (!control.IsHandleCreated)
+                {
+                    return;
+                }
                 control.Invoke(new Action(() =>
                 {
                     UpdateCancelListDataUi(stockCancels);
@@ -152,24 +157,37 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         private void RegisterTradeData()
         {
 
-            CurrentInfo.Instance.SubAutoSellChange += (s, e) =>
-            {
-                // If the sender is not an AutoSellRecord, this is null and is passed on as it is.
-                var autoSellRecord = s as AutoSellRecord;
-                cmptAutoSellPriceTextBox.UpdateEntrustAutoSellByAutoSellRecord(autoSellRecord, false);
-                BindTbCancelListDataSource();
-                tbCancelList.Invalidate();
-            };
+            CurrentInfo.Instance.SubAutoSellChange += CurrentInfo_SubAutoSellChange;
+            CurrentInfo.Instance.AutoSellDataChange += CurrentInfo_AutoSellDataChange;
+        }
 
-            CurrentInfo.Instance.AutoSellDataChange += (s, e) =>
-            {
-                // Reuses the list from the last UpdateCancelListDataUi call, which is empty until
-                // the first update.
-                cmptAutoSellPriceTextBox.UpdateEntrustAutoSell(StockCancelList, false);
-                BindTbCancelListDataSource();
+        /// <summary>
+        /// 窗口关闭时注销自动卖出事件
+        /// </summary>
+        public void UnRegisterTradeData()
+        {
+            CurrentInfo.Instance.SubAutoSellChange -= CurrentInfo_SubAutoSellChange;
+            CurrentInfo.Instance.AutoSellDataChange -= CurrentInfo_AutoSellDataChange;
+            cmptAutoSellPriceTextBox.UnRegisterEvent();
+        }
 
-                tbCancelList.Invalidate();
-            };
+        private void CurrentInfo_SubAutoSellChange(object s, EventArgs e)
+        {
+            // If the sender is not an AutoSellRecord, this is null and is passed on as it is.
+            var autoSellRecord = s as AutoSellRecord;
+            cmptAutoSellPriceTextBox.UpdateEntrustAutoSellByAutoSellRecord(autoSellRecord, false);
+            BindTbCancelListDataSource();
+            tbCancelList.Invalidate();
+        }
+
+        private void CurrentInfo_AutoSellDataChange(object s, EventArgs e)
+        {
+            // Reuses the list from the last UpdateCancelListDataUi call, which is empty until
+            // the first update.
+            cmptAutoSellPriceTextBox.UpdateEntrustAutoSell(StockCancelList, false);
+            BindTbCancelListDataSource();
+
+            tbCancelList.Invalidate();
         }
         /// <summary>
         /// 监控关闭未撤可撤单文本框
