@@ -46,7 +46,7 @@ namespace App.Tests
             {
                 var provider = SessionJobsTests.Initialize();
                 VTradeLogin.GetInstance().Platform = FrmLogin.PlatForm = RiskLogin.Instance.Platform = VTradeFuturesLogin.Instance.Platform = "1";
-                var symbols = CurrentInfo.SymbolDataService;
+                var symbols = provider.GetRequiredService<ISymbolDataService>();
                 symbols.GetType().GetProperty("SymbolInfos").SetValue(symbols, new List<SymbolInfo> { new SymbolInfo { Symbol = "HSI2612", Name = "HSI2612", SymbolType = new SymbolType { Code = 11000 } } });
                 var l2 = provider.GetRequiredService<FrmL2>();
                 l2.Show();
