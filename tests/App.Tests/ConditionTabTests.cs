@@ -26,19 +26,45 @@ namespace App.Tests
                 var order = new StockOrder { OrderType = "条件单", StockCode = "00700.HK", BuyOrSell = "买", Level = 1, ConditionStockNum = int.MaxValue, Price = 500, StockNum = 100 };
                 SqliteStorage.Instance.AddStockOrder(order, "T18");
 
-                var provider = SessionJobsTests.Initialize();
-                VTradeLogin.GetInstance().Platform = FrmLogin.PlatForm = RiskLogin.Instance.Platform = VTradeFuturesLogin.Instance.Platform = "1";
-                VTradeLogin.GetInstance().channelInfo = RiskLogin.Instance.channelInfo = new ChannelInfo { channelName = "hk", channelCodePro = 4 };
-                using (var position = provider.GetRequiredService<FrmPosition>())
-                {
-                    position.Show();
-                    position.Refresh();
-                    Click(position, 618, 74);  // the 条件单 tab
-                    position.Refresh();
-                    Click(position, 173, 128); // 启用 on its row
-                    Assert.True(CodTrade.Instance.ConditionOrders.Single(o => o.OrderNo == order.OrderNo).IsStart);
-                }
+                OnConditionTab(position => Click(position, 173, 128));  // 启用 on its row
+                Assert.True(CodTrade.Instance.ConditionOrders.Single(o => o.OrderNo == order.OrderNo).IsStart);
             });
+        }
+
+        [Fact]
+        public void DeletingAConditionOrderPlacedInThisRunStopsWatchingIt()
+        {
+            SessionJobsTests.OnUiThread(() =>
+            {
+                // Placed from 工具箱 → 条件单 before 交易信息 opens: stored, switched on and watched.
+                UserPrm.SysLoginAccount = "T18";
+                SqliteStorage.Instance.GetStockOrders("T18").ToList().ForEach(o => SqliteStorage.Instance.DelStockOrder(o.OrderNo));
+                var order = new StockOrder { OrderType = "条件单", StockCode = "00700.HK", BuyOrSell = "买", Level = 1, ConditionStockNum = int.MaxValue, Price = 500, StockNum = 100 };
+                SqliteStorage.Instance.AddStockOrder(order, "T18");
+                order.IsCreate = order.IsStart = true;
+                CodTrade.Instance.ConditionOrders.Add(order);
+
+                OnConditionTab(position => Click(position, 229, 128));  // the delete column of its row
+                Assert.DoesNotContain(order, CodTrade.Instance.ConditionOrders);
+            });
+        }
+
+        /// <summary>
+        /// Opens 交易信息 as the program builds it, shows its 条件单 tab and does what is given there.
+        /// </summary>
+        private static void OnConditionTab(System.Action<FrmPosition> act)
+        {
+            var provider = SessionJobsTests.Initialize();
+            VTradeLogin.GetInstance().Platform = FrmLogin.PlatForm = RiskLogin.Instance.Platform = VTradeFuturesLogin.Instance.Platform = "1";
+            VTradeLogin.GetInstance().channelInfo = RiskLogin.Instance.channelInfo = new ChannelInfo { channelName = "hk", channelCodePro = 4 };
+            using (var position = provider.GetRequiredService<FrmPosition>())
+            {
+                position.Show();
+                position.Refresh();
+                Click(position, 618, 74);  // the 条件单 tab
+                position.Refresh();
+                act(position);
+            }
         }
 
         private static void Click(Form form, int x, int y)

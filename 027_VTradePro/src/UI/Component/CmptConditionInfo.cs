@@ -278,11 +278,20 @@ namespace VTradePro.UI.Component
             {
                 if (stockOrder.IsCreate)
                 {
+                    // A pending order CodTrade already holds (placed or reloaded earlier in this run)
+                    // is listed as that instance, so switching and deleting here act on the order
+                    // that is watched.
+                    var held = CodTrade.Instance.ConditionOrders.Concat(CodTrade.Instance.OrderInfos).FirstOrDefault(s => s.OrderNo == stockOrder.OrderNo && !s.IsOrder);
+                    if (held != null)
+                    {
+                        StockOrders.Add(held);
+                        continue;
+                    }
                     var flag = false;
                     stockOrder.State = stockOrder.IsOrder == true ? "完成" : "";
                     // An order that CodTrade already holds as completed is shown as started.
                     // Otherwise the stored order is added to CodTrade's list and starts switched
-                    // off, so reloaded pending orders must be enabled again by hand.
+                    // off, so pending orders reloaded after a restart must be enabled again by hand.
                     if (stockOrder.OrderType == "条件单")
                     {
                         //完成的条件单

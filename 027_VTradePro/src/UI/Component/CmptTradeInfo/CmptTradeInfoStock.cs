@@ -399,7 +399,7 @@ namespace VTradePro.UI.Component.CmptTradeInfo
                 {
                     if (!this.control.InvokeRequired)
                         UpdatePositionDataUi(s);
-                    else
+                    else if (control.IsHandleCreated)   // a closed window has no handle to invoke on
                     {
                         control.Invoke(new Action(() =>
                         {
@@ -564,7 +564,7 @@ namespace VTradePro.UI.Component.CmptTradeInfo
                 {
                     if (!this.control.InvokeRequired)
                         UpdateCancelListDataUi();
-                    else
+                    else if (control.IsHandleCreated)   // a closed window has no handle to invoke on
                         control.Invoke(new Action(() =>
                         {
                             UpdateCancelListDataUi();

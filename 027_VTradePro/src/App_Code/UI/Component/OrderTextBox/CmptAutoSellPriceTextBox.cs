@@ -89,6 +89,11 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                 control.Invalidate();
                 return;
             }
+            // 已关闭的窗口没有句柄可调用
+            if (!control.IsHandleCreated)
+            {
+                return;
+            }
             control.Invoke(new Action(() =>
             {
                 control.Invalidate();
@@ -676,6 +681,11 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
             if (!control.InvokeRequired)
             { 
                 UpdateEntrustAutoSellToUi(isFromEntrust);
+                return;
+            }
+            // 已关闭的窗口没有句柄可调用，不再更新
+            if (!control.IsHandleCreated)
+            {
                 return;
             }
             control.Invoke(new Action(() =>
