@@ -21,10 +21,7 @@ namespace App.Tests
             SessionJobsTests.OnUiThread(() =>
             {
                 // A pending condition order from an earlier start: it comes back switched off.
-                UserPrm.SysLoginAccount = "T18";
-                SqliteStorage.Instance.GetStockOrders("T18").ToList().ForEach(o => SqliteStorage.Instance.DelStockOrder(o.OrderNo));
-                var order = new StockOrder { OrderType = "条件单", StockCode = "00700.HK", BuyOrSell = "买", Level = 1, ConditionStockNum = int.MaxValue, Price = 500, StockNum = 100 };
-                SqliteStorage.Instance.AddStockOrder(order, "T18");
+                var order = StoreOrder();
 
                 OnConditionTab(position => Click(position, 173, 128));  // 启用 on its row
                 Assert.True(CodTrade.Instance.ConditionOrders.Single(o => o.OrderNo == order.OrderNo).IsStart);
@@ -37,16 +34,25 @@ namespace App.Tests
             SessionJobsTests.OnUiThread(() =>
             {
                 // Placed from 工具箱 → 条件单 before 交易信息 opens: stored, switched on and watched.
-                UserPrm.SysLoginAccount = "T18";
-                SqliteStorage.Instance.GetStockOrders("T18").ToList().ForEach(o => SqliteStorage.Instance.DelStockOrder(o.OrderNo));
-                var order = new StockOrder { OrderType = "条件单", StockCode = "00700.HK", BuyOrSell = "买", Level = 1, ConditionStockNum = int.MaxValue, Price = 500, StockNum = 100 };
-                SqliteStorage.Instance.AddStockOrder(order, "T18");
+                var order = StoreOrder();
                 order.IsCreate = order.IsStart = true;
                 CodTrade.Instance.ConditionOrders.Add(order);
 
                 OnConditionTab(position => Click(position, 229, 128));  // the delete column of its row
                 Assert.DoesNotContain(order, CodTrade.Instance.ConditionOrders);
             });
+        }
+
+        /// <summary>
+        /// The only stored condition order of account T18; its size condition is never met, so it does not fire.
+        /// </summary>
+        private static StockOrder StoreOrder()
+        {
+            UserPrm.SysLoginAccount = "T18";
+            SqliteStorage.Instance.GetStockOrders("T18").ToList().ForEach(o => SqliteStorage.Instance.DelStockOrder(o.OrderNo));
+            var order = new StockOrder { OrderType = "条件单", StockCode = "00700.HK", BuyOrSell = "买", Level = 1, ConditionStockNum = int.MaxValue, Price = 500, StockNum = 100 };
+            SqliteStorage.Instance.AddStockOrder(order, "T18");
+            return order;
         }
 
         /// <summary>
