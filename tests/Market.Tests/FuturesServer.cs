@@ -24,6 +24,12 @@ namespace Market.Tests
         private const string SubService = "GALMEZA.FutureMarket.Protubuf.Rpc.SubMarketService";
         private const string QueryService = "GALMEZA.FutureMarket.Protubuf.Rpc.QueryMarketService";
 
+        /// <summary>
+        /// Holds gRPC's environment for the whole test run: without it each test's server kill shut the environment down, and
+        /// a client call its test had just let go could still be completing then (the test host crashed now and then).
+        /// </summary>
+        private static readonly Channel KeepEnvironment = new Channel("127.0.0.1", 1, ChannelCredentials.Insecure);
+
         private readonly Grpc.Core.Server server;
         private int tokenNo;
         private volatile string liveToken;
