@@ -52,8 +52,7 @@ namespace App.Tests
                     Assert.Same(provider.GetService<FrmSelfSelect>(), provider.GetService<FrmSelfSelect>());
 
                     // What a login on the simulation platform leaves behind, which the main bar's services read.
-                    VTradeLogin.GetInstance().Platform = FrmLogin.PlatForm = RiskLogin.Instance.Platform = VTradeFuturesLogin.Instance.Platform = "1";
-                    VTradeLogin.GetInstance().channelInfo = RiskLogin.Instance.channelInfo = new ChannelInfo { channelName = "hk", channelCodePro = 4 };
+                    SessionJobsTests.LogInToHk();
                     var loginManage = provider.GetService<IProLoginManageClient>();
                     loginManage.loginMonit.platform = 1;
                     loginManage.loginMonit.environment = "product";

@@ -61,8 +61,7 @@ namespace App.Tests
         private static void OnConditionTab(System.Action<FrmPosition> act)
         {
             var provider = SessionJobsTests.Initialize();
-            VTradeLogin.GetInstance().Platform = FrmLogin.PlatForm = RiskLogin.Instance.Platform = VTradeFuturesLogin.Instance.Platform = "1";
-            VTradeLogin.GetInstance().channelInfo = RiskLogin.Instance.channelInfo = new ChannelInfo { channelName = "hk", channelCodePro = 4 };
+            SessionJobsTests.LogInToHk();
             using (var position = provider.GetRequiredService<FrmPosition>())
             {
                 position.Show();

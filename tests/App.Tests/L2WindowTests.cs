@@ -24,8 +24,7 @@ namespace App.Tests
             SessionJobsTests.OnUiThread(() =>
             {
                 var provider = SessionJobsTests.Initialize();
-                VTradeLogin.GetInstance().Platform = FrmLogin.PlatForm = RiskLogin.Instance.Platform = VTradeFuturesLogin.Instance.Platform = "1";
-                VTradeLogin.GetInstance().channelInfo = RiskLogin.Instance.channelInfo = new ChannelInfo { channelName = "hk", channelCodePro = 4 };
+                SessionJobsTests.LogInToHk();
                 var l2 = provider.GetRequiredService<FrmL2>();
                 l2.Show();
                 var main = l2.cmptStockMain;

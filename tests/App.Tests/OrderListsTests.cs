@@ -49,8 +49,7 @@ namespace App.Tests
             SessionJobsTests.OnUiThread(() =>
             {
                 var provider = SessionJobsTests.Initialize();
-                VTradeLogin.GetInstance().Platform = FrmLogin.PlatForm = RiskLogin.Instance.Platform = VTradeFuturesLogin.Instance.Platform = "1";
-                VTradeLogin.GetInstance().channelInfo = RiskLogin.Instance.channelInfo = new ChannelInfo { channelName = "hk", channelCodePro = 4 };
+                SessionJobsTests.LogInToHk();
                 var monit = provider.GetService<IProLoginManageClient>().loginMonit;
                 monit.platform = 1;
                 monit.environment = "product";

@@ -85,8 +85,7 @@ namespace App.Tests
 
                 // A new start: new services, and the main bar brings the saved windows back when it loads.
                 var second = Initialize();
-                VTradeLogin.GetInstance().Platform = FrmLogin.PlatForm = RiskLogin.Instance.Platform = VTradeFuturesLogin.Instance.Platform = "1";
-                VTradeLogin.GetInstance().channelInfo = RiskLogin.Instance.channelInfo = new ChannelInfo { channelName = "hk", channelCodePro = 4 };
+                LogInToHk();
                 var loginManage = second.GetService<IProLoginManageClient>();
                 loginManage.loginMonit.platform = 1;
                 loginManage.loginMonit.environment = "product";
@@ -103,6 +102,15 @@ namespace App.Tests
             ConfigHelper.InitConfigService();
             CompositionRootTests.ServeNodeDirectory(new Uri(ConfigHelper.GetConfig("RenvaVan", "Renvavan_Update_URL")));
             return (IServiceProvider)typeof(Startup).Assembly.GetType("VTradePro.Program").GetMethod("Initialize", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        }
+
+        /// <summary>
+        /// The platform and channel a login leaves for an HK strategy account, as the trade services read them.
+        /// </summary>
+        internal static void LogInToHk()
+        {
+            VTradeLogin.GetInstance().Platform = FrmLogin.PlatForm = RiskLogin.Instance.Platform = VTradeFuturesLogin.Instance.Platform = "1";
+            VTradeLogin.GetInstance().channelInfo = RiskLogin.Instance.channelInfo = new ChannelInfo { channelName = "hk", channelCodePro = 4 };
         }
 
         internal static void OnUiThread(Action body)

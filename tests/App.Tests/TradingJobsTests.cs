@@ -97,8 +97,7 @@ namespace App.Tests
                 try
                 {
                     var provider = SessionJobsTests.Initialize();
-                    VTradeLogin.GetInstance().Platform = FrmLogin.PlatForm = RiskLogin.Instance.Platform = VTradeFuturesLogin.Instance.Platform = "1";
-                    VTradeLogin.GetInstance().channelInfo = RiskLogin.Instance.channelInfo = new ChannelInfo { channelName = "hk", channelCodePro = 4 };
+                    SessionJobsTests.LogInToHk();
                     var loginManage = provider.GetService<IProLoginManageClient>();
                     loginManage.loginMonit.platform = 1;
                     loginManage.loginMonit.environment = "product";
