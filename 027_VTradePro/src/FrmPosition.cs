@@ -161,10 +161,12 @@ namespace VTradePro
         /// <param name="e"></param>
         private void BtnFutures_Click(object sender, EventArgs e)
         {
-            cmptTradeInfoStock.SetVisiable(false);
             cmptTradeInfoFutures.SetVisiable(true);
             this.barType = BarType.FUTURES_HK;
             this.InitBarType();
+            // After the switch: hiding the stock edit boxes repaints the form at once (Mono), and a
+            // repaint still on the stock view would show them again.
+            cmptTradeInfoStock.SetVisiable(false);
         }
 
         protected override void OnMouseDown(MouseEventArgs e)

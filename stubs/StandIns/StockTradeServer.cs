@@ -16,6 +16,7 @@ namespace StandIns
     {
         private static TcpHost host;
         private static Timer matcher;
+        private static long changes;
 
         public static void Start(int port)
         {
@@ -167,9 +168,13 @@ namespace StandIns
             }).ToList();
         }
 
+        /// <summary>
+        /// Today's orders, last changed first (placing, a fill, a modify and a cancel each count), so that page 1,
+        /// which the client reads after each push, holds the orders that changed.
+        /// </summary>
         private static object EntrustPage(Account account, int pageSize, int pageNo)
         {
-            List<HscEntrust> all = account.Orders.Select(o => o.Entrust).OrderByDescending(e => e.entrustNo).ToList();
+            List<HscEntrust> all = account.Orders.OrderByDescending(o => o.Changed).Select(o => o.Entrust).ToList();
             pageSize = Math.Max(1, pageSize);
             bool more = pageNo * pageSize < all.Count;
             return new { totalCount = all.Count, pageNo, nextPage = more ? pageNo + 1 : 0, dataList = Page(all, pageSize, pageNo) };
@@ -505,6 +510,7 @@ namespace StandIns
         /// </summary>
         private static void Push(Account account, HscEntrust e, decimal lastPrice, int lastQty)
         {
+            account.Orders.First(o => o.Entrust == e).Changed = ++changes;
             Send(account, Reply(0, 0, null, new HscOrder
             {
                 entrustNo = e.entrustNo,

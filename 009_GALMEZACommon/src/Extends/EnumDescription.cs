@@ -39,12 +39,12 @@ namespace GALMEZA.Common.Extends
         }
 
         /// <summary>
-        /// 对象列表转为 DataTable，列名取属性的 DisplayName，没有时取属性名
+        /// 对象列表转为 DataTable（只取公有实例属性），列名取属性的 DisplayName，没有时取属性名
         /// </summary>
         public static DataTable ToDataTable<T>(this IEnumerable<T> list)
         {
             DataTable table = new DataTable();
-            PropertyInfo[] props = typeof(T).GetProperties();
+            PropertyInfo[] props = typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance);
             foreach (PropertyInfo prop in props)
             {
                 DisplayNameAttribute attr = (DisplayNameAttribute)Attribute.GetCustomAttribute(prop, typeof(DisplayNameAttribute));

@@ -112,6 +112,7 @@ namespace StandIns
         public HscEntrust Entrust;
         public decimal FrozenCash;
         public decimal FillValue;
+        public long Changed;
     }
 
     public class FuturesOrder

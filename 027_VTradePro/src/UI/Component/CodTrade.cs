@@ -141,6 +141,16 @@ namespace VTradePro.UI.Component
             }
         }
 
+        // A book size as HsMarket writes it: plain below 1000, "K" up to a million, "M" above.
+        private static float SizeToShares(string size)
+        {
+            if (size.EndsWith("M"))
+                return float.Parse(size.TrimEnd('M')) * 1000000;
+            if (size.EndsWith("K"))
+                return float.Parse(size.TrimEnd('K')) * 1000;
+            return float.Parse(size);
+        }
+
         private void ReceiveL2(object obj, object obj2)
         {
             try
@@ -159,9 +169,9 @@ namespace VTradePro.UI.Component
                                 string buy = l2[so.Level - 1].AskSize;
                                 if (buy != null)
                                 {
-                                    // Any "K" suffix is trimmed and the number is multiplied by
-                                    // 1000, e.g. "12.5K" gives 12500.
-                                    if (float.Parse(buy.Trim('K')) * 1000 >= so.ConditionStockNum)
+                                    // The size is in shares, "K" thousands or "M" millions,
+                                    // e.g. "800", "12.5K" (12500), "2.5M" (2500000).
+                                    if (SizeToShares(buy) >= so.ConditionStockNum)
                                     {
                                         so.IsOrder = true;
                                         TradeMsg.GetMsg((b, b1) => { }, MarketType.HK, MsgType.Order, false,
@@ -174,7 +184,7 @@ namespace VTradePro.UI.Component
                                 string sell = l2[so.Level - 1].BidSize;
                                 if (sell != null)
                                 {
-                                    if (float.Parse(sell.Trim('K')) * 1000 >= so.ConditionStockNum)
+                                    if (SizeToShares(sell) >= so.ConditionStockNum)
                                     {
                                         so.IsOrder = true;
                                         TradeMsg.GetMsg((s, s1) => { }, MarketType.HK, MsgType.Order, false,

@@ -163,6 +163,7 @@ namespace VTradePro.UI.Component.CmptTradeInfo
                 tbPostion.CellMouseClick -= TbPostion_CellMouseClick;
                 tbCancelList.CellMouseClick -= tbCancelList_CellMouseClick;
                 btnFullCancel.Click -= btnFullCancel_Click;
+                HideTxtAutoSellPrice();
             }
             Invalidate();
         }

@@ -36,7 +36,8 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
 
         /// <summary>
         /// Detaches every box from the parent and empties the dictionary, so later lookups find
-        /// nothing.
+        /// nothing. A box is detached before it is hidden: hiding a child repaints the parent at once
+        /// (Mono), and that repaint, still drawing the old rows, would show and re-attach the boxes.
         /// </summary>
         public void ClearControl()
         {
@@ -44,8 +45,8 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
             {
                 foreach (CmptAddTextbox txt in cmptAddTextboxDic.Values)
                 {
-                    txt.Visible = false;
                     this.control.Controls.Remove(txt);
+                    txt.Visible = false;
                 }
                 cmptAddTextboxDic.Clear();
             }
