@@ -1,10 +1,17 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using GALMEZA.Service.Market;
+using GALMEZA.Service.Market.StockMarket.ClientAbstract;
+using GALMEZA.Service.Model;
 using GALMEZA.Service.RiskMgt;
 using GALMEZA.Service.Storage;
 using GALMEZA.Service.Storage.Model;
 using GALMEZA.Service.VTrade;
+using GALMEZA.StockLibrary;
 using Microsoft.Extensions.DependencyInjection;
 using VTradePro;
 using VTradePro.FrmCommon;
@@ -41,6 +48,45 @@ namespace App.Tests
                 OnConditionTab(position => Click(position, 229, 128));  // the delete column of its row
                 Assert.DoesNotContain(order, CodTrade.Instance.ConditionOrders);
             });
+        }
+
+        [Fact]
+        public void ConditionOrderCountsTheBookSizeInSharesWhateverItsSuffix()
+        {
+            // As the program joins CodTrade: the condition orders' symbols subscribed for L2, each push checked.
+            var market = new L2Market();
+            var buy = new StockOrder { OrderType = "条件单", StockCode = "09988.HK", BuyOrSell = "买", Level = 1, ConditionStockNum = 5000, Price = 80, StockNum = 100, IsStart = true };
+            var sell = new StockOrder { OrderType = "条件单", StockCode = "09988.HK", BuyOrSell = "卖", Level = 1, ConditionStockNum = 2000000, Price = 80, StockNum = 100, IsStart = true };
+            CodTrade.Instance.ConditionOrders.Add(buy);
+            CodTrade.Instance.ConditionOrders.Add(sell);
+            CodTrade.Instance.EntrustL2(market, HsTradeClient.Instance);
+
+            market.Push(new List<L2> { new L2 { Level = 1, AskSize = "800", BidSize = "1.7K" } }, "09988.HK");
+            Assert.False(buy.IsOrder);   // 800 shares, below 5,000
+            Assert.False(sell.IsOrder);  // 1,700 shares, below 2,000,000
+            market.Push(new List<L2> { new L2 { Level = 1, AskSize = "5K", BidSize = "2.5M" } }, "09988.HK");
+            Assert.True(buy.IsOrder);
+            Assert.True(sell.IsOrder);
+        }
+
+        /// <summary>
+        /// The market side of CodTrade: hands each L2 push to the subscriber, as the market client does.
+        /// </summary>
+        private class L2Market : IMarketMsg
+        {
+            private Action<object, object> subscriber;
+            public ConcurrentDictionary<string, decimal> tosCachDic { get; set; }
+            public ITellezaSubscribeClient subscribeClient { get; set; }
+            public ConcurrentDictionary<string, HKStockInfo> basicDataCachDic { get; set; }
+            public void GetMsg(Action<object, object> action, MarketType area, string symbol, MsgType type) { }
+            public ISubscribeCert SubscribeMsg(Action<object, object> action, MarketType area, string symbols, MsgType type, ISubscribeCert cert = null)
+            {
+                subscriber = action;
+                return cert;
+            }
+            public void GetChartMsg(Action<object, object> action, MarketType area, string symbol, MsgType type, int SymbolType, FqType fqType = FqType.Prev, int limit = 0, int offset = 0) { }
+            public void UnsubscribMsg(ISubscribeCert cert) { }
+            public void Push(List<L2> levels, string symbol) => subscriber(levels, symbol);
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Reflection;
@@ -7,14 +8,18 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using GALMEZA.Common;
+using GALMEZA.Service.DataExport;
+using GALMEZA.Service.Model;
 using GALMEZA.Service.ProLoginManage.ServerImp;
 using GALMEZA.Service.RiskMgt;
 using GALMEZA.Service.Storage;
 using GALMEZA.Service.Storage.Model;
+using GALMEZA.Service.TradeModel.Hs.Oms;
 using GALMEZA.Service.VTrade;
 using Microsoft.Extensions.DependencyInjection;
 using VTradePro;
 using VTradePro.FrmCommon;
+using VTradePro.UI.Component;
 using Xunit;
 using static GALMEZA.Control.Bar.BarFactory;
 
@@ -55,7 +60,7 @@ namespace App.Tests
         }
 
         [Fact]
-        public void TradeInfoDrawsItsFuturesTabSoAClickShowsTheFuturesTables()
+        public void TradeInfoFuturesTabShowsTheFuturesTablesWithoutTheStockEditBoxes()
         {
             OnUiThread(provider =>
             {
@@ -63,8 +68,20 @@ namespace App.Tests
                 {
                     position.Show();
                     position.Refresh();
+                    // 港股 → 当前挂单 with one pending order draws its price and volume boxes.
+                    Click(position, 169, 74);
+                    CurrentInfo.Instance.CancelList = new List<Entrust> { new Entrust { EntrustId = "1", Symbol = "00700.HK", Side = 1, EntrustPrice = 500, EntrustVolume = 100, EntrustType = "限价单", ordStatus = OrdStatus.REPORTED } };
+                    var listChanged = (EventHandler)typeof(CurrentInfo).GetField("CancelListDataChange", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(CurrentInfo.Instance);
+                    var stock = typeof(FrmPosition).GetField("cmptTradeInfoStock", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(position);
+                    listChanged.GetInvocationList().Where(h => h.Target.GetType().GetField("<>4__this")?.GetValue(h.Target) == stock).ToList().ForEach(h => h.DynamicInvoke(CurrentInfo.Instance.CancelList, null));
+                    typeof(Control).GetMethod("OnMouseEnter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(position, new object[] { EventArgs.Empty });  // the pointer over the list
+                    position.Refresh();
+                    position.Refresh();
+                    Assert.Contains(position.Controls.OfType<CmptAddTextbox>(), box => box.Visible);
+
                     Click(position, 160, 48);
                     Assert.Equal(BarType.FUTURES_HK, position.BarType);
+                    Assert.DoesNotContain(position.Controls.OfType<CmptAddTextbox>(), box => box.Visible);
                 }
             });
         }
