@@ -815,6 +815,7 @@ namespace VTradePro.FrmCommon {
                                 table.Columns.Remove("PreNewestPrice");
                                 table.Columns.Remove("LotSize");
                                 table.Columns.Remove("SpreadLevel");
+                                table.Columns.Remove("Zhangdie");
                                 table.Columns["合约/代码"].SetOrdinal(0);
                                 table.Columns["名称"].SetOrdinal(1);
                                 // Characters in the format string that are not date specifiers are
