@@ -262,8 +262,9 @@ namespace StandIns
             };
             account.Enable -= freeze;
             account.Frozen += freeze;
-            account.Orders.Add(new StockOrder { Entrust = entrust, FrozenCash = freeze });
-            Push(account, entrust, 0, 0);
+            StockOrder order = new StockOrder { Entrust = entrust, FrozenCash = freeze };
+            account.Orders.Add(order);
+            Push(account, order, 0, 0);
             return entrust.entrustNo;
         }
 
@@ -331,7 +332,7 @@ namespace StandIns
             }
             Release(account, order, order.FrozenCash);
             order.Entrust.entrustStatus = order.Entrust.cumQty > 0 ? (int)OrdStatus.PART_CANCELED : (int)OrdStatus.ALL_CANCELED;
-            Push(account, order.Entrust, 0, 0);
+            Push(account, order, 0, 0);
             return true;
         }
 
@@ -354,7 +355,7 @@ namespace StandIns
             e.entrustPrice = price;
             e.entrustQty = qty;
             e.entrustTime = Store.Now;
-            Push(account, e, 0, 0);
+            Push(account, order, 0, 0);
             return true;
         }
 
@@ -497,7 +498,7 @@ namespace StandIns
                 EntrustAmount = e.entrustQty
             };
             account.Fills.Add(fill);
-            Push(account, e, price, qty);
+            Push(account, order, price, qty);
             Send(account, Reply(0, 0, null, fill, string.Empty, 102));
             if (e.entrustStatus == (int)OrdStatus.ALL_FINISHED && e.side == 1)
             {
@@ -508,9 +509,10 @@ namespace StandIns
         /// <summary>
         /// Order report (101) of an entrust's current state, with the last fill if there was one.
         /// </summary>
-        private static void Push(Account account, HscEntrust e, decimal lastPrice, int lastQty)
+        private static void Push(Account account, StockOrder order, decimal lastPrice, int lastQty)
         {
-            account.Orders.First(o => o.Entrust == e).Changed = ++changes;
+            order.Changed = ++changes;
+            HscEntrust e = order.Entrust;
             Send(account, Reply(0, 0, null, new HscOrder
             {
                 entrustNo = e.entrustNo,
