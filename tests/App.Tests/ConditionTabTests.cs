@@ -60,6 +60,7 @@ namespace App.Tests
             CodTrade.Instance.ConditionOrders.Add(buy);
             CodTrade.Instance.ConditionOrders.Add(sell);
             CodTrade.Instance.EntrustL2(market, HsTradeClient.Instance);
+            Assert.Single(market.Symbols.Split(','), s => s == "09988.HK");  // two orders on one code, subscribed once
 
             market.Push(new List<L2> { new L2 { Level = 1, AskSize = "800", BidSize = "1.7K" } }, "09988.HK");
             Assert.False(buy.IsOrder);   // 800 shares, below 5,000
@@ -75,6 +76,7 @@ namespace App.Tests
         private class L2Market : IMarketMsg
         {
             private Action<object, object> subscriber;
+            public string Symbols;
             public ConcurrentDictionary<string, decimal> tosCachDic { get; set; }
             public ITellezaSubscribeClient subscribeClient { get; set; }
             public ConcurrentDictionary<string, HKStockInfo> basicDataCachDic { get; set; }
@@ -82,6 +84,7 @@ namespace App.Tests
             public ISubscribeCert SubscribeMsg(Action<object, object> action, MarketType area, string symbols, MsgType type, ISubscribeCert cert = null)
             {
                 subscriber = action;
+                Symbols = symbols;
                 return cert;
             }
             public void GetChartMsg(Action<object, object> action, MarketType area, string symbol, MsgType type, int SymbolType, FqType fqType = FqType.Prev, int limit = 0, int offset = 0) { }

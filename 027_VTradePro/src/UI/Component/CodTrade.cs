@@ -40,16 +40,16 @@ namespace VTradePro.UI.Component
         }
 
         /// <summary>
-        /// Resubscribes every code in OrderInfos as one comma-joined list, e.g. "00700,00005",
+        /// Resubscribes every code in OrderInfos once, as one comma-joined list, e.g. "00700,00005",
         /// passing the previous cert in. With isAdd the new order must be the last one in the list.
         /// </summary>
         public void EntrustTos(IMarketMsg market, ITradeMsg tradeMsg, bool isAdd = false)
         {
             TradeMsg = tradeMsg;
             string computingStr = string.Empty;
-            foreach (StockOrder so in OrderInfos)
+            foreach (string code in OrderInfos.Select(so => so.StockCode).Distinct())
             {
-                computingStr += so.StockCode + ",";
+                computingStr += code + ",";
             }
 
             tosSubscribeResult = market.SubscribeMsg(ReceiveTos, MarketType.HK, computingStr.Trim(','), MsgType.TOS, tosSubscribeResult);
@@ -68,9 +68,9 @@ namespace VTradePro.UI.Component
                 TradeMsg = tradeMsg;
             }
             string computingStr = string.Empty;
-            foreach (StockOrder so in ConditionOrders)
+            foreach (string code in ConditionOrders.Select(so => so.StockCode).Distinct())
             {
-                computingStr += so.StockCode + ",";
+                computingStr += code + ",";
             }
 
             l2SubscribeResult = market.SubscribeMsg(ReceiveL2, MarketType.HK, computingStr.Trim(','), MsgType.L2, l2SubscribeResult);

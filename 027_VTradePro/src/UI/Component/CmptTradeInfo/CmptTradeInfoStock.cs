@@ -1150,7 +1150,7 @@ namespace VTradePro.UI.Component.CmptTradeInfo
             btnTabRealEntrustList.Focused = false;
             btnTabConditionList.Focused = false;
             btnTabHistoryDeliverList.Focused = false;
-            btnTakeProfitStopLoss.Focused = false;
+            btnTabTakeProfitStopLossList.Focused = false;
 
 
 
