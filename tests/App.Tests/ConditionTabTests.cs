@@ -70,8 +70,23 @@ namespace App.Tests
             Assert.True(sell.IsOrder);
         }
 
+        [Fact]
+        public void StopLossFiresOnceTheLossReachesItsRatio()
+        {
+            // As the program joins CodTrade: the take-profit/stop-loss orders' symbols subscribed for TOS, each trade checked.
+            var market = new L2Market();
+            var stop = new StockOrder { OrderType = "止损单", StockCode = "02800.HK", Ratio = -5, CostPrice = 100, Price = 94, StockNum = 100, IsStart = true };
+            CodTrade.Instance.OrderInfos.Add(stop);
+            CodTrade.Instance.EntrustTos(market, HsTradeClient.Instance);
+
+            market.Push(new List<Tos> { new Tos { Price = "97" } }, "02800.HK");
+            Assert.False(stop.IsOrder);  // 3% down, short of the 5% stop
+            market.Push(new List<Tos> { new Tos { Price = "95" } }, "02800.HK");
+            Assert.True(stop.IsOrder);
+        }
+
         /// <summary>
-        /// The market side of CodTrade: hands each L2 push to the subscriber, as the market client does.
+        /// The market side of CodTrade: hands each L2 or TOS push to the subscriber, as the market client does.
         /// </summary>
         private class L2Market : IMarketMsg
         {
@@ -89,7 +104,7 @@ namespace App.Tests
             }
             public void GetChartMsg(Action<object, object> action, MarketType area, string symbol, MsgType type, int SymbolType, FqType fqType = FqType.Prev, int limit = 0, int offset = 0) { }
             public void UnsubscribMsg(ISubscribeCert cert) { }
-            public void Push(List<L2> levels, string symbol) => subscriber(levels, symbol);
+            public void Push(object batch, string symbol) => subscriber(batch, symbol);
         }
 
         /// <summary>

@@ -101,15 +101,15 @@ namespace VTradePro.UI.Component
 
                             switch (so.OrderType)
                             {
-                                // Stop-profit fires when the ratio reaches Ratio. Stop-loss
-                                // compares against |Ratio|, so a Ratio of -5 fires at 5 or below.
+                                // Stop-profit fires when the ratio reaches Ratio. Stop-loss has a
+                                // Ratio of 0 or below, so a Ratio of -5 fires at -5 or below.
                                 case "止盈单":
                                     if (double.Parse(so.AssetBalanceRatio) >= so.Ratio)
                                         isCompute = true;
 
                                     break;
                                 case "止损单":
-                                    if (double.Parse(so.AssetBalanceRatio) <= Math.Abs(so.Ratio))
+                                    if (double.Parse(so.AssetBalanceRatio) <= so.Ratio)
                                         isCompute = true;
                                     break;
                             }
