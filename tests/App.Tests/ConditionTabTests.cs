@@ -2,8 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using System.Windows.Forms;
 using GALMEZA.Service.Market;
 using GALMEZA.Service.Market.StockMarket.ClientAbstract;
 using GALMEZA.Service.Model;
@@ -30,7 +28,7 @@ namespace App.Tests
                 // A pending condition order from an earlier start: it comes back switched off.
                 var order = StoreOrder();
 
-                OnConditionTab(position => Click(position, 173, 128));  // 启用 on its row
+                OnConditionTab(position => SessionJobsTests.Click(position, 173, 128));  // 启用 on its row
                 Assert.True(CodTrade.Instance.ConditionOrders.Single(o => o.OrderNo == order.OrderNo).IsStart);
             });
         }
@@ -45,7 +43,7 @@ namespace App.Tests
                 order.IsCreate = order.IsStart = true;
                 CodTrade.Instance.ConditionOrders.Add(order);
 
-                OnConditionTab(position => Click(position, 229, 128));  // the delete column of its row
+                OnConditionTab(position => SessionJobsTests.Click(position, 229, 128));  // the delete column of its row
                 Assert.DoesNotContain(order, CodTrade.Instance.ConditionOrders);
             });
         }
@@ -130,16 +128,10 @@ namespace App.Tests
             {
                 position.Show();
                 position.Refresh();
-                Click(position, 618, 74);  // the 条件单 tab
+                SessionJobsTests.Click(position, 618, 74);  // the 条件单 tab
                 position.Refresh();
                 act(position);
             }
-        }
-
-        private static void Click(Form form, int x, int y)
-        {
-            typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(form, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
         }
     }
 }

@@ -4,13 +4,10 @@ using System.Reflection;
 using System.Windows.Forms;
 using GALMEZA.Common;
 using GALMEZA.Service.DataExport;
-using GALMEZA.Service.RiskMgt;
 using GALMEZA.Service.Storage;
 using GALMEZA.Service.Storage.Model;
-using GALMEZA.Service.VTrade;
 using Microsoft.Extensions.DependencyInjection;
 using VTradePro;
-using VTradePro.FrmCommon;
 using VTradePro.FrmStock;
 using Xunit;
 
@@ -44,7 +41,7 @@ namespace App.Tests
             SessionJobsTests.OnUiThread(() =>
             {
                 var provider = SessionJobsTests.Initialize();
-                VTradeLogin.GetInstance().Platform = FrmLogin.PlatForm = RiskLogin.Instance.Platform = VTradeFuturesLogin.Instance.Platform = "1";
+                SessionJobsTests.LogInToHk();
                 var symbols = provider.GetRequiredService<ISymbolDataService>();
                 symbols.GetType().GetProperty("SymbolInfos").SetValue(symbols, new List<SymbolInfo> { new SymbolInfo { Symbol = "HSI2612", Name = "HSI2612", SymbolType = new SymbolType { Code = 11000 } } });
                 var l2 = provider.GetRequiredService<FrmL2>();

@@ -152,7 +152,10 @@ namespace App.Tests
             timer.Start();
         }
 
-        private static void Click(Form form, int x, int y)
+        /// <summary>
+        /// A left click at (x, y) of the form, as the form receives it.
+        /// </summary>
+        internal static void Click(Form form, int x, int y)
         {
             typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(form, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });

@@ -69,7 +69,7 @@ namespace App.Tests
                     position.Show();
                     position.Refresh();
                     // 港股 → 当前挂单 with one pending order draws its price and volume boxes.
-                    Click(position, 169, 74);
+                    SessionJobsTests.Click(position, 169, 74);
                     CurrentInfo.Instance.CancelList = new List<Entrust> { new Entrust { EntrustId = "1", Symbol = "00700.HK", Side = 1, EntrustPrice = 500, EntrustVolume = 100, EntrustType = "限价单", ordStatus = OrdStatus.REPORTED } };
                     var listChanged = (EventHandler)typeof(CurrentInfo).GetField("CancelListDataChange", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(CurrentInfo.Instance);
                     var stock = typeof(FrmPosition).GetField("cmptTradeInfoStock", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(position);
@@ -79,7 +79,7 @@ namespace App.Tests
                     position.Refresh();
                     Assert.Contains(position.Controls.OfType<CmptAddTextbox>(), box => box.Visible);
 
-                    Click(position, 160, 48);
+                    SessionJobsTests.Click(position, 160, 48);
                     Assert.Equal(BarType.FUTURES_HK, position.BarType);
                     Assert.DoesNotContain(position.Controls.OfType<CmptAddTextbox>(), box => box.Visible);
                 }
@@ -97,7 +97,7 @@ namespace App.Tests
                 {
                     tools.Show();
                     tools.Refresh();
-                    Click(tools, 40, 330);
+                    SessionJobsTests.Click(tools, 40, 330);
                     Assert.Single(Application.OpenForms.OfType<FrmCondition>());
                 }
             });
@@ -161,12 +161,6 @@ namespace App.Tests
                 }
             };
             timer.Start();
-        }
-
-        private static void Click(Form form, int x, int y)
-        {
-            typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(form, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
         }
 
         private static object Field(object owner, string name)
