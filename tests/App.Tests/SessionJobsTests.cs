@@ -97,6 +97,14 @@ namespace App.Tests
             });
         }
 
+        /// <summary>
+        /// As Program.Main begins: the settings are loaded before any test reaches a service whose static fields read
+        /// them. Test classes run in any order, and one that reached such a service first (CodTrade's trade client, the
+        /// trade login) left its addresses empty for the rest of the run, so every later main bar failed to start.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void LoadSettingsFirst() => ConfigHelper.InitConfigService();
+
         internal static IServiceProvider Initialize()
         {
             ConfigHelper.InitConfigService();
@@ -160,5 +168,16 @@ namespace App.Tests
             typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(form, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
         }
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    /// <summary>
+    /// Marks a module initializer; .NET Framework lacks the attribute, and the compiler finds it by name.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
     }
 }
