@@ -234,8 +234,8 @@ namespace GALMEZA.Control.Bar
             foreach (var key in displays.Keys)
             {
                 // Runs after every display entry has been added, so each display key gets a
-                // matching model entry starting at zero. A display added later through Add gets no
-                // model entry, and the indexer will fail for it.
+                // matching model entry starting at zero. A display added later through Add gets its
+                // model entry there.
                 this.DataSource.Add(new TipModel(title: key, value: decimal.Zero));
             }
         }
@@ -249,8 +249,9 @@ namespace GALMEZA.Control.Bar
             // Rejects duplicate titles with an explicit message rather than relying on the
             // dictionary's own exception.
             if (displays.ContainsKey(tipTitle)) throw new System.Exception($"已经包含该项{tipTitle}");
-            // Only the display dictionary is updated here; the data source gets no matching entry.
+            // The display dictionary and the data source both get an entry under the same key.
             this.displays.Add(tipTitle, display);
+            this.DataSource.Add(new TipModel(title: tipTitle, value: decimal.Zero));
         }
         /// <summary>
         /// 从指引条中删除显示项
