@@ -50,8 +50,8 @@ namespace GALMEZA.Service.Trade.Abstract
         /// <returns></returns>
         public IEnumerable<Condition> GetTosTrrigerCondition(MarketTriggerEventArgs tosTrigger)
         {
-            // Only the query building runs under the lock. The returned sequence is lazy and reads
-            // ListConditions later, outside the lock.
+            // The query is built and evaluated under the lock. The returned sequence is a snapshot
+            // and does not read ListConditions later.
             lock (locker)
             {
                 //止盈 买方向
@@ -67,7 +67,7 @@ namespace GALMEZA.Service.Trade.Abstract
                 // Order is take-profit buy, take-profit sell, stop-loss buy, stop-loss sell.
                 // Within each group the condition nearest the price comes first; a condition with
                 // a null trigger price matches none.
-                return takeProfitBuyConditions.Concat(takeProfitSellConditions).Concat(stopLossBuyConditions).Concat(stopLossSellConditions);//触发条件单
+                return takeProfitBuyConditions.Concat(takeProfitSellConditions).Concat(stopLossBuyConditions).Concat(stopLossSellConditions).ToList();//触发条件单
             }
         }
     }
