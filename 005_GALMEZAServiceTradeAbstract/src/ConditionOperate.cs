@@ -148,8 +148,10 @@ namespace GALMEZA.Service.Trade.Abstract
                         // to the minute.
                         var cleartime = DateTime.Parse(DateTime.Now.ToString("yyyy-MM-dd 17:00:00"));
                         var nowDateTime = DateTime.Parse(DateTime.Now.ToString("yyyy-MM-dd HH:mm:00"));
+                        // The session before today's began at 17:00 on the previous weekday (Friday on a Monday).
+                        var lastSessionDate = cleartime.Date.AddDays(cleartime.DayOfWeek == DayOfWeek.Monday ? -3 : -1);
                         //条件单保存时间在当前交易时段内（以17点为界）则加载条件单
-                        if ((savedModel.DateTime.Date < cleartime.Date && savedModel.DateTime.TimeOfDay > cleartime.TimeOfDay) ||
+                        if ((savedModel.DateTime.Date < cleartime.Date && savedModel.DateTime.Date >= lastSessionDate && savedModel.DateTime.TimeOfDay > cleartime.TimeOfDay && nowDateTime.TimeOfDay < cleartime.TimeOfDay) ||
                             (savedModel.DateTime.Date == cleartime.Date && ((nowDateTime.TimeOfDay < cleartime.TimeOfDay && savedModel.DateTime.TimeOfDay < cleartime.TimeOfDay) || (nowDateTime.TimeOfDay >= cleartime.TimeOfDay && savedModel.DateTime.TimeOfDay > cleartime.TimeOfDay)))
                             )
                         {
