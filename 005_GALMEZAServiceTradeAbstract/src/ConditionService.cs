@@ -118,6 +118,7 @@ namespace GALMEZA.Service.Trade.Abstract
             }
             Logger.Singleton.Info("止盈止损|合约主动失效|合约：" + symbol);
             ConditionChange?.Invoke(this, "");
+            conditionOperate.SaveCondition();
             return true;
         }
 
@@ -174,7 +175,7 @@ namespace GALMEZA.Service.Trade.Abstract
 
         /// <summary>
         /// Builds a new UnTrigger condition, stores it under its symbol, subscribes to the symbol's
-        /// ticks and persists. Returns the new ID even when the condition is merged or not stored.
+        /// ticks and persists. Returns the existing ID when the condition is merged into one.
         /// </summary>
         private string SetCondition(string symbol, int volume, int size, string conditionName, decimal costPrice, TradeDirection direction, ITosTrigger trigger, decimal? profitLossRadio = null)
         {
@@ -214,12 +215,14 @@ namespace GALMEZA.Service.Trade.Abstract
                     // False means an existing same-price condition was updated in its place.
                     if (InvalidCondition(val, condition))
                         val.AddCondition(condition);
+                    else
+                        conditionID = val.ListConditions.First(m => m.Status == ConditionStatus.UnTrigger && m.Direction == condition.Direction && m.TriggerPrice == condition.TriggerPrice).ID;
                     return val;
                 });
 
                 monitor.SetTriggerAsync(symbol, trigger);
 
-                // Raised with the new ID even when the condition was merged into an existing one.
+                // Raised with the existing ID when the condition was merged into an existing one.
                 ConditionChange?.Invoke(this, conditionID);
                 conditionOperate.SaveCondition();
                 return conditionID;
