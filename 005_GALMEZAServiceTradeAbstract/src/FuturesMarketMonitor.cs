@@ -19,13 +19,15 @@ namespace GALMEZA.Service.Trade.Abstract
             this.futuresMarketService = futuresMarketService;
         }
         /// <summary>
-        /// async void, so subscription errors are not visible to the caller. Two concurrent calls
+        /// async void; subscription errors are logged rather than surfaced to the caller. Two concurrent calls
         /// for a new symbol can both subscribe; the second add then fails and is logged.
         /// </summary>
         public async void SetTriggerAsync(string symbol, ITosTrigger trigger)
         {
             if (!CertDic.TryGetValue(symbol,out var cert))
             {
+                try
+                {
                 cert = await futuresMarketService.SubscribeTosAsync(new TosSubscribe((_symbol, _data) =>
                 {
                     // Ticks without a side (SideType.Not) are dropped and never evaluated.
@@ -36,6 +38,12 @@ namespace GALMEZA.Service.Trade.Abstract
                     // Throws if nothing has subscribed to Triggered.
                     Triggered.Invoke(this, new MarketTriggerEventArgs(_symbol, Convert.ToDecimal(_data.Price)));
                 }, cert, new[] { symbol }));
+                }
+                catch (Exception ex)
+                {
+                    Common.Logs.Logger.Singleton.Info("条件单订阅失败.合约:" + symbol + " " + ex);
+                    return;
+                }
 
                 var addResult = CertDic.TryAdd(symbol, cert);
                 if (!addResult)
