@@ -45,10 +45,10 @@ namespace GALMEZA.Service.Trade.Abstract
         {
             foreach (Tos item in (List<Tos>)tos)
             {
-                // Return, not continue: the first Sell ends handling of the whole batch.
+                // Continue: a Sell tick is skipped and the rest of the batch is still handled.
                 if (item.Side == Side.Sell)
                 {
-                    return;
+                    continue;
                 }
 
                 // Throws if nothing has subscribed to Triggered.
