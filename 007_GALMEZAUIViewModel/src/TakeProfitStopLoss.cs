@@ -97,7 +97,7 @@ namespace GALMEZA.UI.ViewModel
 
                 // If the price already has no more decimals than the tick precision, it is shown
                 // unchanged. For example, 3.5 with Radis 2 has one decimal.
-                if (TriggerPrice.ToString().Length - TriggerPrice.ToString().IndexOf(".") - 1 <= Radis)
+                if (TriggerPrice.ToString().TrimEnd('0').Length - TriggerPrice.ToString().IndexOf(".") - 1 <= Radis)
                 {
                     return TriggerPrice.ToString();
                 }
