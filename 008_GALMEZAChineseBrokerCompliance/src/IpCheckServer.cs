@@ -216,7 +216,8 @@ namespace GALMEZA.ChineseBrokerCompliance
         {
             DetectionMode mode = DetectionMode.Loose;
              VpnProxyDetector detector = new VpnProxyDetector();
-                return detector.IsActive(mode);
+                isOpenVpn = detector.IsActive(mode);
+                return isOpenVpn;
         }
     }
 }
