@@ -36,14 +36,14 @@ namespace GALMEZA.ChineseBrokerCompliance
             uint offset = (idx * 256 + idx2) * 8;
             uint l = BitConverter.ToUInt32(_vectorIndex, (int)offset);
             uint r = BitConverter.ToUInt32(_vectorIndex, (int)offset + 4);
-            // Each segment record is 12 bytes: a 4-byte start IP, a 4-byte end IP, a 2-byte data
+            // Each segment record is 14 bytes: a 4-byte start IP, a 4-byte end IP, a 2-byte data
             // length and a 4-byte data offset. The upper bound is the last record's index.
-            int low = 0, high = (int)((r - l) / 12);
+            int low = 0, high = (int)((r - l) / 14);
 
             while (low <= high)
             {
                 int mid = (low + high) >> 1;
-                int pos = (int)(l + mid * 12);
+                int pos = (int)(l + mid * 14);
                 uint start = BitConverter.ToUInt32(_content, pos);
                 if (ip < start) { high = mid - 1; continue; }
                 uint end = BitConverter.ToUInt32(_content, pos + 4);
