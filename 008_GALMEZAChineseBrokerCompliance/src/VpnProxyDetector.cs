@@ -148,7 +148,8 @@ namespace GALMEZA.ChineseBrokerCompliance
                     if (!HasUsableUnicastAddress(nic)) continue;
 
                     bool looksLikeVpnByName =
-                        NameLooksLikeVpn(nic.Name) || NameLooksLikeVpn(nic.Description);
+                        (NameLooksLikeVpn(nic.Name) || NameLooksLikeVpn(nic.Description)) &&
+                        (nic.Description ?? string.Empty).IndexOf("teredo", StringComparison.OrdinalIgnoreCase) < 0;
 
                     bool looksLikePppType =
                         nic.NetworkInterfaceType == NetworkInterfaceType.Ppp;
