@@ -13,7 +13,7 @@ namespace GALMEZA.Common
         /// </summary>
         public static bool CheckIsDigit(string data)
         {
-            Regex myReg = new Regex(@"^(-?[0-9]*[.]*[0-9]{0,3})$");
+            Regex myReg = new Regex(@"^(-?[0-9]*[.]?[0-9]{0,3})$");
             return myReg.IsMatch(data);
         }
 
@@ -24,7 +24,7 @@ namespace GALMEZA.Common
         {
             if (data.ToUpper().EndsWith("K") || data.ToUpper().EndsWith("M"))
             {
-                if (CheckDigit.CheckIsDigit(data.Trim().Substring(0, data.Trim().Length - 1)))
+                if (CheckDigit.CheckIsDigit(data.Trim().Substring(0, data.Trim().Length - 1)) && Regex.IsMatch(data, "[0-9]"))
                 {
                     return true;
                 }
