@@ -58,7 +58,7 @@ namespace CommonLb
                                             //CellType(Unknown = -1,Numeric = 0,String = 1,Formula = 2,Blank = 3, Boolean = 4,Error = 5,)
                                             if (row.GetCell(j).CellType == CellType.Formula)
                                             {
-                                                dr[j] = row.GetCell(j).StringCellValue;
+                                                dr[j] = row.GetCell(j).CachedFormulaResultType == CellType.Numeric ? row.GetCell(j).NumericCellValue.ToString() : row.GetCell(j).StringCellValue;
                                             }
                                             else
                                             {
