@@ -18,6 +18,7 @@ namespace GALMEZA.Common
 
         public void Add(K key, V val)
         {
+            list.Remove(key);
             list.AddFirst(key);
             dic.AddOrUpdate(key, val);
             if (list.Count > capacity)
