@@ -98,10 +98,7 @@ namespace GALMEZA.Common
                 byte[] buffer = new byte[fileStream.Length];
                 fileStream.Read(buffer, 0, buffer.Length);
                 fileStream.Close();
-                if (!File.Exists(ZipedFile))
-                {
-                    fileStream = File.Create(ZipedFile);
-                }
+                fileStream = File.Create(ZipedFile);
                 myZipOutputStream = new ZipOutputStream(fileStream);
                 if (Password != null)
                 {
