@@ -253,9 +253,9 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
         {
             CurrentInfo.Instance.CancelListDataChange -= this.EntrustDataChange;
             CurrentInfo.Instance.RealDeliverDataChange -= this.DeliverDataChange;
-            // Both delivery events feed DeliverDataChange here, so a history push also clears the
+            // History pushes feed DeliverHistoryChanged here, so they are kept apart from the
             // real-time set.
-            CurrentInfo.Instance.HistoryDeliverDataChange -= this.DeliverDataChange;
+            CurrentInfo.Instance.HistoryDeliverDataChange -= this.DeliverHistoryChanged;
             base.GcCollect();
         }
 
@@ -264,7 +264,7 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
             EnableShowSignal = true;
             CurrentInfo.Instance.CancelListDataChange += this.EntrustDataChange;
             CurrentInfo.Instance.RealDeliverDataChange += this.DeliverDataChange;
-            CurrentInfo.Instance.HistoryDeliverDataChange += this.DeliverDataChange;
+            CurrentInfo.Instance.HistoryDeliverDataChange += this.DeliverHistoryChanged;
             CurrentInfo.Instance.RefreshHistoryDeliver();
             CurrentInfo.Instance.RefreshRealDeliver();
             CurrentInfo.Instance.RefreshCancelList();
