@@ -104,7 +104,7 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
                         break;
                 }
 
-                if (KPts.Data.Count <= 0)
+                if (CurrentTab.Type != Tab.ChartDataType.Minute && KPts.Data.Count <= 0)
                 {
                     return;
                 }
@@ -788,8 +788,8 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
                             {
                                 var timePt = arr[i];
                                 var time = timePt.Time;
-                                // Points with a default time are skipped and stay at (0,0) in
-                                // ptArr, which pulls the polygon to the origin.
+                                // Points with a default time repeat the previous point in ptArr,
+                                // or the bottom-left corner when no earlier point exists.
                                 if (default(DateTime) != time)
                                 {
                                     float yx = ClientRectangle.Bottom - (arr[i].Close - MinVal) / stickSpace * ClientRectangle.Height;
@@ -804,6 +804,10 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
                                     }
 
                                     ptArr[i + ptArrCount / 2] = new PointF(x, yx);
+                                }
+                                else
+                                {
+                                    ptArr[i + ptArrCount / 2] = i > 0 ? ptArr[i + ptArrCount / 2 - 1] : new PointF(leftBoard, ClientRectangle.Bottom);
                                 }
                             }
                             ptArr[0] = new PointF(leftBoard, ClientRectangle.Bottom);
