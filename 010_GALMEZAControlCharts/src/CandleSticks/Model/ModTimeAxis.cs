@@ -73,7 +73,7 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
             int rightIndex = modChartMajor.RightIndex;
             // The indices are shifted by one because pts[0] is the bottom-left anchor of the
             // polygon, so point k sits at pts[k + 1].
-            if (leftIndex + 1 < 0 || leftIndex + 1 >= lstKPts.Count || rightIndex + 1 < 0 || rightIndex + 1 >= lstKPts.Count) return;
+            if (leftIndex + 1 < 0 || leftIndex + 1 > lstKPts.Count || rightIndex + 1 < 0 || rightIndex + 1 > lstKPts.Count) return;
 
             if (lstKPts.Count <= 0) return;
             rect.X += ModYAxis.YAXIS_WIDTH;
