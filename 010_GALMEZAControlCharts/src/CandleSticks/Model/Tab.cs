@@ -394,7 +394,7 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
 		/// <returns></returns>
 		private ChartData<KPt> CalcWeekKPt()
 		{
-			if(kPts.Data==null)
+			if(kPts.Data==null || kPts.Data.Count==0)
 			{
 				return kPts;
 			}
@@ -426,8 +426,8 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
 					preKPt.TurnOver += kpt.TurnOver;
 				}
 			}
-			// This drops the empty seed. An empty Data list reaches here with only the seed added,
-			// so the result is the lone empty seed.
+			// This drops the empty seed. An empty Data list returns before the loop and never
+			// reaches here.
 			list.RemoveAt(0);
 			list.Add(preKPt);
 			chartData.Data = list;
@@ -440,7 +440,7 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
 		/// <returns></returns>
 		private ChartData<KPt> CalcMonthKPt()
 		{
-			if(kPts.Data==null)
+			if(kPts.Data==null || kPts.Data.Count==0)
 			{
 				return kPts;
 			}
@@ -476,7 +476,7 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
 		/// <returns></returns>
 		private ChartData<KPt> CalcYearKPt()
 		{
-			if(kPts.Data==null)
+			if(kPts.Data==null || kPts.Data.Count==0)
 			{
 				return kPts;
 			}
