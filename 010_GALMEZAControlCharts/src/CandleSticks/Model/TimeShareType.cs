@@ -25,8 +25,7 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
             set
             {
                 _tradeTime = value;
-                // Setting TradeTime rebuilds the counts; TimeXAxis is only appended to, so setting
-                // it twice adds the points twice.
+                // Setting TradeTime rebuilds the counts and TimeXAxis.
                 SelectTimePoint(value);
             }
         }
@@ -40,6 +39,10 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
             if (tradeTimeCount > 0)
             {
                 ShareTotalPointCount = 0;
+                ShareStartPointCount = 0;
+                ShareMidPointCount = 0;
+                ShareEndPointCount = 0;
+                TimeXAxis.Clear();
                 var index = 0;
                 foreach (var item in tradeTimeLst)
                 {
