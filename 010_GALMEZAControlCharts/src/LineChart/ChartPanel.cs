@@ -206,9 +206,12 @@ namespace GALMEZA.Control.Charts.LineChart
             // refreshing, since it decides axis range and label format.
             ChartDateType =  date_type ;
             ChartDataType =  data_type ;
-            // Clears the old list before replacing the reference; if the caller passes the same
-            // list it was given last time, this empties its data.
-            ListData.Clear();
+            // Clears the old list before replacing the reference, unless the caller passes the
+            // same list it was given last time.
+            if (!ReferenceEquals(ListData, lstcm))
+            {
+                ListData.Clear();
+            }
             ListData = lstcm;
             List<decimal> lstY = new List<decimal>();
             List<decimal> lstX = new List<decimal>();
@@ -436,7 +439,7 @@ namespace GALMEZA.Control.Charts.LineChart
 
                 #region 算折线图的Y
                 // Pixels are mapped by counting one-pixel steps down from _maxY until the value is
-                // reached; a zero range skips this and leaves Y unchanged.
+                // reached; a zero range places every point at mid-height instead.
                 decimal step = (_maxY - _minY) / (decimal)hMid;
                 int index = 0;
                 if (step > 0)
@@ -452,6 +455,13 @@ namespace GALMEZA.Control.Charts.LineChart
                         // same order and length as ListData.
                         ListData[index].Y = Top - 1 + (float)yCount;
                         index += 1;
+                    }
+                }
+                else
+                {
+                    foreach (var item in ListData)
+                    {
+                        item.Y = Top + hMid / 2;
                     }
                 }
                 #endregion
