@@ -42,7 +42,7 @@ namespace GALMEZA.Service.DataExport
         private bool isGetFPosition = false;
         /// <summary>
         /// ContractMulti and MortgageFundUnit are shared fields; if a position's symbol has no
-        /// match in futureInfoList, the values from the previously processed position are used.
+        /// match in futureInfoList, both are reset to zero.
         /// </summary>
         private int ContractMulti = 0;//期货品种合约乘数
         private double MortgageFundUnit = 0;//期货持仓品种保证金
@@ -208,11 +208,11 @@ namespace GALMEZA.Service.DataExport
             {
                 try
                 {
-                    // Only the first position with this symbol is updated.
+                    // Every position with this symbol is updated.
                     var positionList = FPosition.Where(a => a.Symbol.Equals(symbol)).ToList();
-                    if (positionList.Count > 0)
+                    foreach (var symbolPosition in positionList)
                     {
-                        symbolFPosition = positionList[0];
+                        symbolFPosition = symbolPosition;
                         if (symbolFPosition.Symbol.Equals(symbol))
                         {
                             symbolFPosition.NewestPrice = price;
@@ -246,6 +246,11 @@ namespace GALMEZA.Service.DataExport
                 ContractMulti = Int32.Parse(list[0].ContractSize.ToString());
 
                 symbolFPosition.Name = list[0].Alias;
+            }
+            else
+            {
+                MortgageFundUnit = 0;
+                ContractMulti = 0;
             }
 
             // Zero values are only logged; the results below are still written, and margin and
