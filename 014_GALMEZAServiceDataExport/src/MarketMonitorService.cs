@@ -153,6 +153,7 @@ namespace GALMEZA.Service.DataExport
             }
             catch (Exception ex)
             {
+                Logger.Singleton.Error($"读取价格预警文件异常:{ex}");
             }
         }
 
