@@ -579,7 +579,7 @@ namespace GALMEZA.Service.Market.FuturesMarket.ServiceImpl
 
         private void SendSubscribeMessage(SubscribeType type, IEnumerable<string> symbols)
         {
-            if (subscribeClient == null)
+            if (subscribeClient == null || rpcSubToken == null)
                 return;
             // The list is created only on the first failure, so a fully successful batch allocates
             // nothing.
