@@ -49,6 +49,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
         //更新配置
         public void RefrashConnectNodeList()
         {
+        retry:
             try
             {
                 string url = Common.ConfigHelper.GetConfig("RenvaVan", "Renvavan_Update_URL");
@@ -118,13 +119,12 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
                     preServersEndPointId = minDelayMarketAddress.endpointId;
                 }
 
-                // Retries every 5 seconds with no limit, blocking the calling thread and recursing
-                // once per attempt, until a node list is obtained.
+                // Retries every 5 seconds with no limit, blocking the calling thread and starting
+                // over once per attempt, until a node list is obtained.
                 if (minDelayServers == null)
                 {
                     Task.Delay(5000).Wait();
-                    RefrashConnectNodeList();
-                    return;
+                    goto retry;
                 }
                 // Raised only after minDelayServers is set, so subscribers can read the chosen
                 // servers right away.
