@@ -169,11 +169,12 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
         public virtual void Start()
         {
             // A concurrent Start call fails TryEnter and returns without starting a second
-            // listener. A later call after the first has finished can still start another.
+            // listener. A later call after the first has finished returns because isStart is set.
             if (Monitor.TryEnter(startLocker))
             {
                 try
                 {
+                    if (isStart) return;
                     Task.Factory.StartNew(ListeningAsync, TaskCreationOptions.LongRunning);
                     isStart = true;
                 }
@@ -281,7 +282,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
             try
             {
 
-                await Task.Run(() =>
+                await Task.Run(async () =>
                 {
                     while (true)
                     {
@@ -290,7 +291,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
                             break;
                         }
                         SendMessage(request);
-                        Task.Delay(100);
+                        await Task.Delay(100);
                     }
                 });
 
@@ -824,6 +825,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
             {
                 // TrySetException is used because a response may complete the source between
                 // WhenAny returning and this line.
+                ctsCallback.TryRemove(request.RequestId, out _);
                 cts.TrySetException(new TimeoutException(ClientName + "等待TCP返回超时,RequestId:" + request.RequestId));
             }
             // This returns the response, or throws the send error or the TimeoutException.
