@@ -160,6 +160,8 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
             {
                 try
                 {
+                    if (isStart)
+                        return;
                     Task.Factory.StartNew(this.ListeningAsync, TaskCreationOptions.LongRunning);
                     isStart = true;
                 }
@@ -421,7 +423,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
             var taskCompletionSource = new TaskCompletionSource<PBResponse>();
             try
             {
-                request.RequestId = $"{request.RequestMsgType}-{request.GetHashCode()}";
+                request.RequestId = $"{request.RequestMsgType}-{Guid.NewGuid():N}";
                 ctsCallback.TryAdd(request.RequestId, taskCompletionSource);
                 if (isInitSocket)
                     await this.SendMessageAsync(request);
@@ -605,6 +607,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
         private byte[] Packet(PBRequest request)
         {
             request.Sid = HsLogin.Instance.SID;
+            request.Sign = ByteString.Empty;
             request.Sign = ByteString.CopyFrom(HMACSHA1Util.Encrypt(request.ToByteArray(), option.Signkey));
             var data = ZLibUtil.compressBytes(request.ToByteArray());
             var header = new MessageHeader()
