@@ -98,6 +98,10 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
             {
                 try
                 {
+                    if (isStart)
+                    {
+                        return;
+                    }
                     Task.Factory.StartNew(ListeningAsync, TaskCreationOptions.LongRunning);
                     isStart = true;
                 }
@@ -623,11 +627,17 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
                 return (default(MessageHeader), null);
             }
             byte[] buffer = new byte[4];
-            // The 4-byte header read assumes the whole header arrives in one read; a zero result
+            // The 4-byte header is read until all four bytes arrive; a zero result
             // means the remote side closed the stream.
-            if (await client.GetStream().ReadAsync(buffer, 0, 4) == 0)
+            int headerRead = 0;
+            while (headerRead < 4)
             {
-                throw new IOException(ClientName + "连接已被远端关闭");
+                int n = await client.GetStream().ReadAsync(buffer, headerRead, 4 - headerRead);
+                if (n == 0)
+                {
+                    throw new IOException(ClientName + "连接已被远端关闭");
+                }
+                headerRead += n;
             }
             MessageHeader header = MessageHeader.Parse(buffer);
             // The chunk is capped at 81920 bytes so a large declared length does not allocate one
