@@ -63,9 +63,8 @@ namespace GALMEZA.Service.ProLoginManage.ServerImp
         /// </summary>
         public async Task LoginProOmsMiddle()
         {
-            // The lock serializes the login send, but SendDataToTcp writes to the same stream
-            // without it.
-            lock (LoginProOmsMiddleLock)
+            // The lock serializes the login send with SendDataToTcp, which writes to the same stream.
+            lock (lockSendDataToTcp)
             {
                 try
                 {
@@ -168,12 +167,12 @@ namespace GALMEZA.Service.ProLoginManage.ServerImp
                     tcpTrade.NoDelay = true;
                     Logger.Singleton.Info("开始连接HS风控服务器...");
                     tcpTrade.Connect(addressHouseTrade);
+                    stream = tcpTrade.GetStream();
                     this.IsTradeOnline = true;
                     if (this.isLogined && !string.IsNullOrEmpty(hsLogin.SID))
                     {
                         
-                        // Not awaited; the stream field is still the old one here, so this send
-                        // can miss the new link.
+                        // Not awaited; the stream field already holds the new link here.
                         this.LoginProOmsMiddle();
                     }
                 }
@@ -209,19 +208,27 @@ namespace GALMEZA.Service.ProLoginManage.ServerImp
                                 //服务器发送的字节数  
                                 //如果循环次数为0，证明不存在任何消息来源，服务器可能已经断开连接  
                                 headBytes = new byte[4];
-                                // Can return fewer than 4 bytes, and the head is then decoded from
-                                // a partial read.
+                                // Can return fewer than 4 bytes, so the rest of the head is read
+                                // before it is decoded.
                                 int headRevLen = stream.Read(headBytes, 0, 4);
                                 if (headRevLen == 0)
                                 {
                                     Logger.Singleton.Warn("返回长度为0");
                                     break;
                                 }
+                                while (headRevLen < 4)
+                                {
+                                    int headPart = stream.Read(headBytes, headRevLen, 4 - headRevLen);
+                                    if (headPart == 0)
+                                    {
+                                        throw new IOException("连接已关闭");
+                                    }
+                                    headRevLen += headPart;
+                                }
                                 //头部值，第一部分为消息体的长度  
                                 int bodyLength = BitConverter.ToInt32(headBytes, 0);
-                                // Caps a frame at 2,000,024 bytes; a negative length passes this
-                                // check and is then skipped as empty.
-                                if (bodyLength > MaxBodyLength)
+                                // Caps a frame at 2,000,024 bytes; a negative length is rejected.
+                                if (bodyLength > MaxBodyLength || bodyLength < 0)
                                 {
                                     throw new IOException("消息长度超出范围:" + bodyLength);
                                 }
@@ -330,14 +337,17 @@ namespace GALMEZA.Service.ProLoginManage.ServerImp
             {
                 if (this.IsTradeOnline)
                 {
-                    string sendDic = JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.None);
-                    this.GetBodyBytes(sendDic);
-                    if (this.tcpTrade != null && sendDic != null && !string.IsNullOrEmpty(sendDic) && sendDic != "null")
+                    lock (lockSendDataToTcp)
                     {
-                        Logger.Singleton.Info("Hs风控服务器的数据:" + sendDic);
-                        if (tcpTrade.Connected && stream != null)
+                        string sendDic = JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.None);
+                        this.GetBodyBytes(sendDic);
+                        if (this.tcpTrade != null && sendDic != null && !string.IsNullOrEmpty(sendDic) && sendDic != "null")
                         {
-                            stream.Write(sendBytes, 0, sendBytes.Length);
+                            Logger.Singleton.Info("Hs风控服务器的数据:" + sendDic);
+                            if (tcpTrade.Connected && stream != null)
+                            {
+                                stream.Write(sendBytes, 0, sendBytes.Length);
+                            }
                         }
                     }
                 }
