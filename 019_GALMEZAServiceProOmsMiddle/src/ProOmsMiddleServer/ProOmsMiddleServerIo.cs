@@ -469,8 +469,9 @@ namespace GALMEZA.Service.ProOmsMiddle.ProOmsMiddleServer
                     if (parameter == null)
                     {
                         parameter = new List<Action<object, object>>();
-                        parameter.Add(action);
+                        responseActionDic[requestType] = parameter;
                     }
+                    parameter.Add(action);
 
                 }
                 else
