@@ -373,6 +373,8 @@ namespace GALMEZA.Service.ProOmsMiddle.ServerImp
         {
             try
             {
+                lock (LoginProOmsMiddleLock)
+                {
                 if (IsTradeOnline)
                 {
                     string s = JsonConvert.SerializeObject(obj, Formatting.None);
@@ -382,12 +384,13 @@ namespace GALMEZA.Service.ProOmsMiddle.ServerImp
                        GALMEZA.Common.Logs.Logger.Singleton.Info("Hs风控服务器的数据:" + s);
                         if (this.tcpTrade.Connected && this.stream != null)
                         {
-                            // Writes the sendBytes field set by GetBodyBytes above. Unlike login,
-                            // this write runs outside any lock, so concurrent sends can interleave
+                            // Writes the sendBytes field set by GetBodyBytes above. Like login,
+                            // this write runs under the login lock, so sends do not interleave
                             // the shared buffer.
                             this.stream.Write(sendBytes, 0, sendBytes.Length);
                         }
                     }
+                }
                 }
             }
             catch (Exception ex)
