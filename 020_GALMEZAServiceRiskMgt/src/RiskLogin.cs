@@ -151,7 +151,7 @@ namespace GALMEZA.Service.RiskMgt
             if ((bool)json["success"])
             {
                 LoginToken = json["model"]["token"].ToString();
-                if (!string.IsNullOrEmpty(token))
+                if (!string.IsNullOrEmpty(LoginTokenValue))
                 {
                     HKStockPermission = true;
                     Account = StockAccount;
@@ -278,11 +278,14 @@ namespace GALMEZA.Service.RiskMgt
                         case "SelectMyStock":
                             result = json["Result"]?.Value<bool>();
                             content = json["Content"]?.ToString();
-                            var action = dicMsg.ElementAt(0).Key;
-                            if (dicMsg[action].Equals(key))
+                            lock (dicMsg)
                             {
-                                action?.Invoke(result, content);
-                                dicMsg.Remove(action);
+                                var action = dicMsg.ElementAt(0).Key;
+                                if (dicMsg[action].Equals(key))
+                                {
+                                    action?.Invoke(result, content);
+                                    dicMsg.Remove(action);
+                                }
                             }
                             break;
                         case "GetSocketTip":
@@ -291,13 +294,16 @@ namespace GALMEZA.Service.RiskMgt
                             content = Regex.Replace(json["Content"].ToString(), @"\s", "");
                             break;
                     }
-                    for (int i = dicMsg.Count - 1; i >= 0; i--)
+                    lock (dicMsg)
                     {
-                        var action = dicMsg.ElementAt(i).Key;
-                        if (dicMsg[action].Equals(key))
+                        for (int i = dicMsg.Count - 1; i >= 0; i--)
                         {
-                            action?.Invoke(result, content);
-                            dicMsg.Remove(action);
+                            var action = dicMsg.ElementAt(i).Key;
+                            if (dicMsg[action].Equals(key))
+                            {
+                                action?.Invoke(result, content);
+                                dicMsg.Remove(action);
+                            }
                         }
                     }
                 }
@@ -342,7 +348,10 @@ namespace GALMEZA.Service.RiskMgt
                 // 不要回复的请求(如 InsertMyStock)不带回调: 空键进字典会抛出, 请求就发不出去
                 if (action != null)
                 {
+                    lock (dicMsg)
+                {
                     dicMsg.AddOrUpdate(action, msg);
+                }
                 }
                 Logger.Singleton.Debug($"发送消息到风控系统。 msg:{msg}");
 
