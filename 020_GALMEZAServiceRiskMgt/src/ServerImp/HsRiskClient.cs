@@ -130,7 +130,14 @@ namespace GALMEZA.Service.RiskMgt.ServerImp
         private async void InitTradeEvent(object sender, StringEventArgs e)
         {
             isLogined = true;
-            await InitTrade();
+            try
+            {
+                await InitTrade();
+            }
+            catch (Exception ex)
+            {
+                Logger.Singleton.Error($"发送Hs风控登录消息异常", ex);
+            }
         }
 
         private async Task InitTrade()
