@@ -152,6 +152,7 @@ namespace GALMEZA.Service.Market.Sf.ServerImp
                     tcpTrade.NoDelay = true;
                     Logger.Singleton.Info("开始连接HS风控服务器...");
                     tcpTrade.Connect(addressHouseTrade);
+                    stream = tcpTrade.GetStream();
                     IsTradeOnline = true;
                     if (isLogined)
                     {
@@ -310,7 +311,7 @@ namespace GALMEZA.Service.Market.Sf.ServerImp
         {
             // One lock per send keeps frames from different callers from mixing on the stream,
             // since they share sendBytes.
-            lock (lockSendDataToTcp)
+            lock (LoginProOmsMiddleLock)
             {
                 try
                 {
