@@ -283,14 +283,15 @@ namespace GALMEZA.Service.Market.Sf.SfMarketServer
                         // L2 subscriptions again, since the server loses them when the connection
                         // drops.
                         sfMarketClient.isInited = true;
-                        //订阅中台
-                        ReSubscribeAll();
 
                         //登录成功
                         if (bool.Parse(jo["Resoult"].ToString()))
                         {
                             token = jo["Token"].ToString();
                         }
+
+                        //订阅中台
+                        ReSubscribeAll();
 
                         Logger.Singleton.Warn("登陆中台回报" + jo.ToString());
                         break;
@@ -623,6 +624,7 @@ namespace GALMEZA.Service.Market.Sf.SfMarketServer
                 // Only pull requests are recorded, keyed by the current requestId field.
                 if (requestType == SfMarketRequestType.pullMarketL2)
                 {
+                    omsMiddleRequstRecord.payload = payload;
                     string strRequestId = requestId.ToString();
                     if (marketRequestRecordDic.TryGetValue(strRequestId, out var record))
                     {
