@@ -20,6 +20,7 @@ namespace GALMEZA.Service.Storage
     {
         private static readonly string _DBPassword = ConfigHelper.GetAppSetting("Storage_DBPassword", "<DB_PASSWORD>");
         private static readonly string _DBFileName = "OrderInfoTest.db";
+        private static readonly object _stockOrderLock = new object();
 
         public static SqliteStorage Instance { get; set; }
 
@@ -163,7 +164,7 @@ namespace GALMEZA.Service.Storage
                 }
 
                 // StockOrder.CreateTime defaults to local time with whole seconds. AddStockOrder
-                // relies on this column to find the row it just inserted.
+                // finds the row it just inserted by its Id.
                 if (!IsExistsTable("StockOrder"))
                 {
 
@@ -317,12 +318,16 @@ namespace GALMEZA.Service.Storage
                 // Only the object gets this time-of-day string. The row's CreateTime comes from
                 // the column default.
                 order.CreateTime = DateTime.Now.ToLongTimeString();
-                sqliteHelper.ExecuteNonQuery(insertSql, parms);
-
                 //生成新下单编号
-                string seletIdSql = "select Id from StockOrder Order by CreateTime Desc limit 0,1";
-                // The new row's Id is taken as the one with the latest CreateTime.
-                int id = Convert.ToInt32(sqliteHelper.ExecuteScalar(seletIdSql));
+                string seletIdSql = "select Id from StockOrder Order by Id Desc limit 0,1";
+                // The insert and the read of the highest Id run under one lock, so the Id read is
+                // the new row's.
+                int id;
+                lock (_stockOrderLock)
+                {
+                    sqliteHelper.ExecuteNonQuery(insertSql, parms);
+                    id = Convert.ToInt32(sqliteHelper.ExecuteScalar(seletIdSql));
+                }
                 // The OrderNo is the UTC+8 calendar date, then "000", then the Id. For example, Id
                 // 42 becomes yyyyMMdd followed by "00042". The "000" is not padding, so Id 1234
                 // gives yyyyMMdd0001234.
@@ -453,6 +458,10 @@ namespace GALMEZA.Service.Storage
             {
                 Logger.Singleton.Info("条件单查询失败", ex);
             }
+            finally
+            {
+                if (reader != null) reader.Dispose();
+            }
 
             return stockOrders;
         }
@@ -545,6 +554,10 @@ namespace GALMEZA.Service.Storage
             {
                 Logger.Singleton.Info("交易异常提示查询失败！", ex);
             }
+            finally
+            {
+                if (reader != null) reader.Dispose();
+            }
 
             return lstErrorMsg;
         }
@@ -616,8 +629,8 @@ namespace GALMEZA.Service.Storage
             IList<SymbolInfo> lstSymbolInfo = null;
             try
             {
-                var reader = sqliteHelper.ExecuteReader(strSql);
-
+                using (var reader = sqliteHelper.ExecuteReader(strSql))
+                {
                 lstSymbolInfo = new List<SymbolInfo>();
                 if (reader != null && reader.HasRows)
                 {
@@ -634,6 +647,7 @@ namespace GALMEZA.Service.Storage
 
                         lstSymbolInfo.Add(SymbolInfo);
                     }
+                }
                 }
             }
             catch (Exception ex)
