@@ -174,6 +174,11 @@ namespace GALMEZA.Service.TradeOpenApi.ServerImp
                         byte[] headBytes = new byte[4];
 
                         int headRead = await client.GetStream().ReadAsync(headBytes, 0, 4);
+                        while (headRead > 0 && headRead < 4)
+                        {
+                            int more = await client.GetStream().ReadAsync(headBytes, headRead, 4 - headRead);
+                            headRead = more == 0 ? 0 : headRead + more;
+                        }
                         if (headRead == 0)
                         {
                             this.StopClient(client);
