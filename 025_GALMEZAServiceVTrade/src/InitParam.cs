@@ -10,10 +10,10 @@ namespace GALMEZA.Service.VTrade
     {
 
         /// <summary>
-        /// The property names "BaseURL " and "APPSECRET " contain a trailing space, which differs
-        /// from the indexer keys "BaseURL" and "APPSECRET" that the getters and setters use.
+        /// The property names "BaseURL" and "APPSECRET" match
+        /// the indexer keys "BaseURL" and "APPSECRET" that the getters and setters use.
         /// </summary>
-        [ConfigurationProperty("BaseURL ", IsRequired = true)]
+        [ConfigurationProperty("BaseURL", IsRequired = true)]
         public string BaseURL
         {
             get { return (string)this["BaseURL"]; }
@@ -27,7 +27,7 @@ namespace GALMEZA.Service.VTrade
             set { this["APPID"] = value; }
         }
 
-        [ConfigurationProperty("APPSECRET ", IsRequired = true)]
+        [ConfigurationProperty("APPSECRET", IsRequired = true)]
         public string APPSECRET
         {
             get { return (string)this["APPSECRET"]; }
