@@ -66,7 +66,7 @@ namespace GALMEZA.Service.VTrade.Map.HS.HK
             }
             catch (Exception e)
             {
-
+                throw;
             }
         }
 
