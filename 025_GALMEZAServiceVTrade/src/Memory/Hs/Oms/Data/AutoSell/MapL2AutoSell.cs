@@ -130,10 +130,8 @@ namespace GALMEZA.Service.VTrade.Memory.Hs.Oms.Data.AutoSell
                     {
                         //超时没有收到回报，销毁
                         entrustNo = item.entrustNo;
-                        // Removal goes by buyEntrustNo, not by the key being iterated, so the
-                        // timed-out entry is removed only if its buyEntrustNo equals its
-                        // entrustNo.
-                        RemoveAutoSellFistWaitCommitDic(entrustNo);
+                        // Removal goes by the request id of the timed-out entry.
+                        RemoveAutoSellFistWaitCommitDicByRequestId(item.requestId);
                         return false;
                     }
                 }
