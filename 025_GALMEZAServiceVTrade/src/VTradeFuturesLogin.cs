@@ -93,7 +93,7 @@ namespace GALMEZA.Service.VTrade
             {
                 var jObject = JObject.Parse(res);
                 LoginToken = jObject["token"].ToString();
-                LoginTradeEvent?.Invoke(LoginToken, null);
+                LoginTradeEvent?.Invoke(LoginTokenValue, null);
                 if (!string.IsNullOrEmpty(LoginTokenValue))
                 {
                     FuturesPermission = true;
