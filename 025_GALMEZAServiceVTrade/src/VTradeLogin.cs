@@ -133,7 +133,7 @@ namespace GALMEZA.Service.VTrade
             {
                 Logger.Singleton.Info("登陆交易回报:" + Regex.Replace(res, "\"token\"\\s*:\\s*\"[^\"]*\"", "\"token\":\"***\""));
                 var jObject = JObject.Parse(res);
-                LoginToken = jObject["token"].ToString();
+                LoginToken = jObject["token"]?.ToString();
                 if (!string.IsNullOrEmpty(LoginTokenValue))
                 {
                     HKStockPermission = true;
