@@ -118,9 +118,9 @@ namespace GALMEZA.UI.Core.Controls
             rect.Height = Height;
             ClientRectangle = rect;
             #region Draw Content
-            // Content shows only when shrinking is supported and the panel is expanded, so a panel
-            // that cannot shrink never draws its content.
-            if (IsSupportShrink && !IsShrink)
+            // Content shows when the panel cannot shrink or is expanded, so a panel
+            // that cannot shrink always draws its content.
+            if (!IsSupportShrink || !IsShrink)
             {
                 int top = ClientRectangle.Top + TitleHeight;
                 using (SolidBrush contentBrush = new SolidBrush(ContentBgColor))
