@@ -223,9 +223,9 @@ namespace GALMEZA.UI.Core.Controls
                     DrawBoxLeftToRight(g, rect);
                     break;
                 case HorizontalAlignment.Right:
-                    // Starts from the left edge plus the row width, not from the area's right
-                    // edge, so the row ends Width pixels from rect.X.
-                    rect.X += this.Width;
+                    // Starts the rightmost box at the area's right edge minus its width, so the
+                    // row ends at the area's right edge.
+                    rect.X = ClientRectangle.Right - SecondBox.Width;
                     DrawBoxRightToLeft(g, rect);
                     break;
             }
