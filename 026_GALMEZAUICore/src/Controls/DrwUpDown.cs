@@ -76,13 +76,13 @@ namespace GALMEZA.UI.Core.Controls
             {
                 if (!SingleButton)
                 {
-                    g.DrawString("▲", FontCommon.BtnFontSmall,btnFrBrush,new RectangleF(ClientRectangle.Right - 31, ClientRectangle.Height / 2f, 10, 6));
-                    g.DrawString("▼", FontCommon.BtnFontSmall,btnFrBrush,new RectangleF(ClientRectangle.Right - 71, ClientRectangle.Height / 2f, 10, 6));
+                    g.DrawString("▲", FontCommon.BtnFontSmall,btnFrBrush,new RectangleF(ClientRectangle.Right - 31, ClientRectangle.Top + ClientRectangle.Height / 2f, 10, 6));
+                    g.DrawString("▼", FontCommon.BtnFontSmall,btnFrBrush,new RectangleF(ClientRectangle.Right - 71, ClientRectangle.Top + ClientRectangle.Height / 2f, 10, 6));
 
                 }
                 else
                 {
-                    g.DrawString("▼", FontCommon.BtnFontSmall, btnFrBrush, new RectangleF(ClientRectangle.Right - 31, ClientRectangle.Height / 2f, 10, 6));
+                    g.DrawString("▼", FontCommon.BtnFontSmall, btnFrBrush, new RectangleF(ClientRectangle.Right - 31, ClientRectangle.Top + ClientRectangle.Height / 2f, 10, 6));
                 }
             }
             //绘制文本
