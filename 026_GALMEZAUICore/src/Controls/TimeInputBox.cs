@@ -143,13 +143,15 @@ namespace GALMEZA.UI.Core.Controls
             Invalidate(ClientRectangle);
         }
         /// <summary>
-        /// Hooks the handlers again; the Visible setter only calls this on a change, which keeps
-        /// the handlers from being added twice.
+        /// Hooks the handlers again; they are removed first, which keeps them from being added
+        /// twice.
         /// </summary>
         public void Show()
         {
             this.Visible = true;
             box.Show();
+            Control.MouseDown -= Control_MouseDown;
+            Control.MouseWheel -= Control_MouseWheel;
             Control.MouseDown += Control_MouseDown;
             Control.MouseWheel += Control_MouseWheel;
             Invalidate(ClientRectangle);
