@@ -79,7 +79,7 @@ namespace GALMEZA.UI.Core.Forms
         /// </summary>
         public new void Show()
         {
-            panleRect = new Rectangle(Location, Size);
+            panleRect = new Rectangle(Point.Empty, Size);
             // The icon is 14x14 and 8 pixels in from the right edge. It is fixed here, so resizing
             // after Show does not move it.
             closeRect = new Rectangle(ClientRectangle.Right - 22, ClientRectangle.Top + 13, 14, 14);
