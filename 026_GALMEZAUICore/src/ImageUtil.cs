@@ -167,8 +167,10 @@ namespace GALMEZA.UI.Core
                 Bitmap ledeBm;
                 // Image.FromFile keeps the file open while img is alive; copying it into a new
                 // Bitmap gives a result that does not depend on the file.
-                Image img = Image.FromFile(path);
-                ledeBm = new Bitmap(img);
+                using (Image img = Image.FromFile(path))
+                {
+                    ledeBm = new Bitmap(img);
+                }
                 return ledeBm;
             }
             catch (Exception ex)
