@@ -201,10 +201,10 @@ namespace GALMEZA.UI.Core
             int handleFrom = 0;
             handleFrom = Win32.CreateRoundRectRgn(0, 0, control.Width, control.Height, rgnRadius, rgnRadius);
             // Touching Handle creates the window handle if it does not exist yet.
-            Win32.SetWindowRgn(control.Handle, handleFrom, true);
-            // Deleting the region after SetWindowRgn is required by the API rules, because the
-            // window owns the region once SetWindowRgn succeeds.
-            Win32.DeleteObject(handleFrom);
+            // The window owns the region once SetWindowRgn succeeds, so the region is deleted
+            // here only when the call fails.
+            if (Win32.SetWindowRgn(control.Handle, handleFrom, true) == 0)
+                Win32.DeleteObject(handleFrom);
         }
     }
 }
