@@ -180,9 +180,9 @@ namespace VTradePro.App_Code.UI.Component
                 messages.Add(message);
                 message = $"在{annualBillM.OneTradeMaxProfitDate}，你精准判断斩获全年最高单笔盈利_{annualBillM.OneTradeMaxProfit}_HKD";
                 messages.Add(message);
-                // DayMaxProfitRate is a string. If it does not parse, the empty catch ends the
-                // method with only pages 1 and 2 built.
-                message = $"在{annualBillM.DayMaxProfitRateDate}，你单日胜率_{100 * decimal.Parse(annualBillM.DayMaxProfitRate)}%_刷新了自己的记录";
+                // DayMaxProfitRate is a string. If it does not parse, it is shown as it is.
+                var dayMaxProfitRateStr = decimal.TryParse(annualBillM.DayMaxProfitRate, out var dayMaxProfitRate) ? (100 * dayMaxProfitRate).ToString() : annualBillM.DayMaxProfitRate;
+                message = $"在{annualBillM.DayMaxProfitRateDate}，你单日胜率_{dayMaxProfitRateStr}%_刷新了自己的记录";
                 messages.Add(message);
                 message = $"未来，更多的高光时刻在等你书写!";
                 messages.Add(message);
@@ -193,17 +193,20 @@ namespace VTradePro.App_Code.UI.Component
                 page = 4;
                 message = $"全平台交易者的巅峰记录";
                 messages.Add(message);
-                // N2 groups digits and keeps two decimals: 1234567.891 becomes "1,234,567.89".
-                message = $"最高单笔盈利：_{annualBillM.allDealerMax.OneTradeMaxProfit:N2}_HKD，令人瞩目";
-                messages.Add(message);
-                var str1 = annualBillM.allDealerMax.MaxTradeCount.ToString("N0");
-                message = $"最高总交易笔数：_{str1}_笔";
-                messages.Add(message);
-                var str2 = annualBillM.allDealerMax.MaxBalance.ToString("N1");
-                message = $"最高总交易量：_{str2}_HKD";
-                messages.Add(message);
-                message = $"最高全年平均胜率：胜率高达_{100 * annualBillM.allDealerMax.MaxProfitRate}%_，尽显稳健风范";
-                messages.Add(message);
+                if (annualBillM.allDealerMax != null)
+                {
+                    // N2 groups digits and keeps two decimals: 1234567.891 becomes "1,234,567.89".
+                    message = $"最高单笔盈利：_{annualBillM.allDealerMax.OneTradeMaxProfit:N2}_HKD，令人瞩目";
+                    messages.Add(message);
+                    var str1 = annualBillM.allDealerMax.MaxTradeCount.ToString("N0");
+                    message = $"最高总交易笔数：_{str1}_笔";
+                    messages.Add(message);
+                    var str2 = annualBillM.allDealerMax.MaxBalance.ToString("N1");
+                    message = $"最高总交易量：_{str2}_HKD";
+                    messages.Add(message);
+                    message = $"最高全年平均胜率：胜率高达_{100 * annualBillM.allDealerMax.MaxProfitRate}%_，尽显稳健风范";
+                    messages.Add(message);
+                }
                 message = $"市场的舞台，属于每一位认真努力的人。新的一年，期待你和他们一起缔造更多巅峰！";
                 messages.Add(message);
 
