@@ -66,6 +66,8 @@ public class CmptFuturesMain : AModule
 
     private bool isWaitClosePosition;
 
+    private readonly object closePositionLock = new object();
+
     private List<UnOrder> UnOrderIdList;
 
     private ShortCutObject shortCutClosePosition;
@@ -810,20 +812,23 @@ public class CmptFuturesMain : AModule
         // Polled every second by ExcuteClosePositionTimer. A null list means no pending-order push
         // has arrived yet, so it keeps waiting. The close fires only once FCancelListDataChange
         // has delivered an empty list for tradeSymbol.
-        if (isWaitClosePosition)
+        lock (closePositionLock)
         {
-            if (StockCancelList == null)
+            if (isWaitClosePosition)
             {
-                return;
+                if (StockCancelList == null)
+                {
+                    return;
+                }
+                if (StockCancelList.Count > 0)
+                {
+                    return;
+                }
+                // Cleared before ClosePosition so the next tick cannot send a second close.
+                // ClosePosition clears it again for the push-driven path.
+                isWaitClosePosition = false;
+                ClosePosition();
             }
-            if (StockCancelList.Count > 0)
-            {
-                return;
-            }
-            // Cleared before ClosePosition so the next tick cannot send a second close.
-            // ClosePosition clears it again for the push-driven path.
-            isWaitClosePosition = false;
-            ClosePosition();
         }
     }
 
@@ -853,7 +858,14 @@ public class CmptFuturesMain : AModule
                         {
                             return;
                         }
-                        ClosePosition();
+                        lock (closePositionLock)
+                        {
+                            if (!isWaitClosePosition)
+                            {
+                                return;
+                            }
+                            ClosePosition();
+                        }
                     }
                 }
             }
@@ -1060,7 +1072,7 @@ public class CmptFuturesMain : AModule
         Level2 firstOrDefault2 = datas.FirstOrDefault((Level2 item) => item.Rank == datas.Max((Level2 a) => a.Rank) && item.Side == SideType.Sell);
         if (firstOrDefault != null && firstOrDefault.Rank < 10)
         {
-            for (int i = (int)(firstOrDefault.Rank - 1); i < 10; i++)
+            for (int i = (int)firstOrDefault.Rank; i < 10; i++)
             {
                 L2DataSource[i].BidPrice = "0";
                 L2DataSource[i].BidSize = "0";
@@ -1068,7 +1080,7 @@ public class CmptFuturesMain : AModule
         }
         if (firstOrDefault2 != null && firstOrDefault2.Rank < 10)
         {
-            for (int i = (int)(firstOrDefault2.Rank - 1); i < 10; i++)
+            for (int i = (int)firstOrDefault2.Rank; i < 10; i++)
             {
                 L2DataSource[i].AskPrice = "0";
                 L2DataSource[i].AskSize = "0";
