@@ -344,7 +344,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2
                     int i = 0;
                     while (startSellPrice < curPrice)
                     {
-                        var priceunitInfo = PriceUnitInfos.Where(a => a.HightPrice >= startSellPrice && a.LowPrice < startSellPrice && a.codeType == codeType).FirstOrDefault();
+                        var priceunitInfo = PriceUnitInfos?.Where(a => a.HightPrice >= startSellPrice && a.LowPrice < startSellPrice && a.codeType == codeType).FirstOrDefault();
                         if (priceunitInfo != null)
                         {
                             startSellPrice += priceunitInfo.UnitPrice;
@@ -365,7 +365,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2
                     int i = 0;
                     while (startSellPrice > curPrice)
                     {
-                        var priceunitInfo = PriceUnitInfos.Where(a => a.HightPrice >= startSellPrice && a.LowPrice < startSellPrice && a.codeType == codeType).FirstOrDefault();
+                        var priceunitInfo = PriceUnitInfos?.Where(a => a.HightPrice >= startSellPrice && a.LowPrice < startSellPrice && a.codeType == codeType).FirstOrDefault();
                         if (priceunitInfo != null)
                         {
                             startSellPrice -= priceunitInfo.UnitPrice;
@@ -394,7 +394,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2
             decimal startSellPrice = this.buyPrice;
             for (int i = 0; i < unitCount; i++)
             {
-                var priceunitInfo = PriceUnitInfos.Where(a => a.HightPrice >= startSellPrice && a.LowPrice < startSellPrice && a.codeType == codeType).FirstOrDefault();
+                var priceunitInfo = PriceUnitInfos?.Where(a => a.HightPrice >= startSellPrice && a.LowPrice < startSellPrice && a.codeType == codeType).FirstOrDefault();
                 if (priceunitInfo != null)
                 {
                     startSellPrice += priceunitInfo.UnitPrice;
@@ -486,7 +486,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2
         public int GetTxtOrderVolume()
         {
             string vol = "";
-            if (this.txtAutoSellUnit.Text.Length > 1)
+            if (this.txtAutoSellUnit.Text.Length > 0)
             {
                 // Keeps the characters CheckIsDigit accepts and stops at the first K or k, which
                 // is kept as a suffix.
@@ -566,7 +566,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2
                     Volume = (volume / 1000).ToString();
                     int remainder = volume % 1000;
                     int f = 100;
-                    while (remainder > 1)
+                    while (remainder > 0)
                     {
                         Volume = f == 100 ? $"{Volume}.{remainder / f}" : $"{Volume}{remainder / f}";
                         remainder %= f;
