@@ -402,7 +402,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2
                 // PriceUnitInfos must be set, because Where is called on it directly.
                 while (startSellPrice < curPrice)
                 {
-                    var priceUnitInfo = PriceUnitInfos.Where(a => (a.HightPrice >= startSellPrice && a.LowPrice < startSellPrice) && a.codeType == codeType).FirstOrDefault();
+                    var priceUnitInfo = PriceUnitInfos.Where(a => (a.HightPrice > startSellPrice && a.LowPrice <= startSellPrice) && a.codeType == codeType).FirstOrDefault();
                     if (priceUnitInfo != null)
                     {
                         startSellPrice += priceUnitInfo.UnitPrice;
