@@ -326,11 +326,11 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         private void TxtOrderPrice_TextChanged(object sender, EventArgs e)
         {
             // Keeps the auto-sell buy price in step with the order price and recomputes the sell
-            // price for the current auto-sell volume. Empty text keeps the last buy price, and
-            // text decimal.Parse rejects throws here.
-            if (string.IsNullOrEmpty(cmptL2TextBox.TxtOrderPrice.Text)== false)
+            // price for the current auto-sell volume. Empty or unparsable text keeps the last
+            // buy price.
+            if (string.IsNullOrEmpty(cmptL2TextBox.TxtOrderPrice.Text)== false && decimal.TryParse(cmptL2TextBox.TxtOrderPrice.Text, out var orderPrice))
             {
-                cmptL2AutoSellTextBox.buyPrice = decimal.Parse(cmptL2TextBox.TxtOrderPrice.Text);
+                cmptL2AutoSellTextBox.buyPrice = orderPrice;
                 cmptL2AutoSellTextBox.UpdateTxtSellPriceByVolume(cmptL2AutoSellTextBox.GetTxtOrderVolume());
             }
         }
