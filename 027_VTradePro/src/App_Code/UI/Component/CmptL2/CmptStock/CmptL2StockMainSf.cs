@@ -248,10 +248,10 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         void TxtOrderPrice_TextChanged(object sender, EventArgs e)
         {
             // Any non-empty price becomes the auto-sell buy price, and the sell price is
-            // recalculated for the current volume. Decimal.Parse requires the text to be a number.
-            if (!String.IsNullOrEmpty(this.cmptL2TextBox.TxtOrderPrice.Text))
+            // recalculated for the current volume. Text that is not a number changes nothing.
+            if (!String.IsNullOrEmpty(this.cmptL2TextBox.TxtOrderPrice.Text) && Decimal.TryParse(this.cmptL2TextBox.TxtOrderPrice.Text, out decimal orderPrice))
             {
-                this.cmptL2AutoSellTextBox.buyPrice = Decimal.Parse(this.cmptL2TextBox.TxtOrderPrice.Text);
+                this.cmptL2AutoSellTextBox.buyPrice = orderPrice;
                 this.cmptL2AutoSellTextBox.UpdateTxtSellPriceByVolume(this.cmptL2AutoSellTextBox.GetTxtOrderVolume());
             }
         }
