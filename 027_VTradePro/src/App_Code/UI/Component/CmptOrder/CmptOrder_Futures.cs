@@ -129,21 +129,21 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
             AppEvent.PositionSelected += AppEvent_PositionSelected;
 
             AppEvent.StockChange += AppEvent_StockChange;
+
+            Control.Disposed += (s, e) =>
+            {
+                AppEvent.Lv2FuturesSelected -= AppEvent_Lv2FuturesSelected;
+                AppEvent.PositionSelected -= AppEvent_PositionSelected;
+                AppEvent.StockChange -= AppEvent_StockChange;
+                FuturesCurrentInfo.Instance.FPostionDataChange -= FuturesCurrentInfo_FPostionDataChange;
+            };
         }
 
         private void InitTrade()
         {
             try
             {
-                FuturesCurrentInfo.Instance.FPostionDataChange += (s, e) =>
-                {
-                    var p = s as List<Position>;
-                    // Only positions in the current trade symbol are kept. Before any search
-                    // tradeSymbol is null, so the list is empty.
-                    StockPositionList = p.Where(p => p.Symbol.Equals(tradeSymbol)).ToList();
-                    UpDataAmount();
-                    return;
-                };
+                FuturesCurrentInfo.Instance.FPostionDataChange += FuturesCurrentInfo_FPostionDataChange;
 
                 // This requests positions so the handler above fills StockPositionList.
                 FuturesCurrentInfo.Instance.RefreshFuturesPosition();
@@ -152,6 +152,15 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
             {
                 Logger.Singleton.Info("期货下单版关联交易异常：" + ex.Message);
             }
+        }
+        private void FuturesCurrentInfo_FPostionDataChange(object s, object e)
+        {
+            var p = s as List<Position>;
+            // Only positions in the current trade symbol are kept. Before any search
+            // tradeSymbol is null, so the list is empty.
+            StockPositionList = p.Where(p => p.Symbol.Equals(tradeSymbol)).ToList();
+            UpDataAmount();
+            return;
         }
         private List<Position> StockPositionList;
         private string tradeSymbol;
@@ -661,7 +670,7 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
             {
                 //止损值须在限制范围内
                 if (!string.IsNullOrEmpty(txtStopLossModeValue.Text)
-                    && ((tradeBuyPrice - buyStopLossPrice) * ContractMulti / cashDepositUnit) > 1)
+                    && cashDepositUnit > 0 && ((tradeBuyPrice - buyStopLossPrice) * ContractMulti / cashDepositUnit) > 1)
                 {
                     ErrorText = "止损不在限制范围内";
                     ChangeErrorColor(txtStopLossModeValue);
@@ -669,7 +678,7 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
                 }
                 //止盈值须在限制范围内
                 if (!string.IsNullOrEmpty(txtStopProfitModeValue.Text)
-                    && ((buyStopProfitPrice - tradeBuyPrice) * ContractMulti / cashDepositUnit) > 10)
+                    && cashDepositUnit > 0 && ((buyStopProfitPrice - tradeBuyPrice) * ContractMulti / cashDepositUnit) > 10)
                 {
                     ErrorText = "止盈不在限制范围内";
                     ChangeErrorColor(txtStopProfitModeValue);
@@ -692,7 +701,7 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
             {
                 //止损值须在限制范围内
                 if (!string.IsNullOrEmpty(txtStopLossModeValue.Text)
-                    && ((sellStopLossPrice - tradeSellPrice) * ContractMulti / cashDepositUnit) > 1)
+                    && cashDepositUnit > 0 && ((sellStopLossPrice - tradeSellPrice) * ContractMulti / cashDepositUnit) > 1)
                 {
                     ErrorText = "止损不在限制范围内";
                     ChangeErrorColor(txtStopLossModeValue);
@@ -700,7 +709,7 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
                 }
                 //止盈值须在限制范围内
                 if (!string.IsNullOrEmpty(txtStopProfitModeValue.Text)
-                    && ((tradeSellPrice - sellStopProfitPrice) * ContractMulti / cashDepositUnit) > 10)
+                    && cashDepositUnit > 0 && ((tradeSellPrice - sellStopProfitPrice) * ContractMulti / cashDepositUnit) > 10)
                 {
                     ErrorText = "止盈不在限制范围内";
                     ChangeErrorColor(txtStopProfitModeValue);
