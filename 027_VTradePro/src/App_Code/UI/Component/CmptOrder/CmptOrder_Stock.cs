@@ -261,6 +261,12 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
             AppEvent.StockChange += AppEvent_StockChange;
             AppEvent.Lv2StockSelected += AppEvent_Lv2StockSelected;//lv2更新
             AppEvent.PositionSelected += AppEvent_PositionSelected;//持仓更新
+            Control.Disposed += (s, e) =>
+            {
+                AppEvent.StockChange -= AppEvent_StockChange;
+                AppEvent.Lv2StockSelected -= AppEvent_Lv2StockSelected;
+                AppEvent.PositionSelected -= AppEvent_PositionSelected;
+            };
         }
 
         /// <summary>
@@ -797,10 +803,12 @@ namespace VTradePro.App_Code.UI.Component.CmptOrder
         {
 
             // Fills the volume with one lot and the price with the newest price, or with the
-            // auction ask price for auction orders. lotSize and spreadLevel are left as they are.
+            // auction ask price for auction orders. lotSize and spreadLevel follow the new symbol.
             if (market.basicDataCachDic.TryGetValue(txtSymbol.Text, out var stockInfo)
                 && stockInfo != null)
             {
+                lotSize = stockInfo.LotSize;
+                spreadLevel = stockInfo.SpreadLevel;
                 txtVolume.Text(stockInfo.LotSize.ToString());
                 var orderType = (OrderType)btnOrderTypes.Single(m => m.Checked).Value;
                 if (orderType == OrderType.Bidding)
