@@ -107,7 +107,7 @@ namespace VTradePro.App_Code.UI.Component
 		/// </summary>
 		public new void Show()
 		{
-			this.panleRect = new Rectangle(this.Location, this.Size);
+			this.panleRect = new Rectangle(Point.Empty, this.Size);
 			// Close box is 14x14, inset 22 from the right and 13 from the top. For width 300 it
 			// spans x 278 to 292.
 			this.closeRect = new Rectangle(base.ClientRectangle.Right - 22, base.ClientRectangle.Top + 13, 14, 14);
