@@ -338,10 +338,11 @@ namespace VTradePro.App_Code.UI.Component.CmptQuant
 
 		public void HandleQuantStrategy()
 		{
-			// The page is read with LastPage from the previous count, and updateLastPage then
-			// recalculates it for the new count.
-			SearchTradeMsg(pagPage);
+			// LastPage is recalculated for the new count first, and the current page is kept
+			// within it before the page is read.
 			updateLastPage();
+			if (LastPage > 0 && pagPage > LastPage) pagPage = LastPage;
+			SearchTradeMsg(pagPage);
 			this.Invalidate();
 		}
 		#endregion
