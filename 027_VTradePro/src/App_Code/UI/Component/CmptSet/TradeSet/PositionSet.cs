@@ -95,12 +95,14 @@ namespace VTradePro.App_Code.UI.Component.CmptSet.TradeSet
 				e.Handled = true;
 			}
 
-			// The Handled flag set above stays set, so this block only adds rejections. int.Parse
-			// relies on the box holding digits only.
+			// The Handled flag set above stays set, so this block only adds rejections. Text that
+			// does not parse as an int adds no rejection here.
+			int currentValue;
 			if ((!char.IsControl(e.KeyChar))
 				&& !string.IsNullOrEmpty(txtStockPositionRation.Text.Trim())
 				&& (txtStockPositionRation.SelectionLength == 0)
-				&& int.Parse(txtStockPositionRation.Text.Trim()) >= 10)
+				&& int.TryParse(txtStockPositionRation.Text.Trim(), out currentValue)
+				&& currentValue >= 10)
 			{
 
 				var key = e.KeyChar.ToString();
