@@ -308,6 +308,8 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                 case AutoSellStatus.Failed:
                     if (curPrice == 0)
                     {
+                        if (this.selectEntrust != null && !entrustItem.EntrustId.Equals(this.selectEntrust.EntrustId))
+                            this.CommitSelectEntrust();
                         this.selectEntrust = entrustItem;
                         return;
                     }
@@ -315,6 +317,8 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                 case AutoSellStatus.Reported:
                     if (curPrice == initTxtAutoSellPrice)
                     {
+                        if (this.selectEntrust != null && !entrustItem.EntrustId.Equals(this.selectEntrust.EntrustId))
+                            this.CommitSelectEntrust();
                         this.selectEntrust = entrustItem;
                         return;
                     }
