@@ -213,7 +213,7 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
 
             if (!isClickCmptTextBox)
             {
-                focusDefTextBox.Focus();
+                focusDefTextBox?.Focus();
                 CommitSelectEntrust();
             }
         }
