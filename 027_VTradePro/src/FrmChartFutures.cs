@@ -70,6 +70,7 @@ namespace VTradePro
 
         protected override void OnSizeChanged(EventArgs e)
         {
+            base.OnSizeChanged(e);
             // chtMain can be null if a size change arrives before InitializeComponent creates it.
             if (chtMain != null)
             {
@@ -284,7 +285,7 @@ namespace VTradePro
                 var kLineSubscribe = new KLineSubscribe(
                     new KLineSubscribe.KLinePushCallBack((string klineSymbol, MinuteKLine data) =>
                     {
-                        BindMinDataAsync(data);
+                        this.BeginInvoke(new Action(() => BindMinDataAsync(data)));
                     }),
                     subscribeCert,
                     new string[] { symbol });
@@ -366,7 +367,7 @@ namespace VTradePro
         {
             // Sorted first because gap padding compares neighbouring times and assumes ascending
             // order.
-            minPts = minPts.OrderBy(a => a.Time).ToList();
+            minPts = minPts.Where(a => timeShareType.TimeXAxis.Count == 0 || a.Time <= timeShareType.TimeXAxis.Last()).OrderBy(a => a.Time).ToList();
             this.TimeSource = minPts;
             FillTimeShareAsync(0);
             this.chtMain.Render(minPts, lastClosePrice, null, null, _currentSymbol, this.timeShareType.ShareTotalPointCount);
@@ -402,13 +403,13 @@ namespace VTradePro
                             {
                                 List<MinPt> timeSourceTemp = new List<MinPt>();
                                 // endIdx is the axis slot of the left point of the gap. The
-                                // do-while adds axis slots after it until the next slot reaches
+                                // loop adds axis slots after it until the next slot reaches
                                 // the right point's time.
                                 int endIdx = timeShareType.TimeXAxis.FindIndex(a => a == TimeSource[startIdx].Time);
 
                                 if (endIdx > 0)
                                 {
-                                    do
+                                    while (timeShareType.TimeXAxis[endIdx + 1] < TimeSource[startIdx + 1].Time)
                                     {
                                         endIdx++;
                                         timeSourceTemp.Add(
@@ -420,7 +421,6 @@ namespace VTradePro
                                                 Vol = 0
                                             });
                                     }
-                                    while (timeShareType.TimeXAxis[endIdx + 1] < TimeSource[startIdx + 1].Time);
                                     TimeSource.InsertRange(startIdx + 1, timeSourceTemp);
                                 }
                                 else
@@ -484,6 +484,7 @@ namespace VTradePro
             {
                 if (KLineSource.Count > 0)
                 {
+                    klineKpt.PreClose = KLineSource[KLineSource.Count - 1].PreClose;
                     KLineSource[KLineSource.Count - 1] = klineKpt;
                 }
                 else
