@@ -121,6 +121,7 @@ namespace VTradePro.FrmCommon
         /// </summary>
         private void txtAutoPrice_TextChanged(object sender, EventArgs e)
         {
+            Invalidate();
             if (txtAutoPrice.Text.Contains("."))
             {
                 // Four or more digits after the final dot fail, e.g. "1.2345"; "1.234" passes.
@@ -187,6 +188,7 @@ namespace VTradePro.FrmCommon
                 {
                     isShowErrorLabel = true;
                     errorLabel.Text = "请输入数字";
+                    Invalidate();
                 }
 
             }
@@ -224,6 +226,11 @@ namespace VTradePro.FrmCommon
             // 点击修改
             Rectangle rect = new Rectangle(220, 62, 80, 36);
             modifyAutoSellLabel.Draw(g, rect);
+            if (isShowErrorLabel)
+            {
+                rect = new Rectangle(83, 92, 190, 24);
+                errorLabel.Draw(g, rect);
+            }
             //关闭自动卖出
             rect = new Rectangle(100, 120, 80, 36);
             btnCloseAutoSell.Draw(g, rect);
