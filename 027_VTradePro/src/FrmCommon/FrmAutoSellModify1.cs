@@ -139,6 +139,10 @@ namespace VTradePro.FrmCommon
         {
             if (txtAutoPrice.Focused)
             {
+                if (e is HandledMouseEventArgs handledArgs)
+                {
+                    handledArgs.Handled = true;
+                }
                 if (e.Delta > 0)
                 {
                     addPrice(null, null);
