@@ -40,6 +40,14 @@ namespace VTradePro.FrmCommon
         /// </summary>
         public static void Show(IWin32Window window, Rectangle rect, Action<Graphics, Rectangle> draw)
         {
+            if (Instance == null || Instance.IsDisposed)
+            {
+                Instance = new FrmMenu();
+            }
+            else if (Instance.Visible)
+            {
+                Instance.Hide();
+            }
             Instance.CustomDraw = draw;
 
             Instance.Location = rect.Location;
