@@ -181,7 +181,7 @@ namespace VTradePro.FrmCommon
                     g.DrawString(riskStatusStr, font, global::UI.Style.Common.BrushCommon.LabelErrorBrush, curX, curY);
                     curX += 30;
                     lineHeight += lineSpace;
-                    g.DrawString($"({riskParamTypeStr})已达到平仓线，请注意仓位。", font, fontBrush, curX, curY);
+                    g.DrawString($"({riskParamTypeStr})已达到警戒线，请注意仓位。", font, fontBrush, curX, curY);
                     break;
                 case GALMEZA.Service.TradeModel.Hs.Risk.HsRiskFrmType.ClosePosition:
                     //强平
@@ -220,6 +220,7 @@ namespace VTradePro.FrmCommon
 
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
+            base.OnFormClosed(e);
             Dispose();
             Close();
             GC.Collect();
