@@ -422,13 +422,17 @@ namespace VTradePro.FrmCommon {
         }
 
         /// <summary>
-        /// Closing is cancelled and the form is only hidden. The singleton instance, its timer and
-        /// its event subscriptions stay alive for the next open.
+        /// A close by the user or by code is cancelled and the form is only hidden. The singleton
+        /// instance, its timer and its event subscriptions stay alive for the next open.
         /// </summary>
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
-            this.Hide();
-            e.Cancel = true;
+            if (e.CloseReason == CloseReason.UserClosing || e.CloseReason == CloseReason.None)
+            {
+                this.Hide();
+                e.Cancel = true;
+            }
+            base.OnFormClosing(e);
         }
 
         [ShortCutObject("", Keys.Up, "", "", false, typeof(FrmSelfSelect))]
