@@ -79,13 +79,18 @@ namespace VTradePro.FrmCommon
         }
 
         /// <summary>
-        /// Cancels the close and hides instead. The base is not called, so FormClosing subscribers
-        /// are not raised.
+        /// When the user closes it, cancels the close and hides instead; the base is then not called,
+        /// so FormClosing subscribers are not raised.
         /// </summary>
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
-            Hide();
-            e.Cancel = true;
+            if (e.CloseReason == CloseReason.UserClosing)
+            {
+                Hide();
+                e.Cancel = true;
+                return;
+            }
+            base.OnFormClosing(e);
         }
 
         protected override void Dispose(bool disposing)
