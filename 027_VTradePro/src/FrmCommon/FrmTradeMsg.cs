@@ -28,10 +28,13 @@ namespace VTradePro.FrmCommon {
             tradeMsg.Draw(g, panelRect);
         }
         protected override void OnFormClosing(FormClosingEventArgs e) {
-            // Closing only hides, so the same instance can be shown again; base is not called, so
+            // A user close only hides, so the same instance can be shown again; base is not called, so
             // FormClosing handlers are not raised.
-            Hide();
-            e.Cancel = true;
+            if (e.CloseReason == CloseReason.UserClosing)
+            {
+                Hide();
+                e.Cancel = true;
+            }
         }
 
         protected override void Dispose(bool disposing) {
