@@ -110,6 +110,7 @@ namespace VTradePro.FrmFutures
         /// This is null until SubscribeLv2Async completes. It is released when the form closes.
         /// </summary>
         ISubscribeCert lv2Cert;
+        EventHandler<List<Position>> positionHandler;
         Font DescriptFont = FontCommon.TextFont,
         TxtFont = FontCommon.TextFont;
         Brush DescrptBrush = BrushCommon.LabelBrush2,
@@ -280,13 +281,14 @@ namespace VTradePro.FrmFutures
         /// </summary>
         private async void FrmTakeProfitStopLossFutures_FormClosingAsync(object sender, FormClosingEventArgs e)
         {
+            HsTradeFuturesClient.Instance.PositionPush -= positionHandler;
             try
             {
                 await futuresMarketService.UnsubscribeAsync(lv2Cert);
             }
             catch (Grpc.Core.RpcException ex)
             {
-                throw new Exception("Lv2退订失败." + ex.Message);
+                GALMEZA.Common.Logs.Logger.Singleton.Error("Lv2退订失败.", ex);
             }
         }
 
@@ -570,7 +572,8 @@ namespace VTradePro.FrmFutures
                     PositionCount = pos.Volume;
                 }
             };
-            HsTradeFuturesClient.Instance.PositionPush += new EventHandler<List<Position>>(PositionAction);
+            positionHandler = new EventHandler<List<Position>>(PositionAction);
+            HsTradeFuturesClient.Instance.PositionPush += positionHandler;
             priceRadis = model.Radis;
             model.TriggerPrice = Math.Ceiling(model.CostPrice);
             addTbAmount.Text = model.Lots.ToString();
