@@ -345,10 +345,10 @@ namespace VTradePro
 					{
 						cmptSearch.TextSearch.Text = symbol;
 					});
-					// The type is taken from the first symbol whose name contains the raw input.
-					// This can differ from the exact match checked above.
+					// The type is taken from the symbol that exactly matches the raw input, as
+					// checked above.
 					List<SymbolInfo> list = (from s in cmptSearch.DataSource
-														 where s.Symbol.Contains(symbol)
+														 where s.Symbol == symbol
 														 select s).ToList();
 					if (list != null && list.Count > 0)
 					{
