@@ -577,9 +577,9 @@ namespace VTradePro.FrmStock
                     Desc = symbol;
                     Model.Code = symbol;
                     InvokeControlValue(() => { cmptSearch.TextSearch.Text = symbol; });
-                    // This is a substring match, so the type comes from the first symbol in
-                    // DataSource order that contains the text.
-                    var account = cmptSearch.DataSource.Where(s => s.Symbol.Contains(symbol)).ToList();
+                    // This is an exact match, so the type comes from the searched symbol
+                    // itself.
+                    var account = cmptSearch.DataSource.Where(s => s.Symbol == symbol).ToList();
                     if (account != null && account.Count > 0)
                     {
                         SymbolTypeCode = account[0].SymbolType.Code;
