@@ -159,6 +159,9 @@ namespace VTradePro.FrmStock
         private void FrmL2_FormClosed(object sender, FormClosedEventArgs e)
         {
             proOmsMiddleServerIo.omsMiddleResponseEvent -= new EventHandler(this.ProOmsMiddleServerIo_OmsMiddleResponseEvent);
+            AppEvent.PutErrorMsgEvent -= new AppEvent.PutErrorMsgChangedHandler(this.AppEvent_PutErrorMsgEvent);
+            AppEvent.CmptSetEvent -= new AppEvent.CmptSetEventHandller(this.AppEvent_CmptSetEvent);
+            CfgWholeSet.L2FrmStyleChanged -= this.L2FrmStyle_Changed;
         }
 
 
@@ -564,8 +567,8 @@ namespace VTradePro.FrmStock
                     source = this.cmptSearch.DataSource.Where(s => s.Symbol.Contains(symbol)).ToList();
                     if (source != null && source.Count() > 0)
                     {
-                        // Taken from the first symbol whose text contains the search text.
-                        this.SymbolTypeCode = source[0].SymbolType.Code;                        
+                        // Taken from the symbol that exactly matches the search text.
+                        this.SymbolTypeCode = symbolInfo.SymbolType.Code;                        
                         if (this.SymbolTypeCode == 11000)
                         {
                             // Hands the symbol to the futures form, broadcasts it if asked, then
