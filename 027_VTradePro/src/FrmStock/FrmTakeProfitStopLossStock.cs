@@ -701,10 +701,10 @@ namespace VTradePro.FrmStock
         }
         private bool TriggerPriceDecimal()
         {
-            // The band is looked up from curPrice, which is the last price computed by the
-            // steppers or the ratio, not from the typed text. If no band matches, the order is
-            // always rejected here.
-            priceUnitInfo = symbolDataService.PriceUnitInfos.Where(a => a.HightPrice > curPrice && a.LowPrice <= curPrice && a.codeType == codeType).FirstOrDefault();
+            // The band is looked up from the typed trigger price text. If no band matches, the
+            // order is always rejected here.
+            decimal.TryParse(addTbTriggerPrice.Text, out decimal typedPrice);
+            priceUnitInfo = symbolDataService.PriceUnitInfos.Where(a => a.HightPrice > typedPrice && a.LowPrice <= typedPrice && a.codeType == codeType).FirstOrDefault();
             if (priceUnitInfo != null)
             {
                 if (decimal.TryParse(addTbTriggerPrice.Text, out decimal num))
