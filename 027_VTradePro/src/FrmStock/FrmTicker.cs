@@ -53,6 +53,7 @@ namespace VTradePro.FrmStock
         /// queue is not drained, so the rows hold still for scrolling.
         /// </summary>
         private bool startRefrushTicker = true;
+        private volatile bool tickerClosed;
         private IContainer components;
 
         public FrmTicker(IServiceProvider service)
@@ -80,8 +81,8 @@ namespace VTradePro.FrmStock
             MouseClick += FrmTicker_MouseClick;
             FormClosed += FrmTicker_FormClosed;
             cmptTicker.listBoxSet.CellMouseClick += new EventHandler<TableCellMouseClickEventArgs<Select>>(listBoxSet_CellMouseClick);
-            // The consumer loop has no exit condition. It gets its own long-running thread and
-            // keeps polling the queue from there.
+            // The consumer loop runs until the form is closed. It gets its own long-running
+            // thread and keeps polling the queue from there.
             Task.Factory.StartNew(ShowTicker, TaskCreationOptions.LongRunning);
         }
 
@@ -122,6 +123,7 @@ namespace VTradePro.FrmStock
         }
         private void FrmTicker_FormClosed(object sender, FormClosedEventArgs e)
         {
+            tickerClosed = true;
             market.UnsubscribMsg(tosSubscribeResult);
         }
 
@@ -246,7 +248,7 @@ namespace VTradePro.FrmStock
 
         private async void ShowTicker()
         {
-            while (true)
+            while (!tickerClosed)
             {
                 // Takes one trade per pass, then redraws.
                 if (startRefrushTicker)
@@ -283,6 +285,7 @@ namespace VTradePro.FrmStock
                         // Queue empty: back off 50 ms instead of spinning.
                         await Task.Delay(50);
                     }
+                    if (tickerClosed) break;
                     cmptTicker.ResetAll();
                 }
                 else
