@@ -87,6 +87,15 @@ namespace VTradePro.FrmTool
         {
             try
             {
+                bool wasRunning = _isRunning;
+                StopPing();
+                if (_uiTimer != null)
+                {
+                    _uiTimer.Dispose();
+                    _uiTimer = null;
+                }
+                while (this.Controls.Count > 0)
+                    this.Controls[0].Dispose();
                 InitQuoteIp();
                 _quoteStats = new PingStatistics("行情", QuoteIp);
                 // If this lookup throws, _tradeStats, the dialog and the timer are not created.
@@ -94,6 +103,7 @@ namespace VTradePro.FrmTool
                 _tradeStats = new PingStatistics("交易", TradeIp);
                 InitDialogUI();
                 InitUiTimer();
+                if (wasRunning) StartPing();
             }
             catch (Exception ex)
             {
@@ -384,8 +394,8 @@ namespace VTradePro.FrmTool
             _stopRequested = false;
             _pingThreads.Clear();
 
-            var quoteThread = new Thread(() => PingLoop(_quoteStats)) { IsBackground = true, Name = "Ping-Quote" };
-            var tradeThread = new Thread(() => PingLoop(_tradeStats)) { IsBackground = true, Name = "Ping-Trade" };
+            var quoteThread = new Thread(() => PingLoop(_quoteStats).Wait()) { IsBackground = true, Name = "Ping-Quote" };
+            var tradeThread = new Thread(() => PingLoop(_tradeStats).Wait()) { IsBackground = true, Name = "Ping-Trade" };
             _pingThreads.Add(quoteThread);
             _pingThreads.Add(tradeThread);
             quoteThread.Start();
@@ -540,6 +550,10 @@ namespace VTradePro.FrmTool
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                MarketConfigServer.Instance.RefrashConnectNodeEvent -= RefrashConnectNodeEvent;
+            }
             if (disposing && components != null)
             {
                 components.Dispose();
