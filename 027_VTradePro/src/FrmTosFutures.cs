@@ -317,12 +317,18 @@ namespace VTradePro
             // History is reversed before binding, and live trades are then appended at the tail of
             // the same queue. The previous subscription certificate is passed into the new
             // subscription. The returned one replaces it and is the one FormClosed unsubscribes.
+            try
+            {
             BindTosDataSource((await FuturesMarketService.RequestTosAsync(symbol)).Reverse<GALMEZA.FutureMarket.Protubuf.Tos>());
 
             /// 订阅
             TosSubscribeResult = await FuturesMarketService.SubscribeTosAsync(new TosSubscribe(
                 (tosSymbol, tosFutures) =>
                         {
+                            if (!symbol.Equals(currentSymbol))
+                            {
+                                return;
+                            }
                             // Trims both before and after the enqueue. At 500 items a trade makes
                             // 501, and the second trim brings it back to 500. A longer queue of
                             // 600 drops to 599 per trade until it reaches 500.
@@ -351,6 +357,11 @@ namespace VTradePro
             TitleSymbolIcon();
 
             Invalidate(TitleRect);
+            }
+            catch (System.Exception ep)
+            {
+                Logger.Singleton.Warn("Tos搜索错误." + ep?.ToString());
+            }
         }
 
         /// <summary>
