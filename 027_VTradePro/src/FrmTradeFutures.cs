@@ -154,9 +154,12 @@ namespace VTradePro
         {
             // The panel's data feed is stopped here and again in Dispose, so Unsubscribe may run
             // twice for one window.
+            base.OnFormClosing(e);
+            if (e.Cancel)
+            {
+                return;
+            }
             this.cmptOrder.Unsubscribe();
-            base.Dispose();
-            Close();
         }
 
         public void AppEvent_Lv2StockSelected(object sender, StockTradeEventArgs e)
