@@ -57,6 +57,8 @@ namespace VTradePro.Global
 
         private string fileName = "TradeDataSet.txt";
 
+        private string settingsAccount;
+
         /// <summary>
         /// 从文件中初始化已经缓存的设置信息
         /// </summary>
@@ -65,7 +67,7 @@ namespace VTradePro.Global
             try
             {
                 //从文件中去读取上次缓存的数据
-                
+                this.settingsAccount = this.vTradeLogin.Account;
 
                 string fileContent = GALMEZA.Common.FileHelp.TxtFileHelp.GetFile(fileName);
 
@@ -92,9 +94,9 @@ namespace VTradePro.Global
             }
             catch (Exception ex)
             {
-                // If this is reached, the defaults step was skipped and stockTradeSet may still be
-                // null.
+                // If this is reached, the defaults step is run here so stockTradeSet is not null.
                 Logger.Singleton.Error("初始化持仓设置异常:" + string.Format("{0}", ex));
+                this.InitstockTradeSet();
             }
         }
 
@@ -125,15 +127,16 @@ namespace VTradePro.Global
             {
                 //更新账户对应的设置信息 
                 StockTradeSet stockTradeSetTemp;
-                // Only the current account's entry changes. The whole dictionary is then written,
-                // so other accounts' settings are kept.
-                if (this.stockTradeSetDic.TryGetValue(this.vTradeLogin.Account, out stockTradeSetTemp))
+                // Only the entry of the account the settings belong to changes. The whole dictionary
+                // is then written, so other accounts' settings are kept.
+                string account = string.IsNullOrEmpty(this.settingsAccount) ? this.vTradeLogin.Account : this.settingsAccount;
+                if (this.stockTradeSetDic.TryGetValue(account, out stockTradeSetTemp))
                 {
-                    this.stockTradeSetDic.TryUpdate(this.vTradeLogin.Account, this.stockTradeSet, stockTradeSetTemp);
+                    this.stockTradeSetDic.TryUpdate(account, this.stockTradeSet, stockTradeSetTemp);
                 }
                 else
                 {
-                    this.stockTradeSetDic.TryAdd(this.vTradeLogin.Account, this.stockTradeSet);
+                    this.stockTradeSetDic.TryAdd(account, this.stockTradeSet);
                 }
                 //保存到文件
                 GALMEZA.Common.FileHelp.TxtFileHelp.SaveFile(this.stockTradeSetDic, this.fileName);
