@@ -668,6 +668,7 @@ namespace VTradePro.UI.Component
                 {
                     GetStockBasicF(null, null);
                 }
+                CurrentInfo.Instance.RefreshPosition();
             }
             else
             {
@@ -723,6 +724,7 @@ namespace VTradePro.UI.Component
                     {
                         GetStockBasic2(null, null);
                     }
+                    CurrentInfo.Instance.RefreshPosition();
                 }
             }
             else
@@ -861,6 +863,8 @@ namespace VTradePro.UI.Component
             // This pattern accepts an optional minus sign, digits, and an optional dot with more
             // digits. For example "12", "-3" and "4.50" match.
             var regText = "^-?\\d+\\.?\\d*$";
+            // Share counts are whole, non-negative numbers.
+            var numText = "^\\d+$";
 
             if (string.IsNullOrEmpty(txtSymbol.Text.Trim()) && !Regex.IsMatch(txtSymbol.Text.Trim().ToUpper(), "^\\d{5}\\.HK?$"))
             {
@@ -879,7 +883,7 @@ namespace VTradePro.UI.Component
                 }
                 else
                 {
-                    if (!Regex.IsMatch(profiNum.Text, regText))
+                    if (!Regex.IsMatch(profiNum.Text.Trim(), numText))
                     {
                         ErrorText = "数量必须为数字";
                         return;
@@ -914,7 +918,7 @@ namespace VTradePro.UI.Component
                 }
                 else
                 {
-                    if (!Regex.IsMatch(lossNum.Text, regText))
+                    if (!Regex.IsMatch(lossNum.Text.Trim(), numText))
                     {
                         ErrorText = "数量必须为数字";
                         return;
@@ -947,7 +951,7 @@ namespace VTradePro.UI.Component
                 }
                 else
                 {
-                    if (!Regex.IsMatch(conditionStockNum.Text, regText) || !Regex.IsMatch(conditionStockNum1.Text, regText))
+                    if (!Regex.IsMatch(conditionStockNum.Text.Trim(), numText) || !Regex.IsMatch(conditionStockNum1.Text.Trim(), numText))
                     {
                         ErrorText = "数量必须为数字";
                         return;
