@@ -224,6 +224,7 @@ namespace VTradePro.UI.Component
         /// </summary>
         public void Dispose()
         {
+            CurrentInfo.SelfSelectedStockChange -= SelfSelectedStockChange;
             market.UnsubscribMsg(tosSubscribeResult);
             market.UnsubscribMsg(tosAfSubscribeResult);
             market.UnsubscribMsg(tosBfSubscribeResult);
