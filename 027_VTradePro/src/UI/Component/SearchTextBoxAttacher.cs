@@ -392,9 +392,13 @@ public class SearchTextBoxAttacher
             return;
         }
 
-        // Location is in the text box's parent coordinates, while the list lives on the owner. The
-        // two line up only when the text box sits directly on the owner.
+        // Location is in the text box's parent coordinates, while the list lives on the owner, so
+        // the point is mapped through screen coordinates into the owner's client area.
         Point p = new Point(txtBox.Location.X, txtBox.Bottom + 1);
+        if (txtBox.Parent != null)
+        {
+            p = _owner.PointToClient(txtBox.Parent.PointToScreen(p));
+        }
         if (cmptCombobox.Location != p)
         {
             cmptCombobox.Location = p;
