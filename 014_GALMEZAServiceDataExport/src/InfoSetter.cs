@@ -336,7 +336,14 @@ namespace GALMEZA.Service.DataExport
 
             //订阅逐笔成交更新
             var tosSubscribe = new TosSubscribe(TosRecieved, TosSubscribeResult, TotalStock.Keys.ToArray());
-            TosSubscribeResult = await FuturesMarketService.SubscribeTosAsync(tosSubscribe);
+            try
+            {
+                TosSubscribeResult = await FuturesMarketService.SubscribeTosAsync(tosSubscribe);
+            }
+            catch (Exception ex)
+            {
+                Logger.Singleton.Error("期货逐笔成交订阅失败.合约:" + symbol, ex);
+            }
         }
 
         private void TosRecieved(string symbol, GALMEZA.FutureMarket.Protubuf.Tos tosFutures)
