@@ -635,7 +635,7 @@ namespace GALMEZA.Control.Charts.CandleSticks
         /// <returns></returns>
         private ChartData<KPt> CalcWeekKPt()
         {
-            if (ChartDataManager.DayKLine.Data == null) return ChartDataManager.DayKLine;
+            if (ChartDataManager.DayKLine.Data == null || ChartDataManager.DayKLine.Data.Count == 0) return ChartDataManager.DayKLine;
 
             ChartData<KPt> chartData = new ChartData<KPt>();
             List<KPt> lstData = new List<KPt>();
@@ -676,7 +676,7 @@ namespace GALMEZA.Control.Charts.CandleSticks
 
         private ChartData<KPt> CalcMonthKPt()
         {
-            if (ChartDataManager.DayKLine.Data == null) return ChartDataManager.DayKLine;
+            if (ChartDataManager.DayKLine.Data == null || ChartDataManager.DayKLine.Data.Count == 0) return ChartDataManager.DayKLine;
 
             ChartData<KPt> chartData = new ChartData<KPt>();
             List<KPt> lstData = new List<KPt>();
@@ -714,7 +714,7 @@ namespace GALMEZA.Control.Charts.CandleSticks
         }
         private ChartData<KPt> CalcYearKPt()
         {
-            if (ChartDataManager.DayKLine.Data == null) return ChartDataManager.DayKLine;
+            if (ChartDataManager.DayKLine.Data == null || ChartDataManager.DayKLine.Data.Count == 0) return ChartDataManager.DayKLine;
 
             ChartData<KPt> chartData = new ChartData<KPt>();
             List<KPt> lstData = new List<KPt>();
