@@ -208,6 +208,7 @@ namespace GALMEZA.Service.ProOmsMiddle.ServerImp
                     tcpTrade.NoDelay = true;
                     Logger.Singleton.Info("开始连接HS风控服务器...");
                     tcpTrade.Connect(addressHouseTrade);
+                    stream = tcpTrade.GetStream();
                     IsTradeOnline = true;
                     // Login is sent only once VTrade has logged in and issued a token; otherwise
                     // InitTradeEvent performs it later.
