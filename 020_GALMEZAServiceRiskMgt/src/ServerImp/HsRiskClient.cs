@@ -154,14 +154,17 @@ namespace GALMEZA.Service.RiskMgt.ServerImp
                 Account = RiskLogin.Instance.Account,
                 TradeType = RiskLogin.Instance.channelInfo.channelCodePro
             };
-            if (IsTradeOnline)
+            lock (lockSendDataToTcp)
             {
-                var data = JsonConvert.SerializeObject(content, Formatting.None);
-                GetBodyBytes(data);
-                if (tcpTrade != null && !string.IsNullOrEmpty(data) && data != "null")
+                if (IsTradeOnline)
                 {
-                    Logger.Singleton.Info("Hs风控服务器的数据:" + (string.IsNullOrEmpty(content.Token) ? data : data.Replace(content.Token, "***")));
-                    tcpTrade.GetStream().Write(sendBytes, 0, sendBytes.Length);
+                    var data = JsonConvert.SerializeObject(content, Formatting.None);
+                    GetBodyBytes(data);
+                    if (tcpTrade != null && !string.IsNullOrEmpty(data) && data != "null")
+                    {
+                        Logger.Singleton.Info("Hs风控服务器的数据:" + (string.IsNullOrEmpty(content.Token) ? data : data.Replace(content.Token, "***")));
+                        tcpTrade.GetStream().Write(sendBytes, 0, sendBytes.Length);
+                    }
                 }
             }
         }
