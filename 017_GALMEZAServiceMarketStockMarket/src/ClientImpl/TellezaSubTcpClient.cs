@@ -789,9 +789,9 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
             var cts = new TaskCompletionSource<PBResponse>();
             try
             {
-                // The caller's RequestId is overwritten with "type-hashcode". That string is both
+                // The caller's RequestId is overwritten with "type-guid". That string is both
                 // the key in ctsCallback and the id the server echoes back.
-                request.RequestId = string.Format("{0}-{1}", request.RequestMsgType, request.GetHashCode());
+                request.RequestId = string.Format("{0}-{1}", request.RequestMsgType, Guid.NewGuid().ToString("N"));
                 // The source is registered before sending, so a fast response can still find it.
                 ctsCallback.TryAdd(request.RequestId, cts);
                 if (isInitSocket)
