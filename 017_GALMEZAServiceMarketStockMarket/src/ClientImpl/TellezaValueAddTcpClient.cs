@@ -573,6 +573,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
             // The SID is stamped and the signature computed over the unsigned body, then the
             // signed message is compressed; changing this order changes what the server verifies.
             request.Sid = HsLogin.Instance.SID;
+            request.Sign = ByteString.Empty;
             request.Sign = ByteString.CopyFrom(HMACSHA1Util.Encrypt(request.ToByteArray(), option.Signkey));
             byte[] content = ZLibUtil.compressBytes(request.ToByteArray());
             MessageHeader header = new MessageHeader()
