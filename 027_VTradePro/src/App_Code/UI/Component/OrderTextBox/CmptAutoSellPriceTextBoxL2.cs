@@ -426,6 +426,8 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                 case AutoSellStatus.Close:
                     if (curPrice == decimal.Zero)
                     {
+                        if (selectEntrust != null && !curEntrust.EntrustId.Equals(selectEntrust.EntrustId))
+                            CommitSelectEntrust();
                         selectEntrust = curEntrust;
                         return;
                     }
@@ -433,6 +435,8 @@ namespace VTradePro.App_Code.UI.Component.OrderTextBox
                 case AutoSellStatus.Reported:
                     if (curPrice == price)
                     {
+                        if (selectEntrust != null && !curEntrust.EntrustId.Equals(selectEntrust.EntrustId))
+                            CommitSelectEntrust();
                         selectEntrust = curEntrust;
                         return;
                     }
