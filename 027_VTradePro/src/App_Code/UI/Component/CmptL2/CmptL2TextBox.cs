@@ -287,7 +287,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2
         private int GetTxtOrderVolume()
         {
             string numText = "";
-            if (TxtOrderVolume.Text.Length > 1)
+            if (TxtOrderVolume.Text.Length > 0)
             {
                 for (int i = 0; i < TxtOrderVolume.Text.Length; i++)
                 {
