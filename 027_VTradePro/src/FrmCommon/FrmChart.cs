@@ -89,6 +89,7 @@ namespace VTradePro.FrmCommon
         /// </summary>
         protected override void OnSizeChanged(EventArgs e)
         {
+            base.OnSizeChanged(e);
             if (chtMain != null)
             {
                 chtMain.Location = new Point(2, ClientPadding.Top);
