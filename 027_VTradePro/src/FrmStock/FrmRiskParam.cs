@@ -143,13 +143,16 @@ namespace VTradePro.FrmStock
         }
 
         /// <summary>
-        /// Closing only hides the form. The instance and its riskSetEvert subscription stay alive,
+        /// A user close only hides the form. The instance and its riskSetEvert subscription stay alive,
         /// so it can be shown again.
         /// </summary>
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
-            Hide();
-            e.Cancel = true;
+            if (e.CloseReason == CloseReason.UserClosing)
+            {
+                Hide();
+                e.Cancel = true;
+            }
         }
     }
 }
