@@ -236,6 +236,7 @@ namespace VTradePro.FrmCommon
 
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
+            base.OnFormClosed(e);
             Dispose();
             Close();
             GC.Collect();
