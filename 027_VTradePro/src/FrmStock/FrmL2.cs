@@ -134,6 +134,9 @@ namespace VTradePro.FrmStock
         private void FrmL2_FormClosed(object sender, FormClosedEventArgs e)
         {
             proOmsMiddleServerIo.omsMiddleResponseEvent -= ProOmsMiddleServerIo_OmsMiddleResponseEvent;
+            AppEvent.PutErrorMsgEvent -= AppEvent_PutErrorMsgEvent;
+            AppEvent.CmptSetEvent -= AppEvent_CmptSetEvent;
+            CfgWholeSet.L2FrmStyleChanged -= L2FrmStyle_Changed;
         }
 
         /// <summary>
