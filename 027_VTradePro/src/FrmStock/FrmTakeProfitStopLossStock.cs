@@ -52,6 +52,7 @@ namespace VTradePro.FrmStock
         const string AmountRegex = @"^[1-9]\d*$";
         int MaxCount = 1;
         ISubscribeCert l2Cert;
+        EventHandler<List<Position>> positionHandler;
         GALMEZA.UI.ViewModel.TakeProfitStopLoss model;
         IConditionService conditionService;
         IMarketMsg market;
@@ -273,6 +274,7 @@ namespace VTradePro.FrmStock
         }
         private void FrmTakeProfitStopLossStock_FormClosing(object sender, FormClosingEventArgs e)
         {
+            HsTradeClient.Instance.PositionPush -= positionHandler;
             // 取消订阅L2行情
             market.UnsubscribMsg(l2Cert);
         }
@@ -486,11 +488,12 @@ namespace VTradePro.FrmStock
             // a position message or push for this symbol arrives.
             MaxCount = model.Lots;
             addTbAmount.Text = model.Lots.ToString();
-            HsTradeClient.Instance.PositionPush += (object _, List<Position> positions) =>
+            positionHandler = (object _, List<Position> positions) =>
             {
                 var position = positions.FirstOrDefault(m => m.Symbol == model.Symbol);
                 if (position != null) MaxCount = position.Volume;
             };
+            HsTradeClient.Instance.PositionPush += positionHandler;
             // Places the trigger from the remembered ratio, then writes that ratio into its box.
             RadioToTriggerPrice(lastProfitRadio.Value, true);
             UpdateControlsVal(true);
