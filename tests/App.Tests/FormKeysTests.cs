@@ -5,8 +5,11 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using GALMEZA.Common;
+using GALMEZA.Common.Extends;
+using GALMEZA.Service.Market.StockMarket;
 using GALMEZA.Service.Storage;
 using GALMEZA.Service.Storage.Model;
+using GALMEZA.StockLibrary;
 using GALMEZA.UI.Core;
 using GALMEZA.UI.Core.Controls;
 using GALMEZA.UI.Core.Forms;
@@ -35,9 +38,14 @@ namespace App.Tests
             Symbol = "00005.HK", Name = "汇丰控股", Pinyin = "huifengkonggu", PyInitials = "HFKG", LotSize = 400, SymbolType = new SymbolType { Code = 10000 }
         };
 
+        private static readonly SymbolInfo Hkex = new SymbolInfo
+        {
+            Symbol = "00388.HK", Name = "香港交易所", Pinyin = "xianggangjiaoyisuo", PyInitials = "XGJYS", LotSize = 100, SymbolType = new SymbolType { Code = 10000 }
+        };
+
         private class Symbols : ISymbolDataService
         {
-            public IEnumerable<SymbolInfo> SymbolInfos => new[] { Hsbc };
+            public IEnumerable<SymbolInfo> SymbolInfos => new[] { Hsbc, Hkex };
             public List<PriceUnitInfo> PriceUnitInfos { get; set; } = new List<PriceUnitInfo>();
             public Dictionary<string, string> putStockCodeDic { get; set; } = new Dictionary<string, string>();
             public List<ChannelInfo> channelInfos { get; set; } = new List<ChannelInfo>();
@@ -130,6 +138,25 @@ namespace App.Tests
                 volumeAndPrice[0].Focus();
                 Send(volumeAndPrice[0], WM_CHAR, '\r');
                 Assert.Equal("下单确认", confirm);
+            }
+        }
+
+        [Fact]
+        public void OrderVolumeStepsByTheLotOfTheStockChangedTo()
+        {
+            using (var form = new NoBorderForm())
+            {
+                // After the stock changes from HSBC (lot 400) to HKEX (lot 100), the volume steps by 100.
+                ServeNodeDirectory();
+                HsMarket.Instance.basicDataCachDic[Hsbc.Symbol] = new HKStockInfo { Symbol = Hsbc.Symbol, LotSize = 400, SpreadLevel = 0.05m };
+                HsMarket.Instance.basicDataCachDic[Hkex.Symbol] = new HKStockInfo { Symbol = Hkex.Symbol, LotSize = 100, SpreadLevel = 0.2m };
+                new CmptOrder_Stock(form, new Symbols(), new Clock(), s => null);
+                form.Show();
+                form.Controls.OfType<CmptSearchTextBox>().Single().OnSearch(Hsbc.Symbol);
+                AppEvent.OnStockChange(this, new StringEventArgs(Hkex.Symbol));
+                var volume = form.Controls.OfType<CmptAddTextbox>().First();
+                volume.OnAdd(null);
+                Assert.Equal("200", volume.Text);
             }
         }
 

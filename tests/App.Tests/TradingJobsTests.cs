@@ -60,6 +60,20 @@ namespace App.Tests
         }
 
         [Fact]
+        public void FuturesLoginWithAWrongPasswordAfterAGoodOneIsRefusedAndKeepsTheGoodPassword()
+        {
+            OnUiThread(provider =>
+            {
+                // With the futures trade client listening to logins, a wrong password after a good one is refused.
+                ServeFuturesLogin(new Uri($"http://127.0.0.1:{ConfigHelper.GetConfig("VTrade", "VTrade_FTrade_LoginPort_Sim")}/"));
+                Assert.NotNull(HsTradeFuturesClient.Instance);
+                Assert.True(Task.Run(() => VTradeFuturesLogin.Instance.LoginTradeAsync("88001234", "Fut1234")).Result);
+                Assert.False(Task.Run(() => VTradeFuturesLogin.Instance.LoginTradeAsync("88001234", "bad")).Result);
+                Assert.Equal("Fut1234", VTradeFuturesLogin.Instance.Password);
+            });
+        }
+
+        [Fact]
         public void TradeInfoFuturesTabShowsTheFuturesTablesWithoutTheStockEditBoxes()
         {
             OnUiThread(provider =>
