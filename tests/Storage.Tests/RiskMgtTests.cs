@@ -11,6 +11,7 @@ using GALMEZA.Common;
 using GALMEZA.Service.RiskMgt;
 using GALMEZA.Service.RiskMgt.HsRiskServer;
 using GALMEZA.Service.RiskMgt.ServerImp;
+using GALMEZA.Service.Storage.Model;
 using GALMEZA.Service.TradeModel.Hs.Risk;
 using Xunit;
 
@@ -115,6 +116,42 @@ namespace Storage.Tests
             }
             finally
             {
+                listener.Stop();
+            }
+        }
+
+        /// <summary>
+        /// A risk login answered with success but an empty token fails, also while credentials are stored.
+        /// </summary>
+        [Fact]
+        public void RiskLoginWithEmptyTokenFailsWhileCredentialsAreStored()
+        {
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:7024/");
+            listener.Start();
+            Task.Run(() =>
+            {
+                while (listener.IsListening)
+                {
+                    HttpListenerContext ctx = listener.GetContext();
+                    using (var w = new StreamWriter(ctx.Response.OutputStream)) w.Write("{\"success\":true,\"model\":{\"token\":\"\"}}");
+                }
+            });
+            RiskLogin login = RiskLogin.Instance;
+            string url = RiskLogin.url;
+            try
+            {
+                RiskLogin.url = "http://127.0.0.1:7024/";
+                login.Platform = "0";
+                login.channelInfo = new ChannelInfo { channelCodePro = 1 };
+                login.Account = "A1";
+                login.Password = "P1";
+                Assert.False(login.LoginTradeAsync("A1", "P1").Result);
+            }
+            finally
+            {
+                login.Account = login.Password = string.Empty;
+                RiskLogin.url = url;
                 listener.Stop();
             }
         }

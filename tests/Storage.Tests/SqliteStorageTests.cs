@@ -56,6 +56,22 @@ namespace Storage.Tests
             Assert.Empty(storage.GetStockOrders("ACC-ORDER"));
         }
 
+        /// <summary>
+        /// Two orders added in the same second each get their own OrderNo, on the object and on its row.
+        /// </summary>
+        [Fact]
+        public void StockOrdersAddedBackToBackGetTheirOwnOrderNo()
+        {
+            var first = new StockOrder { StockCode = "00700", OrderType = "1", BuyOrSell = "B", Price = 350m, StockNum = 100, Level = 1 };
+            var second = new StockOrder { StockCode = "00005", OrderType = "1", BuyOrSell = "S", Price = 60m, StockNum = 400, Level = 1 };
+            Assert.True(storage.AddStockOrder(first, "ACC-TWO"));
+            Assert.True(storage.AddStockOrder(second, "ACC-TWO"));
+
+            Assert.NotEqual(first.OrderNo, second.OrderNo);
+            List<string> stored = storage.GetStockOrders("ACC-TWO").Select(o => o.OrderNo).OrderBy(n => n).ToList();
+            Assert.Equal(new[] { first.OrderNo, second.OrderNo }.OrderBy(n => n), stored);
+        }
+
         [Fact]
         public void ErrorMessagesArePagedNewestFirstWithTotalCount()
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using GALMEZA.Control.Charts.CandleSticks;
@@ -68,6 +69,73 @@ namespace UI.Tests
                 }
 
                 Assert.Equal(days.Select(k => k.Time), chart.modChartMajor.KPts.Data.Select(k => k.Time));
+            }
+        }
+
+        /// <summary>
+        /// A day chart whose view ends on the latest bar draws the overview strip with its shade.
+        /// </summary>
+        [Fact]
+        public void DayChartEndingOnTheLastBarDrawsTheOverviewShade()
+        {
+            using (var chart = new CandleSticksChart { Size = new Size(800, 600) })
+            {
+                var days = Enumerable.Range(1, 20).Select(d => Day(d, 10, 10 + d % 4, 15, 9, 100)).ToList();
+                chart.Render(new List<MinPt>(), 10, days, null, "00700");
+                var times = (ModTab)typeof(CandleSticksChart).GetField("modTab", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(chart);
+                times.CurrentTab = ((List<Tab>)typeof(ModTab).GetField("lstTabs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(times)).First(t => t.Process == Tab.DataProcess.DayK);
+                typeof(CandleSticksChart).GetMethod("ModTab_TabChange", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chart, new object[] { times.CurrentTab, null });
+
+                // trade-signal marks off: they need the market services, which this test host does not start
+                typeof(ModChartMajor).GetField("_SignalDrawer", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Activator.CreateInstance(typeof(CandleSticksShowDeliverSignal), true));
+                using (var bmp = new Bitmap(800, 600))
+                using (var g = Graphics.FromImage(bmp))
+                {
+                    chart.Draw(g, new Rectangle(0, 0, 799, 600));
+                }
+
+                Assert.Equal(days.Count - 1, chart.modChartMajor.RightIndex);
+                var overview = (ModTimeAxis)typeof(CandleSticksChart).GetField("modTimeAxis", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(chart);
+                Assert.True(overview.ShadeArea.Width > 0);
+            }
+        }
+
+        /// <summary>
+        /// The time share is drawn on its own tab even when there are no bars at all.
+        /// </summary>
+        [Fact]
+        public void TimeShareIsDrawnWithoutAnyBars()
+        {
+            using (var chart = new CandleSticksChart { Size = new Size(800, 600) })
+            {
+                var minutes = Enumerable.Range(0, 5).Select(i => new MinPt(new DateTime(2024, 3, 1, 9, 30, 0).AddMinutes(i), 11 + i % 2, 10, 110)).ToList();
+                chart.Render(minutes, 10, null, new List<KPt>(), "00700");
+
+                using (var bmp = new Bitmap(800, 600))
+                using (var g = Graphics.FromImage(bmp))
+                {
+                    chart.Draw(g, new Rectangle(0, 0, 799, 600));
+                }
+
+                Assert.NotNull(chart.modChartMajor.ptArr);
+                Assert.Equal(minutes.Count + chart.modChartMajor.ptArrCount, chart.modChartMajor.ptArr.Length);
+            }
+        }
+
+        /// <summary>
+        /// The week tab of an empty day series shows no candle.
+        /// </summary>
+        [Fact]
+        public void WeekTabOfAnEmptyDaySeriesShowsNoCandle()
+        {
+            using (var chart = new CandleSticksChart())
+            {
+                chart.Render(null, 0, new List<KPt>(), null, "00700");
+                var times = (ModTab)typeof(CandleSticksChart).GetField("modTab", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(chart);
+                times.CurrentTab = ((List<Tab>)typeof(ModTab).GetField("lstTabs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(times)).First(t => t.Process == Tab.DataProcess.WeekK);
+                typeof(CandleSticksChart).GetMethod("ModTab_TabChange", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chart, new object[] { times.CurrentTab, null });
+
+                Assert.Empty(chart.modChartMajor.KPts.Data);
             }
         }
     }
