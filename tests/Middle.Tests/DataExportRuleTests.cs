@@ -17,6 +17,7 @@ using System.Reflection;
 using System.Threading;
 using System.Runtime.Serialization;
 using Xunit;
+using FutureInfo = GALMEZA.FutureMarket.Protubuf.FutureInfo;
 
 namespace GALMEZA.AutoSellTest
 {
@@ -139,6 +140,22 @@ namespace Middle.Tests
                 }
             }
             Assert.Equal(0, roundsWithMore);
+        }
+
+        [Fact]
+        public void FuturesPosition_TheLongAndTheShortOfOneContractBothTakeTheNewPrice()
+        {
+            // A hedged contract: the price push reprices both legs, not only the first one.
+            var info = Bare<FuturesCurrentInfo>("lockUpdataFPositionPrice", new object());
+            var held = new Position { Symbol = "HSI 2406", Side = 1, Volume = 1 };
+            var sold = new Position { Symbol = "HSI 2406", Side = 2, Volume = 1 };
+            info.FPosition = new List<Position> { held, sold };
+            info.futureInfoList = new List<FutureInfo> { new FutureInfo { Symbol = "HSI2406", ContractSize = 50, InitialMargin = 1000 } };
+
+            info.UpdataFPositionPrice("HSI 2406", 20000m);
+
+            Assert.Equal((20000m, 1000000m), (held.NewestPrice, held.MarketValue));
+            Assert.Equal((20000m, 1000000m), (sold.NewestPrice, sold.MarketValue));
         }
 
         [Fact]
