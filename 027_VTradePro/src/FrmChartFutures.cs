@@ -53,7 +53,7 @@ namespace VTradePro
 
             // Reading Handle forces the window handle to be created inside the constructor. The
             // existing style is kept and one bit is added to it.
-            Win32.SetWindowLong(this.Handle, Win32.GWL_STYLE, Win32.GetWindowLong(this.Handle, Win32.GWL_STYLE) | 0x80000000u);
+            Win32.SetWindowLong(this.Handle, Win32.GWL_STYLE, Win32.GetWindowLong(this.Handle, Win32.GWL_STYLE) | Win32.WS_POPUP);
             MinimumSize = new System.Drawing.Size(300, 300);
 
             this.Init();

@@ -104,7 +104,7 @@ namespace VTradePro
 			this.cmptSearch.Search += new EventHandler<StringEventArgs>(this.CmptSearch_SearchAsync);
 			// Reads the window style (GWL_STYLE, index -16) and ORs in the WS_POPUP bit. Touching
 			// Handle here forces the window handle to be created inside the constructor.
-			Win32.SetWindowLong(base.Handle, -16, Win32.GetWindowLong(base.Handle, -16) | 2147483648U);
+			Win32.SetWindowLong(base.Handle, Win32.GWL_STYLE, Win32.GetWindowLong(base.Handle, Win32.GWL_STYLE) | Win32.WS_POPUP);
 			// Captured before ClientSize is set to 264x416 further down.
 			this.initClientHeight = base.ClientSize.Height;
 			this.initClientWidth = base.ClientSize.Width;

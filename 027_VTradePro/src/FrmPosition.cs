@@ -68,7 +68,7 @@ namespace VTradePro
             MinimumSize = new System.Drawing.Size(100, 100);
             // ORs one extra bit into the current window style so the others are kept; reading
             // Handle here creates the window handle inside the constructor.
-            Win32.SetWindowLong(Handle, Win32.GWL_STYLE, Win32.GetWindowLong(Handle, Win32.GWL_STYLE) | 0x80000000);
+            Win32.SetWindowLong(Handle, Win32.GWL_STYLE, Win32.GetWindowLong(Handle, Win32.GWL_STYLE) | Win32.WS_POPUP);
 
             this.service = service;
             this.symbolDataService = symbolDataService;

@@ -57,7 +57,7 @@ namespace VTradePro
             BackColor = Style.BackColorProperty.GetValue<Color>(typeof(DefForm));
             // Reading Handle forces the window handle to be created here. The value at index -16
             // is read back and OR-ed, so its other bits are kept.
-            GALMEZA.UI.Core.Win32.SetWindowLong(base.Handle, -16, GALMEZA.UI.Core.Win32.GetWindowLong(base.Handle, -16) | 2147483648u);
+            GALMEZA.UI.Core.Win32.SetWindowLong(base.Handle, GALMEZA.UI.Core.Win32.GWL_STYLE, GALMEZA.UI.Core.Win32.GetWindowLong(base.Handle, GALMEZA.UI.Core.Win32.GWL_STYLE) | GALMEZA.UI.Core.Win32.WS_POPUP);
             FormName = "Tos";
             // Overrides the 228×415 set in InitializeComponent.
             base.ClientSize = new Size(230, 416);

@@ -95,7 +95,7 @@ namespace VTradePro
 
             // Reading Handle creates the native window at this point. The flag is ORed into the
             // current style, so bits already set are kept.
-            Win32.SetWindowLong(this.Handle, -16, Win32.GetWindowLong(this.Handle, -16) | 0x80000000);
+            Win32.SetWindowLong(this.Handle, Win32.GWL_STYLE, Win32.GetWindowLong(this.Handle, Win32.GWL_STYLE) | Win32.WS_POPUP);
 
             // Overrides the designer's 228x415 client size.
             ClientSize = new Size(230, 416);

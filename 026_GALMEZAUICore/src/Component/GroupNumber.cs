@@ -38,7 +38,7 @@ namespace GALMEZA.UI.Core.Component
                 m.Result = new IntPtr(MA_NOACTIVATE);
                 return;
             }
-            if (m.Msg == 0x0014)
+            if (m.Msg == Win32.WM_ERASEBKGND)
                 return;
             base.WndProc(ref m);
         }

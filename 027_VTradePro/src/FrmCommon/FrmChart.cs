@@ -69,7 +69,7 @@ namespace VTradePro.FrmCommon
             MinKLineData = new Dictionary<string, List<KPt>>();
             // ORs one extra style bit into the current GWL_STYLE so the styles already set are
             // kept, not replaced.
-            Win32.SetWindowLong(Handle, Win32.GWL_STYLE,Win32.GetWindowLong(Handle, Win32.GWL_STYLE) | 0x80000000u);
+            Win32.SetWindowLong(Handle, Win32.GWL_STYLE,Win32.GetWindowLong(Handle, Win32.GWL_STYLE) | Win32.WS_POPUP);
             this.MinimumSize = new Size(300, 300);
 
             Init();

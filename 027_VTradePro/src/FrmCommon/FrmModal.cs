@@ -28,7 +28,7 @@ namespace VTradePro.FrmCommon
             InitializeComponent();
             FormBorderStyle = FormBorderStyle.None;
             // Adds one style bit to the current GWL_STYLE without clearing the others.
-            Win32.SetWindowLong(Handle, Win32.GWL_STYLE, Win32.GetWindowLong(Handle, Win32.GWL_STYLE) | 0x80000000u);
+            Win32.SetWindowLong(Handle, Win32.GWL_STYLE, Win32.GetWindowLong(Handle, Win32.GWL_STYLE) | Win32.WS_POPUP);
             SetStyle(ControlStyles.SupportsTransparentBackColor, true);
             Init();
         }

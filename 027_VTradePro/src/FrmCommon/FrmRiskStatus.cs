@@ -59,7 +59,7 @@ namespace VTradePro.FrmCommon
 
             // ORs a bit into the value read from the same index, so the bits already set there are
             // kept.
-            Win32.SetWindowLong(Handle, (-16), (Win32.GetWindowLong(Handle, -16) | 0x80000000));
+            Win32.SetWindowLong(Handle, Win32.GWL_STYLE, (Win32.GetWindowLong(Handle, Win32.GWL_STYLE) | Win32.WS_POPUP));
             base.DescBackColor = Color.Empty;
         }
 

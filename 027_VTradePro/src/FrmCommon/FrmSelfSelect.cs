@@ -59,7 +59,7 @@ namespace VTradePro.FrmCommon {
             MinimumSize = new Size(185, 120);
             // The extra style bit is OR-ed into the existing window style, so the other bits are
             // kept.
-            Win32.SetWindowLong(Handle, -16, Win32.GetWindowLong(Handle, -16) | 0x80000000u);
+            Win32.SetWindowLong(Handle, Win32.GWL_STYLE, Win32.GetWindowLong(Handle, Win32.GWL_STYLE) | Win32.WS_POPUP);
             Init();
             MouseUp += FrmSelfSelect_MouseUp;
             StateLoaded += FrmSelfSelect_StateLoaded;
@@ -774,7 +774,7 @@ namespace VTradePro.FrmCommon {
             private ContextMenuForm()
             {
                 FormBorderStyle = FormBorderStyle.None;
-                Win32.SetWindowLong(Handle, -16, Win32.GetWindowLong(Handle, -16) | 0x80000000u);
+                Win32.SetWindowLong(Handle, Win32.GWL_STYLE, Win32.GetWindowLong(Handle, Win32.GWL_STYLE) | Win32.WS_POPUP);
                 SetStyle(ControlStyles.ResizeRedraw | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
                 FocusBackColor = Style.MouseEnteredBgColorProperty.GetValue<Color>(GetType());
             }

@@ -172,7 +172,7 @@ namespace VTradePro.FrmCommon
             this.MinimizeBox = false;
             this.MaximizeBox = false;
 
-            Win32.SetWindowLong(Handle, (-16), (Win32.GetWindowLong(Handle, -16) | 0x80000000));
+            Win32.SetWindowLong(Handle, Win32.GWL_STYLE, (Win32.GetWindowLong(Handle, Win32.GWL_STYLE) | Win32.WS_POPUP));
 
             lbTitle = new DrwLabel(this);
             lbTitle.Text = "服务已连接";

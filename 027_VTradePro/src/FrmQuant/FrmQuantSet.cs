@@ -58,7 +58,7 @@ namespace VTradePro.FrmQuant
             MaximizeBox = false;
             // Reading Handle here creates the window handle if it does not exist yet. The current
             // style is read back and one extra bit is ORed in, so the other style bits are kept.
-            Win32.SetWindowLong(this.Handle, Win32.GWL_STYLE, Win32.GetWindowLong(this.Handle, Win32.GWL_STYLE) | 0x80000000u);
+            Win32.SetWindowLong(this.Handle, Win32.GWL_STYLE, Win32.GetWindowLong(this.Handle, Win32.GWL_STYLE) | Win32.WS_POPUP);
 
             base.DescBackColor = Color.Empty;
             // Init must run before InitData, because InitData uses the radios and text boxes that

@@ -40,7 +40,7 @@ namespace VTradePro.FrmStock
             // Initial display, before the query answers.
             cmptAnnualBill.InitAnnualBillShowStr(this.proOmsMiddleServerIo.annualBillM);
 
-            GALMEZA.UI.Core.Win32.SetWindowLong(Handle, -16, GALMEZA.UI.Core.Win32.GetWindowLong(Handle, -16) | 2147483648u);
+            GALMEZA.UI.Core.Win32.SetWindowLong(Handle, GALMEZA.UI.Core.Win32.GWL_STYLE, GALMEZA.UI.Core.Win32.GetWindowLong(Handle, GALMEZA.UI.Core.Win32.GWL_STYLE) | GALMEZA.UI.Core.Win32.WS_POPUP);
 
             Desc = Name = ("年度账单");
             ClientSize = new System.Drawing.Size(750, 620);

@@ -86,7 +86,7 @@ namespace VTradePro.FrmStock
             cmptSearch.DataSource = symbolDataService.SymbolInfos;
             cmptSearch.MarginR = 35;
             //去掉窗体标题栏
-            Win32.SetWindowLong(Handle, -16, Win32.GetWindowLong(Handle, -16) | 2147483648u);
+            Win32.SetWindowLong(Handle, Win32.GWL_STYLE, Win32.GetWindowLong(Handle, Win32.GWL_STYLE) | Win32.WS_POPUP);
             BackColor = ColorCommon.CrFormBack;
             Icon = System.Drawing.Icon.FromHandle(ProRes.icon_from_L2.GetHicon());
             MaximizeBox = false;

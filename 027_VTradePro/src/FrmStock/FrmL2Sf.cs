@@ -120,7 +120,7 @@ namespace VTradePro.FrmStock
             this.cmptSearch.MarginR = 35;
             // GWL_STYLE (-16) gets WS_POPUP (0x80000000) added. Reading Handle here forces the
             // window handle to be created.
-            Win32.SetWindowLong(this.Handle, -16, Win32.GetWindowLong(this.Handle, -16) | 0x80000000);
+            Win32.SetWindowLong(this.Handle, Win32.GWL_STYLE, Win32.GetWindowLong(this.Handle, Win32.GWL_STYLE) | Win32.WS_POPUP);
             this.BackColor = ColorCommon.CrFormBack;
             this.Icon = Icon.FromHandle(ProRes.icon_from_L2.GetHicon());
             this.MaximizeBox = false;

@@ -33,7 +33,7 @@ namespace VTradePro.FrmStock
             imgIcon_Asn = icon_Asn;
             InitializeComponent();
 
-            Win32.SetWindowLong(base.Handle, -16, Win32.GetWindowLong(base.Handle, -16) | 2147483648u);
+            Win32.SetWindowLong(base.Handle, Win32.GWL_STYLE, Win32.GetWindowLong(base.Handle, Win32.GWL_STYLE) | Win32.WS_POPUP);
             Font = FontCommon.TextFont;
             this.Name = Desc = "风控参数";
             this.Text = "风控参数";

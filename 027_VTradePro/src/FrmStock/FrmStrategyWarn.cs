@@ -56,7 +56,7 @@ namespace VTradePro.FrmStock
             MinimumSize = new Size(100, 100);
             MinimizeBox = false;
             MaximizeBox = false;
-            Win32.SetWindowLong(base.Handle, -16, Win32.GetWindowLong(base.Handle, -16) | 2147483648u);
+            Win32.SetWindowLong(base.Handle, Win32.GWL_STYLE, Win32.GetWindowLong(base.Handle, Win32.GWL_STYLE) | Win32.WS_POPUP);
             // The labels must exist before the first paint or mouse press, because AddBackground
             // and OnMouseDown use them without null checks.
             InitLable();

@@ -65,7 +65,7 @@ namespace VTradePro.FrmStock
             cmptTicker.BackColor = Style.BackColorProperty.GetValue<Color>(typeof(DefForm));
             BackColor = Style.BackColorProperty.GetValue<Color>(typeof(DefForm));
             // ORs one bit into the current style, so every other style bit is kept.
-            Win32.SetWindowLong(Handle, Win32.GWL_STYLE, (uint)Win32.GetWindowLong(Handle, Win32.GWL_STYLE) | 0x80000000u);
+            Win32.SetWindowLong(Handle, Win32.GWL_STYLE, Win32.GetWindowLong(Handle, Win32.GWL_STYLE) | Win32.WS_POPUP);
 
             Desc = FormName = Name = "Ticker";
             // Overrides the 800x450 set in InitializeComponent.
@@ -469,7 +469,7 @@ namespace VTradePro.FrmStock
             MinimizeBox = false;
             MaximizeBox = false;
 
-            Win32.SetWindowLong(Handle, Win32.GWL_STYLE, (uint)Win32.GetWindowLong(Handle, Win32.GWL_STYLE) | 0x80000000u);
+            Win32.SetWindowLong(Handle, Win32.GWL_STYLE, Win32.GetWindowLong(Handle, Win32.GWL_STYLE) | Win32.WS_POPUP);
 
             DescBackColor = Color.Empty;
             Init();

@@ -120,7 +120,7 @@ namespace VTradePro.UI.Component
                     var form = this.Control.FindForm();
 
                     Point point = form.PointToScreen(e.Location);
-                    Win32.SendMessage(form.Handle, 0x20A, e.Delta << 16, (point.Y << 16) | point.X);
+                    Win32.SendMessage(form.Handle, Win32.WM_MOUSEWHEEL, e.Delta << 16, (point.Y << 16) | point.X);
 
                 }
             }

@@ -231,7 +231,7 @@ public class SearchTextBoxAttacher
                 var point = _owner.PointToScreen(e.Location);
                 // Re-sends the wheel to the owner as WM_MOUSEWHEEL (0x20A). The delta goes in the
                 // high word of wParam; Y and X go in the high and low words of lParam.
-                Win32.SendMessage(_owner.Handle, 0x20A, e.Delta << 16, (int)((uint)point.Y << 16 | (uint)point.X));
+                Win32.SendMessage(_owner.Handle, Win32.WM_MOUSEWHEEL, e.Delta << 16, (int)((uint)point.Y << 16 | (uint)point.X));
             }
         }
     }
