@@ -1,7 +1,7 @@
 using System;
 using VTradePro.Global;
 
-public static class ColockExtensions
+public static class ClockExtensions
 {
     public static bool IsEarlyTrading(this IClock clock)
     {
