@@ -273,7 +273,7 @@ namespace VTradePro.UI.Component
                 DataTemplate dt = e.Element;
                 // The last column holds only the delete icon. A click elsewhere in that cell does
                 // nothing.
-                if ((COL)e.ColumnIndex == COL.DOSomeThing)
+                if ((COL)e.ColumnIndex == COL.DELETE)
                 {
                     if (dt.RectDelete.Contains(e.Location))
                     {
@@ -311,7 +311,7 @@ namespace VTradePro.UI.Component
 
         private bool EnterEdit(COL col, DataTemplate data, RectangleF cellRect, Point ptMouse)
         {
-            if (col == COL.DOSomeThing)
+            if (col == COL.DELETE)
             {
                 return false;
             }
@@ -486,7 +486,7 @@ namespace VTradePro.UI.Component
                         dt.cbProfitPriceType.ClientRectangle = rectCBProfit;
                     }
                     break;
-                case COL.DOSomeThing:
+                case COL.DELETE:
                     int side = 14;
                     // The 14 px icon is centred in the cell. In the 40 px column it starts (40 -
                     // 14) / 2 = 13 px in. It is drawn one pixel larger than side.
@@ -524,7 +524,7 @@ namespace VTradePro.UI.Component
             OVERSELL,
             LOSS,
             PROFIT,
-            DOSomeThing
+            DELETE
         }
 
         /// <summary>
