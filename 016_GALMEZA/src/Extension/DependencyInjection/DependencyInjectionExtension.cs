@@ -29,8 +29,7 @@ namespace GALMEZA.Extension.DependencyInjection
             {
                 // GetService yields null when no logger is registered; the service then logs nowhere.
                 var logger = service.GetService<Microsoft.Extensions.Logging.ILogger<FuturesMarketService>>() ?? Microsoft.Extensions.Logging.Abstractions.NullLogger<FuturesMarketService>.Instance;
-                var s = new FuturesMarketService(options, logger);
-                return s;
+                return new FuturesMarketService(options, logger);
             });
         }
 

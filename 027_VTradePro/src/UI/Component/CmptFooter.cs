@@ -219,7 +219,6 @@ namespace VTradePro.UI.Component
         /// </summary>
         private bool CustomFirstRow<T>(int index, T formName, bool isSelected, bool isMouseEnter, RectangleF rect, Graphics g)
         {
-            bool Dodeafult = false;
             if (index == 0)
             {
                 var y = rect.Top + rect.Height * 0.15f;
@@ -227,7 +226,7 @@ namespace VTradePro.UI.Component
                 float x = rect.Left + rect.Width / 2 - rect.Height + 2;
                 g.DrawImage(VTradePro.App_Code.Resources.ProRes.icon_form_add, x, y, height, height);
             }
-            return Dodeafult;
+            return false;
         }
 
         private void SetFrmToolCustomDrw(DrwButton btn)

@@ -218,8 +218,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptFutures
         public string GetIndex(bool isVisible = false)
         {
 
-            var isB = string.Join(",", TableL2.Columns.GetVisibleColIdx(isVisible));
-            return isB;
+            return string.Join(",", TableL2.Columns.GetVisibleColIdx(isVisible));
         }
     }
 }

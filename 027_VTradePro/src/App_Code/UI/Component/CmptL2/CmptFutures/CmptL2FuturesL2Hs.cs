@@ -247,8 +247,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptFutures
         {
             var sellStr = string.Join(",", drwSellTbL2.Columns.GetVisibleColIdx(isVisible));
             var buyStr = string.Join(",", drwBuyTbL2.Columns.GetVisibleColIdx(isVisible));
-            var setIndex = $"ModelSell:{sellStr};ModelBuy:{buyStr};";
-            return setIndex;
+            return $"ModelSell:{sellStr};ModelBuy:{buyStr};";
         }
 
 
