@@ -336,7 +336,7 @@ namespace GALMEZA.UI.Core.Controls
         {
             // Swallows WM_ERASEBKGND so the background is only painted through the double-buffered
             // OnPaintBackground below, avoiding flicker.
-            if (m.Msg == 0x14)
+            if (m.Msg == Win32.WM_ERASEBKGND)
             {
                 return;
             }
