@@ -458,10 +458,10 @@ namespace GALMEZA.Service.VTrade
                 // are left for the garbage collector.
                 StreamReader readStream = new StreamReader(wr.GetResponseStream(), Encoding.UTF8);
 
-                string jpkstr = readStream.ReadToEnd();
-                if (!string.IsNullOrEmpty(jpkstr))
+                string responseText = readStream.ReadToEnd();
+                if (!string.IsNullOrEmpty(responseText))
                 {
-                    jpk = JObject.Parse(jpkstr);
+                    jpk = JObject.Parse(responseText);
                 }
                 readStream.Close();
             }

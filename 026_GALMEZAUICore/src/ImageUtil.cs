@@ -164,14 +164,14 @@ namespace GALMEZA.UI.Core
         {
             try
             {
-                Bitmap ledeBm;
+                Bitmap copy;
                 // Image.FromFile keeps the file open while img is alive; copying it into a new
                 // Bitmap gives a result that does not depend on the file.
                 using (Image img = Image.FromFile(path))
                 {
-                    ledeBm = new Bitmap(img);
+                    copy = new Bitmap(img);
                 }
-                return ledeBm;
+                return copy;
             }
             catch (Exception ex)
             {

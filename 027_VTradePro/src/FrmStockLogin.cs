@@ -206,13 +206,13 @@ namespace VTradePro
         #region 推送个人信息至风控页面
         private void SendLoginToRisk()
         {
-            JObject myjo = new JObject(new JProperty("Key", "TradeUserLogin"),
+            JObject request = new JObject(new JProperty("Key", "TradeUserLogin"),
                                       new JProperty("Account", UserPrm.SysLoginAccount),
                                       new JProperty("ClientId", StockAccount),
                                       new JProperty("Pwd", StockPwd)
                                       );
 
-            string SendContent = myjo.ToString();
+            string SendContent = request.ToString();
             SendMessageToRisk(SendContent);
         }
         #endregion
@@ -286,12 +286,12 @@ namespace VTradePro
 
             }
 
-            JObject myjo = new JObject(
+            JObject request = new JObject(
                                        new JProperty("Key", "StaffPosition"),
                                        new JProperty("Account", UserPrm.SysLoginAccount),
                                        new JProperty("Content", ja));
 
-            string SendContent = myjo.ToString();
+            string SendContent = request.ToString();
             return SendContent;
         }
 

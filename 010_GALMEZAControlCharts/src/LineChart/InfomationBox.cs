@@ -75,12 +75,12 @@ namespace GALMEZA.Control.Charts.LineChart
             int Top = rect.Top;
             g.DrawRectangle(Pens.Black, rect);
 
-            using (SolidBrush sbbg = new SolidBrush(Color.FromArgb(255, 255, 255)))
+            using (SolidBrush backBrush = new SolidBrush(Color.FromArgb(255, 255, 255)))
             {
-                using (SolidBrush sbbgcolor = new SolidBrush(Color.FromArgb(30, 47, 65)))
+                using (SolidBrush titleBrush = new SolidBrush(Color.FromArgb(30, 47, 65)))
                 {
-                    g.FillRectangle(sbbg, rect);
-                    g.FillRectangle(sbbgcolor, rect.X, rect.Y, rect.Width, 26);
+                    g.FillRectangle(backBrush, rect);
+                    g.FillRectangle(titleBrush, rect.X, rect.Y, rect.Width, 26);
                 }
             }
             //标题日期部分

@@ -224,12 +224,12 @@ namespace GALMEZA.UI.Core.Component
             int ii = 0;
             int top = 5;
             int le = 5;
-            int iiz = btnList.Count;
+            int buttonCount = btnList.Count;
             // Buttons are laid out in list order, nine per row, 19 px apart across and 26 px down.
             // The 63 buttons fill 7 rows, so '/', the last one at index 62, lands at (157, 161).
             // The last row ends at y 184 and the widest column at x 173, both inside the 178 by
             // 191 client area.
-            for (int i = 0; i < iiz; i++)
+            for (int i = 0; i < buttonCount; i++)
             {
                 btnList[i].Draw(graphics, new Rectangle(le, top, width, height));
                 le += 19;

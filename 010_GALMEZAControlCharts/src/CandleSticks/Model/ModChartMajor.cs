@@ -193,7 +193,7 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
                             var klineArr = KPts.Data;
                             //在图中选中的柱状
                             int gapCount = (int)(cx / CandleSpacing);
-                            int sfz = 1;
+                            int step = 1;
                             // Walks from the bar under the cursor toward the right edge until the
                             // cursor's offset falls inside one bar slot. gapCount counts bars back
                             // from RightIndex, and the loop stops once it leaves
@@ -222,8 +222,8 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
                                 }
                                 // After the first miss the step is always -1, so the search only
                                 // moves toward the right edge.
-                                sfz = -1;
-                                gapCount += sfz;
+                                step = -1;
+                                gapCount += step;
                             }
 
                             if (CurrentTab.Process != Tab.DataProcess.MinShare)
@@ -282,16 +282,16 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
                 }
                 if (SelectedXAxisPos > 0 && this.IsShowCrossFigure)
                 {
-                    using (Pen Penvhv = new Pen(Color.Gray))
+                    using (Pen crossPen = new Pen(Color.Gray))
                     {
-                        Penvhv.DashStyle = DashStyle.Custom;
-                        Penvhv.DashPattern = new float[] { 3, 4, 8, 4 };
+                        crossPen.DashStyle = DashStyle.Custom;
+                        crossPen.DashPattern = new float[] { 3, 4, 8, 4 };
                         //选中的虚线
                         if (SelectedXAxisPos < 55) 
                         {
                             SelectedXAxisPos = 55;
                         }
-                        g.DrawLine(Penvhv,
+                        g.DrawLine(crossPen,
                         SelectedXAxisPos,
                         ClientRectangle.Top,
                         SelectedXAxisPos,
@@ -299,7 +299,7 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
 
                         if (MouseMovePoint.Y >= ClientRectangle.Top && MouseMovePoint.Y <= ClientRectangle.Bottom)
                         {
-                            g.DrawLine(Penvhv,
+                            g.DrawLine(crossPen,
                             ClientRectangle.Left,
                             MouseMovePoint.Y,
                             ClientRectangle.Right,
@@ -591,12 +591,11 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
                         FirstHSpacing = (MinPts.PreClosePrice - MinVal) % HSpacing;
                         break;
                     case Tab.ChartDataType.Kline:          // 调节元素间距，是要画K线的地方。
-                        float jgv = MinVal;
-                        float jgy = MinVal / 100;
+                        float roughStep = MinVal / 100;
                         // Aligns the first line to a round price. The step is MinVal/100 rounded
                         // to one significant digit by "G1"; e.g. MinVal 12.34 gives a step of 0.1,
                         // so the offset is -(12.34 % 0.1).
-                        FirstHSpacing = (-(jgv % float.Parse(jgy.ToString("G1"))));
+                        FirstHSpacing = (-(MinVal % float.Parse(roughStep.ToString("G1"))));
                         break;
                 }
 

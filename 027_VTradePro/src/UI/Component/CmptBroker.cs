@@ -107,9 +107,9 @@ namespace VTradePro.UI.Component
             this.ClientRectangle = rect;
             // Integer halving. Width 201 gives two 100px halves, and the rightmost pixel column is
             // left undrawn.
-            int lgh = this.ClientRectangle.Width / 2;
-            Rectangle rectL = this.ClientRectangle; rectL.Width = lgh;
-            Rectangle rectR = this.ClientRectangle; rectR.X += lgh; rectR.Width = lgh;
+            int halfWidth = this.ClientRectangle.Width / 2;
+            Rectangle rectL = this.ClientRectangle; rectL.Width = halfWidth;
+            Rectangle rectR = this.ClientRectangle; rectR.X += halfWidth; rectR.Width = halfWidth;
 
             ((AModule)this.tbBid).Draw(g, rectL);
             ((AModule)this.tbAsk).Draw(g, rectR);

@@ -216,11 +216,11 @@ public class CmptTos: AModule
         {
             if (item.Key == "TosTable")
             {
-                foreach (var lsVhile in item.Value)
+                foreach (var colIndex in item.Value)
                 {
-                    if (!string.IsNullOrEmpty(lsVhile))
+                    if (!string.IsNullOrEmpty(colIndex))
                     {
-                        DrwTbTos.Columns[Convert.ToInt32(lsVhile)].IsVisiable=false;
+                        DrwTbTos.Columns[Convert.ToInt32(colIndex)].IsVisiable=false;
                     }
                 }
             }

@@ -361,19 +361,19 @@ namespace VTradePro.App_Code.UI.Component.CmptL2
                         // remaining place, and the loop stops once the remainder is zero. Example:
                         // 12345 gives "12", then 12.3, 12.34 and 12.345, so "12.345K". Likewise
                         // 10050 gives "10.05K" and 10000 gives "10K".
-                        string jieguo = (n / 1000).ToString();
+                        string kText = (n / 1000).ToString();
                         int m = n % 1000; //的到整数除余
                         int count = 100;
                         while (m > 0)
                         {
-                            jieguo = count == 100 ? string.Format("{0}.{1}", jieguo, m / count) : string.Format("{0}{1}", jieguo, m / count);
+                            kText = count == 100 ? string.Format("{0}.{1}", kText, m / count) : string.Format("{0}{1}", kText, m / count);
                             m = m % count;
                             count = count / 10;
                         }
                         // Setting the text raises this handler again, which now takes the K
                         // branch. The caret is placed just before the K.
-                        TxtOrderVolume.Text = jieguo + "K";
-                        TxtOrderVolume.Select(jieguo.Length, 0);
+                        TxtOrderVolume.Text = kText + "K";
+                        TxtOrderVolume.Select(kText.Length, 0);
                     }
                 }
                 else
