@@ -28,20 +28,20 @@ namespace GALMEZA.Service.Trade.Abstract
             {
                 try
                 {
-                cert = await futuresMarketService.SubscribeTosAsync(new TosSubscribe((_symbol, _data) =>
-                {
-                    // Ticks without a side (SideType.Not) are dropped and never evaluated.
-                    if(_data.Side == FutureMarket.Protubuf.SideType.Not)
+                    cert = await futuresMarketService.SubscribeTosAsync(new TosSubscribe((_symbol, _data) =>
                     {
-                        return;
-                    }
-                    // Throws if nothing has subscribed to Triggered.
-                    Triggered.Invoke(this, new MarketTriggerEventArgs(_symbol, Convert.ToDecimal(_data.Price)));
-                }, cert, new[] { symbol }));
+                        // Ticks without a side (SideType.Not) are dropped and never evaluated.
+                        if(_data.Side == FutureMarket.Protubuf.SideType.Not)
+                        {
+                            return;
+                        }
+                        // Throws if nothing has subscribed to Triggered.
+                        Triggered.Invoke(this, new MarketTriggerEventArgs(_symbol, Convert.ToDecimal(_data.Price)));
+                    }, cert, new[] { symbol }));
                 }
                 catch (Exception ex)
                 {
-                    Common.Logs.Logger.Singleton.Info("条件单订阅失败.合约:" + symbol + " " + ex);
+                    Common.Logs.Logger.Singleton.Error("条件单订阅失败.合约:" + symbol, ex);
                     return;
                 }
 
