@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Runs VTradePro on this machine against its stand-in servers (stubs/StandIns, all on 127.0.0.1 at the ports of
-# 027_VTradePro/App.config): builds the stand-ins and the program if needed, starts the stand-ins in the background,
+# VTradePro/App.config): builds the stand-ins and the program if needed, starts the stand-ins in the background,
 # writes the client's local start files (%AppData%/SelvaRiaPro/*.xlsx), runs the program under mono (under xvfb-run
 # when there is no display) and stops the stand-ins when the program exits.
 # Needs: dotnet SDK, mono (apt-get install -y mono-complete libgdiplus; xvfb too without a display).
@@ -10,7 +10,7 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 
 standins=stubs/StandIns/bin/Debug/net48/StandIns.exe
-program=027_VTradePro/bin/Debug/net48/VTradePro.exe
+program=VTradePro/bin/Debug/net48/VTradePro.exe
 log="${TMPDIR:-/tmp}/vtradepro-standins.log"
 
 # true when the file is missing or any source, project or data file of the repository is newer
@@ -23,7 +23,7 @@ if stale "$standins"; then
     dotnet build stubs/StandIns/StandIns.csproj -v q -nologo
 fi
 if stale "$program"; then
-    dotnet build 027_VTradePro/VTradePro.csproj -v q -nologo
+    dotnet build VTradePro/VTradePro.csproj -v q -nologo
 fi
 
 # The program names Windows folders such as %USERPROFILE%\AppData\Roaming; give them a home here, and let

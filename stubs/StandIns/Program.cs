@@ -1,5 +1,5 @@
 // Stand-ins, on 127.0.0.1 only, for the servers the client talks to: the login, trade and middle-office
-// servers of this folder and the market-data servers of Market/, each on the port 027_VTradePro/App.config points it at.
+// servers of this folder and the market-data servers of Market/, each on the port VTradePro/App.config points it at.
 // "StandIns.exe" runs them until stopped; "StandIns.exe --write-files" writes the client's local start files and exits.
 using System;
 using System.IO;
