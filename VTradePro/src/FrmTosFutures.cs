@@ -319,44 +319,44 @@ namespace VTradePro
             // subscription. The returned one replaces it and is the one FormClosed unsubscribes.
             try
             {
-            BindTosDataSource((await FuturesMarketService.RequestTosAsync(symbol)).Reverse<GALMEZA.FutureMarket.Protubuf.Tos>());
+                BindTosDataSource((await FuturesMarketService.RequestTosAsync(symbol)).Reverse<GALMEZA.FutureMarket.Protubuf.Tos>());
 
-            /// 订阅
-            TosSubscribeResult = await FuturesMarketService.SubscribeTosAsync(new TosSubscribe(
-                (tosSymbol, tosFutures) =>
-                        {
-                            if (!symbol.Equals(currentSymbol))
+                /// 订阅
+                TosSubscribeResult = await FuturesMarketService.SubscribeTosAsync(new TosSubscribe(
+                    (tosSymbol, tosFutures) =>
                             {
-                                return;
+                                if (!symbol.Equals(currentSymbol))
+                                {
+                                    return;
+                                }
+                                // Trims both before and after the enqueue. At 500 items a trade makes
+                                // 501, and the second trim brings it back to 500. A longer queue of
+                                // 600 drops to 599 per trade until it reaches 500.
+                                if (TosDataSource.Count > 500)
+                                {
+                                    TosDataSource.TryDequeue(out Tos _);
+                                }
+
+                                var tos = TosConvert(tosFutures);
+
+                                TosDataSource.Enqueue(tos);
+
+                                if (TosDataSource.Count > 500)
+                                {
+                                    TosDataSource.TryDequeue(out Tos _);
+                                }
+                                cmptTos.ResetAll();
+
                             }
-                            // Trims both before and after the enqueue. At 500 items a trade makes
-                            // 501, and the second trim brings it back to 500. A longer queue of
-                            // 600 drops to 599 per trade until it reaches 500.
-                            if (TosDataSource.Count > 500)
-                            {
-                                TosDataSource.TryDequeue(out Tos _);
-                            }
+                           , TosSubscribeResult
+                           , new[] { symbol }));
 
-                            var tos = TosConvert(tosFutures);
+                // The description and model code take the symbol as passed, and then the title is
+                // redrawn.
+                Desc = Model.Code = symbol;
+                TitleSymbolIcon();
 
-                            TosDataSource.Enqueue(tos);
-
-                            if (TosDataSource.Count > 500)
-                            {
-                                TosDataSource.TryDequeue(out Tos _);
-                            }
-                            cmptTos.ResetAll();
-
-                        }
-                       , TosSubscribeResult
-                       , new[] { symbol }));
-
-            // The description and model code take the symbol as passed, and then the title is
-            // redrawn.
-            Desc = Model.Code = symbol;
-            TitleSymbolIcon();
-
-            Invalidate(TitleRect);
+                Invalidate(TitleRect);
             }
             catch (System.Exception ep)
             {
