@@ -56,7 +56,6 @@ namespace GALMEZA.Service.ProLoginManage.ServerImp
             isLogined = true;
             await this.LoginProOmsMiddle();
         }
-        object LoginProOmsMiddleLock = new object();
         /// <summary>
         /// Sends the login frame only once the account has signed in and the link is up; otherwise
         /// it does nothing and waits for a later retry.

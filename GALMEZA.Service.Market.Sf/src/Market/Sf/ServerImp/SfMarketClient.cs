@@ -306,7 +306,6 @@ namespace GALMEZA.Service.Market.Sf.ServerImp
             StopTradeClient();
         }
 
-        private object lockSendDataToTcp = new object();
         public async Task SendDataToTcp(object obj)
         {
             // One lock per send keeps frames from different callers from mixing on the stream,
