@@ -17,6 +17,16 @@ namespace UI.Tests
             return new KPt { Time = new DateTime(2024, 1, day), Open = open, Close = close, High = high, Low = low, Vol = vol };
         }
 
+        /// <summary>
+        /// Selects the tab of the given period as its tab click does.
+        /// </summary>
+        internal static void SelectTab(CandleSticksChart chart, Tab.DataProcess process)
+        {
+            var times = (ModTab)typeof(CandleSticksChart).GetField("modTab", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(chart);
+            times.CurrentTab = ((List<Tab>)typeof(ModTab).GetField("lstTabs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(times)).First(t => t.Process == process);
+            typeof(CandleSticksChart).GetMethod("ModTab_TabChange", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chart, new object[] { times.CurrentTab, null });
+        }
+
         [Fact]
         public void WeekTabMergesDailyBarsAndRangeIndexesFollowTheData()
         {
@@ -60,12 +70,9 @@ namespace UI.Tests
                 chart.Render(null, 0, days, minutes, "00700");
 
                 // each period as its tab click selects it: 日K, 1分, 日K
-                var times = (ModTab)typeof(CandleSticksChart).GetField("modTab", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(chart);
-                var tabs = (List<Tab>)typeof(ModTab).GetField("lstTabs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(times);
                 foreach (var process in new[] { Tab.DataProcess.DayK, Tab.DataProcess.MinK1, Tab.DataProcess.DayK })
                 {
-                    times.CurrentTab = tabs.First(t => t.Process == process);
-                    typeof(CandleSticksChart).GetMethod("ModTab_TabChange", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chart, new object[] { times.CurrentTab, null });
+                    SelectTab(chart, process);
                 }
 
                 Assert.Equal(days.Select(k => k.Time), chart.modChartMajor.KPts.Data.Select(k => k.Time));
@@ -82,9 +89,7 @@ namespace UI.Tests
             {
                 var days = Enumerable.Range(1, 20).Select(d => Day(d, 10, 10 + d % 4, 15, 9, 100)).ToList();
                 chart.Render(new List<MinPt>(), 10, days, null, "00700");
-                var times = (ModTab)typeof(CandleSticksChart).GetField("modTab", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(chart);
-                times.CurrentTab = ((List<Tab>)typeof(ModTab).GetField("lstTabs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(times)).First(t => t.Process == Tab.DataProcess.DayK);
-                typeof(CandleSticksChart).GetMethod("ModTab_TabChange", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chart, new object[] { times.CurrentTab, null });
+                SelectTab(chart, Tab.DataProcess.DayK);
 
                 // trade-signal marks off: they need the market services, which this test host does not start
                 typeof(ModChartMajor).GetField("_SignalDrawer", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Activator.CreateInstance(typeof(CandleSticksShowDeliverSignal), true));
@@ -131,9 +136,7 @@ namespace UI.Tests
             using (var chart = new CandleSticksChart())
             {
                 chart.Render(null, 0, new List<KPt>(), null, "00700");
-                var times = (ModTab)typeof(CandleSticksChart).GetField("modTab", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(chart);
-                times.CurrentTab = ((List<Tab>)typeof(ModTab).GetField("lstTabs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(times)).First(t => t.Process == Tab.DataProcess.WeekK);
-                typeof(CandleSticksChart).GetMethod("ModTab_TabChange", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chart, new object[] { times.CurrentTab, null });
+                SelectTab(chart, Tab.DataProcess.WeekK);
 
                 Assert.Empty(chart.modChartMajor.KPts.Data);
             }

@@ -26,10 +26,7 @@ namespace UI.Tests
                 chart.Render(minutes, 10, days, null, "00700");
 
                 // 日K as its tab click selects it; the click also puts the VOL pane under the K-lines
-                var times = (ModTab)typeof(CandleSticksChart).GetField("modTab", Private).GetValue(chart);
-                var dayK = ((List<Tab>)typeof(ModTab).GetField("lstTabs", Private).GetValue(times)).First(t => t.Process == Tab.DataProcess.DayK);
-                times.CurrentTab = dayK;
-                typeof(CandleSticksChart).GetMethod("ModTab_TabChange", Private).Invoke(chart, new object[] { dayK, null });
+                CandleSticksTests.SelectTab(chart, Tab.DataProcess.DayK);
                 typeof(Control).GetMethod("OnMouseClick", Private).Invoke(chart, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0) });
 
                 using (var bmp = new Bitmap(800, 600))
