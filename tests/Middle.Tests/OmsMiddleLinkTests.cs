@@ -108,6 +108,7 @@ namespace Middle.Tests
                     Assert.Equal("1", (string)login["Item1"]);
                     Assert.Equal(1, (int)login["Item2"]);
                     Assert.Equal("A1", (string)login["Item3"]["Item1"]);
+                    Assert.Equal("oms-pass", (string)login["Item3"]["Item2"]);
                     Assert.Equal("hk_nz", (string)login["Item3"]["Item3"]);
 
                     WriteFrame(stream, new { RequestType = 1, ResponseCode = 0, ResponseType = 1, Resoult = true, Token = "OT", HaveAnnualBill = true });

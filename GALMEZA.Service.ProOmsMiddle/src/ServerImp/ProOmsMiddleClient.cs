@@ -106,7 +106,7 @@ namespace GALMEZA.Service.ProOmsMiddle.ServerImp
                   // serialised as Item1..Item3 JSON fields.
                   Tuple<string, int, Tuple<string, string, string,DateTime, LoginMonit>> obj = new Tuple<string, int, Tuple<string, string,  string, DateTime,LoginMonit>>
                         ("1", 1, new Tuple<string, string,  string, DateTime,LoginMonit>
-                        (vTradeLogin.Account, "123456",
+                        (vTradeLogin.Account, ConfigHelper.GetAppSetting("VTrade_ProOmsMiddle_Password", string.Empty),
                         channelCodeStr, DateTime.Now, loginMonit));
                     if (this.IsTradeOnline)
                     {
