@@ -42,5 +42,39 @@ namespace Common.Tests
             Assert.Equal(13, infos[1].channelCodePro);
             Assert.Equal(23, infos[1].channelCodeBoss);
         }
+
+        [Fact]
+        public void WorkbookWhoseSheetsShareAHeaderReadsIntoOneTableByColumnName()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "two-sheets.xlsx");
+            var workbook = new XSSFWorkbook();
+            string[][][] sheets =
+            {
+                new[] { new[] { "code", "name" }, new[] { "00700", "腾讯" } },
+                new[] { new[] { "name", "code" }, new[] { "小米", "01810" } },
+            };
+            for (int s = 0; s < sheets.Length; s++)
+            {
+                var sheet = workbook.CreateSheet("Sheet" + (s + 1));
+                for (int i = 0; i < sheets[s].Length; i++)
+                {
+                    var row = sheet.CreateRow(i);
+                    for (int j = 0; j < sheets[s][i].Length; j++)
+                    {
+                        row.CreateCell(j).SetCellValue(sheets[s][i][j]);
+                    }
+                }
+            }
+            using (var fs = File.Create(file))
+            {
+                workbook.Write(fs);
+            }
+
+            var table = ExcelHelper.ExcelToDataTable(file);
+
+            Assert.Equal(2, table.Columns.Count);
+            Assert.Equal(new object[] { "00700", "腾讯" }, table.Rows[0].ItemArray);
+            Assert.Equal(new object[] { "01810", "小米" }, table.Rows[1].ItemArray);
+        }
     }
 }

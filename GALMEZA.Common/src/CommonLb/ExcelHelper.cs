@@ -179,9 +179,17 @@ namespace CommonLb
                     IRow headerRow = (IRow)rows.Current;
                     excleTable.TableName = sheet.SheetName;
                     //一行最后一个cell的编号 即总的列数
+                    // Each sheet's header is matched to the table's columns by name, so sheets
+                    // that share a header fill the same columns and a new name adds a column.
+                    int[] columnIndex = new int[headerRow.LastCellNum];
                     for (int j = 0; j < headerRow.LastCellNum; j++)
                     {
-                        excleTable.Columns.Add(headerRow.GetCell(j).ToString());
+                        string columnName = headerRow.GetCell(j).ToString();
+                        if (!excleTable.Columns.Contains(columnName))
+                        {
+                            excleTable.Columns.Add(columnName);
+                        }
+                        columnIndex[j] = excleTable.Columns.IndexOf(columnName);
                     }
 
 
@@ -194,11 +202,11 @@ namespace CommonLb
                             var cell = row.GetCell(j);
                             if (cell == null)
                             {
-                                dataRow[j] = "";
+                                dataRow[columnIndex[j]] = "";
                             }
                             else
                             {
-                                dataRow[j] = cell.ToString();
+                                dataRow[columnIndex[j]] = cell.ToString();
                             }
                         }
                         excleTable.Rows.Add(dataRow);
