@@ -141,5 +141,40 @@ namespace UI.Tests
                 Assert.Empty(chart.modChartMajor.KPts.Data);
             }
         }
+
+        /// <summary>
+        /// With a session table set, a five-minute tab that has no minute bars yet takes day bars.
+        /// </summary>
+        [Fact]
+        public void FiveMinuteTabWithASessionTableTakesDayBarsBeforeAnyMinuteBar()
+        {
+            using (var chart = new CandleSticksChart { TimeShareType = new TimeShareType() })
+            {
+                SelectTab(chart, Tab.DataProcess.MinK5);
+                chart.Render(null, 0, new List<KPt> { Day(1, 10, 11, 12, 9, 100) }, null, "00700");
+
+                Assert.Empty(chart.modChartMajor.KPts.Data);
+            }
+        }
+
+        /// <summary>
+        /// KDJ values inside 0..100 get the 0..100 band, so their lines have a range to be drawn in.
+        /// </summary>
+        [Fact]
+        public void KdjValuesInsideTheBandGetTheWholeBand()
+        {
+            using (var chart = new CandleSticksChart())
+            {
+                var major = chart.modChartMajor;
+                major.KdjData = new ChartData<KDJ> { Data = new List<KDJ> { new KDJ { K = 40, D = 50, J = 60 }, new KDJ { K = 45, D = 48, J = 70 } } };
+                major.LeftIndex = 0;
+                major.RightIndex = 1;
+                var kdj = new ModTechIndex(chart, ModTechIndex.TechType.KDJ) { ModChart = major };
+
+                kdj.CalcMaxMinVal();
+
+                Assert.Equal((100f, 0f), (kdj.MaxVal, kdj.MinVal));
+            }
+        }
     }
 }

@@ -506,7 +506,7 @@ namespace GALMEZA.Control.Charts.CandleSticks
             List<KPt> lstData = new List<KPt>();
             KPt tmpKPt = new KPt();
             DateTime nextDate = DateTime.MinValue;
-            if (TimeShareType != null)
+            if (TimeShareType != null && lstMinKline != null)
             {
                 try
                 {
@@ -613,7 +613,7 @@ namespace GALMEZA.Control.Charts.CandleSticks
             result.Data = lstData;
             // Keeps the visible window by mapping the old left and right bar times into the new
             // list, except on a tab switch where ChangeCycle is set.
-            if (modChartMajor.KPts.LIndex >= 0 && modChartMajor.KPts.RIndex >= 0 && lstMinKline.Count>0 && !ChangeCycle)
+            if (modChartMajor.KPts.LIndex >= 0 && modChartMajor.KPts.RIndex >= 0 && lstMinKline != null && lstMinKline.Count>0 && !ChangeCycle)
             {
                 
                 var leftTime = modChartMajor.KPts.Data[modChartMajor.KPts.LIndex].Time;

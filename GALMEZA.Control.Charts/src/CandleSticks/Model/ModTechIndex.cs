@@ -362,7 +362,7 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
             MinVal = minVal;
             // RightIndex is pulled back to the last valid index before the loops below read
             // Data[i] up to RightIndex.
-            if(ModChart.KPts!=null && ModChart.RightIndex>=ModChart.KPts.Data.Count) ModChart.RightIndex = ModChart.KPts.Data.Count - 1;
+            if(ModChart != null && ModChart.KPts?.Data != null && ModChart.RightIndex>=ModChart.KPts.Data.Count) ModChart.RightIndex = ModChart.KPts.Data.Count - 1;
             if (ModChart != null)
             {
                 switch (Type)
@@ -489,8 +489,8 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
                         // The KDJ range is centred on 50. For example, values between -10 and 120
                         // give mv=max(70,60)=70, so the range is -20..120.
                         float mv = Math.Max(Math.Abs(50 - MaxVal), Math.Abs(50 - MinVal));
-                        // Spreads below 50 are set to 0 before the centring.
-                        if (mv < 50) mv = 0;
+                        // Spreads below 50 are widened to 50, so the range always covers 0..100.
+                        if (mv < 50) mv = 50;
                         MaxVal = 50 + mv;
                         MinVal = 50 - mv;
                         break;
