@@ -154,9 +154,9 @@ namespace GALMEZA.Service.AutoSell
                         errorMsg.Msg = "网络问题,自动卖出订单启动失败";
                         errorMsg.Platform = vTradeLogin.Platform;
                         errorMsg.Account = vTradeLogin.Account;
-                        // Removal is keyed by the parsed buy entrust number; a non-numeric number
-                        // throws here.
-                        l2AutoSellCacheService.mapL2AutoSell.RemoveAutoSellFistWaitCommitDic(int.Parse(autoSellOrder.buyEntrustNo));
+                        // Removal is keyed by the entry's own request id, which every entry has,
+                        // with or without a buy entrust number.
+                        l2AutoSellCacheService.mapL2AutoSell.RemoveAutoSellFistWaitCommitDicByRequestId(autoSellOrder.requestId);
                         GALMEZA.Service.Storage.SqliteStorage.Instance.AddErrorMsg(errorMsg);
                         AppEvent.OnRefreshErrorMsg(this, null);
                     }

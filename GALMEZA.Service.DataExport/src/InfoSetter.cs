@@ -326,18 +326,18 @@ namespace GALMEZA.Service.DataExport
 
         public async override void SubTos(string symbol)
         {
-            //首次查询逐笔成交
-            var tosList = await FuturesMarketService.RequestTosAsync(symbol);
-
-            if (tosList != null && tosList.Count() > 0)
-            {
-                TosRecieved(symbol, tosList.First());
-            }
-
-            //订阅逐笔成交更新
-            var tosSubscribe = new TosSubscribe(TosRecieved, TosSubscribeResult, TotalStock.Keys.ToArray());
             try
             {
+                //首次查询逐笔成交
+                var tosList = await FuturesMarketService.RequestTosAsync(symbol);
+
+                if (tosList != null && tosList.Count() > 0)
+                {
+                    TosRecieved(symbol, tosList.First());
+                }
+
+                //订阅逐笔成交更新
+                var tosSubscribe = new TosSubscribe(TosRecieved, TosSubscribeResult, TotalStock.Keys.ToArray());
                 TosSubscribeResult = await FuturesMarketService.SubscribeTosAsync(tosSubscribe);
             }
             catch (Exception ex)

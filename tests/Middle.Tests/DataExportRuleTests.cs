@@ -175,5 +175,21 @@ namespace Middle.Tests
             server.SendAutoSellOrder((int)EntrustSide.buy, OrdStatus.REPORTED, "5001");
             Assert.Equal(new object[] { MarketType.HK, "00700.HK", "5001", 300.2m, AutoSellStatus.Reported, OrderFrmType.L2, TriggerStatus.NoTriggered }, Assert.Single(trade.autoSellOrders));
         }
+
+        [Fact]
+        public void L2AutoSell_AWaitingOrderWhoseBuyGotNoEntrustNumberIsDroppedAfterFourSeconds()
+        {
+            var cache = new L2AutoSellCacheService();
+            cache.mapL2AutoSell.AddAutoSellFistWaitCommitDic("r1", "00700.HK", 300.2m, 100);
+            // the buy's reply carried no entrust number
+            cache.mapL2AutoSell.UpdateEntrustIdToAutoSellFistWaitCommitDic("r1", null);
+            cache.mapL2AutoSell.autoSellFistWaitCommitDic["r1"].sendBuyOrderTime = DateTime.Now.AddSeconds(-5);
+            var server = Bare<L2AutoSellPlaceOrderServer>("l2AutoSellCacheService", cache, "StockTradeMsg", new RecordingTradeMsg(), "vTradeLogin", VTradeLogin.GetInstance(),
+                "CheckNoResponseAutoSellOrderObj", new object(), "RemoveAutoSellFistWaitCommitByRecordObj", new object());
+
+            server.CheckNoResponseAutoSellOrder();
+
+            Assert.Empty(cache.mapL2AutoSell.autoSellFistWaitCommitDic);
+        }
     }
 }

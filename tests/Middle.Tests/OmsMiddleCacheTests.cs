@@ -4,6 +4,7 @@ using GALMEZA.Service.ProOmsMiddle.Model.Strategy;
 using GALMEZA.Service.ProOmsMiddle.ProOmsMiddleDataCache;
 using GALMEZA.Service.ProOmsMiddle.ProOmsMiddleManage;
 using GALMEZA.Service.TradeModel.Hs.Oms;
+using GALMEZA.Service.VTrade.BossModel;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -75,6 +76,15 @@ namespace Middle.Tests
             var sent = Assert.Single(manage.sent);
             Assert.Equal(OmsMiddleRequestType.canCancelEntrusts, sent.Item1);
             Assert.Same(cache.dealerMiddelCanCancelCache.GetData(), sent.Item2);
+        }
+
+        [Fact]
+        public void TraderPositionFloatsByTheLastPriceOverTheAveragePrice()
+        {
+            var position = new TradersManage { Amount = 200, CostPrice = 2000m, LastPrice = 12.5m };
+            ((TradePositionC)position).AvgPrice = 10m;
+
+            Assert.Equal("500.00", position.Fee);
         }
     }
 }

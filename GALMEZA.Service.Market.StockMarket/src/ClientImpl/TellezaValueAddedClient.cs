@@ -108,7 +108,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
             } else if (response.RequestMsgType == RequestMsgType.Lv2SwitchRequestMsgType) {
                 Lv2SwitchResponse lv2SwitchResponse = response.Payload.Unpack<Lv2SwitchResponse>();
                 if (lv2SwitchResponse.Success.Equals("1")) {
-                    Lv2SwitchRequestSuccsessEvent(response, null);
+                    Lv2SwitchRequestSuccsessEvent?.Invoke(response, null);
                     logger.Info("切换L2权限成功");
                 } else {
 

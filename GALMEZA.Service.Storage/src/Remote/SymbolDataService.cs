@@ -361,7 +361,7 @@ namespace GALMEZA.Service.Storage.Remote
 
         /// <summary>
         /// Each row of the "data" array is read by position: 0 is the symbol, 1 the market or type
-        /// code, 2 the name, 5 the pinyin and 6 the initials. Rows whose type code is not in
+        /// code, 2 the name, 3 the lot size, 5 the pinyin and 6 the initials. Rows whose type code is not in
         /// SymbolDict are dropped. Returns an empty list when the response is empty, and null on
         /// any error.
         /// </summary>
@@ -388,7 +388,7 @@ namespace GALMEZA.Service.Storage.Remote
                                 Pinyin = itemStock[5].ToString(),
                                 PyInitials = itemStock[6].ToString(),
                                 SymbolType = SymbolDict.DictSymbolType[itemStock[1].ToString()],
-                                LotSize = (int)itemStock[1],
+                                LotSize = (int)itemStock[3],
                             };
                             var json = JsonConvert.SerializeObject(itemStock, Formatting.None);
                             stocks.Add(item);

@@ -45,8 +45,8 @@ namespace GALMEZA.Service.VTrade.BossModel
         {
             get
             {
-                // (CostPrice - AvgPrice) × Amount, shown with two decimals.
-                return ((this.CostPrice - base.AvgPrice) * decimal.Parse(this.Amount.ToString())).ToString("N2");
+                // (LastPrice - AvgPrice) × Amount, shown with two decimals.
+                return ((this.LastPrice - base.AvgPrice) * decimal.Parse(this.Amount.ToString())).ToString("N2");
             }
         }
 
