@@ -273,18 +273,16 @@ namespace GALMEZA.Service.VTrade
                 int Side = condition.Direction == Trade.Abstract.TradeDirection.BUY ? 2 : 1;
                 string SideDesc = condition.Direction == Trade.Abstract.TradeDirection.BUY ? "买" : "卖";
 
-                // No position data yet means the order is refused.
-                if (positionLst == null) return false;
+                // No position or pending-order data yet means the order is refused.
+                if (positionLst == null || entrustsLst == null) return false;
                 var position = positionLst.FirstOrDefault(m => m.Symbol == tempSymbol && m.Side == Side);
                 if (position != null)
                 {
-                    // Throws if no pending-order list has arrived yet.
                     int entrushCount = entrustsLst.Count(m => m.Symbol == tempSymbol && m.BuyOrSell == SideDesc);
 
-                    // Counts in-flight conditions of the same direction on any futures symbol, not
-                    // just this one.
+                    // Counts in-flight conditions of the same direction on this futures symbol.
                     int triggerCount = AllCondition.Count(m => m.Status == Trade.Abstract.ConditionStatus.Triggering && m != condition && m.Direction == condition.Direction
-                               && m.MarketType == Trade.Abstract.Enum.ConditionMarketType.FUTURES);
+                               && m.MarketType == Trade.Abstract.Enum.ConditionMarketType.FUTURES && m.Symbol == condition.Symbol);
 
                     Logger.Singleton.Info($"止盈止损挂验证是否能下单|期货|ID:{condition.ID}|持仓:{position.Volume}|挂单数:{entrushCount}|触发中的数量:{triggerCount}");
 

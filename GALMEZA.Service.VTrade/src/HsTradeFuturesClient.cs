@@ -53,6 +53,8 @@ namespace GALMEZA.Service.VTrade
         private TcpClient tcpTrade = null;
         private StreamReader brTrade;
         private StreamWriter bwTrade;
+        // Serialises the writes of the heartbeat timer and of user requests on the one socket.
+        private readonly object sendLock = new object();
 
         private static bool isServerStatusRun = true;
 
@@ -696,9 +698,12 @@ namespace GALMEZA.Service.VTrade
                 string JsonMsgStr = JsonConvert.SerializeObject(request, Newtonsoft.Json.Formatting.None);
                 // The writer is left open for the same reason: disposing it would close the socket
                 // stream used by the reader.
-                StreamWriter sw = new StreamWriter(tcpTrade.GetStream());
-                sw.WriteLine(JsonMsgStr);
-                sw.Flush();
+                lock (sendLock)
+                {
+                    StreamWriter sw = new StreamWriter(tcpTrade.GetStream());
+                    sw.WriteLine(JsonMsgStr);
+                    sw.Flush();
+                }
             }
             catch (Exception e)
             {
@@ -808,10 +813,9 @@ namespace GALMEZA.Service.VTrade
                         // used and the id gets no fourth part.
                         FOrderType orderType = param.Length > 4 && param[4] is FOrderType ? (FOrderType)param[4] : default(FOrderType);
                         string stopOrderId = param.Length > 5 ? param[5].ToString() : "";
-                        // For example "OrderFuturesClient|IF2406|1" or
-                        // "OrderFuturesClient|IF2406|1|abc". The error branch of DoResponseMessage
-                        // splits this on '|' and reads index 1 as the symbol, 2 as the side and 3
-                        // as the stop-order id.
+                        // For example "Order|IF2406|1" or "Order|IF2406|1|abc". The error branch
+                        // of DoResponseMessage splits this on '|' and reads index 1 as the symbol,
+                        // 2 as the side and 3 as the stop-order id.
                         requestId = stopOrderId == "" ? $"{type}|{symbol}|{matchType}" : $"{type}|{symbol}|{matchType}|{stopOrderId}";
                         obj = new { RequestId = requestId, RequestType = 7, Token = VTradeFuturesLogin.token, Payload = new object[] {
                                 symbol,
@@ -897,17 +901,20 @@ namespace GALMEZA.Service.VTrade
             {
                 string JsonMsgStr = JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.None);
                 JsonMsgStr = JsonMsgStr.ToString();
-                // A new writer wraps the shared socket stream on each send. It is not disposed,
-                // because that would close the stream.
-                bwTrade = new StreamWriter(tcpTrade.GetStream());
-                 
-                // The default case leaves obj null, which serializes to "null". Such requests are
-                // never written, though the callback has already been registered above.
-                if (bwTrade != null && !string.IsNullOrEmpty(JsonMsgStr)&& JsonMsgStr!="null")
+                lock (sendLock)
                 {
-                    Logger.Singleton.Debug("发送给交易服务器的数据。"+ key);
-                    bwTrade.WriteLine(JsonMsgStr);
-                    bwTrade.Flush();
+                    // A new writer wraps the shared socket stream on each send. It is not disposed,
+                    // because that would close the stream.
+                    bwTrade = new StreamWriter(tcpTrade.GetStream());
+
+                    // The default case leaves obj null, which serializes to "null". Such requests are
+                    // never written, though the callback has already been registered above.
+                    if (bwTrade != null && !string.IsNullOrEmpty(JsonMsgStr)&& JsonMsgStr!="null")
+                    {
+                        Logger.Singleton.Debug("发送给交易服务器的数据。"+ key);
+                        bwTrade.WriteLine(JsonMsgStr);
+                        bwTrade.Flush();
+                    }
                 }
             }
             catch (Exception e)

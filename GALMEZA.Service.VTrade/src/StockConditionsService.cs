@@ -193,14 +193,14 @@ namespace GALMEZA.Service.VTrade
 
         private bool InvaliOrder(string symbol, Condition condition)
         {
-            if (positionLst == null) return false;
+            if (positionLst == null || entrustsLst == null) return false;
             lock (lockInvalidateOrder)
             {
                 var position = positionLst.FirstOrDefault(m => m.Symbol == symbol);
                 if (position != null)
                 {
                     var invalidVolume = Math.Abs(entrustsLst.Where(m => m.Symbol == symbol && (m.Side == 2 || m.Side == 3)).Sum(a => a.EntrustVolume));
-                    var conVolume = AllCondition.Count(m => m.Status == ConditionStatus.Triggering && m != condition && m.MarketType == ConditionMarketType.STOCK);
+                    var conVolume = AllCondition.Count(m => m.Status == ConditionStatus.Triggering && m != condition && m.MarketType == ConditionMarketType.STOCK && m.Symbol == condition.Symbol);
                     return (Math.Abs(position.Volume) - conVolume - condition.Count - invalidVolume) >= 0;
                 }
                 else

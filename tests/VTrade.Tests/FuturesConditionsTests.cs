@@ -20,12 +20,12 @@ namespace VTrade.Tests
             FuturesGateway.Server.Find(r => (int)r["RequestType"] == 6);
         }
 
-        private Condition Tick(string id, decimal price)
+        private Condition Tick(string id, decimal price, string symbol = "HSI2412")
         {
             Condition condition = conditions.AllCondition.First(c => c.ID == id);
             TradeServer.Until(() =>
             {
-                FuturesGateway.Monitor.Tick("HSI2412", price);
+                FuturesGateway.Monitor.Tick(symbol, price);
                 return condition.Status != ConditionStatus.UnTrigger;
             });
             return condition;
@@ -59,6 +59,16 @@ namespace VTrade.Tests
             string id = conditions.StopLoss("HSI2412", 2, 3, 20000m, TradeDirection.SELL, new FuturesTosTrigger { Type = ConditionEntrustType.LIMIT_PRICE, TriggerPrice = 19800m, Symbol = "HSI2412" });
             Assert.Equal(ConditionStatus.Invalid, Tick(id, 19790m).Status);
             Assert.False(FuturesGateway.Server.Received(r => ((string)r["RequestId"]).EndsWith("|" + id)));
+        }
+
+        [Fact]
+        public void ACloseInFlightOnAnotherContractLeavesThisContractsWholePositionToClose()
+        {
+            string other = conditions.StopLoss("MHI2412", 2, 1, 20000m, TradeDirection.SELL, new FuturesTosTrigger { Type = ConditionEntrustType.LIMIT_PRICE, TriggerPrice = 19700m, Symbol = "MHI2412" });
+            Assert.Equal(ConditionStatus.Triggering, Tick(other, 19690m, "MHI2412").Status);
+
+            string id = conditions.StopLoss("HSI2412", 2, 2, 20000m, TradeDirection.SELL, new FuturesTosTrigger { Type = ConditionEntrustType.LIMIT_PRICE, TriggerPrice = 19700m, Symbol = "HSI2412" });
+            Assert.Equal(ConditionStatus.Triggering, Tick(id, 19690m).Status);
         }
     }
 }

@@ -15,7 +15,7 @@ namespace VTrade.Tests
     /// <summary>
     /// HsTradeFuturesClient connected to a local stand-in of the futures gateway (one JSON object a
     /// line), with the futures conditions service joined to it as FrmBarv4 joins them. The gateway
-    /// holds one long HSI position and numbers the orders it takes.
+    /// holds long HSI and MHI positions and numbers the orders it takes.
     /// </summary>
     internal static class FuturesGateway
     {
@@ -45,7 +45,7 @@ namespace VTrade.Tests
                 case 1:
                     return new[] { TradeServer.Answer(request, null, (string)request["Payload"][0] == "FT1" ? 0 : -1) };
                 case 3:
-                    return new[] { TradeServer.Answer(request, new[] { new { Symbol = "HSI 2412", StockName = "恒指2412", Side = 1, Amount = 2, CostPrice = 20000m, LastPrice = 20010m, MortgageFunds = 0m } }) };
+                    return new[] { TradeServer.Answer(request, new[] { new { Symbol = "HSI 2412", StockName = "恒指2412", Side = 1, Amount = 2, CostPrice = 20000m, LastPrice = 20010m, MortgageFunds = 0m }, new { Symbol = "MHI 2412", StockName = "小恒指2412", Side = 1, Amount = 1, CostPrice = 20000m, LastPrice = 20010m, MortgageFunds = 0m } }) };
                 case 4:
                 case 6:
                     return new[] { TradeServer.Answer(request, new object[0]) };
