@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -64,6 +65,22 @@ namespace App.Tests
                     {
                         closer.Stop();
                         Assert.NotNull(bar);
+
+                        // The bar's open-API server serves one caller at a time: a second caller closes the first.
+                        Func<TcpClient> connect = () =>
+                        {
+                            for (int i = 0; ; i++)
+                            {
+                                try { return new TcpClient("127.0.0.1", 8080) { ReceiveTimeout = 5000 }; }
+                                catch (SocketException) when (i < 50) { Thread.Sleep(100); }
+                            }
+                        };
+                        using (TcpClient first = connect())
+                        using (TcpClient second = connect())
+                        {
+                            Assert.Equal(0, first.GetStream().Read(new byte[4], 0, 4));
+                            Assert.False(second.Client.Poll(200000, SelectMode.SelectRead));
+                        }
                     }
                 }
                 catch (Exception ex)

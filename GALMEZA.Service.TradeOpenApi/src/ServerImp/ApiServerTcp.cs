@@ -134,7 +134,11 @@ namespace GALMEZA.Service.TradeOpenApi.ServerImp
                     Console.WriteLine("开始接收");
                     var result = server.AcceptTcpClientAsync();
 
-                    this.tcpClient = result.Result;
+                    TcpClient client = result.Result;
+                    // One caller at a time: replies and pushes go to the newest connection, so the
+                    // earlier one is closed rather than left open without replies.
+                    this.StopClient(this.tcpClient);
+                    this.tcpClient = client;
                     this.tcpClient.SendTimeout = 2000;
                     IPEndPoint remoteEndpoint = (IPEndPoint)tcpClient.Client.RemoteEndPoint;
                     this.tcpClient.NoDelay = true;
@@ -143,7 +147,7 @@ namespace GALMEZA.Service.TradeOpenApi.ServerImp
                     Logger.Singleton.Info("收到连接ip:"+ remoteEndpoint.Address.ToString());
                     
                     Task.Run(() => {
-                        this.ReceiveMsg(this.tcpClient);
+                        this.ReceiveMsg(client);
                     });
 
                 }
