@@ -40,6 +40,7 @@ namespace VTradePro
         private ISubscribeCert tosSubscribeResult;
         private ISubscribeCert tosAfSubscribeResult;
         private ISubscribeCert tosBfSubscribeResult;
+        private EventHandler<ConnectionState> reconnectHandler;
         private readonly ISymbolDataService symbolDataService;
         private System.ComponentModel.IContainer components;
 
@@ -82,7 +83,7 @@ namespace VTradePro
             this.StateSaving += FrmTosFutures_StateSaving;
             base.MouseMove += FrmTos_MouseMove;
             base.MouseLeave += FrmTos_MouseLeave;
-            ((IMarketService)GALMEZA.Service.Market.StockMarket.HsMarket.Instance.requestClient).StateChange += delegate (object s, ConnectionState e)
+            ((IMarketService)GALMEZA.Service.Market.StockMarket.HsMarket.Instance.requestClient).StateChange += reconnectHandler = delegate (object s, ConnectionState e)
             {
                 // After a reconnect, re-request the full print list for the current symbol.
                 // Nothing is requested before a first search.
@@ -128,9 +129,10 @@ namespace VTradePro
 
         private void FrmTos_FormClosed(object sender, FormClosedEventArgs e)
         {
-            // Removes the handler from the app-wide event and drops all three subscriptions, so a
-            // closed window stops receiving group changes and prints.
+            // Removes the handlers from the app-wide events and drops all three subscriptions, so a
+            // closed window stops receiving group changes, reconnects and prints.
             AppEvent.GroupStockChange -= AppEvent_GroupStockChangeAsync;
+            ((IMarketService)GALMEZA.Service.Market.StockMarket.HsMarket.Instance.requestClient).StateChange -= reconnectHandler;
             market.UnsubscribMsg(tosSubscribeResult);
             market.UnsubscribMsg(tosAfSubscribeResult);
             market.UnsubscribMsg(tosBfSubscribeResult);

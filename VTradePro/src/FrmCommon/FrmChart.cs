@@ -104,6 +104,7 @@ namespace VTradePro.FrmCommon
         private void FrmChart_FormClosing(object sender, FormClosingEventArgs e)
         {
             AppEvent.GroupStockChange -= AppEvent_GroupStockChangeAsync;
+            AppEvent.FqTypeChangeEvent -= FqTypeChangeAsync;
             chtMain.CharFormSymbolChanged -= Instance_CharFormSymbolChanged;
         }
 
@@ -225,7 +226,7 @@ namespace VTradePro.FrmCommon
                     MinKLineCount = FristSymbol != Desc ? 10 : 1;
                     market.GetChartMsg(ReceiveTimeShare, MarketType.HK, Desc, MsgType.TimeShare, symbolType,
                         FqType.Non, 0, 0);
-                    market.GetChartMsg(ReceiveMinKLineMsg, MarketType.HK, Desc, MsgType.MinKline, symbolType,
+                    market.GetChartMsg(ForCurrentSymbol(ReceiveMinKLineMsg), MarketType.HK, Desc, MsgType.MinKline, symbolType,
                         fqType, MinKLineCount, 0);
 
                 }
@@ -324,12 +325,28 @@ namespace VTradePro.FrmCommon
             int multiple = 3;
             for (int i = 0; i < multiple; i++)//防止数据错乱（服务器上限500），否则历史K线会错乱，求的范围：1 ～ 500*multiple
             {
-                market.GetChartMsg(ReceiveKLineMsg, MarketType.HK, symbol, MsgType.Kline, symbolType, fqType, 500 * 1, 500 * i);
+                market.GetChartMsg(ForCurrentSymbol(ReceiveKLineMsg), MarketType.HK, symbol, MsgType.Kline, symbolType, fqType, 500 * 1, 500 * i);
             }
 
-            market.GetChartMsg(ReceiveMinKLineMsg, MarketType.HK, symbol, MsgType.MinKline, symbolType, fqType, MinKLineCount, 0);
+            market.GetChartMsg(ForCurrentSymbol(ReceiveMinKLineMsg), MarketType.HK, symbol, MsgType.MinKline, symbolType, fqType, MinKLineCount, 0);
             TitleSymbolIcon();
             Invalidate(TitleRect);
+        }
+
+        /// <summary>
+        /// Hands a candle reply on only while the symbol and adjustment it was asked for are still
+        /// shown, so a late reply of an earlier symbol is neither appended nor cached.
+        /// </summary>
+        private Action<object, object> ForCurrentSymbol(Action<object, object> receive)
+        {
+            string requested = currentSymbolfq;
+            return (obj, obj2) =>
+            {
+                if (requested == currentSymbolfq)
+                {
+                    receive(obj, obj2);
+                }
+            };
         }
 
         public void ReceiveTimeShare(Object obj, Object obj2)

@@ -567,7 +567,7 @@ namespace VTradePro.UI.Component.CmptTradeInfo
             {
                 return;
             }
-            if (barType == BarType.FUTURES_HK && tbPostion.SingleSelctedIdx >= 0 && tbPostion.DataSource.Count() > 0)
+            if (barType == BarType.FUTURES_HK && tbPostion.SingleSelctedIdx >= 0 && tbPostion.SingleSelctedIdx < tbPostion.DataSource.Count())
             {
                 var model = tbPostion.DataSource.ElementAt(tbPostion.SingleSelctedIdx);
                 var frm = new FrmTakeProfitStopLossFutures(new TakeProfitStopLoss()

@@ -1058,7 +1058,7 @@ namespace VTradePro.UI.Component.CmptTradeInfo
             {
                 return;
             }
-            if (barType == BarType.STOCK_HK && tbPostion.SingleSelctedIdx >= 0 && tbPostion.DataSource.Count() > 0)
+            if (barType == BarType.STOCK_HK && tbPostion.SingleSelctedIdx >= 0 && tbPostion.SingleSelctedIdx < tbPostion.DataSource.Count())
             {
                 var position = tbPostion.DataSource.ElementAt(tbPostion.SingleSelctedIdx);
 

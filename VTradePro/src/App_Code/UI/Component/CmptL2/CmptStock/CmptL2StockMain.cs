@@ -229,6 +229,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
         /// 股票行情客户端
         /// </summary>
         private ITellezaRequestClient stockReqMarketClient;
+        private EventHandler<ConnectionState> reconnectHandler;
         #endregion
 
         public CmptL2TbCancelList cmptL2TbCancelList;
@@ -300,7 +301,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
 
             //注册行情状态事件，断线重连重新获取L2
             stockReqMarketClient = GALMEZA.Service.Market.StockMarket.HsMarket.Instance.requestClient;
-            stockReqMarketClient.StateChange += (s, e) =>
+            stockReqMarketClient.StateChange += reconnectHandler = (s, e) =>
             {
                 // After a reconnect only the L2 and broker snapshots for the current symbol are
                 // fetched again. The subscriptions made in Search are not renewed here.
@@ -812,6 +813,7 @@ namespace VTradePro.App_Code.UI.Component.CmptL2.CmptStock
             GALMEZA.Service.DataExport.CurrentInfo.Instance.PostionDataChange -= CurrentInfo_PostionDataChange;
             GALMEZA.Service.DataExport.CurrentInfo.Instance.PostionPriceDataChange -= CurrentInfo_PostionDataChange;
             conditionService.ConditionChange -= ConditionService_ConditionChange;
+            stockReqMarketClient.StateChange -= reconnectHandler;
             cmptL2TbCancelList.UnRegisterTradeData();
             timer.Dispose();
         }
