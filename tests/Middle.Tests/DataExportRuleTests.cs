@@ -184,6 +184,8 @@ namespace Middle.Tests
             // the buy's reply carried no entrust number
             cache.mapL2AutoSell.UpdateEntrustIdToAutoSellFistWaitCommitDic("r1", null);
             cache.mapL2AutoSell.autoSellFistWaitCommitDic["r1"].sendBuyOrderTime = DateTime.Now.AddSeconds(-5);
+            // no auto-sell records yet, and none of CurrentInfo's market requests
+            typeof(CurrentInfo).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, FormatterServices.GetUninitializedObject(typeof(CurrentInfo)));
             var server = Bare<L2AutoSellPlaceOrderServer>("l2AutoSellCacheService", cache, "StockTradeMsg", new RecordingTradeMsg(), "vTradeLogin", VTradeLogin.GetInstance(),
                 "CheckNoResponseAutoSellOrderObj", new object(), "RemoveAutoSellFistWaitCommitByRecordObj", new object());
 
