@@ -360,11 +360,11 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
         {
             MaxVal = maxVal;
             MinVal = minVal;
-            // RightIndex is pulled back to the last valid index before the loops below read
-            // Data[i] up to RightIndex.
-            if(ModChart != null && ModChart.KPts?.Data != null && ModChart.RightIndex>=ModChart.KPts.Data.Count) ModChart.RightIndex = ModChart.KPts.Data.Count - 1;
             if (ModChart != null)
             {
+                // RightIndex is pulled back to the last valid index before the loops below read
+                // Data[i] up to RightIndex.
+                if(ModChart.KPts?.Data != null && ModChart.RightIndex>=ModChart.KPts.Data.Count) ModChart.RightIndex = ModChart.KPts.Data.Count - 1;
                 switch (Type)
                 {
                     case TechType.MA:
