@@ -8,51 +8,13 @@ namespace Common.Tests
 {
     public class ExcelHelperTests
     {
-        [Fact]
-        public void ChannelListSheetMapsToChannelInfosAndSkipsRowsWithEmptyFirstCell()
+        /// <summary>
+        /// Writes a workbook of text cells, one sheet ("Sheet1", "Sheet2", ...) per array of rows.
+        /// </summary>
+        private static string WriteWorkbook(string name, params string[][][] sheets)
         {
-            string file = Path.Combine(Path.GetTempPath(), "channellist.xlsx");
+            string file = Path.Combine(Path.GetTempPath(), name);
             var workbook = new XSSFWorkbook();
-            var sheet = workbook.CreateSheet("Sheet1");
-            string[][] rows =
-            {
-                new[] { "number", "numberName", "channelName", "channelCodePro", "channelCodeBoss" },
-                new[] { "1", "C01", "渠道一", "11", "21" },
-                new[] { "", "C02", "空序号", "12", "22" },
-                new[] { "3", "C03", "渠道三", "13", "23" },
-            };
-            for (int i = 0; i < rows.Length; i++)
-            {
-                var row = sheet.CreateRow(i);
-                for (int j = 0; j < rows[i].Length; j++)
-                {
-                    row.CreateCell(j).SetCellValue(rows[i][j]);
-                }
-            }
-            using (var fs = File.Create(file))
-            {
-                workbook.Write(fs);
-            }
-
-            var infos = ExcelHelper.ExcelToDataTableNpoi(file, null).ToList<ChannelInfo>();
-
-            Assert.Equal(2, infos.Count);
-            Assert.Equal(3, infos[1].number);
-            Assert.Equal("渠道三", infos[1].channelName);
-            Assert.Equal(13, infos[1].channelCodePro);
-            Assert.Equal(23, infos[1].channelCodeBoss);
-        }
-
-        [Fact]
-        public void WorkbookWhoseSheetsShareAHeaderReadsIntoOneTableByColumnName()
-        {
-            string file = Path.Combine(Path.GetTempPath(), "two-sheets.xlsx");
-            var workbook = new XSSFWorkbook();
-            string[][][] sheets =
-            {
-                new[] { new[] { "code", "name" }, new[] { "00700", "腾讯" } },
-                new[] { new[] { "name", "code" }, new[] { "小米", "01810" } },
-            };
             for (int s = 0; s < sheets.Length; s++)
             {
                 var sheet = workbook.CreateSheet("Sheet" + (s + 1));
@@ -69,6 +31,35 @@ namespace Common.Tests
             {
                 workbook.Write(fs);
             }
+            return file;
+        }
+
+        [Fact]
+        public void ChannelListSheetMapsToChannelInfosAndSkipsRowsWithEmptyFirstCell()
+        {
+            string file = WriteWorkbook("channellist.xlsx", new[]
+            {
+                new[] { "number", "numberName", "channelName", "channelCodePro", "channelCodeBoss" },
+                new[] { "1", "C01", "渠道一", "11", "21" },
+                new[] { "", "C02", "空序号", "12", "22" },
+                new[] { "3", "C03", "渠道三", "13", "23" },
+            });
+
+            var infos = ExcelHelper.ExcelToDataTableNpoi(file, null).ToList<ChannelInfo>();
+
+            Assert.Equal(2, infos.Count);
+            Assert.Equal(3, infos[1].number);
+            Assert.Equal("渠道三", infos[1].channelName);
+            Assert.Equal(13, infos[1].channelCodePro);
+            Assert.Equal(23, infos[1].channelCodeBoss);
+        }
+
+        [Fact]
+        public void WorkbookWhoseSheetsShareAHeaderReadsIntoOneTableByColumnName()
+        {
+            string file = WriteWorkbook("two-sheets.xlsx",
+                new[] { new[] { "code", "name" }, new[] { "00700", "腾讯" } },
+                new[] { new[] { "name", "code" }, new[] { "小米", "01810" } });
 
             var table = ExcelHelper.ExcelToDataTable(file);
 
