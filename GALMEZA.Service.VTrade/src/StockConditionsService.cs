@@ -224,7 +224,7 @@ namespace GALMEZA.Service.VTrade
                     {
                         var side = entrust.EntrustSide;
                         var condition = model.ListConditions.FirstOrDefault(m => (m.OrderNumber == entrust.EntrustId || m.OrderNumber == entrust.RequestId) && m.Status == ConditionStatus.Triggering);
-                        if (condition != null && (entrust.Status != "已报" && entrust.Status != "未报" && entrust.Status != "待报"))
+                        if (condition != null && (entrust.Status != "已报" && entrust.Status != "未报" && entrust.Status != "待报" && entrust.Status != "部分成交"))
                         {
                             SetConditionStatus(condition, ConditionStatus.Invalid);
                             Logger.Singleton.Info($"止盈止损委托回报|合约：{condition.Symbol}|挂单方向:{side}|状态:{entrust?.Status}");
