@@ -130,5 +130,30 @@ namespace StockMarket.Tests
             Assert.Equal("14", unsub.TopicId);
             client.Stop();
         }
+
+        private sealed class ValueAddedClient : TellezaValueAddedClient
+        {
+            public void Answer(PBResponse response) => HandleResponse(response);
+        }
+
+        /// <summary>
+        /// A level-2 switch refused with the kicked-session code raises MemberSessionKicked.
+        /// </summary>
+        [Fact]
+        public void Lv2SwitchRefusedForAKickedSessionRaisesTheKick()
+        {
+            var kicked = new System.Threading.ManualResetEventSlim();
+            EventHandler onKick = (s, e) => kicked.Set();
+            AppEvent.MemberSessionKicked += onKick;
+            try
+            {
+                new ValueAddedClient().Answer(new PBResponse { RequestMsgType = RequestMsgType.Lv2SwitchRequestMsgType, ResponseCode = 10016 });
+                Assert.True(kicked.Wait(Wait), "kick not raised");
+            }
+            finally
+            {
+                AppEvent.MemberSessionKicked -= onKick;
+            }
+        }
     }
 }

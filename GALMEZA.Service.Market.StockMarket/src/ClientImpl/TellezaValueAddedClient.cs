@@ -105,7 +105,7 @@ namespace GALMEZA.Service.Market.StockMarket.ClientImpl
             // failed switch waits 500 ms first.
             if (response.ResponseCode == 0 && response.RequestMsgType == RequestMsgType.Lv2QueryRequestMsgType) {
                 l2PermissionQueue.Enqueue(DateTime.Now);
-            } else if (response.RequestMsgType == RequestMsgType.Lv2SwitchRequestMsgType) {
+            } else if (response.ResponseCode == 0 && response.RequestMsgType == RequestMsgType.Lv2SwitchRequestMsgType) {
                 Lv2SwitchResponse lv2SwitchResponse = response.Payload.Unpack<Lv2SwitchResponse>();
                 if (lv2SwitchResponse.Success.Equals("1")) {
                     Lv2SwitchRequestSuccsessEvent?.Invoke(response, null);
