@@ -176,5 +176,30 @@ namespace UI.Tests
                 Assert.Equal((100f, 0f), (kdj.MaxVal, kdj.MinVal));
             }
         }
+
+        /// <summary>
+        /// A MACD bar whose Diff is above its Dea is red above the axis, the other one green below it, as the candles.
+        /// </summary>
+        [Fact]
+        public void MacdBarsAreRedWhereDiffIsAboveDeaAndGreenBelow()
+        {
+            using (var chart = new CandleSticksChart())
+            {
+                var major = chart.modChartMajor;
+                major.MacdData = new ChartData<MACD> { Data = new List<MACD> { new MACD { Diff = 1, Dea = 0.5f, Macd = 1 }, new MACD { Diff = -1, Dea = -0.5f, Macd = -1 } } };
+                major.LeftIndex = 0;
+                major.RightIndex = 1;
+                var macd = new ModTechIndex(chart, ModTechIndex.TechType.MACD) { ModChart = major, Visable = true };
+                macd.CalcMaxMinVal();
+                using (var bmp = new Bitmap(110, 100))
+                using (var g = Graphics.FromImage(bmp))
+                {
+                    macd.Draw(g, new Rectangle(0, 0, 110, 100));
+                    // two 50 px slots right of a 10 px gap each, on an axis at y 50
+                    Assert.Equal(Color.Red.ToArgb(), bmp.GetPixel(30, 45).ToArgb());
+                    Assert.Equal(Color.FromArgb(0, 200, 0).ToArgb(), bmp.GetPixel(80, 55).ToArgb());
+                }
+            }
+        }
     }
 }

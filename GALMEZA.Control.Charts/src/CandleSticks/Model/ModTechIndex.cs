@@ -135,7 +135,7 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
                     // The top is mfY above the axis, so the rectangle spans from there down to the
                     // axis.
                     y = (int)(ClientRectangle.Top + ClientRectangle.Height / 2 - mfY);
-                    using (SolidBrush brush = new SolidBrush(Color.FromArgb(0, 200, 0)))
+                    using (SolidBrush brush = new SolidBrush(Color.Red))
                     {
                         RectangleF r = new RectangleF((float)(left + (i - ModChart.LeftIndex) * (itemw + totalsp)), y, (float)itemw, mfY);
                         // The gap is placed before the bar, so the first bar starts one gap in
@@ -147,7 +147,7 @@ namespace GALMEZA.Control.Charts.CandleSticks.Model
                 else
                 {
                     y = ClientRectangle.Top + ClientRectangle.Height / 2;
-                    using (SolidBrush brush = new SolidBrush(Color.Red))
+                    using (SolidBrush brush = new SolidBrush(Color.FromArgb(0, 200, 0)))
                     {
                         RectangleF r = new RectangleF((float)(left + (i - ModChart.LeftIndex) * (itemw + totalsp)), y, (float)itemw,mfY);
                         r.X += (float)totalsp;
