@@ -395,9 +395,8 @@ namespace VTradePro.FrmCommon
                             KPt kPt = new KPt(item.Time, item.Open, item.Close, item.High, item.Low, (long)item.TurnOver, item.PreClose, item.TurnOver);
                             lstKLineData.Add(kPt);
                         }
-                        // The index path also removes duplicates and orders newest first; the
-                        // stock path orders oldest first.
-                        var lst = lstKLineData.Distinct().OrderByDescending(a => a.Time).ToList();
+                        // The index path also removes duplicates; both paths order oldest first.
+                        var lst = lstKLineData.Distinct().OrderBy(a => a.Time).ToList();
                         chtMain.Render(null, 0, lst, null, _currentSymbol, 331);
                     }
                     else
