@@ -19,7 +19,7 @@ namespace VTradePro.FrmCommon
         private IContainer components = null;
 
         private MessageBoxButtons MsgBoxBtns { get; set; }
-        private string Message { get; set; }
+        public string Message { get; set; }
 
         public int ModalWidth { get; set; }
 
