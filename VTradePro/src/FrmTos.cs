@@ -85,10 +85,15 @@ namespace VTradePro
             base.MouseLeave += FrmTos_MouseLeave;
             ((IMarketService)GALMEZA.Service.Market.StockMarket.HsMarket.Instance.requestClient).StateChange += reconnectHandler = delegate (object s, ConnectionState e)
             {
-                // After a reconnect, re-request the full print list for the current symbol.
-                // Nothing is requested before a first search.
+                // After a reconnect, clear the rows and re-request the full print list for the
+                // current symbol. Nothing is requested before a first search.
                 if (e == ConnectionState.Open && !string.IsNullOrEmpty(currentSymbol))
                 {
+                    while (TosDataSource.Count > 0)
+                    {
+                        TosDataSource.TryDequeue(out var member);
+                    }
+                    cmptTos.OverSBUnit.Clear();
                     market.GetMsg(GetTos, GALMEZA.Service.Model.MarketType.HK, currentSymbol, GALMEZA.Service.Model.MsgType.TOS);
                 }
             };
