@@ -85,9 +85,8 @@ namespace GALMEZA.Service.VTrade
             AppEvent.RealentrustTraderChanged += (int dealerId) => { _realdeliverTrader = dealerId == 0 ? "" : dealerId.ToString(); HandleRealentrust(); };
             AppEvent.RealentrustStatusChanged += (string status) => {_realdeliverStatus = status; HandleRealentrust(); };
             // The constructor starts a background refresh thread that runs for the life of the
-            // process. Because this is a foreground thread, it keeps the process alive until the
-            // loop ends or throws.
-            var rThread = new Thread(Refresh);
+            // process; as a background thread it does not keep the process alive.
+            var rThread = new Thread(Refresh) { IsBackground = true };
             rThread.Start();
         }
 
@@ -189,9 +188,9 @@ namespace GALMEZA.Service.VTrade
 
         public List<RealdeliverB> GetRealendeliverB(string dealerid, int page, int size = 20, string sort = "deliverTime")
         {
-            // A null response throws here, because res is dereferenced without a null check.
+            // A failed request returns null, which gives an empty list.
             JObject res = HsTradeHttp.Instance.GetMsg(Service.Model.MarketType.HK, MsgTradeType.RealdeliverB, dealerid, page, size, sort) as JObject;
-            List<RealdeliverB> list = res["content"] == null ? new List<RealdeliverB>() : res["content"].ToObject<List<RealdeliverB>>();
+            List<RealdeliverB> list = res?["content"] == null ? new List<RealdeliverB>() : res["content"].ToObject<List<RealdeliverB>>();
             if (list == null)
                 list = new List<RealdeliverB>();
             return list;
@@ -303,7 +302,7 @@ namespace GALMEZA.Service.VTrade
         {
             if (bSwitch)
             {
-                _threadRealdeliver = new Thread(RefreshRealdeliver);
+                _threadRealdeliver = new Thread(RefreshRealdeliver) { IsBackground = true };
                 _threadRealdeliver.Start();
             }
             else
@@ -314,7 +313,7 @@ namespace GALMEZA.Service.VTrade
         {
             if (bSwitch)
             {
-                _threadPosition = new Thread(RefreshPosition);
+                _threadPosition = new Thread(RefreshPosition) { IsBackground = true };
                 _threadPosition.Start();
             }
             else
@@ -327,7 +326,7 @@ namespace GALMEZA.Service.VTrade
             {
                 // This thread runs RefreshPosition too, so switching on both positions and traders
                 // polls the positions twice as often.
-                _threadTrader = new Thread(RefreshPosition);
+                _threadTrader = new Thread(RefreshPosition) { IsBackground = true };
                 _threadTrader.Start();
             }
             else
